@@ -1,0 +1,62 @@
+using Basics;
+using System;
+using System.ComponentModel;
+using System.IO;
+
+// Generic: Bitmap
+
+namespace BasicsWinCtrl
+{
+    [DisplayName("Device-independent bitmaps - BMP")]
+    [FileExtension("bmp")]
+    public class BitmapManagedFileHandlerBmp : IFileHandler<BitmapManaged>
+    {
+
+        // Members
+
+        private const string Ext = ".bmp";
+
+
+        // Properties
+
+        public IPathManager PathManager
+        {
+            get { return FileDialogs.PathManagerBitmap; }
+        }
+        
+        public FileReader<BitmapManaged> Reader
+        {
+            get { return new FileReader<BitmapManaged>(Read);  }
+        }
+        
+        public FileWriter<BitmapManaged> Writer
+        {
+            get { return new FileWriter<BitmapManaged>(Write);  }
+        }
+
+
+        // Methods
+
+        public BitmapManaged Read(string FileName)
+        {
+            // Any name not already ending in ".bmp" (case-insensitive) gets ".bmp" appended, so
+            // "a.png" becomes "a.png.bmp" rather than being replaced.
+            if (Path.GetExtension(FileName).ToLower() != Ext) FileName += Ext;
+
+            BitmapManagedWin Bitmap = new BitmapManagedWin(FileName, Path.GetFileNameWithoutExtension(FileName));
+            return Bitmap;
+        }
+
+
+        public void Write(BitmapManaged BitmapManaged, string FileName)
+        {
+            if (Path.GetExtension(FileName).ToLower() != Ext) FileName += Ext;
+
+            // Save with only a file name keeps the bitmap's own raw format, whatever the appended
+            // extension says.
+            BitmapManaged.Bitmap.Save(FileName);
+        }
+
+    }
+
+}
