@@ -1,0 +1,17 @@
+#!/usr/bin/env bash
+# Starts the program: builds it when needed, then runs  mono bin/FilmQaPro.exe [file]
+# with MONO_IOMAP=all, under Xvfb when there is no display.
+set -euo pipefail
+cd "$(dirname "$0")"
+if [ ! -f bin/FilmQaPro.exe ] || [ -n "$(find . -path ./bin -prune -o -newer bin/FilmQaPro.exe \( -name '*.cs' -o -name '*.csproj' \) -print -quit)" ]; then
+  dotnet build 010_FilmQaPro/FilmQaPro.csproj -nologo -v q -clp:ErrorsOnly
+fi
+if [ ! -f bin/FilmQaPro.exe ]; then
+  echo "bin/FilmQaPro.exe cannot be built yet: the start (010_FilmQaPro) is still left out of the build (README.md)." >&2
+  exit 1
+fi
+export MONO_IOMAP=all
+if [ -z "${DISPLAY:-}" ]; then
+  exec xvfb-run -a -s "-screen 0 1280x1024x24" mono bin/FilmQaPro.exe "$@"
+fi
+exec mono bin/FilmQaPro.exe "$@"
