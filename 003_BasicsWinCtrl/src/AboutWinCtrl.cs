@@ -4,7 +4,6 @@ using System.Drawing;
 using System.ComponentModel;
 
 using Basics;
-using Geometry;
 
 namespace BasicsWinCtrl
 {

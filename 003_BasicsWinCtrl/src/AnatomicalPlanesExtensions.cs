@@ -1,6 +1,5 @@
 using System.Drawing;
 using Basics;
-using Geometry;
 
 namespace BasicsWinCtrl
 {

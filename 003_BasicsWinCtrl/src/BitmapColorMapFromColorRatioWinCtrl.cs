@@ -8,15 +8,12 @@ using System.Windows.Forms;
 
 using Basics;
 
-using SolveDexOptics;
 
 using M = System.Math;
 
 using static System.Math;
-using static Basics.Globals;
 using static Basics.ClassExtensions;
 using static BasicsWinCtrl.ClassExtensions;
-using static SolveDexOptics.ClassExtensions;
 
 #endregion
 

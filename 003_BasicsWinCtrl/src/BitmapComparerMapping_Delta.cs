@@ -20,7 +20,7 @@ namespace BasicsWinCtrl
 	{
 		#region Icon
 
-		public static System.Drawing.Icon Icon { get { return BasicsWinCtrl.Resources.Icons.PreDef.ComparerDeltaMap; } }
+		public static System.Drawing.Icon Icon { get { return Resources.Icons.PreDef.ComparerDeltaMap; } }
 
 		#endregion
 

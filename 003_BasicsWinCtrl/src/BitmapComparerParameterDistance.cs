@@ -5,9 +5,6 @@ using System.Windows.Forms;
 using System.Drawing.Drawing2D;
 using System.Drawing.Imaging;
 using Basics;
-using BasicsGUI;
-using CSharpNumerics;
-using AdMath;
 namespace BasicsWinCtrl
 {
   public class BitmapComparerParameterDistance : BitmapComparerParameter, IRecurSerializable, ICloneable

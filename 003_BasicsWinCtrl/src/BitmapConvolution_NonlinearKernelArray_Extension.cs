@@ -3,16 +3,8 @@ using System;
 using System.Linq;
 using System.Windows.Forms;
 
-using AdMath;
 
 using Basics;
-using BasicsGL;
-using BasicsNumerics;
-using Extensions;
-using G_Lib;
-using ImageProcessing;
-using Random_Lib;
-using FormsExt;
 
 namespace BasicsWinCtrl
 {

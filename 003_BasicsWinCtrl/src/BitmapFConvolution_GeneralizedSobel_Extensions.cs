@@ -2,12 +2,7 @@ using System.Windows.Forms;
 using System.Drawing;
 
 
-using ImageN;
-using ImageN.Filters;
 
-using MathN;
-using MathN.LinearAlgebra;
-using StandardN;
 
 using Resources;
 

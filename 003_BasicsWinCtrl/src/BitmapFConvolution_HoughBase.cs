@@ -1,7 +1,4 @@
 using Basics;
-using Draw;
-using DrawBasics;
-using DrawBasicsInterface;
 using Numerics;
 using System;
 using System.Collections.Generic;

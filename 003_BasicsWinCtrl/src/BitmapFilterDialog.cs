@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Windows.Forms;
 
 using BasicsWinCtrlUnsafe;
-using SolverUnmanagedWrapper;
 
 namespace BasicsWinCtrl
 {

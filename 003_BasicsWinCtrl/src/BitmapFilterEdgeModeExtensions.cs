@@ -1,6 +1,6 @@
 using System.Drawing;
 using Basics;
-using BasicsWinCtrl.Resources;
+using Resources;
 
 namespace BasicsWinCtrl
 {

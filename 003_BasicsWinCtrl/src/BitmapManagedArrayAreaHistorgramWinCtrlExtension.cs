@@ -1,6 +1,3 @@
-using TorteRenClasses;
-using TorteRenFormsClasses;
-using TorteRenRecipes.Forms;
 using Resources;
 using System.ComponentModel;
 using System.Drawing;

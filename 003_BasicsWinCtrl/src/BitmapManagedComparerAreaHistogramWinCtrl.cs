@@ -4,9 +4,7 @@ using System.Drawing;
 using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 using Basics;
-using CSharpNumerics.Images.Fits;
 using BasicsWinCtrl;
-using AdMath;
 
 namespace BasicsWinCtrl
 {

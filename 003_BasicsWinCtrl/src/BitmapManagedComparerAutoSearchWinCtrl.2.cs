@@ -1,7 +1,5 @@
-using TorteRenNumerics;
 using Basics;
 using Numerics;
-using Numerics.Optimization;
 using System;
 using System.ComponentModel;
 using System.Drawing;

@@ -6,25 +6,11 @@ using System.Linq;
 using System.Windows.Forms;
 using System.Xml.Linq;
 using System.Xml.Serialization;
-using CSharpsFITS;
-using CSharpNumerics;
 using Basics;
 using Numerics;
-using Sci.Astronomy.CSharpsFITS.TSystem.Collections;
-using Sci.Astronomy.CSharpsFITS.TSystem.Data;
-using TChart;
-using static Basics.ArrayExtensions;
 using static Basics.ClassExtensions;
-using static Basics.DrawingFormsExtensions;
-using static Basics.FormattingExtensions;
-using static Basics.NumberMemberTypesExtensions;
-using static BasicsWinCtrl.BitmapManagedComparerAutoSearchWinCtrlExtensions;
-using static BasicsWinCtrl.BitmapPointAspectsWinCtrlExtensions;
-using static BasicsWinCtrl.CloptGenerationExtensions;
 using static BasicsWinCtrl.DrawingFormsExtensions;
-using static BasicsWinCtrl.FormattingExtensions;
-using static BasicsWinCtrl.TeeChartExtensions;
-using static Numerics.MatrixExtensions;
+using static BasicsWinCtrl.DrawingFormsExtensions;
 
 namespace BasicsWinCtrl
 {

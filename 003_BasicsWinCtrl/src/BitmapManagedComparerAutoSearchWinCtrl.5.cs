@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Windows.Forms;
 
 using Basics;
-using Drawings;
 using Numerics;
 using Resources;
 

@@ -8,8 +8,6 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Linq;
 using System.Windows.Forms;
-using static Basics.Constants;
-using static BasicsWinCtrl.MenuItemStringExtensions;
 using static BasicsWinCtrl.ImageToolBase;
 
 namespace BasicsWinCtrl {

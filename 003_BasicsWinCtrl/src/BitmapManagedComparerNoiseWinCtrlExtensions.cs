@@ -1,9 +1,7 @@
 using System;
 using System.Data.Linq;
 using System.Drawing;
-using DicomXmlBasics;
 using Basics;
-using Procedure;
 using Numerics;
 using Resources;
 

@@ -1,7 +1,6 @@
 #nullable enable
 using System;
 using Basics;
-using DrawingFormsExtensions = Basics.BitmapBasicsExtensions;
 using Path = System.IO.Path;
 using Directory = System.IO.Directory;
 using System.Windows.Forms;

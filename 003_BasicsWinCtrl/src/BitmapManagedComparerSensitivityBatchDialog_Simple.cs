@@ -1,7 +1,6 @@
 using System.Drawing;
 using System.Windows.Forms;
 using Basics;
-using Drawing;
 using Resources;
 using Font = System.Drawing.Font;
 

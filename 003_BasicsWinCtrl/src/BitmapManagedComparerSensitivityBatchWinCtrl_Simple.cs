@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using Basics;
-using Drawing;
 using Resources;
 
 namespace BasicsWinCtrl

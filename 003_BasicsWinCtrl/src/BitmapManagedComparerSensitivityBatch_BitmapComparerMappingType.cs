@@ -1,6 +1,5 @@
 using System.Windows.Forms;
 using Basics;
-using Drawing;
 
 namespace BasicsWinCtrl
 {

@@ -1,16 +1,12 @@
 using Basics;
-using DirectXMatrix;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
-using Steema.TeeChart;
 using Numerics;
 using NumericsWinCtrl;
-using DirectXMatrixWinCtrl;
-using Steema.TeeChart.Styles;
 
 namespace BasicsWinCtrl
 {

@@ -5,7 +5,6 @@ using System.Drawing;
 using System.Text;
 using System.Windows.Forms;
 using Basics;
-using CSharpSystem;
 using EDT = System.DateTime;
 using Numerics;
 

@@ -1,5 +1,4 @@
 using Basics;
-using CSharpNumerics;
 using System;
 using System.ComponentModel;
 using System.Diagnostics.CodeAnalysis;

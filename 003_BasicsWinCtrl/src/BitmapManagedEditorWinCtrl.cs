@@ -1,6 +1,4 @@
 using Basics;
-using BasicsWinCtrl.Properties;
-using Microsoft.DirectX.Direct3D;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -1291,7 +1289,7 @@ namespace BasicsWinCtrl
 	                , stTypes.Convert(tx =>
 	                ToolStripMenuItemNew
                     (
-                        Basics.DrawingFormsExtensions.DisplayIcon(tx, Resources.Icons.PreDef.Empty).ToBitmap(ToolStripMenuItemIconSize)
+                        DrawingFormsExtensions.DisplayIcon(tx, Resources.Icons.PreDef.Empty).ToBitmap(ToolStripMenuItemIconSize)
                         , tx.DisplayName()
                         , new System.EventHandler((ss, ee) =>
                         {
@@ -1343,7 +1341,7 @@ namespace BasicsWinCtrl
 	                , stTabTypes.Convert(tx =>
 	                ToolStripMenuItemNew
                     (
-                        Basics.DrawingFormsExtensions.DisplayIcon(tx, Resources.Icons.PreDef.Empty).ToBitmap(ToolStripMenuItemIconSize)
+                        DrawingFormsExtensions.DisplayIcon(tx, Resources.Icons.PreDef.Empty).ToBitmap(ToolStripMenuItemIconSize)
                         , tx.DisplayName()
                         , new System.EventHandler((ss, ee) =>
                         {

@@ -1,8 +1,5 @@
 using System;
 using Basics;
-using Nullable;
-using Control;
-using Microsoft.DirectX.Direct3D;
 
 namespace BasicsWinCtrl
 {

@@ -1,8 +1,4 @@
-using TorteRenNumerics;
 using Basics;
-using CSharpNumerics;
-using Microsoft.DirectX;
-using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

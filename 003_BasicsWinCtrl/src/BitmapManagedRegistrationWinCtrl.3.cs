@@ -6,12 +6,9 @@ using System.Windows.Forms;
 using System.Drawing;
 
 using Basics;
-using BasicsWin;
 using BasicsWinCtrl;
 using Resources;
-using FileExtensions = BasicsPortable.FileExtensions;
 using static Resources.Icons.PreDef;
-using static BasicsWin.MessageBoxExtensions;
 using static System.Math;
 
 #pragma warning disable 169

@@ -1,5 +1,4 @@
 using Basics;
-using BitmapManagedBasics;
 using System;
 using System.ComponentModel;
 using System.Drawing;

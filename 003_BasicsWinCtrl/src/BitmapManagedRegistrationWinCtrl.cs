@@ -1,7 +1,4 @@
 using Basics;
-using BasicsAlgorithms;
-using BasicsUnsafe;
-using BasicsWinCtrl.Properties;
 using Numerics;
 using System;
 using System.Collections.Generic;
@@ -10,9 +7,6 @@ using System.ComponentModel.Design;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
-using Tip;
-using TipWinCtrl;
-using Transforms;
 
 namespace BasicsWinCtrl
 {

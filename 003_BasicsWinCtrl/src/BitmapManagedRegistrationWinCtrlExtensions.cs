@@ -1,7 +1,7 @@
 namespace BasicsWinCtrl { 
     using System;
     using System.Drawing;
-    using Resources.Icons;
+    using static Resources.Icons;
     using static BasicsWinCtrl.BitmapManagedRegistrationWinCtrl;
 
     /// <summary>

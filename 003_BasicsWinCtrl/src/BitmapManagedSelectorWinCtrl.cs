@@ -5,7 +5,6 @@ using Basics;
 using System.Collections.Generic;
 using System.Drawing.Imaging;
 using System.ComponentModel;
-using Partials;
 
 namespace BasicsWinCtrl
 {

@@ -7,7 +7,6 @@ namespace BasicsWinCtrl
     using System.ComponentModel;
 
     using Basics;
-    using DocumentationAttributes;
 
     // Exports an image to a system file.
 

@@ -4,9 +4,7 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using Basics;
 using Resources;
-using CollectionExtensions;
 using Numerics;
-using WindowsForms;
 
 namespace BasicsWinCtrl
 {

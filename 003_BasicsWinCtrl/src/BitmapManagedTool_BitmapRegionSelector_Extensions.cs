@@ -1,16 +1,9 @@
 using System.Drawing;
 
-using AdMath;
-using AdMath.Numeric;
-using BasicWinForms.DrawingFormsEx;
-using BasicWinForms.ControlsEx;
-using BasicWinForms.ControlsEx.BitmapControl;
-using BasicWinForms.ControlsEx.TreeControls;
-using BasicWinForms.ControlsEx.Common;
 
 namespace BasicsWinCtrl
 {
-    using Resources.Icons;
+    using static Resources.Icons;
     using static Resources.Icons.PreDef;
     using static BitmapManagedTool_BitmapRegionSelector;
 

@@ -1,9 +1,7 @@
 using System;
 using System.Drawing;
 using System.Drawing.Imaging;
-using CSharpFITSBridge;
 using Basics;
-using BasicsGraphicsMath;
 
 namespace BasicsWinCtrl
     {

@@ -1,7 +1,5 @@
 using Basics;
 using System.Windows.Forms;
-using Basics.Contracts.BitmapTools;
-using Basics.Contracts.General;
 using Resources;
 
 namespace BasicsWinCtrl

@@ -1,7 +1,6 @@
 using System;
 
 using System.Windows.Forms;
-using Optimization.UnconstraintND;
 using Basics;
 using BasicsWinCtrl;
 using static BasicsWinCtrl.BaseControl;

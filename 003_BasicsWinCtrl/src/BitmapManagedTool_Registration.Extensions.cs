@@ -1,5 +1,3 @@
-using BasicsGeneralNumerics;
-using BasicsGraphicsImageAnalysis;
 using System.Drawing;
 
 namespace BasicsWinCtrl

@@ -1,7 +1,5 @@
 using Basics;
 using Numerics;   // .SortFromIndexRevers()
-using Microsoft.DirectX;
-using Microsoft.DirectX.Direct3D;
 
 using System;
 using System.Collections.Generic;

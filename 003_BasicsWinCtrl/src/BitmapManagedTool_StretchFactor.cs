@@ -1,7 +1,3 @@
-using TorteRenBasics;
-using TorteRenWinCtrl;
-using TorteRenWinCtrlUnsafe.DirectX9;
-using AdvancedMath;
 using BasicsWinCtrl;
 using System;
 using System.Collections.Generic;
@@ -9,14 +5,10 @@ using System.Drawing;
 using System.Linq;
 using System.Text;
 using System.Windows.Forms;
-using Imaging;
 using DisplayName = System.ComponentModel.DisplayNameAttribute;
 using Basics;
 using Description = System.ComponentModel.DescriptionAttribute;
-using ImageTypes = TorteRenBasics.ImageTypes;
-using TorteRenWinCtrlUnsafe;
 using System.Runtime.InteropServices;
-using TorteRenWinCtrlUnsafe.DirectX;
 
 namespace BasicsWinCtrl
 {
@@ -325,7 +317,7 @@ namespace BasicsWinCtrl
         IUnitCast p = Unit.None["%"].Clone() as IUnitCast;
         ToolStripMenuItem mi = new ToolStripMenuItem();
         mi.ToolTipText = "Magnifier\nScales view of the image.";
-        mi.Image = Properties.Resources.Icons.PreDef.MagnifierRight.ToBitmap(ImageSize);
+        mi.Image = Resources.Icons.PreDef.MagnifierRight.ToBitmap(ImageSize);
         // Every created menu item is tracked so tooltip updates reach it; the Disposed handler
         // removes it again.
         lst_ToolStripMenuItem.Add(mi);
@@ -339,27 +331,27 @@ namespace BasicsWinCtrl
               {
                 BitmapRegionSelector[] brsl = Frames.Filter(brsx => brsx.FrameDraggingAllowed);
                 int Pos = 0;
-                ToolStripMenuItem tsmi_AutoFit = BaseControl.ToolStripMenuItemNew(Properties.Resources.Icons.PreDef.OKGraySmall.If(AutoFitMode != BitmapManagedTool_AutoFitModes.None).ToBitmap(ImageSize), "Auto fit");
+                ToolStripMenuItem tsmi_AutoFit = BaseControl.ToolStripMenuItemNew(Resources.Icons.PreDef.OKGraySmall.If(AutoFitMode != BitmapManagedTool_AutoFitModes.None).ToBitmap(ImageSize), "Auto fit");
                 // Picking the mode already active switches auto fit off.
-                tsmi_AutoFit.DropDownItems.AddRange((Enum.GetValues(typeof(BitmapManagedTool_AutoFitModes)) as BitmapManagedTool_AutoFitModes[]).Convert(afmx => BaseControl.ToolStripMenuItemNew(Properties.Resources.Icons.PreDef.OKGraySmall.If(AutoFitMode == afmx).ToBitmap(ImageSize), afmx.DisplayName().CapitalizeFirst(), (ss, ee) => { if (AutoFitMode == afmx) AutoFitMode = BitmapManagedTool_AutoFitModes.None; else AutoFitMode = afmx; }, AutoFitMode == afmx)));
+                tsmi_AutoFit.DropDownItems.AddRange((Enum.GetValues(typeof(BitmapManagedTool_AutoFitModes)) as BitmapManagedTool_AutoFitModes[]).Convert(afmx => BaseControl.ToolStripMenuItemNew(Resources.Icons.PreDef.OKGraySmall.If(AutoFitMode == afmx).ToBitmap(ImageSize), afmx.DisplayName().CapitalizeFirst(), (ss, ee) => { if (AutoFitMode == afmx) AutoFitMode = BitmapManagedTool_AutoFitModes.None; else AutoFitMode = afmx; }, AutoFitMode == afmx)));
                 tsic.Insert(Pos++, tsmi_AutoFit);
                 tsic.SeparatorAdd(Pos++);
-                tsic.Insert(Pos++, BaseControl.ToolStripMenuItemNew(Properties.Resources.Icons.PreDef.ImageFullWH.ToBitmap(ImageSize), "Fit full image", UpdateAutoFitImage));
-                tsic.Insert(Pos++, BaseControl.ToolStripMenuItemNew(Properties.Resources.Icons.PreDef.ImageFullW.ToBitmap(ImageSize), "Fit image width", (ss, ee) => UpdateAutoFitImage(BitmapManagedTool_AutoFitModes.Width)));
-                tsic.Insert(Pos++, BaseControl.ToolStripMenuItemNew(Properties.Resources.Icons.PreDef.ImageFullH.ToBitmap(ImageSize), "Fit image height", (ss, ee) => UpdateAutoFitImage(BitmapManagedTool_AutoFitModes.Height)));
-                tsic.Insert(Pos++, BaseControl.ToolStripMenuItemNew(Properties.Resources.Icons.PreDef.ImageStrech.ToBitmap(ImageSize), "Stretch image", (ss, ee) => UpdateAutoFitImage(BitmapManagedTool_AutoFitModes.Stretch)));
+                tsic.Insert(Pos++, BaseControl.ToolStripMenuItemNew(Resources.Icons.PreDef.ImageFullWH.ToBitmap(ImageSize), "Fit full image", UpdateAutoFitImage));
+                tsic.Insert(Pos++, BaseControl.ToolStripMenuItemNew(Resources.Icons.PreDef.ImageFullW.ToBitmap(ImageSize), "Fit image width", (ss, ee) => UpdateAutoFitImage(BitmapManagedTool_AutoFitModes.Width)));
+                tsic.Insert(Pos++, BaseControl.ToolStripMenuItemNew(Resources.Icons.PreDef.ImageFullH.ToBitmap(ImageSize), "Fit image height", (ss, ee) => UpdateAutoFitImage(BitmapManagedTool_AutoFitModes.Height)));
+                tsic.Insert(Pos++, BaseControl.ToolStripMenuItemNew(Resources.Icons.PreDef.ImageStrech.ToBitmap(ImageSize), "Stretch image", (ss, ee) => UpdateAutoFitImage(BitmapManagedTool_AutoFitModes.Stretch)));
                 tsic.SeparatorAdd(Pos++);
                 // The X and Y mean decides which preset is checked; a stretched factor with
                 // unequal axes usually matches none.
                 float StretchFactor_f = 0.5f * (StretchFactor.X + StretchFactor.Y);
                 // Preset icons: 1 shows the original icon, below 0.5 a red minus, below 1 a grey
                 // minus, above 2 a green plus, between 1 and 2 a grey plus.
-                tsic.InsertRange(Pos, StretchFactorPreDef.Convert(sfx => BaseControl.ToolStripMenuItemNew((sfx == 1 ? Properties.Resources.Icons.PreDef.ImageOriginal.ToBitmap(ImageSize) :
-                                                                                                                                             (sfx < 0.5f ? Properties.Resources.Icons.PreDef.MagnifierRightMinusRed.ToBitmap(ImageSize) :
-                                                                                                                                             (sfx < 1 ? Properties.Resources.Icons.PreDef.MagnifierRightMinusGray.ToBitmap(ImageSize) :
-                                                                                                                                             (sfx > 2 ? Properties.Resources.Icons.PreDef.MagnifierRightPlusGreen.ToBitmap(ImageSize) :
-                                                                                                                                             (sfx > 1 ? Properties.Resources.Icons.PreDef.MagnifierRightPlusGrey.ToBitmap(ImageSize) :
-                                                                                                                                                         Properties.Resources.Icons.PreDef.Empty.ToBitmap(ImageSize)))))),
+                tsic.InsertRange(Pos, StretchFactorPreDef.Convert(sfx => BaseControl.ToolStripMenuItemNew((sfx == 1 ? Resources.Icons.PreDef.ImageOriginal.ToBitmap(ImageSize) :
+                                                                                                                                             (sfx < 0.5f ? Resources.Icons.PreDef.MagnifierRightMinusRed.ToBitmap(ImageSize) :
+                                                                                                                                             (sfx < 1 ? Resources.Icons.PreDef.MagnifierRightMinusGray.ToBitmap(ImageSize) :
+                                                                                                                                             (sfx > 2 ? Resources.Icons.PreDef.MagnifierRightPlusGreen.ToBitmap(ImageSize) :
+                                                                                                                                             (sfx > 1 ? Resources.Icons.PreDef.MagnifierRightPlusGrey.ToBitmap(ImageSize) :
+                                                                                                                                                         Resources.Icons.PreDef.Empty.ToBitmap(ImageSize)))))),
                                                                                 ToStringConverter_StretchFactor(sfx), (ss, ee) => StretchFactor = new PointF(sfx, sfx), StretchFactor_f == sfx)));
                 Pos += StretchFactorPreDef.Length;
               }

@@ -1,16 +1,9 @@
-using TorteRenBasics;
-using TorteRenWinCtrl;
-using TorteRenWinCtrlUnsafe.DirectX9;
-using TorteRenWinCtrlUnsafe.DirectX;
-using AdvancedMath;
 using BasicsWinCtrl;
 using System.Drawing;
 using System.Windows.Forms;
-using Imaging;
 using DisplayName = System.ComponentModel.DisplayNameAttribute;
 using Basics;
 using Description = System.ComponentModel.DescriptionAttribute;
-using TorteRenWinCtrlUnsafe;
 
 namespace BasicsWinCtrl
 {
@@ -38,10 +31,10 @@ namespace BasicsWinCtrl
       {
         case BitmapManagedTool_Surface3D.DataSource.SelectedFirstOrFullFrame: return BitmapManagedTool_PixelStatistics_Extensions.ToIcon(BitmapManagedTool_PixelStatistics.DataSource.SelectedFirstOrFullFrame);
         case BitmapManagedTool_Surface3D.DataSource.FullFrame: return BitmapManagedTool_PixelStatistics_Extensions.ToIcon(BitmapManagedTool_PixelStatistics.DataSource.FullFrame);
-        case BitmapManagedTool_Surface3D.DataSource.ToolFrame: return Properties.Resources.Icons.PreDef.FrameShapeRectangleRed;
+        case BitmapManagedTool_Surface3D.DataSource.ToolFrame: return Resources.Icons.PreDef.FrameShapeRectangleRed;
         default:
           // Values not listed get the empty icon rather than null.
-          return Properties.Resources.Icons.PreDef.Empty;
+          return Resources.Icons.PreDef.Empty;
       }
     }
   }

@@ -1,7 +1,5 @@
 using System;
-using TorteRenNumerics;
 using Basics;
-using CSharpNumerics;
 
 namespace BasicsWinCtrl
 {

@@ -1,4 +1,4 @@
-using BasicsWinCtrl.Resources.Icons;
+using static Resources.Icons;
 using System;
 using System.Drawing;
 using System.Drawing.Imaging;

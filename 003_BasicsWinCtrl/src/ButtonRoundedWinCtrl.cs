@@ -9,7 +9,6 @@ namespace BasicsWinCtrl
 
     using static System.ComponentModel.AttributeCollection;
     using static System.ComponentModel.CollectionConverter;
-    using static Basics.Utils.GetEnums;
 
     /// <summary>
     /// Rounded button that owns its own painting. Every colour, path and brush is rebuilt in

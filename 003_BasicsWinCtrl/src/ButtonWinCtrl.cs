@@ -6,7 +6,6 @@ namespace BasicsWinCtrl
     using System.Windows.Forms;
     using System.ComponentModel;
 
-    using static Basics.Utils.GetEnums;
 
     /// <summary>
     /// Image/label indicator that acts as a button. It toggles State by mouse or keyboard, can be

@@ -9,7 +9,6 @@ using Basics;
 
 using Resources;
 
-using DrawingFormsExtensions = Basics.DrawingFormsExtensions;
 
 
 namespace BasicsWinCtrl

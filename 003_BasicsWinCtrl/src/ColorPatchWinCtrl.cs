@@ -2,7 +2,7 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 using Basics;
-using BasicsWinCtrl.Resources;
+using Resources;
 
 using DrawingFormsExtensions = BasicsWinCtrl.DrawingFormsExtensions;
 using ColorMatrix = System.Drawing.Imaging.ColorMatrix;

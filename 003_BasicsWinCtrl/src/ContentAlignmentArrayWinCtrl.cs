@@ -4,7 +4,7 @@ using System.Linq;
 using System.Windows.Forms;
 
 using Basics;
-using Resources.Icons;
+using static Resources.Icons;
 using static Resources.Icons.PreDef;
 
 namespace BasicsWinCtrl

@@ -6,9 +6,7 @@ using System.Reflection;
 using System.Xml.Serialization;
 using System.ComponentModel;
 
-using BasicsSpecial;
 using Basics;
-using CSharpsFITS;
 
 namespace BasicsWinCtrl
 {

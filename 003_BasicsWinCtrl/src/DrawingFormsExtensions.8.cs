@@ -1,4 +1,4 @@
-using BasicsWinCtrl.Resources;
+using Resources;
 using Numerics;
 using BasicsWinCtrlUnsafe;
 using System;

@@ -7,12 +7,10 @@ using System.Drawing.Drawing2D;
 using System.Reflection;
 using System.Windows.Forms;
 
-using BasicsStringsAndFormatting;
 
 using Basics;
 using BasicsWinCtrl;
 
-using TorteRen.Numbers;
 
 using ParameterTypes = BasicsWinCtrl.BitmapManagedComparerPassingRateVsParameterWinCtrl.ParameterTypes;
 

@@ -3,7 +3,6 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 using static BasicsWinCtrl.DrawingFormsExtensions;
-using static Basics.Cast;
 
 
 namespace BasicsWinCtrl

@@ -1,6 +1,5 @@
 using Basics;
 using System;
-using static Basics.Cast;
 using static BasicsWinCtrl.DrawingFormsExtensions;
 using NUM = System.Double;
 

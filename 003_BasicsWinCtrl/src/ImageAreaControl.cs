@@ -8,14 +8,8 @@ using System.Drawing.Imaging;
 using System.Text;
 using Basics;
 using BasicsWinCtrl;
-using Basics.AdMath;
-using BasicsWinCtrl.Sorting;
-using BasicsWinCtrl.Algorithms;
 using System.Runtime;
-using static ConvenientUnsafe.ComparisonMemoryNative;
-using static ConvenientUnsafe.CopyMemoryNative;
 using BasicsWinCtrlUnsafe;
-using static BasicsWinCtrlUnsafe.DrawingFormsUnsafe;
 using System.Windows.Forms.Design;
 using System.Security;
 #endregion

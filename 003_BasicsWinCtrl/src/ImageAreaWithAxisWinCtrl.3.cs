@@ -14,7 +14,6 @@ namespace BasicsWinCtrl {
   using Directions=DirectionPadWinCtrl.Directions;
   using Drawing2D=System.Drawing.Drawing2D;
   using FormsAndTools=Basics;
-  using Resources=TorteRenResources.Properties;
 
 
 

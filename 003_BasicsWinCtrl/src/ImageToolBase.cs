@@ -1,5 +1,4 @@
 using Basics;
-using ExceptionExtensions;
 using System;
 using System.Linq;
 using System.Drawing;

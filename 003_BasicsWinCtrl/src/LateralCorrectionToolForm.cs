@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using System.Linq;
 using Basics;
 using System.Drawing.Drawing2D;
-using Karten;
 
 namespace BasicsWinCtrl
 {

@@ -8,7 +8,6 @@ namespace BasicsWinCtrl {
    using System.Windows.Forms;
    using Basics;
    using Numerics;
-   using Data;
 
    /// <summary>Double-precision line.
    /// </summary>

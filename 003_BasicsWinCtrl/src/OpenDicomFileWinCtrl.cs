@@ -3,10 +3,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.IO;
 using Basics;
-using Bitmaps;
-using Bitmaps.Dicom;
 using BasicsWinCtrl;
-using RandomNumbers;
 using Path_ = System.IO.Path;
 
 namespace BasicsWinCtrl

@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 using Basics;
-using CSharpNumerics.Numerics.Objects;
 
 namespace BasicsWinCtrl
 {

@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.Windows.Forms;
 
-using GenLib;
 
 namespace BasicsWinCtrl
 {

@@ -164,7 +164,7 @@ namespace BasicsWinCtrl
             }
         }
 
-        public static Image ToIconBitmap(this Plane3DWinCtrl.PlaneDefinitionModes mode, Basics.IconSize IconSize)
+        public static Image ToIconBitmap(this Plane3DWinCtrl.PlaneDefinitionModes mode, IconSize IconSize)
         {
             switch (mode)
             {

@@ -1,9 +1,4 @@
-using TorteRenBasics;
-using TorteRenNumerics;
 using BasicsWinCtrl;
-using CSharpsFITS;
-using Microsoft.DirectX.Direct3D;
-using Newtonsoft.Json;
 using System.Drawing;
 using System.Drawing.Design;
 using System.IO.Compression;

@@ -1,5 +1,5 @@
 using Basics;
-using DrawingFormsExtensions;
+using static BasicsWinCtrl.DrawingFormsExtensions;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -10,7 +10,6 @@ using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 using static BasicsWinCtrl.ControlArrayWinCtrl;
-using static BasicsWinCtrl.BitmapManagedToolWinCtrl;
 namespace BasicsWinCtrl
 {
     [ConfigurationBaseControl("registration editor", "iniregedt", 16)]
@@ -24,7 +23,7 @@ namespace BasicsWinCtrl
         private BlobDetectorComposite BlobDetectorComposite => BlobDetectorComposite_ ??= new BlobDetectorComposite();
 
         public static BitmapTypes RegistrationTemplateBitmapTypeDefault = BitmapTypes.Film;
-        public static BitmapFilter BitmapFilterNone => new BitmapFilter() { Name = "None", Matrix = BitmapFiltering.Matrix11_Identity(), Icon = BasicsWin.Resources.Icons.PreDef.DeleteGrey };
+        public static BitmapFilter BitmapFilterNone => new BitmapFilter() { Name = "None", Matrix = BitmapFiltering.Matrix11_Identity(), Icon = Resources.Icons.PreDef.DeleteGrey };
         /// <summary>
         /// Index 0 must stay the identity filter, because RegistrationTemplateNew takes element 0
         /// as the unfiltered starting choice.
@@ -67,14 +66,14 @@ namespace BasicsWinCtrl
                 // every orientation that is tried, so the count grows 1, 2, 4, 8 and each larger
                 // set contains the smaller one as its leading entries.
                 if (value is null)
-                    value = (ArrayReadOnlyScalar<UserInterfaceItem<RotateFlipType[]>>)new UserInterfaceItem<RotateFlipType[]>[]{new UserInterfaceItem<RotateFlipType[]>() { Icon = BasicsWin.Resources.Icons.PreDef.FlipNone, Name = "Original only", Data = new RotateFlipType[]{ RotateFlipType.RotateNoneFlipNone }, ToolTipText = "Uses original template only - single case."},
-                                                                                                                          new UserInterfaceItem<RotateFlipType[]>() { Icon = BasicsWin.Resources.Icons.PreDef.FlipHorizontal, Name = "Flip horizontally", Data = new RotateFlipType[]{ RotateFlipType.RotateNoneFlipNone,
+                    value = (ArrayReadOnlyScalar<UserInterfaceItem<RotateFlipType[]>>)new UserInterfaceItem<RotateFlipType[]>[]{new UserInterfaceItem<RotateFlipType[]>() { Icon = Resources.Icons.PreDef.FlipNone, Name = "Original only", Data = new RotateFlipType[]{ RotateFlipType.RotateNoneFlipNone }, ToolTipText = "Uses original template only - single case."},
+                                                                                                                          new UserInterfaceItem<RotateFlipType[]>() { Icon = Resources.Icons.PreDef.FlipHorizontal, Name = "Flip horizontally", Data = new RotateFlipType[]{ RotateFlipType.RotateNoneFlipNone,
                                                                                                                                                                                                                                                                                  RotateFlipType.RotateNoneFlipX }, ToolTipText = "Uses original template and horizontally flipped with respect to image - two cases."},
-                                                                                                                          new UserInterfaceItem<RotateFlipType[]>() { Icon = BasicsWin.Resources.Icons.PreDef.MoveHorizontalVertical, Name = "Flip vertically and horizontally", Data = new RotateFlipType[]{ RotateFlipType.RotateNoneFlipNone,
+                                                                                                                          new UserInterfaceItem<RotateFlipType[]>() { Icon = Resources.Icons.PreDef.MoveHorizontalVertical, Name = "Flip vertically and horizontally", Data = new RotateFlipType[]{ RotateFlipType.RotateNoneFlipNone,
                                                                                                                                                                                                                                                                                                              RotateFlipType.RotateNoneFlipX,
                                                                                                                                                                                                                                                                                                              RotateFlipType.Rotate180FlipX,
                                                                                                                                                                                                                                                                                                              RotateFlipType.Rotate180FlipNone}, ToolTipText = "Uses original template and horizontally flipped with respect to image - four cases."},
-                                                                                                                          new UserInterfaceItem<RotateFlipType[]>() { Icon = BasicsWin.Resources.Icons.PreDef.RotateFlip, Name = "Rotate 90 degree, flip vertically and horizontally", Data = new RotateFlipType[]{ RotateFlipType.RotateNoneFlipNone,
+                                                                                                                          new UserInterfaceItem<RotateFlipType[]>() { Icon = Resources.Icons.PreDef.RotateFlip, Name = "Rotate 90 degree, flip vertically and horizontally", Data = new RotateFlipType[]{ RotateFlipType.RotateNoneFlipNone,
                                                                                                                                                                                                                                                                                                                                     RotateFlipType.RotateNoneFlipX,
                                                                                                                                                                                                                                                                                                                                     RotateFlipType.Rotate180FlipX,
                                                                                                                                                                                                                                                                                                                                     RotateFlipType.Rotate180FlipNone,
@@ -305,8 +304,8 @@ namespace BasicsWinCtrl
         /// The hotspot (0, 31) is the bottom-left pixel of a 32-pixel cursor, where the dropper tip
         /// is drawn.
         /// </summary>
-        private static Cursor CursorDropperFull = DrawingFormsExtensions.ToCursor(BasicsWin.Resources.Icons.PreDef.DropperFilledRed, new Point(0, 31));
-        private static Cursor CursorDropperEmpty = DrawingFormsExtensions.ToCursor(BasicsWin.Resources.Icons.PreDef.DropperEmpty, new Point(0, 31));
+        private static Cursor CursorDropperFull = DrawingFormsExtensions.ToCursor(Resources.Icons.PreDef.DropperFilledRed, new Point(0, 31));
+        private static Cursor CursorDropperEmpty = DrawingFormsExtensions.ToCursor(Resources.Icons.PreDef.DropperEmpty, new Point(0, 31));
 
 
 

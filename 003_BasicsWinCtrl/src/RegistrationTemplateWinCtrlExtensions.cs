@@ -33,10 +33,10 @@ public static class RegistrationTemplateWinCtrlExtensions
             case RegistrationTemplateWinCtrl.BitmapManagedDisplayModes.Filtered:
                 // The base icon is made partly transparent before the colour blocks go on top, so
                 // the overlay stays visible.
-                return Basics.DrawingFormsExtensions.Overlay(Resources.Icons.PreDef.DocNew.ToBitmap(IconSize).MakeTransparent(0.7f), Resources.Icons.PreDef.OverlayColorBlocksRGBYW.ToBitmap(IconSize));
+                return DrawingFormsExtensions.Overlay(Resources.Icons.PreDef.DocNew.ToBitmap(IconSize).MakeTransparent(0.7f), Resources.Icons.PreDef.OverlayColorBlocksRGBYW.ToBitmap(IconSize));
             case RegistrationTemplateWinCtrl.BitmapManagedDisplayModes.Mapped:
                 // Mapped builds on the Filtered icon and adds one more overlay.
-                return Basics.DrawingFormsExtensions.Overlay(Basics.DrawingFormsExtensions.Overlay(Resources.Icons.PreDef.DocNew.ToBitmap(IconSize).MakeTransparent(0.7f), Resources.Icons.PreDef.OverlayColorBlocksRGBYW.ToBitmap(IconSize)), Resources.Icons.PreDef.OverlayColorMergeGrayTopLeft.ToBitmap(IconSize));
+                return DrawingFormsExtensions.Overlay(DrawingFormsExtensions.Overlay(Resources.Icons.PreDef.DocNew.ToBitmap(IconSize).MakeTransparent(0.7f), Resources.Icons.PreDef.OverlayColorBlocksRGBYW.ToBitmap(IconSize)), Resources.Icons.PreDef.OverlayColorMergeGrayTopLeft.ToBitmap(IconSize));
             default:
                 break;
         }

@@ -1,6 +1,4 @@
 using Basics;
-using BasicsGraphics;
-using BasicsGraphicsWinCtrl;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

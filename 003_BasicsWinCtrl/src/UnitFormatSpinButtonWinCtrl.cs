@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Windows.Forms;
 
 using Basics;
-using BasicsGUI;
 
 namespace BasicsWinCtrl
 {

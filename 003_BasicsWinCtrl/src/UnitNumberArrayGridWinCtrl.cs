@@ -5,7 +5,6 @@ using System.Drawing;
 using System.Windows.Forms;
 
 using Basics;
-using BasicsGUI;
 
 namespace BasicsWinCtrl
 {

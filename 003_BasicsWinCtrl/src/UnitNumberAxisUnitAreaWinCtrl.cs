@@ -1,8 +1,5 @@
 using NumericsBasics = Basics;
-using DrawingFormsExtensions = DrawingExtensions.Forms.Extensions;
-using Resources = Numerics.Properties.Resources;
 using static Numerics.ClassExtensions;
-using static Numerics.ConversionInUse.SI;
 using static System.Console;
 using System;
 using System.ComponentModel;
