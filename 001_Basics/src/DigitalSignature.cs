@@ -230,7 +230,7 @@ namespace Basics
                 return Convert.FromBase64String(KeyString).ToRSAParameters();
         }
 
-        private static T[] Section<T>(T[] Objects, int IndexFirst, int Length)
+        internal static T[] Section<T>(T[] Objects, int IndexFirst, int Length)
         {
             T[] Section = new T[Length];
             if (Objects != null)

@@ -3,14 +3,6 @@ using System.Collections;
 using System.Linq;
 namespace Basics
 {
-    public interface IUnitId : IRecurSerializable, IComparable
-    {
-        Guid Guid { get; }
-        string Name { get; }
-        string ShortName { get; }
-        IUnitLinearCast SI { get; }
-        bool Used { get; set; }
-    }
     public class UnitId : ObjectBase, IUnitId
     {
         public static readonly IUnitId Null;
