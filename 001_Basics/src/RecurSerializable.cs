@@ -99,7 +99,8 @@ namespace Basics
 
 			byte[] SaltValueBytes = new byte[] {0x01, 0x02, 0x03, 0x04, 0x05, 0x06, 0x07, 0x08};
 			PasswordDeriveBytes pdb = new PasswordDeriveBytes(guid.ToString(), SaltValueBytes);
-			SaltValueBytes = pdb.CryptDeriveKey("TripleDES", "SHA1", 192, SaltValueBytes);
+			try { SaltValueBytes = pdb.CryptDeriveKey("TripleDES", "SHA1", 192, SaltValueBytes); }
+			catch (NotSupportedException) { SaltValueBytes = CryptDeriveKeyTripleDESSHA1(guid.ToString()); } // Mono has no CryptoAPI behind CryptDeriveKey
 
 			byte[] me;
 			me = Guid.Empty.ToByteArray();
@@ -109,6 +110,30 @@ namespace Basics
 
 			return new Guid(me);
 
+		}
+
+		/// <summary>
+		/// The key CryptDeriveKey("TripleDES", "SHA1", 192, ...) derives from a password, computed without the CryptoAPI:
+		/// the SHA1 hash of the password is expanded by the 0x36 and 0x5C pads to 24 bytes, which get DES parity.
+		/// </summary>
+		private static byte[] CryptDeriveKeyTripleDESSHA1(string Password)
+		{
+			SHA1 sha = SHA1.Create();
+			byte[] h = sha.ComputeHash(new UTF8Encoding(false).GetBytes(Password));
+			byte[] b1 = new byte[64], b2 = new byte[64];
+			for (int i = 0; i < 64; i++)
+			{
+				b1[i] = (byte)(0x36 ^ (i < h.Length ? h[i] : 0));
+				b2[i] = (byte)(0x5C ^ (i < h.Length ? h[i] : 0));
+			}
+			byte[] k = sha.ComputeHash(b1).Append(sha.ComputeHash(b2)).Section(0, 24);
+			for (int i = 0; i < k.Length; i++)
+			{
+				int ones = 0;
+				for (int b = 1; b < 8; b++) ones += (k[i] >> b) & 1;
+				k[i] = (byte)((k[i] & 0xFE) | (ones % 2 == 0 ? 1 : 0));
+			}
+			return k;
 		}
 
 		#endregion
