@@ -1,0 +1,109 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using Basics;
+using Xunit;
+
+namespace FilmQaPro.Tests
+{
+    public class BasicsTests
+    {
+        static string TempDir()
+        {
+            string d = Path.Combine(Path.GetTempPath(), "BasicsTests_" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(d);
+            return d;
+        }
+
+        [Fact]
+        public void UnitCast_ConvertsToAndFromSI_AndSnapsTheSetoffToZero()
+        {
+            // Unit.Predefined (and so UnitSystem.Predefined) validates a licence in its static
+            // constructor; the casts it is built of convert without one.
+            IUnitCast celsius = new UnitLinearCast(UnitId.Temperature, "Celsius", "C", 1.0, -273.15);
+            Assert.Equal(293.15, celsius.ToSI(20), 9);
+            Assert.Equal(20, celsius.FromSI(293.15), 9);
+            Assert.Equal(0.0, celsius.ToSI(-273.15));
+            IUnitCast mm = new UnitLinearCast(UnitId.Length, "millimetre", "mm", 1000, 0);
+            Assert.Equal(0.005, mm.ToSI(5), 12);
+        }
+
+        [Fact]
+        public void RecurSerializable_FileRoundTrip_AndWrongKeyRefused()
+        {
+            string f = Path.Combine(TempDir(), "range.bin");
+            var range = new RangeScalar(1.5, 4);
+            RecurSerializable.SerializeToFile(f, range);
+            var back = RecurSerializable.DeserializeFromFile(f) as RangeScalar;
+            Assert.NotNull(back);
+            Assert.True(range.SameAs(back));
+
+            RecurSerializable.SerializeToFile(f, range, Guid.NewGuid());
+            var ex = Assert.Throws<Exception>(() => RecurSerializable.DeserializeFromFile(f, Guid.NewGuid()));
+            Assert.Contains("Decryption key not valid", ex.Message);
+        }
+
+        [Fact]
+        public void DigitalSignature_EncryptDecryptRoundTrip_TamperedRefused()
+        {
+            var sender = DigitalSignature.PrivateKeyNew();
+            var receiver = DigitalSignature.PrivateKeyNew();
+            var data = new RangeScalar(-2, 7.25);
+            byte[] sealedData = DigitalSignature.Sender.DataObjectEncryption(data, receiver.ToPublicKey(), sender);
+            // Text form as a licence file carries it.
+            byte[] read = BitConverter.ToString(sealedData).ToBytes(true);
+            var back = DigitalSignature.Receiver.DataObjectDecryption(read, sender.ToPublicKey(), receiver) as RangeScalar;
+            Assert.NotNull(back);
+            Assert.True(data.SameAs(back));
+
+            read[read.Length / 2] ^= 0x01;
+            object tampered = null;
+            Exception ex = Record.Exception(() => tampered = DigitalSignature.Receiver.DataObjectDecryption(read, sender.ToPublicKey(), receiver));
+            Assert.True(ex != null || tampered == null);
+        }
+
+        [Fact]
+        public void License_WithoutLicenseFile_RefusesAndGrantWritesRequestDataAndHostKey()
+        {
+            string grantDir = Path.GetDirectoryName(typeof(BaseLicenseGrant_HostSignature).Assembly.Location);
+            string keyDir = TempDir();
+            DateTime start = Process.GetCurrentProcess().StartTime.AddSeconds(-1);
+            Environment.SetEnvironmentVariable(BaseLicenseProvider.EnvironmentVariable, grantDir);
+            Environment.SetEnvironmentVariable(BaseLicenseGrant_HostKey.EnvironmentVariable, keyDir);
+
+            Assert.False(Verify_License.IsLicensed());
+            // The provider creates the grant found through BaseLicenseLocation this way; doing it
+            // here too keeps the test independent of which test touched the provider first.
+            Assert.Null(((IBaseLicenseGrant)new BaseLicenseGrant_HostSignature()).GetGrant(null, typeof(Verify_License), new Verify_License()));
+
+            string request = Directory.GetFiles(grantDir, "LicenseRequestData_*.txt")
+                .Where(fx => !fx.EndsWith(".bytes.txt") && File.GetLastWriteTime(fx) >= start).SingleOrDefault();
+            Assert.NotNull(request);
+            string text = File.ReadAllText(request);
+            Assert.Contains("MachineName;" + Environment.MachineName, text);
+            Assert.Contains("FullName;BaseLicenseGrant,", text);
+            Assert.True(File.Exists(Path.Combine(keyDir, "BaseLicenseGrant_HostSignature.key")));
+        }
+
+        [Fact]
+        public void UndoRedoAndHistoryBuffers_KeepOrderAndLimits()
+        {
+            var ur = new UndoRedoBuffer<string>(3);
+            foreach (var s in new[] { "a", "b", "c", "d" }) ur.Add(s);
+            Assert.Equal(new[] { "d", "c", "b" }, ur.ToArray());
+            Assert.Equal("c", ur.Undo());
+            Assert.Equal("b", ur.Undo());
+            Assert.False(ur.CanUndo);
+            Assert.Equal("c", ur.Redo());
+            ur.Add("e");
+            Assert.Equal(new[] { "e", "c", "b" }, ur.ToArray());
+            Assert.False(ur.CanRedo);
+
+            var history = new HistoryBuffer<string>();
+            history.LengthMax = 3;
+            foreach (var s in new[] { "x", "y", "x", "z", "w" }) history.Add(s);
+            Assert.Equal(new[] { "w", "z", "x" }, history.Objects);
+        }
+    }
+}
