@@ -1,5 +1,4 @@
 using System;
-using CSharpNumerics;
 using Basics;
 
 namespace Numerics
@@ -8,7 +7,7 @@ namespace Numerics
     /// <summary>
     /// The class describes the differentiable scalar function F( x ) = A + B arctan( C x )
     /// </summary>
-    public class DifferentiableScalarFunction_Atan : ObjectParameterized, IDifferentiableScalarFunction, ICloneable,
+    public class DifferentiableScalarFunction_Atan : ObjectParameterized, IParameterizedObject, IDifferentiableScalarFunction, ICloneable,
         IDifferentiableScalarFunctionLeastSquare, IInvertibleScalarFunction
     {
         /// <summary>

@@ -1,5 +1,4 @@
 using System;
-using CSharpNumerics;
 using Basics;
 
 namespace Numerics
@@ -404,6 +403,7 @@ namespace Numerics
                 return ( FctOuter as IParameterizedObject ).DoubleRange
                         .Append( ( FctInner as IParameterizedObject ).DoubleRange );
             }
+            set { }
         }
 
         /// <summary>

@@ -10,7 +10,7 @@ namespace Numerics
 /// a factor is applied to the argument instead of the function value. i.e. F( x ) = f( Ax ) instead
 /// of F( x ) = A f( x ).
 /// </summary>
-public class DifferentiableScalarFunction_CompositeFactorInner : DifferentiableScalarFunction_Composite
+public class DifferentiableScalarFunction_CompositeFactorInner : DifferentiableScalarFunction_Composite, IParameterizedObject, IInvertibleScalarFunction
 {
 	/// <summary>
 	/// Number of parameters this class owns itself, not counting those of the wrapped inner

@@ -8,7 +8,7 @@ namespace Numerics
 /// <summary>
 /// F(x) = A + B Findiag( c x )
 /// </summary>
-public class DifferentiableScalarFunction_CompositeFactorInnerLinearOuter : DifferentiableScalarFunction_CompositeLinear
+public class DifferentiableScalarFunction_CompositeFactorInnerLinearOuter : DifferentiableScalarFunction_CompositeLinear, IParameterizedObject
 {
 	/// <summary>
 	/// Counts only the three parameters A, B and C owned here. The parameters of f are appended

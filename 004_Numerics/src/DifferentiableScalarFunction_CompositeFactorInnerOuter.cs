@@ -8,7 +8,7 @@ namespace Numerics
 /// <summary>
 /// F(x) = A f(Bx)
 /// </summary>
-public class DifferentiableScalarFunction_CompositeFactorInnerOuter : DifferentiableScalarFunction_CompositeFactorOuter 
+public class DifferentiableScalarFunction_CompositeFactorInnerOuter : DifferentiableScalarFunction_CompositeFactorOuter, IParameterizedObject 
 {
 	/// <summary>
 	/// Counts the two own parameters A and B. The parameters of f follow after them.

@@ -23,7 +23,7 @@ namespace Numerics
     /// <version>2.8</version>
     /// <date>16 October 2011, 27 August 2014, 28 December 2017, 12 March 2021</date>
     public class DifferentiableScalarFunction_CompositeFactorOuter :
-        DifferentiableScalarFunction_Composite, IDifferentiableScalarFunctionLeastSquare
+        DifferentiableScalarFunction_Composite, IParameterizedObject, IDifferentiableScalarFunctionLeastSquare
     {
         #region Public
         //                 Constructors
@@ -141,7 +141,7 @@ namespace Numerics
         {
             // The inverse of the inner function is applied to x, and the outer factor is then
             // fitted against F; this takes the inner function as invertible.
-            var FctInnerInverse_Fct = ( FctInner as IInvertibleScalarFunction ).Inverse.Fct;
+            Func<double, double> FctInnerInverse_Fct = ( FctInner as IInvertibleScalarFunction ).Inverse.Fct;
             return FctOuter_Factor.AssignLeastSquareCoeff(
                 x.Convert( dx => FctInnerInverse_Fct( dx ) ), F );
         } // AssignLeastSquareCoeff

@@ -39,7 +39,7 @@ namespace Numerics
     /// <version>2.8</version>
     /// <date> 16 October 2011, 27 August 2014, 28 December 2017, 12 March 2021</date>
     public class DifferentiableScalarFunction_CompositeLinearInnerFactorOuter :
-        DifferentiableScalarFunction_CompositeLinearInner,
+        DifferentiableScalarFunction_CompositeLinearInner, IParameterizedObject,
         IDifferentiableScalarFunctionLeastSquare
     {
         #region Public

@@ -1,7 +1,6 @@
 namespace Numerics {
 using System;
 using Basics;
-using CSharpNumerics.Numerics.Algorithms;
 	/// <summary>
 	/// Models F(x) = A + B f(x^C). Here A and B come from the linear base, C is the power exponent,
 	/// and f is the middle function.

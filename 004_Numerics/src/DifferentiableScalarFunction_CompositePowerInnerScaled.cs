@@ -1,5 +1,4 @@
 using System;
-using CSNumerics = CSharpNumerics.Numerics;
 using Basics;
 
 namespace Numerics
@@ -188,7 +187,7 @@ public virtual double AssignLeastSquareCoeff(double[] x, double[] F)
 {
   // The inverse of f is fetched once, outside the lambda, so it is not rebuilt for every data
   // point.
-  var FctOuterInv_Fct = FctOuter_f.Inverse.Fct;
+  Func<double, double> FctOuterInv_Fct = FctOuter_f.Inverse.Fct;
   double LeastSquareApproxXDoubleD = FctInner_Power.AssignLeastSquareCoeff(x,
       Basics.ClassExtensions.Convert<double, double>(F, (double dx) => FctOuterInv_Fct(dx)));
   return LeastSquareApproxXDoubleD;

@@ -1,5 +1,4 @@
 using System;
-using CSNumerics = CSharpNumerics.Numerics;
 using Basics;
 
 namespace Numerics

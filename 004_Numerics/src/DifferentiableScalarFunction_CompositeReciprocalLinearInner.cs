@@ -1,6 +1,5 @@
 using System;
 using Basics;
-using CSNumerics = CSharpNumerics.Numerics;
 
 namespace Numerics
 
@@ -14,7 +13,7 @@ namespace Numerics
   /// </em></para>
   /// </summary>
   public class DifferentiableScalarFunction_CompositeReciprocalLinearInner :
-  DifferentiableScalarFunction_Composite,
+  DifferentiableScalarFunction_Composite, IParameterizedObject,
   IInvertibleScalarFunction,
   IDifferentiableScalarFunction,
   ICloneable,
@@ -159,7 +158,7 @@ namespace Numerics
         public virtual double AssignLeastSquareCoeff(double[] x, double[] F)
         {
           // F is mapped through the inverse of the outer f, so the fit runs on A + B / (x + C).
-          var FctInnerInverse_Fct = (FctOuter as IInvertibleScalarFunction).Inverse.Fct;
+          Func<double, double> FctInnerInverse_Fct = (FctOuter as IInvertibleScalarFunction).Inverse.Fct;
           return FctInner_ReciprocalLinear.AssignLeastSquareCoeff(x, 
               Basics.ClassExtensions.Convert<double, double>(F, (double dx) => FctInnerInverse_Fct(dx)));
         } //< abstract method>

@@ -1,4 +1,3 @@
-using CSharpNumerics;
 using Basics;
 
 namespace Numerics

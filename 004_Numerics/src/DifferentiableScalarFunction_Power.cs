@@ -188,7 +188,7 @@ namespace Numerics
             solver.StepNum_max = 6000;
             // The exponent is searched only within [1e-5, 15]; a fit needing an exponent outside
             // that span cannot be found.
-            A_ = solver.solve_FromMax(1e-5, 15.0);
+            A_ = solver.solve_FromMax(1e-5, 15.0, 25);
             if (coeff_xF < 0)
             {
                 A_ = -A;

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Text;
-using CSharpNumerics;
 using ConditionalAttribute = System.Diagnostics.ConditionalAttribute;
 
 

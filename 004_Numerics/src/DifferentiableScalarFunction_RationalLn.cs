@@ -1,6 +1,4 @@
 using Basics;
-using CSharpNumerics.Numerics.Exceptions;
-using CSharpNumerics.Numerics.Objects;
 using System;
 using System.ComponentModel;
 
@@ -10,7 +8,7 @@ namespace Numerics
     /// Logarithmic ration function 
     /// </summary>
     [DisplayName("rational logarithmic")]
-    public class DifferentiableScalarFunction_RationalLn : ObjectParameterized, IDifferentiableScalarFunction, IDifferentiableScalarFunctionLeastSquare
+    public class DifferentiableScalarFunction_RationalLn : ObjectParameterized, IParameterizedObject, IDifferentiableScalarFunction, IDifferentiableScalarFunctionLeastSquare
     {
         #region Constants
 

@@ -3,7 +3,6 @@ using System.Linq;
 using System.Text;
 using Basics;
 
-using Numerics.NumChecksSpace;
 
 namespace Numerics
 {
@@ -12,7 +11,7 @@ namespace Numerics
     /// F( x ) = A + B / (x-C)
     /// </summary>
     [System.ComponentModel.DisplayName("reciprocal linear")]
-    public class DifferentiableScalarFunction_ReciprocalLinear : ObjectParameterized, 
+    public class DifferentiableScalarFunction_ReciprocalLinear : ObjectParameterized, IParameterizedObject, 
         IDifferentiableScalarFunction, System.ICloneable, IInvertibleScalarFunction,
         IDifferentiableScalarFunctionLeastSquare, IDifferentiableScalarFunctionLeastSquareWeight,
         IDifferentiableScalarFunctionLeastSquareWeightedArray

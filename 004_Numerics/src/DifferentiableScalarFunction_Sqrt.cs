@@ -1,7 +1,6 @@
 using System;
 using Basics;
 
-using Numerics.NumChecksSpace;
 
 namespace Numerics
 {
@@ -10,7 +9,7 @@ namespace Numerics
     /// F( x ) = A + sig(C + x) B sqrt(|C + x|)
     /// </summary>
     [System.ComponentModel.DisplayName( "square root" )]
-    public class DifferentiableScalarFunction_Sqrt : ObjectParameterized, IDifferentiableScalarFunction, System.ICloneable
+    public class DifferentiableScalarFunction_Sqrt : ObjectParameterized, IParameterizedObject, IDifferentiableScalarFunction, System.ICloneable
     {
         #region AttributesPrivateData
 

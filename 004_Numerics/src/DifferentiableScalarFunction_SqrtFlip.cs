@@ -1,6 +1,5 @@
 using System;
 using Basics;
-using CSNumerics;
 
 namespace Numerics
 {
@@ -9,7 +8,7 @@ namespace Numerics
     /// shifted by A; all derivatives come from one closed form.
     /// </summary>
     public class DifferentiableScalarFunction_SqrtFlip :
-        ObjectParameterized,
+        ObjectParameterized, IParameterizedObject,
         IDifferentiableScalarFunction
     {
         public DifferentiableScalarFunction_SqrtFlip()

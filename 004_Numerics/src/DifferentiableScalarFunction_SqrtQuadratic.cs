@@ -1,6 +1,5 @@
 using System;
 using Basics;
-using CSNumerics;
 
 namespace Numerics
 {
@@ -8,7 +7,7 @@ namespace Numerics
     /// Maps  x |->  A + B x + C sqrt(| (x + D) x + E |)
     /// </summary>
     public class DifferentiableScalarFunction_SqrtQuadratic :
-        ObjectParameterized,
+        ObjectParameterized, IParameterizedObject,
         IDifferentiableScalarFunction,
         IInvertibleScalarFunction
     {

@@ -1,6 +1,5 @@
 using System;
 using Basics;
-using CSNumerics;
 
 namespace Numerics
 {

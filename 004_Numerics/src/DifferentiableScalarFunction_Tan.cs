@@ -1,6 +1,5 @@
 using System;
 using Basics;
-using CSNumerics;
 
 namespace Numerics
 {
@@ -11,7 +10,7 @@ namespace Numerics
     /// B to the amplitude, C to the argument( and frequency) and D to the phase.
     /// </summary>
     public class DifferentiableScalarFunction_Tan :
-        ObjectParameterized,
+        ObjectParameterized, IParameterizedObject,
         IDifferentiableScalarFunction
     {
         /// <summary>

@@ -1,8 +1,6 @@
 namespace Numerics
 {
   using Basics;
-  using CSharpNumerics.Numerics.Objects;
-  using CSharpNumerics.Numerics.Objects.Interfaces;
   using System;
   using System.Linq;
   using System.Reflection;

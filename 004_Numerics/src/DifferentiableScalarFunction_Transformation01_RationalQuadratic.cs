@@ -7,7 +7,7 @@ namespace Numerics
 {
     ///<summary>A scalar function over the domain [0,1], useful for modation functions, with parameters A, B, so that F(0) = 0 and F(1) = 1, constructed from two polynomial functions F( x ) = x (A + B x) / (A + B - 1 + x), A &lt;> 1, A + B > 0 ensures a bijunctive transformation.</summary>
     [global::System.ComponentModel.DisplayName("rational quadratic")]
-    public class DifferentiableScalarFunction_Transformation01_RationalQuadratic : ObjectParameterized, IDifferentiableScalarFunction, ICloneable, IDifferentiableScalarFunctionLeastSquare, IInvertibleScalarFunction
+    public class DifferentiableScalarFunction_Transformation01_RationalQuadratic : ObjectParameterized, IParameterizedObject, IDifferentiableScalarFunction, ICloneable, IDifferentiableScalarFunctionLeastSquare, IInvertibleScalarFunction
     {
 
         ///<summary>Coefficient Count</summary>

@@ -1,7 +1,7 @@
 using System;
 using System.ComponentModel;
 using Basics;
-using NumericFunction;
+using static Numerics.NumericFunction;
 
 
 namespace Numerics {

@@ -1,14 +1,9 @@
 using Basics;
-using CSharpNumerics;
-using CSharpNumerics.Statistics.Support;
-using ParameterizedObject;
-using SpecialMath;
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using CSharpNumerics.Statistics;
 using System.ComponentModel;
 
 namespace Numerics
