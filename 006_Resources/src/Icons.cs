@@ -331,6 +331,11 @@ namespace Resources
         get { return Icons.Get("AxisLeft"); }
       }
 
+      public static Icon AxisNone
+      {
+        get { return Icons.Get("AxisNone"); }
+      }
+
       public static Icon AxisRight
       {
         get { return Icons.Get("AxisRight"); }
@@ -341,9 +346,19 @@ namespace Resources
         get { return Icons.Get("AxisTextBottom"); }
       }
 
+      public static Icon AxisTextIsoCenter
+      {
+        get { return Icons.Get("AxisTextIsoCenter"); }
+      }
+
       public static Icon AxisTextLeft
       {
         get { return Icons.Get("AxisTextLeft"); }
+      }
+
+      public static Icon AxisTextOrigin
+      {
+        get { return Icons.Get("AxisTextOrigin"); }
       }
 
       public static Icon AxisTextRight
