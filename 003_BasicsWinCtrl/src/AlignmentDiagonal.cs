@@ -1,0 +1,13 @@
+namespace BasicsWinCtrl
+{
+    /// <summary>
+    /// Corner of a rectangle.
+    /// </summary>
+    public enum AlignmentDiagonal
+    {
+        TopLeft,
+        TopRight,
+        BottomLeft,
+        BottomRight,
+    }
+}
