@@ -8,7 +8,7 @@ using Numerics;
 namespace BasicsWinCtrl
 {
     [System.ComponentModel.DisplayName("Circular arc")]
-    [DisplayIcon("ShapeGeometryArc")]
+    [DisplayIconName("ShapeGeometryArc")]
     public class ArcF : ObjectParameterized, ICloneable, IComparable, IRecurSerializable
     {
         /// <summary>

@@ -8,7 +8,7 @@ namespace BasicsWinCtrl
   using Numerics;
   using BasicsWinCtrl;
 
-  [DisplayIcon("Noise4")]
+  [DisplayIconName("Noise4")]
   [DisplayName("Gaussian noise")]
   public class BitmapColorMapGaussianNoise : BitmapColorMap, IRecurSerializable, ICloneable
   {

@@ -9,7 +9,7 @@ using System.Linq;
 namespace BasicsWinCtrl {
 
     [DisplayName("Hough filter")]
-    [DisplayIcon("ConvolutionFilterHough")]
+    [DisplayIconName("ConvolutionFilterHough")]
     [Description("Hough filter.")]
     public abstract class BitmapFConvolution_HoughBase : BitmapConvolution, IBitmapFConvolution {
 

@@ -7,7 +7,7 @@ using Basics;
 namespace BasicsWinCtrl
 {
     [DisplayName("Hough filter")]
-    [DisplayIcon("ConvolutionFilterHoughGray")]
+    [DisplayIconName("ConvolutionFilterHoughGray")]
     [Description("Hough filter.")]
     public abstract class BitmapFGrayConvolution_HoughBase : BitmapConvolution, IBitmapFGrayConvolution
     {

@@ -4,7 +4,7 @@ using Basics;
 namespace BasicsWinCtrl
 {
 /// <summary>-undocumented-</summary>
-   [DisplayIcon ("SensitivityBatchBitmapComparerMappingType")]
+   [DisplayIconName("SensitivityBatchBitmapComparerMappingType")]
 public class BitmapManagedComparerSensitivityBatch_BitmapComparerMappingType:BitmapManagedComparerSensitivityBatch
    {
    /// <summary>

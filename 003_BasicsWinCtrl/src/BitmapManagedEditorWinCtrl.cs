@@ -1520,7 +1520,7 @@ namespace BasicsWinCtrl
 		/// </summary>
 		[DisplayName("Configuration history")]
 		[ImageToolReadOnly]
-		[DisplayIcon("Settings2")]
+		[DisplayIconName("Settings2")]
 		[Description("Editor configuration history\n" 
 		+            "Copy, paste, load, save and select configuration sets.\n"
 		+            "A configuration includes also parameter settings of all tool tabs.")]
@@ -1578,7 +1578,7 @@ namespace BasicsWinCtrl
 		/// </summary>
 		[DisplayName("Image viewing and coordinates")]
 		[ImageToolReadOnly]
-		[DisplayIcon("CoordinateFilm")]
+		[DisplayIconName("CoordinateFilm")]
 		[Description("Image viewing and coordinates\n" 
 		+            "Select image scaling options and coordinate system.")]
 		public class BitmapManagedTool_CoordinateAndGrid: BitmapManagedToolBase, IBitmapManagedTool

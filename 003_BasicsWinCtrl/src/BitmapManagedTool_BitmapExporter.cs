@@ -14,7 +14,7 @@ namespace BasicsWinCtrl
     ///  Exports image or seleceted image region to a file.
     /// </summary>
     [DisplayName("Image exporter")]
-    [DisplayIcon(nameof(Resources.Icons.PreDef.DocExport))]
+    [DisplayIconName(nameof(Resources.Icons.PreDef.DocExport))]
     [Description("Exports entire image or a region of current image selections to file or clipboard.")]
     [ImageToolReadOnly]
     public class BitmapManagedTool_BitmapExporter : BitmapManagedToolBase, IBitmapManagedTool, IBitmapRegionSelectorArrayRef

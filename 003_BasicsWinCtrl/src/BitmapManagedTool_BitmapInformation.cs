@@ -9,7 +9,7 @@ using Numerics;
 namespace BasicsWinCtrl
 {
   [DisplayName("Image information")]
-  [DisplayIcon("InfoRed")]
+  [DisplayIconName("InfoRed")]
   [Description("Standard information of an image and its source.")]
   [ImageToolTabPageSelection(typeof(BitmapManagedTool_BitmapRegionSelector))]
   [ImageToolReadOnly]

@@ -8,7 +8,7 @@ namespace BasicsWinCtrl
 
 
     [System.ComponentModel.DisplayName("Path management")]
-    [DisplayIcon("Paths")]
+    [DisplayIconName("Paths")]
     [System.ComponentModel.Description("Create, edit, delete paths.")]
 
     [ImageToolExclusive]

@@ -14,7 +14,7 @@ using static ClassExtensions;
 
 
 	[System.ComponentModel.DisplayName ("Color channel management")]
-	[DisplayIcon ("ColorsRGBLevelingCone")]
+	[DisplayIconName("ColorsRGBLevelingCone")]
 	[System.ComponentModel.Description ("Color channel selection, Windows leveling and color stretching tools.")]
 	[ImageToolReadOnly]
 	[ImageToolExclusive]

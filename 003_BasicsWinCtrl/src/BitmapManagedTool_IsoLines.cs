@@ -9,7 +9,7 @@ namespace BasicsWinCtrl
 {
     // An image management tool
     [DisplayName("Image iso-lines")]
-    [DisplayIcon("IsoLines")]
+    [DisplayIconName("IsoLines")]
     [Description("Displays iso-lines of the image for given set of contour level values.")]
     public class BitmapManagedTool_IsoLines : BitmapManagedToolBase, IBitmapManagedTool, IImageTool, IBitmapRegionSelectorArrayRef, IContextMenuStripItemsRef, IRecurSerializable, ICloneable, IImageToolWithTabPage, IDisposable
     {

@@ -12,7 +12,7 @@ using Resources;
 namespace BasicsWinCtrl
 {
     [DisplayName("Image isomap")]
-    [DisplayIcon("IsoMap")]
+    [DisplayIconName("IsoMap")]
     [Description("Displays iso-map of the image for given set of value clusters.")]
     public class BitmapManagedTool_IsoMap
         : BitmapManagedToolBase,

@@ -8,7 +8,7 @@ namespace BasicsWinCtrl
   /// <summary>Implements the tool for displaying a 3D surface of a bitmap in the image editor.
   /// This class is <see cref="IImageTool"/>compliant.</summary> 
   [System.ComponentModel.DisplayName("Image 3D surface")]
-  [DisplayIcon("Surface3D")]
+  [DisplayIconName("Surface3D")]
   [System.ComponentModel.Description("Displays 3D surface of the image.")]
   public class BitmapManagedTool_Surface3D: BitmapManagedToolBase, IImageToolWithTabPage, IDisposable, IAxisUnitMode
     {

@@ -10,7 +10,7 @@ namespace BasicsWinCtrl {
 	/// </summary>
 	[DescriptionPanel(@"All points used to average have the same weight, i.e. simple average is used.")]
 	[DisplayName("Const")]
-	[DisplayIcon("WeightConst")]
+	[DisplayIconName("WeightConst")]
 	public class BitmapPathRangeWeightFunction : UserInterfaceItem, IRecurSerializable {
 		#region internal data 
 

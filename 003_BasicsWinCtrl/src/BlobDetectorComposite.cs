@@ -9,7 +9,7 @@ namespace BasicsWinCtrl
 
     {
     [DisplayName ("Conditioned blob detection")]
-    [DisplayIcon ("BlobDetectorComposite")]
+    [DisplayIconName("BlobDetectorComposite")]
     public class BlobDetectorComposite : UserInterfaceItem, IRecurSerializable, IBlobDetector
         {
         private IBlobDetectorGray BlobDetectorGray_ = null;

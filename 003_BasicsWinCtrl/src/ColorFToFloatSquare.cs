@@ -5,7 +5,7 @@ using Basics;
 namespace BasicsWinCtrl
 {
   [DisplayName("Square root RGB mapping")]
-  [DisplayIcon("ColorMapSquareRGB")]
+  [DisplayIconName("ColorMapSquareRGB")]
   [Description("Square root of sum of squares.")]
   public class ColorFToFloatSquare : UserInterfaceItem, IColorFToFloat
   {

@@ -9,7 +9,7 @@ using System.Windows.Forms;
 namespace BasicsWinCtrl
 {
     [DisplayName("Line")]
-    [DisplayIcon("HoughLine")]
+    [DisplayIconName("HoughLine")]
     [Description
     (
 "Hough transform to detect lines."

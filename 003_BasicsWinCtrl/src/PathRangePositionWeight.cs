@@ -12,7 +12,7 @@ namespace BasicsWinCtrl
     /// Range weighting function; Linear - W( D ) = 1 - D / Dmax. Distance D = 0 -> Weight W = 1, Distance D = Dmax -> Weight 0.
     /// </summary>
     [System.ComponentModel.DisplayName( "triangular" )]
-    [DisplayIcon( "WeightLinear" )]
+    [Basics.DisplayIconName( "WeightLinear" )]
     [DescriptionPanel( "Weight decreases linearly with pixel distance to path - W( D ) = 1 - D / Dmax" )]
     public class BitmapPathRangeWeightFunction_Linear : BitmapPathRangeWeightFunction
     {

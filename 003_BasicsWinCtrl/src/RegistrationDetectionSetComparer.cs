@@ -6,7 +6,7 @@ using System.Collections.Generic;
 
 namespace BasicsWinCtrl
 {
-    [DisplayIcon("Selection")]
+    [DisplayIconName("Selection")]
     public abstract class RegistrationDetectionSetComparer : UserInterfaceItem, IRegistrationDetectionSetComparer
     {
         private static List<Type> lst_RegistrationDetectionSetComparerKnownTypes;

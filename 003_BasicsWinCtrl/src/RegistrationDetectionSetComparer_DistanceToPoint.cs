@@ -8,7 +8,7 @@ using System.ComponentModel;
 namespace BasicsWinCtrl
 {
     [DisplayName("smallest point offset")]
-    [DisplayIcon("SelectionDistanceToPointMarked")]
+    [DisplayIconName("SelectionDistanceToPointMarked")]
     [Description("Selects the detection set with the smallest offset towards the template region center points.")]
     public class RegistrationDetectionSetComparer_DistanceToPoint : RegistrationDetectionSetComparer
     {

@@ -8,7 +8,7 @@ using System.ComponentModel;
 namespace BasicsWinCtrl
 {
     [DisplayName("smallest line length offset")]
-    [DisplayIcon("SelectionDistanceToLineLength")]
+    [DisplayIconName("SelectionDistanceToLineLength")]
     [Description("Selects the detection set with the smallest offset of the length of lines connecting template region center points.")]
     public class RegistrationDetectionSetComparer_LineLengthOffset : RegistrationDetectionSetComparer
     {

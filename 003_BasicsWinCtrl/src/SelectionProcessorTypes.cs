@@ -6,7 +6,7 @@ using System.ComponentModel;
 namespace BasicsWinCtrl
 {
     [DisplayName("first available")]
-    [DisplayIcon("Selection")]
+    [DisplayIconName("Selection")]
     [Description("Selects the first valid detection set.")]
     public class RegistrationDetectionSetComparer_FirstAvailable : RegistrationDetectionSetComparer
     {

@@ -243,7 +243,7 @@ namespace BasicsWinCtrl
   /// <summary>Support for Comma Separated Values files</summary>
   [DisplayName("Comma Separated Values")]
   [Basics.FileExtension("CSV")]
-  [DisplayIcon("CSV")]
+  [DisplayIconName("CSV")]
   public class UnitNumberProfileFileHandlerCsv : IFileHandler<IUnitNumberProfile>
     {
     /// <summary>Extension</summary>
@@ -304,7 +304,7 @@ namespace BasicsWinCtrl
   /// <summary>Support for Mephysto mcc files</summary>
   [DisplayName("Mephysto PTW Profile")]
   [Basics.FileExtension("mcc")]
-  [DisplayIcon("PTW")]
+  [DisplayIconName("PTW")]
   public class UnitNumberProfileFileHandlerMephystoMcc : IFileHandler<IUnitNumberProfile>
     {
     #region Keywords
@@ -445,7 +445,7 @@ namespace BasicsWinCtrl
   /// <summary>Support for Pinnacle XYProfile.dat files</summary>
   [DisplayName("Pinnacle Profile")]
   [Basics.FileExtension("DAT")]
-  [DisplayIcon("PhillipsPinnacle")]
+  [DisplayIconName("PhillipsPinnacle")]
   public class UnitNumberProfileFileHandlerPinnDose : IFileHandler<IUnitNumberProfile>
     {
     /// <summary>Extension</summary>

@@ -9,7 +9,7 @@ namespace BasicsWinCtrl
     /// </summary>
     [DisplayName("Binary profile")]
     [FileExtension("PrfBin")]
-    [DisplayIcon("DoseProfile")]
+    [DisplayIconName("DoseProfile")]
 
     public class UnitNumberProfileFileHandlerPrfBin : IFileHandler<IUnitNumberProfile>
     {
