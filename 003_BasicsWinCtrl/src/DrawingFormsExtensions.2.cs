@@ -733,7 +733,7 @@ namespace BasicsWinCtrl {
         /// and 2.5 gives 3, while -2.5 gives -3. Values beyond the int range saturate to
         /// int.MaxValue or int.MinValue instead of overflowing.
         /// </summary>
-        private static int ToInt(this float f) { if (f > int.MaxValue) return int.MaxValue; else if (f < int.MinValue) return int.MinValue; else if (f >= 0) return (int)(f + 0.4999); else return (int)(f - 0.4999); }
+        public static int ToInt(this float f) { if (f > int.MaxValue) return int.MaxValue; else if (f < int.MinValue) return int.MinValue; else if (f >= 0) return (int)(f + 0.4999); else return (int)(f - 0.4999); }
         /// <summary>
         /// Rounds toward zero, not toward negative infinity: 2.7 gives 2 and -2.7 gives -2, because
         /// a negative value is floored as its positive mirror and then negated. Values out of range
