@@ -190,8 +190,8 @@ namespace BasicsWinCtrl
         public static PointF Multiply(this PointF pt, float Factor) { return new PointF(pt.X * Factor, pt.Y * Factor); }
         /// <summary>Component-wise quotient.</summary>
         public static PointF Divide(this PointF pt1, PointF pt2) { return new PointF(pt1.X / pt2.X, pt1.Y / pt2.Y); }
-        /// <summary>Squared length X² + Y².</summary>
-        public static float NormSqr(this PointF pt) { return pt.X * pt.X + pt.Y * pt.Y; }
+        /// <summary>Euclidean length, as <see cref="NormSqr(Point)"/> of a Point.</summary>
+        public static float NormSqr(this PointF pt) { return (float)Math.Sqrt((double)pt.X * pt.X + (double)pt.Y * pt.Y); }
 
         public static SizeF ToSizeF(this Size sz) { return new SizeF(sz.Width, sz.Height); }
 
