@@ -184,7 +184,7 @@ namespace Basics
         /// </summary>
         public static T[][] Split<T>(this T[] Array, int[] Lengths)
         {
-            int[] idx = new int[Lengths.Length - 1];
+            int[] idx = new int[Math.Max(0, Lengths.Length - 1)];
             for (int i = 0, j = 0; i < idx.Length; i++) idx[i] = j += Lengths[i];
             return Basics.Arrays.Split(Array, idx);
         }
@@ -369,7 +369,7 @@ namespace Basics
         /// <summary>
         /// The value rounded to the nearest int, limited to the int range.
         /// </summary>
-        public static int ToInt(this double Value) { return Value >= int.MaxValue ? int.MaxValue : Value <= int.MinValue ? int.MinValue : (int)Math.Round(Value); }
+        public static int ToInt(this double Value) { return Value >= int.MaxValue ? int.MaxValue : Value <= int.MinValue ? int.MinValue : (int)Math.Round(Value, MidpointRounding.AwayFromZero); }
         /// <summary>
         /// The value limited to the int range.
         /// </summary>
