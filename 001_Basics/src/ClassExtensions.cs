@@ -151,6 +151,13 @@ namespace Basics
             for (int i = 0; i < Array.LengthSafe(); i++) Action(Array[i]);
         }
         /// <summary>
+        /// Calls the action for each element and its index.
+        /// </summary>
+        public static void Iterate<T>(this T[] Array, Action<T, int> Action)
+        {
+            for (int i = 0; i < Array.LengthSafe(); i++) Action(Array[i], i);
+        }
+        /// <summary>
         /// One array of all rows one after the other.
         /// </summary>
         public static T[] Merge<T>(this T[][] Arrays) { return Basics.Arrays.Merge(Arrays); }
@@ -457,6 +464,10 @@ namespace Basics
         /// Message of an exception followed by the messages of its inner exceptions.
         /// </summary>
         public static string ToStringValue(this Exception Exception) { return Exception.ToString("\n", int.MaxValue, false); }
+        /// <summary>
+        /// The messages of the exceptions (with their inner exceptions), one after the other.
+        /// </summary>
+        public static string ToStringValue(this Exception[] Exceptions) { return Exceptions.ToString("\n"); }
         #endregion
     }
 }
