@@ -170,12 +170,13 @@ namespace Basics
         /// </summary>
         public static T[] RemoveDoublets<T>(this T[] Array) { return Basics.Arrays.UniqueArray(Array); }
         /// <summary>
-        /// Returns a sorted copy of the array, ascending or descending.
+        /// Returns a copy of the strings sorted in ordinal order, ascending or descending.
         /// </summary>
-        public static T[] Sort<T>(this T[] Array, bool Descending)
+        public static string[] Sort(this string[] Strings, bool Ascending)
         {
-            T[] r = Array.CloneArray();
-            System.Array.Sort(r, (o1, o2) => Descending ? BufferSorted<T>.Compare(o2 as IComparable, o1 as IComparable) : BufferSorted<T>.Compare(o1 as IComparable, o2 as IComparable));
+            string[] r = Strings.CloneArray();
+            System.Array.Sort(r, StringComparer.Ordinal);
+            if (!Ascending) System.Array.Reverse(r);
             return r;
         }
         /// <summary>
