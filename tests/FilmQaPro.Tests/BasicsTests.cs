@@ -32,16 +32,20 @@ namespace FilmQaPro.Tests
         [Fact]
         public void RecurSerializable_FileRoundTrip_AndWrongKeyRefused()
         {
-            string f = Path.Combine(TempDir(), "range.bin");
-            var range = new RangeScalar(1.5, 4);
-            RecurSerializable.SerializeToFile(f, range);
-            var back = RecurSerializable.DeserializeFromFile(f) as RangeScalar;
-            Assert.NotNull(back);
-            Assert.True(range.SameAs(back));
+            string dir = TempDir(), f = Path.Combine(dir, "range.bin");
+            try
+            {
+                var range = new RangeScalar(1.5, 4);
+                RecurSerializable.SerializeToFile(f, range);
+                var back = RecurSerializable.DeserializeFromFile(f) as RangeScalar;
+                Assert.NotNull(back);
+                Assert.True(range.SameAs(back));
 
-            RecurSerializable.SerializeToFile(f, range, Guid.NewGuid());
-            var ex = Assert.Throws<Exception>(() => RecurSerializable.DeserializeFromFile(f, Guid.NewGuid()));
-            Assert.Contains("Decryption key not valid", ex.Message);
+                RecurSerializable.SerializeToFile(f, range, Guid.NewGuid());
+                var ex = Assert.Throws<Exception>(() => RecurSerializable.DeserializeFromFile(f, Guid.NewGuid()));
+                Assert.Contains("Decryption key not valid", ex.Message);
+            }
+            finally { Directory.Delete(dir, true); }
         }
 
         [Fact]
@@ -84,6 +88,8 @@ namespace FilmQaPro.Tests
             Assert.Contains("MachineName;" + Environment.MachineName, text);
             Assert.Contains("FullName;BaseLicenseGrant,", text);
             Assert.True(File.Exists(Path.Combine(keyDir, "BaseLicenseGrant_HostSignature.key")));
+            File.Delete(request);
+            Directory.Delete(keyDir, true);
         }
 
         [Fact]
