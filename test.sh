@@ -7,7 +7,9 @@ export MONO_IOMAP=all
 dotnet build FilmQaPro.sln -nologo -v q -clp:ErrorsOnly
 pkgs=$(dotnet nuget locals global-packages -l | sed 's/^global-packages: *//')
 runner="$pkgs/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
-tests=tests/FilmQaPro.Tests/bin/FilmQaPro.Tests.dll
+# Run from the tests' output folder: the licence provider writes its log into the current folder.
+cd tests/FilmQaPro.Tests/bin
+tests=FilmQaPro.Tests.dll
 xvfb=()
 [ -n "${DISPLAY:-}" ] || xvfb=(xvfb-run -a -s "-screen 0 1280x1024x24")
 log=$(mktemp)
@@ -17,8 +19,8 @@ rc=${PIPESTATUS[0]}
 set -e
 sum=$(grep -E '^=== TEST EXECUTION SUMMARY|Total: [0-9]+' "$log" | grep -oE 'Total: [0-9]+, Errors: [0-9]+, Failed: [0-9]+, Skipped: [0-9]+' | tail -1 || true)
 if [ -n "$sum" ]; then
-  read -r total errors failed skipped < <(echo "$sum" | grep -oE '[0-9]+' | tr '\n' ' ')
-  echo "$((total - failed - skipped)) passed, $((failed + errors)) failed, $skipped skipped"
+  set -- $(echo "$sum" | grep -oE '[0-9]+')
+  echo "$(($1 - $3 - $4)) passed, $(($3 + $2)) failed, $4 skipped"
 fi
 rm -f "$log"
 exit "$rc"
