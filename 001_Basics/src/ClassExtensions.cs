@@ -151,6 +151,13 @@ namespace Basics
             for (int i = 0; i < Array.LengthSafe(); i++) Action(Array[i]);
         }
         /// <summary>
+        /// Calls the action for each element and its index.
+        /// </summary>
+        public static void Iterate<T>(this T[] Array, Action<T, int> Action)
+        {
+            for (int i = 0; i < Array.LengthSafe(); i++) Action(Array[i], i);
+        }
+        /// <summary>
         /// One array of all rows one after the other.
         /// </summary>
         public static T[] Merge<T>(this T[][] Arrays) { return Basics.Arrays.Merge(Arrays); }
@@ -163,12 +170,13 @@ namespace Basics
         /// </summary>
         public static T[] RemoveDoublets<T>(this T[] Array) { return Basics.Arrays.UniqueArray(Array); }
         /// <summary>
-        /// Returns a sorted copy of the array, ascending or descending.
+        /// Returns a copy of the strings sorted in ordinal order, ascending or descending.
         /// </summary>
-        public static T[] Sort<T>(this T[] Array, bool Descending)
+        public static string[] Sort(this string[] Strings, bool Ascending)
         {
-            T[] r = Array.CloneArray();
-            System.Array.Sort(r, (o1, o2) => Descending ? BufferSorted<T>.Compare(o2 as IComparable, o1 as IComparable) : BufferSorted<T>.Compare(o1 as IComparable, o2 as IComparable));
+            string[] r = Strings.CloneArray();
+            System.Array.Sort(r, StringComparer.Ordinal);
+            if (!Ascending) System.Array.Reverse(r);
             return r;
         }
         /// <summary>
@@ -184,7 +192,7 @@ namespace Basics
         /// </summary>
         public static T[][] Split<T>(this T[] Array, int[] Lengths)
         {
-            int[] idx = new int[Lengths.Length - 1];
+            int[] idx = new int[Math.Max(0, Lengths.Length - 1)];
             for (int i = 0, j = 0; i < idx.Length; i++) idx[i] = j += Lengths[i];
             return Basics.Arrays.Split(Array, idx);
         }
@@ -369,7 +377,7 @@ namespace Basics
         /// <summary>
         /// The value rounded to the nearest int, limited to the int range.
         /// </summary>
-        public static int ToInt(this double Value) { return Value >= int.MaxValue ? int.MaxValue : Value <= int.MinValue ? int.MinValue : (int)Math.Round(Value); }
+        public static int ToInt(this double Value) { return Value >= int.MaxValue ? int.MaxValue : Value <= int.MinValue ? int.MinValue : (int)Math.Round(Value, MidpointRounding.AwayFromZero); }
         /// <summary>
         /// The value limited to the int range.
         /// </summary>
@@ -457,6 +465,10 @@ namespace Basics
         /// Message of an exception followed by the messages of its inner exceptions.
         /// </summary>
         public static string ToStringValue(this Exception Exception) { return Exception.ToString("\n", int.MaxValue, false); }
+        /// <summary>
+        /// The messages of the exceptions (with their inner exceptions), one after the other.
+        /// </summary>
+        public static string ToStringValue(this Exception[] Exceptions) { return Exceptions.ToString("\n"); }
         #endregion
     }
 }
