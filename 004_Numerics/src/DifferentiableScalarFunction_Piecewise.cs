@@ -342,17 +342,17 @@ namespace Numerics
                     var inv = (~FctArray).Convert(dsfx => ((dsfx as IInvertibleScalarFunction).Inverse) as IInvertibleScalarFunction);
                     // y0 computing
                     double[] fct_y = ~this.FctY;
-                    if (fct_y == null)
+                    if (fct_y.Length == 0)
                     {
                         // y0 from x0 function 
                         double[] fct_x = ~this.FctX;
                         fct_y = new double[fct_x.Length];
-                        // Boundary 0 and boundary 1 both map through the first inverse; boundary n
+                        // Boundary 0 and boundary 1 both map through the first piece; boundary n
                         // maps through the piece n-1 that ends at it.
-                        fct_y[0] = inv[0].Fct(fct_x[0]);
+                        fct_y[0] = (~FctArray)[0].Fct(fct_x[0]);
                         // the rest recursively
                         for (int n = 1; n < fct_y.Length; n++)
-                            fct_y[n] = inv[n - 1].Fct(fct_x[n]);
+                            fct_y[n] = (~FctArray)[n - 1].Fct(fct_x[n]);
                         // store it
                         this.FctY = fct_y;
                     }

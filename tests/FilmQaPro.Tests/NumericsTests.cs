@@ -38,6 +38,20 @@ namespace FilmQaPro.Tests
         }
 
         [Fact]
+        public void PiecewiseInverseMapsBoundariesThroughThePieces()
+        {
+            // f = 2x on [0,1), x + 1 on [1,3]: the inverse has its boundaries at y = 0, 2, 4.
+            var f = new DifferentiableScalarFunction_PiecewiseInvertible(new IInvertibleScalarFunction[]
+                {
+                    new DifferentiableScalarFunction_Linear { A = 0, B = 2 },
+                    new DifferentiableScalarFunction_Linear { A = 1, B = 1 },
+                }, new double[] { 0, 1, 3 });
+
+            Assert.Equal(0.75, f.Inverse.Fct(1.5), 12);
+            Assert.Equal(2.5, f.Inverse.Fct(3.5), 12);
+        }
+
+        [Fact]
         public void PolynomialFitReproducesQuadratic()
         {
             double[] x = { -1, 0, 1, 2, 3, 4 };
