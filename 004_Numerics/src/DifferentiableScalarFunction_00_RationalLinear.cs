@@ -205,9 +205,9 @@ namespace Numerics
 		{
 			get
 			{
-				// Solving y = A x / (1 + B x) for x gives x = y / (A - B y), not the form built
-				// here; the result is always given the range 0 to infinity.
-				return new DifferentiableScalarFunction_00_RationalLinear() { A = -B, B = -A, Range = RangeScalar.Zero2PosInf };
+				// Solving y = A x / (1 + B x) for x gives x = y / (A - B y) = (1/A) y / (1 - (B/A) y);
+				// the result is always given the range 0 to infinity.
+				return new DifferentiableScalarFunction_00_RationalLinear() { A = 1 / A, B = -B / A, Range = RangeScalar.Zero2PosInf };
 			} // get Inverse
 		} // Inverse
 

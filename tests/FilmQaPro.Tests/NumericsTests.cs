@@ -24,6 +24,15 @@ namespace FilmQaPro.Tests
         }
 
         [Fact]
+        public void SaturatingRationalInverseReturnsArgument()
+        {
+            // F(x) = A x / (1 + B x) with A = 2, B = 0.5: F(3) = 2.4
+            var f = new DifferentiableScalarFunction_00_RationalLinear { A = 2, B = 0.5 };
+
+            Assert.Equal(3, f.Inverse.Fct(2.4), 12);
+        }
+
+        [Fact]
         public void RationalLinearWeightedArrayFitRunsThroughVectorContinuation()
         {
             // Two samples per data point; the fit is solved by ContinuationVector.
