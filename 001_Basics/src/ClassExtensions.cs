@@ -151,6 +151,13 @@ namespace Basics
             for (int i = 0; i < Array.LengthSafe(); i++) Action(Array[i]);
         }
         /// <summary>
+        /// Calls the action for each element and its index.
+        /// </summary>
+        public static void Iterate<T>(this T[] Array, Action<T, int> Action)
+        {
+            for (int i = 0; i < Array.LengthSafe(); i++) Action(Array[i], i);
+        }
+        /// <summary>
         /// One array of all rows one after the other.
         /// </summary>
         public static T[] Merge<T>(this T[][] Arrays) { return Basics.Arrays.Merge(Arrays); }
@@ -184,7 +191,7 @@ namespace Basics
         /// </summary>
         public static T[][] Split<T>(this T[] Array, int[] Lengths)
         {
-            int[] idx = new int[Lengths.Length - 1];
+            int[] idx = new int[Math.Max(0, Lengths.Length - 1)];
             for (int i = 0, j = 0; i < idx.Length; i++) idx[i] = j += Lengths[i];
             return Basics.Arrays.Split(Array, idx);
         }
@@ -369,7 +376,7 @@ namespace Basics
         /// <summary>
         /// The value rounded to the nearest int, limited to the int range.
         /// </summary>
-        public static int ToInt(this double Value) { return Value >= int.MaxValue ? int.MaxValue : Value <= int.MinValue ? int.MinValue : (int)Math.Round(Value); }
+        public static int ToInt(this double Value) { return Value >= int.MaxValue ? int.MaxValue : Value <= int.MinValue ? int.MinValue : (int)Math.Round(Value, MidpointRounding.AwayFromZero); }
         /// <summary>
         /// The value limited to the int range.
         /// </summary>
@@ -457,6 +464,10 @@ namespace Basics
         /// Message of an exception followed by the messages of its inner exceptions.
         /// </summary>
         public static string ToStringValue(this Exception Exception) { return Exception.ToString("\n", int.MaxValue, false); }
+        /// <summary>
+        /// The messages of the exceptions (with their inner exceptions), one after the other.
+        /// </summary>
+        public static string ToStringValue(this Exception[] Exceptions) { return Exceptions.ToString("\n"); }
         #endregion
     }
 }
