@@ -911,14 +911,6 @@ namespace Numerics {
 
 	#region vectors
 
-		public static double Min(double a, double b) {
-			return Math.Min(a, b);
-		}
-
-		public static double Max(double a, double b) {
-			return Math.Max(a, b);
-		}
-
 		public static float Min(this float[] Vec) {
 			if (Vec == null || Vec.Length == 0)
 				return float.NaN;

@@ -67,7 +67,7 @@ namespace Numerics
         {
             get { return Eps_default_; }
             // The shared default cannot be set below Eps_min.
-            set { Eps_default_ = ClassExtensions.Max(value, Eps_min); }
+            set { Eps_default_ = Basics.ClassExtensions.Max(value, Eps_min); }
         }
         /// <summary>Backing field of <see cref="Eps_default"/>, currently <b>1e-10</b>.</summary>
         private static double Eps_default_ = 1e-10;
@@ -649,7 +649,7 @@ namespace Numerics
             get { return StepSizeContractionFactor_; }
             // The factor is held within 0.01 to 0.99, so every contraction strictly shrinks the
             // steps and never drops them to zero.
-            set { StepSizeContractionFactor_ = ClassExtensions.Max(ClassExtensions.Min(value, 0.99), 0.01); }
+            set { StepSizeContractionFactor_ = Basics.ClassExtensions.Max(Basics.ClassExtensions.Min(value, 0.99), 0.01); }
         }
         private double StepSizeContractionFactor_ = StepSizeContractionFactorDefault;
         /// <summary>Convergence rate above which the step sizes are contracted by <see cref="StepSizeContractionFactor"/>, limited to the range 0.01 to 0.7.</summary>
@@ -658,7 +658,7 @@ namespace Numerics
             get { return StepSizeContractionFactorRateLimit_; }
             // The limit is held within 0.01 to 0.7. Because the rate is capped at 0.75, a limit
             // close to 0.7 still allows contraction on slow progress.
-            set { StepSizeContractionFactorRateLimit_ = ClassExtensions.Max(ClassExtensions.Min(value, 0.7), 0.01); }
+            set { StepSizeContractionFactorRateLimit_ = Basics.ClassExtensions.Max(Basics.ClassExtensions.Min(value, 0.7), 0.01); }
         }
         private double StepSizeContractionFactorRateLimit_ = StepSizeContractionFactorRateLimitDefault;
         /// <summary>Smallest step size assumed in each unknown's direction <see cref="x"/> below which the method refers to the result as a solution.</summary>
