@@ -24,6 +24,15 @@ namespace FilmQaPro.Tests
         }
 
         [Fact]
+        public void SaturatingRationalInverseReturnsArgument()
+        {
+            // F(x) = A x / (1 + B x) with A = 2, B = 0.5: F(3) = 2.4
+            var f = new DifferentiableScalarFunction_00_RationalLinear { A = 2, B = 0.5 };
+
+            Assert.Equal(3, f.Inverse.Fct(2.4), 12);
+        }
+
+        [Fact]
         public void RationalLinearWeightedArrayFitRunsThroughVectorContinuation()
         {
             // Two samples per data point; the fit is solved by ContinuationVector.
@@ -35,6 +44,20 @@ namespace FilmQaPro.Tests
             Assert.Equal(2, f.A, 6);
             Assert.Equal(3, f.B, 6);
             Assert.Equal(1, f.C, 6);
+        }
+
+        [Fact]
+        public void PiecewiseInverseMapsBoundariesThroughThePieces()
+        {
+            // f = 2x on [0,1), x + 1 on [1,3]: the inverse has its boundaries at y = 0, 2, 4.
+            var f = new DifferentiableScalarFunction_PiecewiseInvertible(new IInvertibleScalarFunction[]
+                {
+                    new DifferentiableScalarFunction_Linear { A = 0, B = 2 },
+                    new DifferentiableScalarFunction_Linear { A = 1, B = 1 },
+                }, new double[] { 0, 1, 3 });
+
+            Assert.Equal(0.75, f.Inverse.Fct(1.5), 12);
+            Assert.Equal(2.5, f.Inverse.Fct(3.5), 12);
         }
 
         [Fact]
