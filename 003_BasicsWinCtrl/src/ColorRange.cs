@@ -512,4 +512,135 @@ namespace BasicsWinCtrl
         public event EventHandler ColorRangeChanged
                {add {ColorRangeWinCtrl.ColorRangeChanged += value;} remove {ColorRangeWinCtrl.ColorRangeChanged -= value;}}
     }
+
+    /// <summary>
+    /// A range of colour values (fractions 0..1 of the channel maximum) for each of R, G and B,
+    /// e.g. the part of the colour scale spread to full contrast in a view.
+    /// </summary>
+    public class ColorRange : IRecurSerializable, ICloneable
+    {
+        const int ClassVersion = 0;
+
+        /// <summary>
+        /// 0..1 on every channel (a new object on each call).
+        /// </summary>
+        public static ColorRange FullRange
+        {
+            get { return new ColorRange(); }
+        }
+
+        public ColorRange()
+        { }
+
+        /// <summary>
+        /// Ranges from the channels of Min to those of Max, scaled to 0..1.
+        /// </summary>
+        public ColorRange(Color64 Min, Color64 Max)
+        {
+            double f = 1.0 / Color64.ColorChannelMax;
+            RangeR_ = new RangeScalar(Min.R * f, Max.R * f);
+            RangeG_ = new RangeScalar(Min.G * f, Max.G * f);
+            RangeB_ = new RangeScalar(Min.B * f, Max.B * f);
+        }
+
+        public event EventHandler RangeChanged;
+
+        private void OnRangeChanged()
+        {
+            if (RangeChanged != null) RangeChanged(this, EventArgs.Empty);
+        }
+
+        private IRangeScalar RangeR_ = new RangeScalar(0, 1);
+        public IRangeScalar RangeR
+        {
+            get { return RangeR_; }
+            set { RangeR_ = value ?? new RangeScalar(0, 1); OnRangeChanged(); }
+        }
+
+        private IRangeScalar RangeG_ = new RangeScalar(0, 1);
+        public IRangeScalar RangeG
+        {
+            get { return RangeG_; }
+            set { RangeG_ = value ?? new RangeScalar(0, 1); OnRangeChanged(); }
+        }
+
+        private IRangeScalar RangeB_ = new RangeScalar(0, 1);
+        public IRangeScalar RangeB
+        {
+            get { return RangeB_; }
+            set { RangeB_ = value ?? new RangeScalar(0, 1); OnRangeChanged(); }
+        }
+
+        /// <summary>
+        /// Get: the range spanning all three channels. Set: the same range on all three.
+        /// </summary>
+        public IRangeScalar RangeAll
+        {
+            get
+            {
+                return new RangeScalar(Math.Min(RangeR_.Min, Math.Min(RangeG_.Min, RangeB_.Min)), Math.Max(RangeR_.Max, Math.Max(RangeG_.Max, RangeB_.Max)));
+            }
+            set
+            {
+                if (value == null) value = new RangeScalar(0, 1);
+                RangeR_ = new RangeScalar(value.Min, value.Max);
+                RangeG_ = new RangeScalar(value.Min, value.Max);
+                RangeB_ = new RangeScalar(value.Min, value.Max);
+                OnRangeChanged();
+            }
+        }
+
+        public IRangeScalar this[ColorChannel ColorChannel]
+        {
+            get
+            {
+                switch (ColorChannel)
+                {
+                    case ColorChannel.R: return RangeR_;
+                    case ColorChannel.G: return RangeG_;
+                    case ColorChannel.B: return RangeB_;
+                }
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// True when every channel covers 0..1 exactly.
+        /// </summary>
+        public bool IsFullRange
+        {
+            get
+            {
+                return RangeR_.Min == 0 && RangeR_.Max == 1 && RangeG_.Min == 0 && RangeG_.Max == 1 && RangeB_.Min == 0 && RangeB_.Max == 1;
+            }
+        }
+
+        public override string ToString()
+        {
+            return "R " + RangeR_.Min.ToString() + ".." + RangeR_.Max.ToString() + ", G " + RangeG_.Min.ToString() + ".." + RangeG_.Max.ToString() + ", B " + RangeB_.Min.ToString() + ".." + RangeB_.Max.ToString();
+        }
+
+        public object Clone()
+        {
+            return new ColorRange { RangeR_ = new RangeScalar(RangeR_.Min, RangeR_.Max), RangeG_ = new RangeScalar(RangeG_.Min, RangeG_.Max), RangeB_ = new RangeScalar(RangeB_.Min, RangeB_.Max) };
+        }
+
+        public virtual void GetObjectData(string prefix, ISerializationInfo info, IStreamingContext context)
+        {
+            prefix += "_";
+            info.AddValue(prefix + 0.ToString(), ClassVersion);
+            info.AddValue(prefix + 1.ToString(), RangeR_);
+            info.AddValue(prefix + 2.ToString(), RangeG_);
+            info.AddValue(prefix + 3.ToString(), RangeB_);
+        }
+
+        public virtual void SetObjectData(string prefix, ISerializationInfo info, IStreamingContext context)
+        {
+            prefix += "_";
+            int ClassVersion = info.GetInt32(prefix + 0.ToString());
+            RangeR_ = info.GetValue(prefix + 1.ToString(), typeof(IRangeScalar)) as IRangeScalar ?? new RangeScalar(0, 1);
+            RangeG_ = info.GetValue(prefix + 2.ToString(), typeof(IRangeScalar)) as IRangeScalar ?? new RangeScalar(0, 1);
+            RangeB_ = info.GetValue(prefix + 3.ToString(), typeof(IRangeScalar)) as IRangeScalar ?? new RangeScalar(0, 1);
+        }
+    }
 }

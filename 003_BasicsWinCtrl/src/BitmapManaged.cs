@@ -1,0 +1,710 @@
+using System;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.Globalization;
+using System.IO;
+using System.Text;
+using System.Windows.Forms;
+using Basics;
+
+namespace BasicsWinCtrl
+{
+    /// <summary>
+    /// The image object of the program: 16-bit-per-channel RGB pixels (Bitmap64) with their
+    /// ImageContext (meaning of the values, frame in the source, source device), a name, the file
+    /// it came from, and the selectors placed on it (frames, fiducials, paths). BitmapF gives the
+    /// pixels as floats 0..1; Bitmap a System.Drawing.Bitmap for display.
+    /// New() creates an object of TypeDefault (the main program sets it); the derived classes add
+    /// the reading and writing of image files.
+    /// </summary>
+    public abstract class BitmapManaged : IRecurSerializable, ICloneable, IDisposable
+    {
+        const int ClassVersion = 0;
+
+        #region static
+
+        private static Type TypeDefault_ = typeof(BitmapManagedWin);
+        /// <summary>
+        /// The type New() creates. Only types derived from BitmapManaged are taken; null gives
+        /// BitmapManagedWin.
+        /// </summary>
+        public static Type TypeDefault
+        {
+            get { return TypeDefault_; }
+            set { TypeDefault_ = (value != null && typeof(BitmapManaged).IsAssignableFrom(value) && !value.IsAbstract) ? value : typeof(BitmapManagedWin); }
+        }
+
+        /// <summary>
+        /// Resolution of an image whose resolution is not known (72 dpi), in pixels per metre.
+        /// </summary>
+        public static PointF ResolutionDpiDefault = ImageInfo.Resolution_Default;
+
+        public static readonly PointF ResolutionDpiMaxLoadableDefault = new PointF(float.MaxValue, float.MaxValue);
+        /// <summary>
+        /// Highest resolution (dpi) an image may have to be loaded; readers reduce higher ones.
+        /// </summary>
+        public static PointF ResolutionDpiMaxLoadable = ResolutionDpiMaxLoadableDefault;
+
+        /// <summary>
+        /// Whether 16-bit gray and 24-bit RGB files may be loaded (otherwise only 48-bit RGB).
+        /// </summary>
+        public static bool PixelFormatLoadable_16bppGray = true;
+        public static bool PixelFormatLoadable_24bppRgb = true;
+
+        public static BitmapManaged New()
+        {
+            return Activator.CreateInstance(TypeDefault, true) as BitmapManaged;
+        }
+
+        public static BitmapManaged New(string Name)
+        {
+            BitmapManaged bm = New();
+            bm.Name = Name;
+            return bm;
+        }
+
+        public static BitmapManaged New(Size Size, PointF Resolution)
+        {
+            BitmapManaged bm = New();
+            bm.Bitmap64 = new Bitmap48bppRGB(Size, Resolution);
+            return bm;
+        }
+
+        #endregion
+
+        #region construction
+
+        protected BitmapManaged()
+        {
+            Bitmap64_ = new Bitmap48bppRGB(Size.Empty, ResolutionDpiDefault);
+            ImageContext_ = new ImageContext(new ImageInfo(Size.Empty, PixelFormat.Format48bppRgb, ResolutionDpiDefault), new SourceInfo());
+        }
+
+        protected BitmapManaged(IBitmap64 Bitmap64, ImageContext ImageContext)
+            : this()
+        {
+            CopyFrom(Bitmap64, ImageContext);
+        }
+
+        ~BitmapManaged()
+        {
+            Dispose(false);
+        }
+
+        #endregion
+
+        #region identity
+
+        private string Name_ = string.Empty;
+        public string Name
+        {
+            get { return Name_; }
+            set { Name_ = value ?? string.Empty; }
+        }
+
+        /// <summary>
+        /// The file the image was read from, null if none.
+        /// </summary>
+        public Uri Uri { get; set; }
+
+        /// <summary>
+        /// Where the image comes from (program, device), as given by its reader.
+        /// </summary>
+        public string Origin { get; set; }
+
+        public BitmapTypes BitmapType { get; set; }
+
+        public bool ReadOnly { get; set; }
+
+        /// <summary>
+        /// Free data attached to the image.
+        /// </summary>
+        public object Tags { get; set; }
+
+        /// <summary>
+        /// Lock to hold while reading or changing the pixels from another thread.
+        /// </summary>
+        public readonly object AccessLock = new object();
+
+        /// <summary>
+        /// While true, readers load the image regardless of ResolutionDpiMaxLoadable and the
+        /// PixelFormatLoadable settings.
+        /// </summary>
+        public bool LoadRestrictionsSuspend { get; set; }
+
+        public RegistrationTemplate RegistrationTemplate { get; set; }
+
+        public RegistrationDetectionSet RegistrationDetectionSet { get; set; }
+
+        #endregion
+
+        #region context
+
+        private ImageContext ImageContext_;
+        public ImageContext ImageContext
+        {
+            get { return ImageContext_; }
+            set
+            {
+                ImageContext_ = value ?? new ImageContext();
+                OnImageContextChanged();
+            }
+        }
+        public event EventHandler ImageContextChanged;
+        protected void OnImageContextChanged()
+        {
+            if (ImageContextChanged != null) ImageContextChanged(this, EventArgs.Empty);
+        }
+
+        /// <summary>
+        /// Pixels per metre; kept in the image info and the pixel data alike.
+        /// </summary>
+        public virtual PointF Resolution
+        {
+            get { return ImageContext_.ImageInfo.Resolution; }
+            set
+            {
+                ImageContext_.ImageInfo.Resolution = value;
+                if (Bitmap64_ != null) Bitmap64_.Resolution = value;
+                OnImageContextChanged();
+            }
+        }
+
+        /// <summary>
+        /// The colour range of the whole image.
+        /// </summary>
+        public ColorRange ColorRange
+        {
+            get { return ColorRangeOf((BitmapRegionSelector)null); }
+        }
+
+        /// <summary>
+        /// The colour range (fractions 0..1) of the pixels inside the selector (the whole image if
+        /// null).
+        /// </summary>
+        public ColorRange ColorRangeOf(BitmapRegionSelector Frame)
+        {
+            Rectangle rc = Frame == null ? Rectangle : Rectangle.Intersect(Rectangle.Round(Frame.Frame), Rectangle);
+            ColorRange cr = new ColorRange();
+            if (rc.Width <= 0 || rc.Height <= 0) return cr;
+            int minR = int.MaxValue, minG = int.MaxValue, minB = int.MaxValue, maxR = int.MinValue, maxG = int.MinValue, maxB = int.MinValue;
+            IBitmap64 b = Bitmap64_;
+            for (int y = rc.Top; y < rc.Bottom; y++)
+                for (int x = rc.Left; x < rc.Right; x++)
+                {
+                    if (Frame != null && !Frame.InSelector(new PointF(x + 0.5f, y + 0.5f))) continue;
+                    Color64 c = b[x, y];
+                    minR = Math.Min(minR, c.R); maxR = Math.Max(maxR, c.R);
+                    minG = Math.Min(minG, c.G); maxG = Math.Max(maxG, c.G);
+                    minB = Math.Min(minB, c.B); maxB = Math.Max(maxB, c.B);
+                }
+            if (minR > maxR) return cr;
+            double f = 1.0 / Color64.ColorChannelMax;
+            cr.RangeR = new RangeScalar(minR * f, maxR * f);
+            cr.RangeG = new RangeScalar(minG * f, maxG * f);
+            cr.RangeB = new RangeScalar(minB * f, maxB * f);
+            return cr;
+        }
+
+        /// <summary>
+        /// True when the pixel values stand for physical values (a range and unit other than the
+        /// plain colour channel on R, G and B).
+        /// </summary>
+        public bool IsMappedImage()
+        {
+            ImageInfo ii = ImageContext_.ImageInfo;
+            if (!ii.IsValid) return false;
+            foreach (ColorChannel cc in new[] { ColorChannel.R, ColorChannel.G, ColorChannel.B })
+                if (!ii.UnitId[cc].Equals(Basics.UnitId.ColorChannel)) return true;
+            return false;
+        }
+
+        /// <summary>
+        /// True for a mapped image whose three channels have the same unit.
+        /// </summary>
+        public bool IsMappedImageToSingleUnit()
+        {
+            if (!IsMappedImage()) return false;
+            ImageInfo ii = ImageContext_.ImageInfo;
+            return ii.UnitId[ColorChannel.R].Equals(ii.UnitId[ColorChannel.G]) && ii.UnitId[ColorChannel.R].Equals(ii.UnitId[ColorChannel.B]);
+        }
+
+        #endregion
+
+        #region pixels
+
+        private IBitmap64 Bitmap64_;
+        private Bitmap Bitmap_;
+
+        /// <summary>
+        /// The pixels. Setting takes the given bitmap (not a copy) and its size and resolution.
+        /// </summary>
+        public virtual IBitmap64 Bitmap64
+        {
+            get { return Bitmap64_; }
+            set
+            {
+                Bitmap64_ = value ?? new Bitmap48bppRGB(Size.Empty, Resolution);
+                if (!Bitmap64_.Resolution.IsEmpty) ImageContext_.ImageInfo.Resolution = Bitmap64_.Resolution;
+                if (ImageContext_.ImageInfo.Frame.Size != Bitmap64_.Size)
+                    ImageContext_.ImageInfo.Frame = new Rectangle(ImageContext_.ImageInfo.Frame.Location, Bitmap64_.Size);
+                OnBitmapChanged();
+            }
+        }
+
+        /// <summary>
+        /// The pixels as floats 0..1 (A, R, G, B). Setting converts the values, truncated to
+        /// 0..1, into the 16-bit pixels.
+        /// </summary>
+        public virtual IBitmapF BitmapF
+        {
+            get { return Bitmap64_.ToBitmapF(); }
+            set
+            {
+                if (value == null) { Bitmap64 = null; return; }
+                Bitmap48bppRGB b = new Bitmap48bppRGB(value.Size, value.Resolution);
+                for (int y = 0; y < b.Size.Height; y++)
+                    for (int x = 0; x < b.Size.Width; x++)
+                        b[x, y] = value[x, y].ToColor64();
+                Bitmap64 = b;
+            }
+        }
+
+        /// <summary>
+        /// BitmapF with each channel mapped from 0..1 to the physical range of the image info.
+        /// </summary>
+        public IBitmapF BitmapFScaledToSI()
+        {
+            IBitmapF bf = BitmapF;
+            ImageInfo ii = ImageContext_.ImageInfo;
+            if (ii.Range == null) return bf;
+            return bf.ScaleFrom01(ii.Range);
+        }
+
+        /// <summary>
+        /// A System.Drawing copy of the pixels for display (32 bpp), made again after each change.
+        /// </summary>
+        public virtual Bitmap Bitmap
+        {
+            get
+            {
+                if (Bitmap_ == null)
+                {
+                    Size sz = Size;
+                    Bitmap bmp = new Bitmap(Math.Max(1, sz.Width), Math.Max(1, sz.Height), PixelFormat.Format32bppArgb);
+                    if (!sz.IsEmpty)
+                    {
+                        BitmapData bd = bmp.LockBits(new Rectangle(Point.Empty, sz), ImageLockMode.WriteOnly, PixelFormat.Format32bppArgb);
+                        try
+                        {
+                            byte[] row = new byte[sz.Width * 4];
+                            for (int y = 0; y < sz.Height; y++)
+                            {
+                                for (int x = 0, i = 0; x < sz.Width; x++)
+                                {
+                                    Color64 c = Bitmap64_[x, y];
+                                    row[i++] = (byte)(c.B >> 8);
+                                    row[i++] = (byte)(c.G >> 8);
+                                    row[i++] = (byte)(c.R >> 8);
+                                    row[i++] = 255;
+                                }
+                                System.Runtime.InteropServices.Marshal.Copy(row, 0, bd.Scan0 + y * bd.Stride, row.Length);
+                            }
+                        }
+                        finally { bmp.UnlockBits(bd); }
+                    }
+                    float dpiX = Resolution.X * 0.0254f, dpiY = Resolution.Y * 0.0254f;
+                    if (dpiX > 0 && dpiY > 0) bmp.SetResolution(dpiX, dpiY);
+                    Bitmap_ = bmp;
+                }
+                return Bitmap_;
+            }
+        }
+
+        /// <summary>
+        /// The image scaled into Size (aspect ratio kept), e.g. for menu icons.
+        /// </summary>
+        public Bitmap BitmapUserSize(Size Size)
+        {
+            Bitmap ret = new Bitmap(Math.Max(1, Size.Width), Math.Max(1, Size.Height), PixelFormat.Format32bppArgb);
+            if (IsEmpty) return ret;
+            float f = Math.Min(Size.Width / (float)Width, Size.Height / (float)Height);
+            SizeF s = new SizeF(Width * f, Height * f);
+            using (Graphics g = Graphics.FromImage(ret))
+                g.DrawImage(Bitmap, new RectangleF((Size.Width - s.Width) / 2, (Size.Height - s.Height) / 2, s.Width, s.Height));
+            return ret;
+        }
+
+        public event EventHandler BitmapChanged;
+        protected void OnBitmapChanged()
+        {
+            if (Bitmap_ != null) { Bitmap_.Dispose(); Bitmap_ = null; }
+            if (BitmapChanged != null) BitmapChanged(this, EventArgs.Empty);
+        }
+
+        public Size Size { get { return Bitmap64_ != null ? Bitmap64_.Size : Size.Empty; } }
+        public int Width { get { return Size.Width; } }
+        public int Height { get { return Size.Height; } }
+        public Rectangle Rectangle { get { return new Rectangle(Point.Empty, Size); } }
+        public RectangleF RectangleF { get { return new RectangleF(PointF.Empty, Size); } }
+        public bool IsEmpty { get { return Size.Width <= 0 || Size.Height <= 0; } }
+
+        /// <summary>
+        /// A copy of the pixels inside Rectangle (clipped to the image).
+        /// </summary>
+        public IBitmap64 Bitmap64Get(Rectangle Rectangle)
+        {
+            Rectangle rc = Rectangle.Intersect(Rectangle, this.Rectangle);
+            Bitmap48bppRGB b = new Bitmap48bppRGB(rc.Size, Resolution);
+            for (int y = 0; y < rc.Height; y++)
+                for (int x = 0; x < rc.Width; x++)
+                    b[x, y] = Bitmap64_[rc.X + x, rc.Y + y];
+            return b;
+        }
+
+        /// <summary>
+        /// Writes the pixels of Bitmap64 into the image with their top left at Location (clipped to
+        /// the image).
+        /// </summary>
+        public void Bitmap64Set(IBitmap64 Bitmap64, Point Location)
+        {
+            Rectangle rc = Rectangle.Intersect(new Rectangle(Location, Bitmap64.Size), Rectangle);
+            for (int y = rc.Top; y < rc.Bottom; y++)
+                for (int x = rc.Left; x < rc.Right; x++)
+                    Bitmap64_[x, y] = Bitmap64[x - Location.X, y - Location.Y];
+            OnBitmapChanged();
+        }
+
+        /// <summary>
+        /// A new image (of the same type) holding one channel of this one in R, G and B; named
+        /// after the channel.
+        /// </summary>
+        public BitmapManaged BitmapChannel(ColorChannel ColorChannel)
+        {
+            Bitmap48bppRGB b = new Bitmap48bppRGB(Size, Resolution);
+            for (int y = 0; y < b.Size.Height; y++)
+                for (int x = 0; x < b.Size.Width; x++)
+                {
+                    int v = Bitmap64_[x, y].Get(ColorChannel);
+                    b[x, y] = Color64.FromArgb(Color64.ColorChannelMax, v, v, v, true);
+                }
+            ImageContext ic = ImageContext_.Clone() as ImageContext;
+            ImageInfo ii = ic.ImageInfo;
+            IRangeScalar range = ii.Range != null ? ii.Range[ColorChannel] : null;
+            IUnitId unit = ii.UnitId != null ? ii.UnitId[ColorChannel] : null;
+            string name = ii.Name != null ? ii.Name[ColorChannel] : null;
+            foreach (ColorChannel cc in new[] { ColorChannel.R, ColorChannel.G, ColorChannel.B })
+            {
+                ii.Range[cc] = range != null ? range.Clone() as IRangeScalar : null;
+                ii.UnitId[cc] = unit;
+                ii.Name[cc] = name;
+            }
+            BitmapManaged bm = Activator.CreateInstance(GetType(), true) as BitmapManaged;
+            bm.CopyFrom(b, ic);
+            bm.Name = Name + " " + ColorChannel.ToString();
+            bm.BitmapType = BitmapType;
+            return bm;
+        }
+
+        #endregion
+
+        #region selectors
+
+        private ArrayReadOnlyScalar<BitmapRegionSelector> Frames_ = new BitmapRegionSelector[0];
+        public ArrayReadOnlyScalar<BitmapRegionSelector> Frames
+        {
+            get { return Frames_; }
+            set
+            {
+                Frames_ = value ?? new BitmapRegionSelector[0];
+                if (FramesChanged != null) FramesChanged(this, EventArgs.Empty);
+            }
+        }
+        public event EventHandler FramesChanged;
+
+        private int FramesLengthMax_ = int.MaxValue;
+        public int FramesLengthMax
+        {
+            get { return FramesLengthMax_; }
+            set
+            {
+                FramesLengthMax_ = Math.Max(0, value);
+                if (FramesLengthMaxChanged != null) FramesLengthMaxChanged(this, EventArgs.Empty);
+            }
+        }
+        public event EventHandler FramesLengthMaxChanged;
+
+        private ArrayReadOnlyScalar<BitmapPointSelector> Fiducials_ = new BitmapPointSelector[0];
+        public ArrayReadOnlyScalar<BitmapPointSelector> Fiducials
+        {
+            get { return Fiducials_; }
+            set
+            {
+                Fiducials_ = value ?? new BitmapPointSelector[0];
+                if (FiducialsChanged != null) FiducialsChanged(this, EventArgs.Empty);
+            }
+        }
+        public event EventHandler FiducialsChanged;
+
+        private ArrayReadOnlyScalar<BitmapPathSelector> Paths_ = new BitmapPathSelector[0];
+        public ArrayReadOnlyScalar<BitmapPathSelector> Paths
+        {
+            get { return Paths_; }
+            set
+            {
+                Paths_ = value ?? new BitmapPathSelector[0];
+                if (PathsChanged != null) PathsChanged(this, EventArgs.Empty);
+            }
+        }
+        public event EventHandler PathsChanged;
+
+        #endregion
+
+        #region hit test
+
+        /// <summary>
+        /// The pixel at ImageLocation; Valid when it lies inside the image.
+        /// </summary>
+        public ImageHitTestInfo ImageHitTest(Point ImageLocation)
+        {
+            ImageHitTestInfo hti = new ImageHitTestInfo();
+            hti.ImageLocation = ImageLocation;
+            hti.Valid = Rectangle.Contains(ImageLocation);
+            if (hti.Valid) hti.Color64 = Bitmap64_[ImageLocation.X, ImageLocation.Y];
+            return hti;
+        }
+
+        #endregion
+
+        #region copy
+
+        /// <summary>
+        /// Takes the pixels (not a copy) and a copy of the context.
+        /// </summary>
+        public virtual void CopyFrom(IBitmap64 Bitmap64, ImageContext ImageContext)
+        {
+            ImageContext_ = ImageContext != null ? ImageContext.Clone() as ImageContext : new ImageContext();
+            this.Bitmap64 = Bitmap64;
+            OnImageContextChanged();
+        }
+
+        /// <summary>
+        /// Makes this image a copy of From: pixels, context, name, file and selectors.
+        /// </summary>
+        public virtual void AssignFrom(BitmapManaged From)
+        {
+            if (From == null) return;
+            Name_ = From.Name_;
+            Uri = From.Uri;
+            Origin = From.Origin;
+            BitmapType = From.BitmapType;
+            ReadOnly = From.ReadOnly;
+            Tags = From.Tags;
+            RegistrationTemplate = From.RegistrationTemplate;
+            RegistrationDetectionSet = From.RegistrationDetectionSet;
+            FramesLengthMax_ = From.FramesLengthMax_;
+            Frames_ = (~From.Frames_).Convert(fx => fx.Clone() as BitmapRegionSelector);
+            Fiducials_ = (~From.Fiducials_).Convert(fx => fx.Clone() as BitmapPointSelector);
+            Paths_ = (~From.Paths_).Convert(px => px.Clone() as BitmapPathSelector);
+            CopyFrom(From.Bitmap64_ != null ? From.Bitmap64_.Clone() as IBitmap64 : null, From.ImageContext_);
+        }
+
+        public virtual object Clone()
+        {
+            BitmapManaged bm = Activator.CreateInstance(GetType(), true) as BitmapManaged;
+            bm.AssignFrom(this);
+            return bm;
+        }
+
+        #endregion
+
+        #region files and text
+
+        /// <summary>
+        /// Writes the image with the file handler registered for the file's extension.
+        /// </summary>
+        public virtual void BitmapToFile(string FileName)
+        {
+            IFileHandler<BitmapManaged> fh = BitmapManagedFileHandlerColl.FileExtensionToFileHandler(Path.GetExtension(FileName), false, true);
+            if (fh == null) throw new Exception(GetType().Name + ".BitmapToFile: No file handler for '" + FileName + "'.");
+            fh.Writer(this, FileName);
+        }
+
+        public void BitmapChannelToFile(string FileName, ColorChannel ColorChannel)
+        {
+            BitmapManaged bm = BitmapChannel(ColorChannel);
+            bm.BitmapToFile(FileName);
+            bm.Dispose();
+        }
+
+        /// <summary>
+        /// The R, G and B values of all pixels as CSV (one image row per line, R,G,B per pixel),
+        /// headed by the keys BitmapManagedFileHandlerCsv reads. Without ColorRange the values are
+        /// physical (the image info range, in the units of UnitSystem), with it they are the
+        /// colour values 0..1.
+        /// </summary>
+        public string ToCSV(bool ColorRange, char Separator, IUnitSystem UnitSystem)
+        {
+            return ToCSV(new[] { ColorChannel.R, ColorChannel.G, ColorChannel.B }, Rectangle, ColorRange, Separator, UnitSystem);
+        }
+
+        public string ToCSV(Rectangle Frame, bool ColorRange, char Separator, IUnitSystem UnitSystem)
+        {
+            return ToCSV(new[] { ColorChannel.R, ColorChannel.G, ColorChannel.B }, Frame, ColorRange, Separator, UnitSystem);
+        }
+
+        public string ToCSV(ColorChannel ColorChannel, bool ColorRange, char Separator, IUnitSystem UnitSystem)
+        {
+            return ToCSV(new[] { ColorChannel }, Rectangle, ColorRange, Separator, UnitSystem);
+        }
+
+        public string ToCSV(ColorChannel ColorChannel, Rectangle Frame, bool ColorRange, char Separator, IUnitSystem UnitSystem)
+        {
+            return ToCSV(new[] { ColorChannel }, Frame, ColorRange, Separator, UnitSystem);
+        }
+
+        private string ToCSV(ColorChannel[] Channels, Rectangle Frame, bool ColorRange, char Separator, IUnitSystem UnitSystem)
+        {
+            Rectangle rc = Rectangle.Intersect(Frame, Rectangle);
+            ImageInfo ii = ImageContext_.ImageInfo;
+            CultureInfo ci = CultureInfo.CurrentCulture;
+            IUnit[] units = new IUnit[Channels.Length];
+            IRangeScalar[] ranges = new IRangeScalar[Channels.Length];
+            for (int i = 0; i < Channels.Length; i++)
+            {
+                IUnitId uid = ColorRange || ii.UnitId == null || ii.UnitId[Channels[i]] == null ? Basics.UnitId.ColorChannel : ii.UnitId[Channels[i]];
+                units[i] = UnitSystem != null ? UnitSystem[uid] : null;
+                ranges[i] = ColorRange || ii.Range == null ? null : ii.Range[Channels[i]];
+            }
+            StringBuilder sb = new StringBuilder();
+            sb.Append("Bitmap" + Separator + Name_ + "\r\n");
+            sb.Append("Color channels" + string.Concat(Array.ConvertAll(Channels, ccx => Separator + ccx.DisplayName())) + "\r\n");
+            if (units[0] != null)
+            {
+                sb.Append("Quantity" + string.Concat(Array.ConvertAll(units, ux => Separator + ux.Id.Name)) + "\r\n");
+                sb.Append("Unit" + string.Concat(Array.ConvertAll(units, ux => Separator + ux.Standard.Name)) + "\r\n");
+            }
+            sb.Append("Size W x - H y" + Separator + rc.Width.ToString(ci) + Separator + rc.Height.ToString(ci) + "\r\n");
+            sb.Append("Resolution" + Separator + Resolution.X.ToString(ci) + Separator + Resolution.Y.ToString(ci) + Separator + "dpm\r\n");
+            float fac = 1.0f / Color64.ColorChannelMax;
+            for (int y = rc.Top; y < rc.Bottom; y++)
+            {
+                for (int x = rc.Left; x < rc.Right; x++)
+                {
+                    Color64 c = Bitmap64_[x, y];
+                    for (int i = 0; i < Channels.Length; i++)
+                    {
+                        double v = c.Get(Channels[i]) * fac;
+                        if (ranges[i] != null) v = ranges[i].Min + v * (ranges[i].Max - ranges[i].Min);
+                        if (units[i] != null && ranges[i] != null) v = units[i].Standard.FromSI(v);
+                        if (x > rc.Left || i > 0) sb.Append(Separator);
+                        sb.Append(v.ToString(ci));
+                    }
+                }
+                sb.Append("\r\n");
+            }
+            return sb.ToString();
+        }
+
+        /// <summary>
+        /// One value per pixel computed by ValueOf from the colour 0..1, given in Unit (SI when
+        /// null), as CSV.
+        /// </summary>
+        public string ToCSV(Rectangle Frame, Func<ColorF, double> ValueOf, char Separator, IUnit Unit)
+        {
+            Rectangle rc = Rectangle.Intersect(Frame, Rectangle);
+            CultureInfo ci = CultureInfo.CurrentCulture;
+            StringBuilder sb = new StringBuilder();
+            for (int y = rc.Top; y < rc.Bottom; y++)
+            {
+                for (int x = rc.Left; x < rc.Right; x++)
+                {
+                    double v = ValueOf(ColorF.FromColor64(Bitmap64_[x, y]));
+                    if (Unit != null) v = Unit.Standard.FromSI(v);
+                    if (x > rc.Left) sb.Append(Separator);
+                    sb.Append(v.ToString(ci));
+                }
+                sb.Append("\r\n");
+            }
+            return sb.ToString();
+        }
+
+        /// <summary>
+        /// The image for the clipboard: as bitmap and as CSV text.
+        /// </summary>
+        public DataObject ToDataObject()
+        {
+            DataObject dob = new DataObject();
+            dob.SetData(DataFormats.Bitmap, true, Bitmap.Clone());
+            dob.SetText(ToCSV(true, '\t', null), TextDataFormat.Text);
+            return dob;
+        }
+
+        public override string ToString()
+        {
+            return GetType().Name + " '" + Name_ + "' " + Size.ToString();
+        }
+
+        #endregion
+
+        #region serialization
+
+        public virtual void GetObjectData(string prefix, ISerializationInfo info, IStreamingContext context)
+        {
+            prefix += "_";
+            info.AddValue(prefix + 0.ToString(), ClassVersion);
+            info.AddValue(prefix + 1.ToString(), Name_);
+            info.AddValue(prefix + 2.ToString(), Uri != null ? Uri.ToString() : string.Empty);
+            info.AddValue(prefix + 3.ToString(), ImageContext_);
+            RecurSerializableDrawing.AddSize(info, prefix + 4.ToString(), Size);
+            Size sz = Size;
+            for (int y = 0; y < sz.Height; y++)
+            {
+                ulong[] row = new ulong[sz.Width];
+                for (int x = 0; x < sz.Width; x++) row[x] = Bitmap64_[x, y].ToArgb();
+                info.AddValue(prefix + 5.ToString() + y.ToString(), row);
+            }
+            info.AddValue(prefix + 6.ToString(), (int)BitmapType);
+        }
+
+        public virtual void SetObjectData(string prefix, ISerializationInfo info, IStreamingContext context)
+        {
+            prefix += "_";
+            int ClassVersion = info.GetInt32(prefix + 0.ToString());
+            Name_ = info.GetString(prefix + 1.ToString());
+            string uri = info.GetString(prefix + 2.ToString());
+            Uri = string.IsNullOrEmpty(uri) ? null : new Uri(uri);
+            ImageContext ic = info.GetValue(prefix + 3.ToString(), typeof(ImageContext)) as ImageContext;
+            Size sz = RecurSerializableDrawing.GetSize(info, prefix + 4.ToString());
+            Bitmap48bppRGB b = new Bitmap48bppRGB(sz, ic != null ? ic.ImageInfo.Resolution : ResolutionDpiDefault);
+            for (int y = 0; y < sz.Height; y++)
+            {
+                ulong[] row = info.GetValue(prefix + 5.ToString() + y.ToString(), typeof(ulong[])) as ulong[];
+                for (int x = 0; x < sz.Width; x++) b[x, y] = Color64.FromArgb(row[x]);
+            }
+            BitmapType = (BitmapTypes)info.GetInt32(prefix + 6.ToString());
+            CopyFrom(b, ic);
+        }
+
+        #endregion
+
+        #region IDisposable
+
+        public void Dispose()
+        {
+            Dispose(true);
+            GC.SuppressFinalize(this);
+        }
+
+        protected virtual void Dispose(bool disposing)
+        {
+            if (disposing && Bitmap_ != null)
+            {
+                Bitmap_.Dispose();
+                Bitmap_ = null;
+            }
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,6 @@
+using System;
+
+namespace BasicsWinCtrl
+{
+    public delegate void ColorEventHandler(object sender, ColorEventArgs args);
+}
