@@ -1,6 +1,5 @@
 using System.Windows.Forms;
 using BasicsWinCtrl;
-using Controls.Palettes;
 
 namespace NumericsWinCtrl
 {
