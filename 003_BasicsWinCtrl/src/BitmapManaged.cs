@@ -342,6 +342,11 @@ namespace BasicsWinCtrl
             if (BitmapChanged != null) BitmapChanged(this, EventArgs.Empty);
         }
 
+        /// <summary>
+        /// The region of the source (in source pixels) the image shows.
+        /// </summary>
+        public Rectangle Frame { get { return ImageContext_.ImageInfo.Frame; } }
+
         public Size Size { get { return Bitmap64_ != null ? Bitmap64_.Size : Size.Empty; } }
         public int Width { get { return Size.Width; } }
         public int Height { get { return Size.Height; } }

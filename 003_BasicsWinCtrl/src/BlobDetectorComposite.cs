@@ -125,7 +125,7 @@ namespace BasicsWinCtrl
             // Color -> monochrome
             if (BitmapFilter != null)
                 BitmapFiltering.Filter (Bitmap64, BitmapFilter);
-            BitmapFGray BitmapGray = DrawingFormsExtensions.ToBitmapFGray (Bitmap64, MapFFloat: Color64ToFloat.Map, delProgress: ProgressEventHandler);
+            IBitmapFGray BitmapGray = DrawingFormsExtensions.ToBitmapFGray (Bitmap64, MapFFloat: Color64ToFloat.Map, delProgress: ProgressEventHandler);
 
             // Blobs
             IBlobData [] BlobDatas = BlobDetectorGray_.Blobs (BitmapGray, ProgressEventHandler);

@@ -110,6 +110,23 @@ namespace BasicsWinCtrl
         #region ColorsRGB
 
         /// <summary>
+        /// The channels kept, e.g. "RGB", "R-B"; the differences as "R-G difference" etc.
+        /// </summary>
+        public static string DisplayName(this ColorsRGB ColorsRGB)
+        {
+            switch (ColorsRGB)
+            {
+                case ColorsRGB.xxx: return "none";
+                case ColorsRGB.dRG: return "R-G difference";
+                case ColorsRGB.dGB: return "G-B difference";
+                case ColorsRGB.dBR: return "B-R difference";
+                case ColorsRGB.All: return "all";
+            }
+            if (!ColorsRGB.IsRegularRGB()) return ColorsRGB.ToString();
+            return ((ColorsRGB & ColorsRGB.Rxx) != 0 ? "R" : "-") + ((ColorsRGB & ColorsRGB.xGx) != 0 ? "G" : "-") + ((ColorsRGB & ColorsRGB.xxB) != 0 ? "B" : "-");
+        }
+
+        /// <summary>
         /// The channels R, G and B contained in the selection, in this order.
         /// </summary>
         public static ColorChannel[] ToColorChannels(this ColorsRGB ColorsRGB)
@@ -127,6 +144,50 @@ namespace BasicsWinCtrl
         public static bool IsRegularRGB(this ColorsRGB ColorsRGB)
         {
             return (ColorsRGB & ~ColorsRGB.RGB) == 0;
+        }
+
+        #endregion
+
+        #region BitmapTypes, LightPathModes
+
+        public static string DisplayName(this BitmapTypes BitmapType)
+        {
+            switch (BitmapType)
+            {
+                case BitmapTypes.Film: return "film";
+                case BitmapTypes.Plan: return "plan";
+            }
+            return "unknown";
+        }
+
+        public static Icon ToIcon(this BitmapTypes BitmapType)
+        {
+            switch (BitmapType)
+            {
+                case BitmapTypes.Film: return Resources.Icons.PreDef.Film;
+                case BitmapTypes.Plan: return Resources.Icons.PreDef.Plan;
+            }
+            return Resources.Icons.PreDef.Empty;
+        }
+
+        public static string DisplayName(this ImageInfo.LightPathModes LightPathMode)
+        {
+            switch (LightPathMode)
+            {
+                case ImageInfo.LightPathModes.Reflective: return "reflective";
+                case ImageInfo.LightPathModes.Transmissive: return "transmissive";
+            }
+            return "undefined";
+        }
+
+        public static Icon ToIcon(this ImageInfo.LightPathModes LightPathMode)
+        {
+            switch (LightPathMode)
+            {
+                case ImageInfo.LightPathModes.Reflective: return Resources.Icons.PreDef.BeamReflective;
+                case ImageInfo.LightPathModes.Transmissive: return Resources.Icons.PreDef.BeamTransmissive;
+            }
+            return Resources.Icons.PreDef.Empty;
         }
 
         #endregion
@@ -156,6 +217,21 @@ namespace BasicsWinCtrl
         #endregion
 
         #region IBitmap64, IBitmapF
+
+        /// <summary>
+        /// Turns the bitmap upside down (row order reversed), in place.
+        /// </summary>
+        public static void FlipVertical(this IBitmap64 Bitmap64)
+        {
+            int w = Bitmap64.Size.Width, h = Bitmap64.Size.Height;
+            for (int y = 0; y < h / 2; y++)
+                for (int x = 0; x < w; x++)
+                {
+                    Color64 c = Bitmap64[x, y];
+                    Bitmap64[x, y] = Bitmap64[x, h - 1 - y];
+                    Bitmap64[x, h - 1 - y] = c;
+                }
+        }
 
         public static int Width(this IBitmap64 Bitmap64) { return Bitmap64.Size.Width; }
 

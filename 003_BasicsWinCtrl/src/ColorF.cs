@@ -79,9 +79,25 @@ namespace BasicsWinCtrl
                 case ColorChannel.R: return R;
                 case ColorChannel.G: return G;
                 case ColorChannel.B: return B;
-                case ColorChannel.Gray: return 0.299f * R + 0.587f * G + 0.114f * B;
+                case ColorChannel.Gray: return GetGray();
             }
             return 0f;
+        }
+
+        /// <summary>
+        /// The gray value of the colour (luminance weights 0.299, 0.587, 0.114).
+        /// </summary>
+        public float GetGray()
+        {
+            return 0.299f * R + 0.587f * G + 0.114f * B;
+        }
+
+        /// <summary>
+        /// True when R, G and B each differ by at most Tolerance.
+        /// </summary>
+        public bool SameAs(ColorF ColorF, float Tolerance)
+        {
+            return Math.Abs(R - ColorF.R) <= Tolerance && Math.Abs(G - ColorF.G) <= Tolerance && Math.Abs(B - ColorF.B) <= Tolerance;
         }
 
         public override string ToString()

@@ -220,6 +220,16 @@ namespace BasicsWinCtrl
             set { LightPathMode_ = value; OnDataModified(); }
         }
 
+        private ArrayOfAnyType<string, CoordinateSystemF> CoordinateSystem_ = new ArrayOfAnyType<string, CoordinateSystemF>();
+        /// <summary>
+        /// Registrations of this image: the coordinate system to each reference image, keyed by
+        /// the reference's Id.
+        /// </summary>
+        public ArrayOfAnyType<string, CoordinateSystemF> CoordinateSystem
+        {
+            get { return CoordinateSystem_; }
+        }
+
         /// <summary>
         /// Colour palette of an indexed image, null otherwise.
         /// </summary>
@@ -289,6 +299,10 @@ namespace BasicsWinCtrl
             PixelFormat_ = From.PixelFormat_;
             LightPathMode_ = From.LightPathMode_;
             Palette = From.Palette;
+            CoordinateSystem_ = new ArrayOfAnyType<string, CoordinateSystemF>();
+            if (From.CoordinateSystem_ != null)
+                foreach (string key in From.CoordinateSystem_.ToIndexArray())
+                    CoordinateSystem_[key] = From.CoordinateSystem_[key] != null ? From.CoordinateSystem_[key].Clone() as CoordinateSystemF : null;
             OnDataModified();
         }
 
