@@ -43,6 +43,21 @@ namespace BasicsWinCtrl
             return FromArgb(R, G, B);
         }
 
+        /// <summary>
+        /// With Truncate each channel is clamped to 0 .. 1.
+        /// </summary>
+        public static ColorF FromArgb(float A, float R, float G, float B, bool Truncate)
+        {
+            if (Truncate)
+            {
+                A = Math.Max(0f, Math.Min(1f, A));
+                R = Math.Max(0f, Math.Min(1f, R));
+                G = Math.Max(0f, Math.Min(1f, G));
+                B = Math.Max(0f, Math.Min(1f, B));
+            }
+            return FromArgb(A, R, G, B);
+        }
+
         public static ColorF FromColor64(Color64 Color64)
         {
             float fac = 1.0f / Color64.ColorChannelMax;
