@@ -116,10 +116,14 @@ namespace BasicsWinCtrl
 
         public bool ReadOnly { get; set; }
 
+        private ArrayOfAnyType<string, object> Tags_ = new ArrayOfAnyType<string, object>();
         /// <summary>
-        /// Free data attached to the image.
+        /// Free data attached to the image, by key (e.g. the noise added to it).
         /// </summary>
-        public object Tags { get; set; }
+        public ArrayOfAnyType<string, object> Tags
+        {
+            get { return Tags_; }
+        }
 
         /// <summary>
         /// Lock to hold while reading or changing the pixels from another thread.
@@ -504,7 +508,7 @@ namespace BasicsWinCtrl
             Origin = From.Origin;
             BitmapType = From.BitmapType;
             ReadOnly = From.ReadOnly;
-            Tags = From.Tags;
+            Tags_ = From.Tags_.Clone() as ArrayOfAnyType<string, object>;
             RegistrationTemplate = From.RegistrationTemplate;
             RegistrationDetectionSet = From.RegistrationDetectionSet;
             FramesLengthMax_ = From.FramesLengthMax_;

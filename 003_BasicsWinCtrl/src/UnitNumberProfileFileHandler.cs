@@ -233,7 +233,7 @@ namespace BasicsWinCtrl
         HandlerTypes = ltld.TypeLoaderWinCtrl.Types.Convert(
           delegate (TypeLoaderWinCtrl.NamedType ntx) { return ntx.Type; });
         if (Parent is IProgressReporter)
-          (Parent as IProgressReporter).ProgressStatusRequest(BitmapColorMapColl.Length.ToString() + " Profile File Handler types assigned.");
+          (Parent as IProgressReporter).ProgressStatusRequest(HandlerTypes.Length.ToString() + " Profile File Handler types assigned.");
         }
       } // static public void TypeDialogEdit(Control Parent)
 

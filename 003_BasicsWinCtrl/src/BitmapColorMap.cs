@@ -1,0 +1,72 @@
+using System;
+using System.Windows.Forms;
+using Basics;
+
+namespace BasicsWinCtrl
+{
+    /// <summary>
+    /// A mapping of pixel colours (ColorF, 0..1) to new colours, applied to a whole image, with a
+    /// name, icon and tool tip for the user and a panel to edit its parameters.
+    /// </summary>
+    public abstract class BitmapColorMap : UserInterfaceItem, IRecurSerializable, ICloneable
+    {
+        const int ClassVersion = 0;
+
+        protected BitmapColorMap()
+        { }
+
+        protected BitmapColorMap(BitmapColorMap From)
+            : base(From)
+        { }
+
+        public void CopyFrom(BitmapColorMap From)
+        {
+            base.CopyFrom(From);
+        }
+
+        /// <summary>
+        /// True when the parameters allow a mapping.
+        /// </summary>
+        public abstract bool IsValid();
+
+        /// <summary>
+        /// The colour the map turns ColorF into.
+        /// </summary>
+        public abstract ColorF ColorFMap(ColorF ColorF);
+
+        /// <summary>
+        /// Maps every pixel of BitmapF, in place.
+        /// </summary>
+        public void Map(IBitmapF BitmapF)
+        {
+            int w = BitmapF.Size.Width, h = BitmapF.Size.Height;
+            for (int y = 0; y < h; y++)
+                for (int x = 0; x < w; x++)
+                    BitmapF[x, y] = ColorFMap(BitmapF[x, y]);
+        }
+
+        /// <summary>
+        /// The panel to edit the parameters, for an image with ImageInfo; null when there are none.
+        /// </summary>
+        public virtual Control ParameterWinCtrl(ImageInfo ImageInfo)
+        {
+            return null;
+        }
+
+        public override void GetObjectData(string prefix, ISerializationInfo info, IStreamingContext context)
+        {
+            prefix += "_";
+            info.AddValue(prefix + 1, ClassVersion);
+            base.GetObjectData(prefix + 100, info, context);
+        }
+
+        public override void SetObjectData(string prefix, ISerializationInfo info, IStreamingContext context)
+        {
+            prefix += "_";
+            int Version = info.GetInt32(prefix + 1);
+            base.SetObjectData(prefix + 100, info, context);
+        }
+
+        public abstract object Clone();
+    }
+}
