@@ -1,3 +1,4 @@
+using System.Drawing;
 using Basics;
 
 namespace BasicsWinCtrl
@@ -70,6 +71,72 @@ namespace BasicsWinCtrl
         {
             if (Range == null) return null;
             return new RangeScalar(AxisUnitMode.FromAxisUnitValue(Range.Min, ResolutionDpi, Range_pix), AxisUnitMode.FromAxisUnitValue(Range.Max, ResolutionDpi, Range_pix));
+        }
+
+        /// <summary>
+        /// Name of the axis unit.
+        /// </summary>
+        public static string DisplayName(this AxisUnitModes AxisUnitMode)
+        {
+            switch (AxisUnitMode)
+            {
+                case AxisUnitModes.Pixel: return "pixel";
+                case AxisUnitModes.Length: return "length";
+                case AxisUnitModes.Relative: return "relative";
+                default: return AxisUnitMode.ToString();
+            }
+        }
+        /// <summary>
+        /// Name of the area unit of the axis unit.
+        /// </summary>
+        public static string DisplayNameArea(this AxisUnitModes AxisUnitMode)
+        {
+            switch (AxisUnitMode)
+            {
+                case AxisUnitModes.Pixel: return "pixel area";
+                case AxisUnitModes.Length: return "absolute area";
+                case AxisUnitModes.Relative: return "relative area";
+                default: return AxisUnitMode.ToString();
+            }
+        }
+        /// <summary>
+        /// Icon of the axis unit.
+        /// </summary>
+        public static Icon ToIcon(this AxisUnitModes AxisUnitMode)
+        {
+            switch (AxisUnitMode)
+            {
+                case AxisUnitModes.Pixel: return Resources.Icons.PreDef.RangePixel;
+                case AxisUnitModes.Length: return Resources.Icons.PreDef.RangeAbsoluteMm;
+                case AxisUnitModes.Relative: return Resources.Icons.PreDef.RangeRelative;
+                default: return Resources.Icons.PreDef.Empty;
+            }
+        }
+        /// <summary>
+        /// Icon of the area unit of the axis unit.
+        /// </summary>
+        public static Icon ToAreaIcon(this AxisUnitModes AxisUnitMode)
+        {
+            switch (AxisUnitMode)
+            {
+                case AxisUnitModes.Pixel: return Resources.Icons.PreDef.AreaPixel;
+                case AxisUnitModes.Length: return Resources.Icons.PreDef.AreaAbsoluteMm;
+                case AxisUnitModes.Relative: return Resources.Icons.PreDef.AreaRelative;
+                default: return Resources.Icons.PreDef.Empty;
+            }
+        }
+        /// <summary>
+        /// Unit id of the area values of the mode.
+        /// </summary>
+        public static IUnitId ToAreaUnitId(this AxisUnitModes AxisUnitMode)
+        {
+            switch (AxisUnitMode)
+            {
+                case AxisUnitModes.Pixel: return Basics.UnitId.PixelSiOnly;
+                case AxisUnitModes.Length: return Basics.UnitId.Area;
+                case AxisUnitModes.Relative: return Basics.UnitId.RelativeArea;
+                default: return Basics.UnitId.None;
+            }
         }
 
         #endregion
