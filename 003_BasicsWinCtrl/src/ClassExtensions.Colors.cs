@@ -6,8 +6,8 @@ using Basics;
 namespace BasicsWinCtrl
 {
     /// <summary>
-    /// Extension methods on the colour and image types (ColorChannel, ColorsRGB, ImageInfo,
-    /// BitmapManaged, IBitmap64, IBitmapF).
+    /// Extension methods on the colour and image types (ColorChannel, ColorsRGB, ColorChartingModes,
+    /// BitmapTypes, ImageInfo, BitmapManaged, IBitmap64, IBitmapF).
     /// </summary>
     public static partial class ClassExtensions
     {
@@ -144,6 +144,20 @@ namespace BasicsWinCtrl
         public static bool IsRegularRGB(this ColorsRGB ColorsRGB)
         {
             return (ColorsRGB & ~ColorsRGB.RGB) == 0;
+        }
+
+        #endregion
+
+        #region ColorChartingModes
+
+        public static bool IncludesCombined(this ColorChartingModes ColorChartingMode)
+        {
+            return (ColorChartingMode & ColorChartingModes.Combined) != 0;
+        }
+
+        public static bool IncludesSingle(this ColorChartingModes ColorChartingMode)
+        {
+            return (ColorChartingMode & ColorChartingModes.Single) != 0;
         }
 
         #endregion

@@ -3,12 +3,14 @@ using System;
 namespace BasicsWinCtrl
 {
     /// <summary>
-    /// How the colour channels are charted: each channel on its own, or all combined in one chart.
+    /// How the colour channels are charted: each channel on its own (Single), all combined in one
+    /// curve (Combined), or both.
     /// </summary>
     [Flags]
     public enum ColorChartingModes
     {
-        Separated = 0,
-        Combined = 1
+        Single = 1,
+        Combined = 2,
+        SingleAndCombined = Single | Combined
     }
 }
