@@ -139,11 +139,58 @@ namespace BasicsWinCtrl
         }
 
         /// <summary>
+        /// The selection of the R, G and B channels among ColorChannels (other channels are
+        /// ignored).
+        /// </summary>
+        public static ColorsRGB ToColorsRGB(this ColorChannel[] ColorChannels)
+        {
+            ColorsRGB ret = ColorsRGB.xxx;
+            if (ColorChannels == null) return ret;
+            foreach (ColorChannel ccx in ColorChannels)
+            {
+                if (ccx == ColorChannel.R) ret |= ColorsRGB.Rxx;
+                else if (ccx == ColorChannel.G) ret |= ColorsRGB.xGx;
+                else if (ccx == ColorChannel.B) ret |= ColorsRGB.xxB;
+            }
+            return ret;
+        }
+
+        public static Icon ToIcon(this ColorsRGB ColorsRGB)
+        {
+            switch (ColorsRGB)
+            {
+                case ColorsRGB.Rxx: return Resources.Icons.PreDef.ColorConeR;
+                case ColorsRGB.xGx: return Resources.Icons.PreDef.ColorConeG;
+                case ColorsRGB.xxB: return Resources.Icons.PreDef.ColorConeB;
+                case ColorsRGB.RGx: return Resources.Icons.PreDef.ColorConeRG;
+                case ColorsRGB.xGB: return Resources.Icons.PreDef.ColorConeGB;
+                case ColorsRGB.RxB: return Resources.Icons.PreDef.ColorConeBR;
+                case ColorsRGB.RGB: return Resources.Icons.PreDef.ColorConeRGB;
+                case ColorsRGB.dRG:
+                case ColorsRGB.dGB:
+                case ColorsRGB.dBR: return Resources.Icons.PreDef.Differential;
+            }
+            return Resources.Icons.PreDef.ColorConeHalfUndefined;
+        }
+
+        /// <summary>
         /// True for a plain selection of R, G and B channels (no channel difference).
         /// </summary>
         public static bool IsRegularRGB(this ColorsRGB ColorsRGB)
         {
             return (ColorsRGB & ~ColorsRGB.RGB) == 0;
+        }
+
+        #endregion
+
+        #region ColorRange
+
+        /// <summary>
+        /// True for null or a range covering 0..1 on every channel.
+        /// </summary>
+        public static bool IsEmptyOrFullRange(this ColorRange ColorRange)
+        {
+            return ColorRange == null || ColorRange.IsFullRange;
         }
 
         #endregion

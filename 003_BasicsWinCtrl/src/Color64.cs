@@ -87,6 +87,26 @@ namespace BasicsWinCtrl
             return 0;
         }
 
+        public static bool operator ==(Color64 Color1, Color64 Color2)
+        {
+            return Color1.A == Color2.A && Color1.R == Color2.R && Color1.G == Color2.G && Color1.B == Color2.B;
+        }
+
+        public static bool operator !=(Color64 Color1, Color64 Color2)
+        {
+            return !(Color1 == Color2);
+        }
+
+        public override bool Equals(object obj)
+        {
+            return obj is Color64 && this == (Color64)obj;
+        }
+
+        public override int GetHashCode()
+        {
+            return ToArgb().GetHashCode();
+        }
+
         public override string ToString()
         {
             return "Color64 [A=" + A.ToString() + ", R=" + R.ToString() + ", G=" + G.ToString() + ", B=" + B.ToString() + "]";

@@ -620,6 +620,17 @@ namespace BasicsWinCtrl
             return "R " + RangeR_.Min.ToString() + ".." + RangeR_.Max.ToString() + ", G " + RangeG_.Min.ToString() + ".." + RangeG_.Max.ToString() + ", B " + RangeB_.Min.ToString() + ".." + RangeB_.Max.ToString();
         }
 
+        /// <summary>
+        /// The ranges in the unit system's standard unit of colour values (e.g. "%").
+        /// </summary>
+        public string ToString(IUnitSystem UnitSystem)
+        {
+            IUnitCast uc = UnitSystem != null ? UnitSystem[UnitId.ColorChannel].Standard : null;
+            if (uc == null) return ToString();
+            Func<IRangeScalar, string> txt = rx => uc.FromSI(rx.Min).ToString(uc.Format) + ".." + uc.FromSI(rx.Max).ToString(uc.Format);
+            return "R " + txt(RangeR_) + ", G " + txt(RangeG_) + ", B " + txt(RangeB_) + " " + uc.ShortName;
+        }
+
         public object Clone()
         {
             return new ColorRange { RangeR_ = new RangeScalar(RangeR_.Min, RangeR_.Max), RangeG_ = new RangeScalar(RangeG_.Min, RangeG_.Max), RangeB_ = new RangeScalar(RangeB_.Min, RangeB_.Max) };
