@@ -114,7 +114,7 @@ namespace BasicsWinCtrl
 			return PixelFormat.Undefined;
 		}
 
-		[Obsolete("Bad Name", false), Experimental]
+		[Obsolete("Bad Name", false)]
 		public static PixelFormat ToPixelFormat_(this ImagePixelType ImagePixelType)
 		{
 			switch (ImagePixelType) {
