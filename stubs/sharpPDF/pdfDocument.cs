@@ -172,8 +172,8 @@ namespace sharpPDF
 		{
 			lock (Lock)
 			{
-				if (Environment.OSVersion.Platform == PlatformID.Win32NT || GlobalFontSettings.FontResolver != null) return;
-				GlobalFontSettings.FontResolver = new Fonts();
+				if (Environment.OSVersion.Platform == PlatformID.Win32NT) GlobalFontSettings.UseWindowsFontsUnderWindows = true;
+				else if (GlobalFontSettings.FontResolver == null) GlobalFontSettings.FontResolver = new Fonts();
 			}
 		}
 
