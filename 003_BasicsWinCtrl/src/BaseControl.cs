@@ -550,7 +550,7 @@ namespace BasicsWinCtrl
         /// <summary>
         /// Tool tip of the control.
         /// </summary>
-        protected ToolTip ToolTip { get { if (ToolTip_ == null) ToolTip_ = new ToolTip() { Active = ToolTip_Active_ }; return ToolTip_; } }
+        public ToolTip ToolTip { get { if (ToolTip_ == null) ToolTip_ = new ToolTip() { Active = ToolTip_Active_ }; return ToolTip_; } }
         private bool ToolTip_Active_ = true;
         /// <summary>
         /// If true tool tips are shown.
