@@ -87,7 +87,7 @@ namespace BasicsWinCtrl
         {
             SplitContainer_.Panel1.Controls.Clear();
             SplitContainer_.Panel2.Controls.Clear();
-            SplitContainer_.Orientation = PanelOrientationIsVertical(Orientation_) ? Orientation.Horizontal : Orientation.Vertical;
+            SplitContainer_.Orientation = PanelOrientationIsVertical(Orientation_) ? System.Windows.Forms.Orientation.Horizontal : System.Windows.Forms.Orientation.Vertical;
             if (Control1_ != null) Panel1.Controls.Add(Control1_);
             if (Control2_ != null) Panel2.Controls.Add(Control2_);
             SplitContainer_.Panel1Collapsed = Panel1IsFirst ? HidePanel1_ : HidePanel2_;
