@@ -622,12 +622,12 @@ namespace BasicsWinCtrl {
 
     private void ImageAreaControl_ImageChanged(object sender, EventArgs e) {
       // The image fit is recomputed only when an auto-fit mode is active.
-      if (StretchFactorAutoFitMode != StretchFactorAutoFitModes.None)
+      if (StretchFactorAutoFitMode != BitmapManagedTool_AutoFitModes.None)
         UpdateStretchFactor();
     }
 
     private void ImageAreaControl_ImageOverlayChanged(object sender, EventArgs e) {
-      if (StretchFactorAutoFitMode != StretchFactorAutoFitModes.None)
+      if (StretchFactorAutoFitMode != BitmapManagedTool_AutoFitModes.None)
         UpdateStretchFactor();
     }
 

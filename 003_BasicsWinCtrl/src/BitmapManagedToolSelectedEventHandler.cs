@@ -1,0 +1,4 @@
+namespace BasicsWinCtrl
+{
+    public delegate void BitmapManagedToolSelectedEventHandler(object sender, BitmapManagedToolSelectedEventArgs e);
+}

@@ -1,0 +1,12 @@
+using System;
+
+namespace BasicsWinCtrl
+{
+    /// <summary>
+    /// Marks an image tool whose frame changes are passed on to the image and the other tools.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Class, Inherited = false)]
+    public class ImageToolFramesProviderAttribute : Attribute
+    {
+    }
+}
