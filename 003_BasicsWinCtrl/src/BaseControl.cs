@@ -26,9 +26,9 @@ namespace BasicsWinCtrl
         /// </summary>
         public static string openFileAt;
         /// <summary>
-        /// Gamma mode selected last in any gamma parameter control.
+        /// Gamma mode (<see cref="BitmapComparerParameterGamma.GammaModes"/>) selected last in any gamma parameter control.
         /// </summary>
-        public static BitmapComparerParameterGamma.GammaModes lastGammaMode;
+        public static Enum lastGammaMode;
         /// <summary>
         /// Flag set when the gamma mode was changed in any gamma parameter control.
         /// </summary>
