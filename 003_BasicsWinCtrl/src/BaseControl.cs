@@ -26,9 +26,9 @@ namespace BasicsWinCtrl
         /// </summary>
         public static string openFileAt;
         /// <summary>
-        /// Gamma mode selected last in any gamma parameter control.
+        /// Gamma mode (<see cref="BitmapComparerParameterGamma.GammaModes"/>) selected last in any gamma parameter control.
         /// </summary>
-        public static BitmapComparerParameterGamma.GammaModes lastGammaMode;
+        public static Enum lastGammaMode;
         /// <summary>
         /// Flag set when the gamma mode was changed in any gamma parameter control.
         /// </summary>
@@ -550,7 +550,7 @@ namespace BasicsWinCtrl
         /// <summary>
         /// Tool tip of the control.
         /// </summary>
-        protected ToolTip ToolTip { get { if (ToolTip_ == null) ToolTip_ = new ToolTip() { Active = ToolTip_Active_ }; return ToolTip_; } }
+        public ToolTip ToolTip { get { if (ToolTip_ == null) ToolTip_ = new ToolTip() { Active = ToolTip_Active_ }; return ToolTip_; } }
         private bool ToolTip_Active_ = true;
         /// <summary>
         /// If true tool tips are shown.
