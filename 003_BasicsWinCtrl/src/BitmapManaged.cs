@@ -35,7 +35,7 @@ namespace BasicsWinCtrl
         }
 
         /// <summary>
-        /// Resolution of an image whose resolution is not known (72 dpi), in pixels per metre.
+        /// Resolution (dpi) of an image whose resolution is not known.
         /// </summary>
         public static PointF ResolutionDpiDefault = ImageInfo.Resolution_Default;
 
@@ -161,7 +161,7 @@ namespace BasicsWinCtrl
         }
 
         /// <summary>
-        /// Pixels per metre; kept in the image info and the pixel data alike.
+        /// Dots per inch; kept in the image info and the pixel data alike.
         /// </summary>
         public virtual PointF Resolution
         {
@@ -317,8 +317,7 @@ namespace BasicsWinCtrl
                         }
                         finally { bmp.UnlockBits(bd); }
                     }
-                    float dpiX = Resolution.X * 0.0254f, dpiY = Resolution.Y * 0.0254f;
-                    if (dpiX > 0 && dpiY > 0) bmp.SetResolution(dpiX, dpiY);
+                    if (Resolution.X > 0 && Resolution.Y > 0) bmp.SetResolution(Resolution.X, Resolution.Y);
                     Bitmap_ = bmp;
                 }
                 return Bitmap_;
@@ -549,8 +548,8 @@ namespace BasicsWinCtrl
         /// <summary>
         /// The R, G and B values of all pixels as CSV (one image row per line, R,G,B per pixel),
         /// headed by the keys BitmapManagedFileHandlerCsv reads. Without ColorRange the values are
-        /// physical (the image info range, in the units of UnitSystem), with it they are the
-        /// colour values 0..1.
+        /// physical (the image info range), with it they are the colour values 0..1; both in the
+        /// standard unit of their quantity in UnitSystem (SI when null).
         /// </summary>
         public string ToCSV(bool ColorRange, char Separator, IUnitSystem UnitSystem)
         {
@@ -594,7 +593,7 @@ namespace BasicsWinCtrl
                 sb.Append("Unit" + string.Concat(Array.ConvertAll(units, ux => Separator + ux.Standard.Name)) + "\r\n");
             }
             sb.Append("Size W x - H y" + Separator + rc.Width.ToString(ci) + Separator + rc.Height.ToString(ci) + "\r\n");
-            sb.Append("Resolution" + Separator + Resolution.X.ToString(ci) + Separator + Resolution.Y.ToString(ci) + Separator + "dpm\r\n");
+            sb.Append("Resolution" + Separator + Resolution.X.ToString(ci) + Separator + Resolution.Y.ToString(ci) + Separator + "dpi\r\n");
             float fac = 1.0f / Color64.ColorChannelMax;
             for (int y = rc.Top; y < rc.Bottom; y++)
             {
@@ -605,7 +604,7 @@ namespace BasicsWinCtrl
                     {
                         double v = c.Get(Channels[i]) * fac;
                         if (ranges[i] != null) v = ranges[i].Min + v * (ranges[i].Max - ranges[i].Min);
-                        if (units[i] != null && ranges[i] != null) v = units[i].Standard.FromSI(v);
+                        if (units[i] != null) v = units[i].Standard.FromSI(v);
                         if (x > rc.Left || i > 0) sb.Append(Separator);
                         sb.Append(v.ToString(ci));
                     }

@@ -125,10 +125,10 @@ namespace BasicsWinCtrl
 
             float[][] ImageData = rows.Select(rx => rx.Item2.Select(v => Width != 0 ? (float)((v - Min) / Width) : 0f).ToArray()).ToArray();
 
-            // One pixel per grid position; the spacing (cm) gives pixels per metre.
+            // One pixel per grid position; the spacing (cm) gives the dpi.
             double dx = Math.Abs(xs[1] - xs[0]);
             double dy = rows.Count > 1 ? Math.Abs(rows[1].Item1 - rows[0].Item1) : dx;
-            PointF Resolution = new PointF((float)(100.0 / (dx > 0 ? dx : 1)), (float)(100.0 / (dy > 0 ? dy : 1)));
+            PointF Resolution = new PointF((float)(2.54 / (dx > 0 ? dx : 1)), (float)(2.54 / (dy > 0 ? dy : 1)));
 
             IBitmapFGray GrayBitmap = new BitmapFloatGray(ImageData, Resolution, false);
             BitmapManaged bm = BitmapManaged.New(GrayBitmap.Size, GrayBitmap.Resolution);

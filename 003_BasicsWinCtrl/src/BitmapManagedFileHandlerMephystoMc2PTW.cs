@@ -155,7 +155,7 @@ namespace BasicsWinCtrl
 
 
         /// <summary>
-        /// Pixels per metre for positions (cm) on a grid: 1 / smallest step; 1 cm steps for a
+        /// Dots per inch for positions (cm) on a grid: 2.54 / smallest step; 1 cm steps for a
         /// single position.
         /// </summary>
         private static float ResolutionOf(double[] Positions_cm)
@@ -163,7 +163,7 @@ namespace BasicsWinCtrl
             double step = double.MaxValue;
             for (int i = 1; i < Positions_cm.Length; i++) step = Math.Min(step, Positions_cm[i] - Positions_cm[i - 1]);
             if (step == double.MaxValue || step <= 0) step = 1;
-            return (float)(100.0 / step);
+            return (float)(2.54 / step);
         }
 
 

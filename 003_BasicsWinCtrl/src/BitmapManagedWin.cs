@@ -40,8 +40,7 @@ namespace BasicsWinCtrl
 
         private void AssignFromBitmap(Bitmap Bitmap)
         {
-            // Resolution in dots per metre, from the bitmap's dpi.
-            PointF Resolution = new PointF(Bitmap.HorizontalResolution / 0.0254f, Bitmap.VerticalResolution / 0.0254f);
+            PointF Resolution = new PointF(Bitmap.HorizontalResolution, Bitmap.VerticalResolution);
             Bitmap48bppRGB b = new Bitmap48bppRGB(Bitmap.Size, Resolution);
             using (Bitmap bmp32 = new Bitmap(Bitmap.Width, Bitmap.Height, PixelFormat.Format32bppArgb))
             {

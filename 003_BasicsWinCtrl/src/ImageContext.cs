@@ -35,7 +35,7 @@ namespace BasicsWinCtrl
 
         /// <summary>
         /// The full area of the source in source pixels: the source frame (mm) at the image
-        /// resolution (pixels per metre). Without a valid source it is the image's own frame.
+        /// resolution (dpi). Without a valid source it is the image's own frame.
         /// </summary>
         public Rectangle SourceFullFrame
         {
@@ -44,8 +44,8 @@ namespace BasicsWinCtrl
                 if (ImageInfo == null) return Rectangle.Empty;
                 if (SourceInfo == null || !SourceInfo.IsValid()) return ImageInfo.Frame;
                 return new Rectangle(0, 0,
-                    (int)Math.Round(SourceInfo.FrameWidth * 0.001 * ImageInfo.Resolution.X),
-                    (int)Math.Round(SourceInfo.FrameHeight * 0.001 * ImageInfo.Resolution.Y));
+                    (int)Math.Round(SourceInfo.FrameWidth / 25.4 * ImageInfo.Resolution.X),
+                    (int)Math.Round(SourceInfo.FrameHeight / 25.4 * ImageInfo.Resolution.Y));
             }
         }
 

@@ -26,9 +26,9 @@ namespace BasicsWinCtrl
         }
 
         /// <summary>
-        /// Resolution of an image whose resolution is not known: 72 dpi, in dots per metre.
+        /// Resolution of an image whose resolution is not known: 72 dpi.
         /// </summary>
-        public static PointF Resolution_Default = new PointF(72f / 0.0254f, 72f / 0.0254f);
+        public static PointF Resolution_Default = new PointF(72f, 72f);
 
         public ImageInfo()
         {
@@ -150,7 +150,7 @@ namespace BasicsWinCtrl
 
         private PointF Resolution_;
         /// <summary>
-        /// Pixels per metre in x and y.
+        /// Dots per inch in x and y (the SI cast of Unit.Resolution).
         /// </summary>
         public PointF Resolution
         {
@@ -169,15 +169,15 @@ namespace BasicsWinCtrl
         }
 
         /// <summary>
-        /// The frame in length units (metres), from the frame in pixels and the resolution.
+        /// The frame in metres, from the frame in pixels and the resolution (dpi).
         /// </summary>
         public RectangleF FrameAbs
         {
             get
             {
-                float rx = Resolution_.X != 0 ? Resolution_.X : 1f;
-                float ry = Resolution_.Y != 0 ? Resolution_.Y : 1f;
-                return new RectangleF(Frame_.X / rx, Frame_.Y / ry, Frame_.Width / rx, Frame_.Height / ry);
+                float mx = 0.0254f / (Resolution_.X != 0 ? Resolution_.X : 1f);
+                float my = 0.0254f / (Resolution_.Y != 0 ? Resolution_.Y : 1f);
+                return new RectangleF(Frame_.X * mx, Frame_.Y * my, Frame_.Width * mx, Frame_.Height * my);
             }
         }
 
