@@ -39,14 +39,23 @@ namespace BasicsWinCtrl
         /// </summary>
         public static PointF ResolutionDpiDefault = ImageInfo.Resolution_Default;
 
+        /// <summary>
+        /// No limit.
+        /// </summary>
         public static readonly PointF ResolutionDpiMaxLoadableDefault = new PointF(float.MaxValue, float.MaxValue);
         /// <summary>
-        /// Highest resolution (dpi) an image may have to be loaded; readers reduce higher ones.
+        /// Highest resolution (dpi) pixels given to a bitmap may have; pixels of a higher
+        /// resolution are reduced to it (averaging), unless LoadRestrictionsSuspend is set.
         /// </summary>
         public static PointF ResolutionDpiMaxLoadable = ResolutionDpiMaxLoadableDefault;
 
         /// <summary>
-        /// Whether 16-bit gray and 24-bit RGB files may be loaded (otherwise only 48-bit RGB).
+        /// While true, pixels are taken regardless of ResolutionDpiMaxLoadable.
+        /// </summary>
+        public static bool LoadRestrictionsSuspend = false;
+
+        /// <summary>
+        /// Whether 16-bit gray and 24-bit RGB images can be loaded (besides 48-bit RGB).
         /// </summary>
         public static bool PixelFormatLoadable_16bppGray = true;
         public static bool PixelFormatLoadable_24bppRgb = true;
@@ -129,12 +138,6 @@ namespace BasicsWinCtrl
         /// Lock to hold while reading or changing the pixels from another thread.
         /// </summary>
         public readonly object AccessLock = new object();
-
-        /// <summary>
-        /// While true, readers load the image regardless of ResolutionDpiMaxLoadable and the
-        /// PixelFormatLoadable settings.
-        /// </summary>
-        public bool LoadRestrictionsSuspend { get; set; }
 
         public RegistrationTemplate RegistrationTemplate { get; set; }
 
@@ -241,19 +244,54 @@ namespace BasicsWinCtrl
         private Bitmap Bitmap_;
 
         /// <summary>
-        /// The pixels. Setting takes the given bitmap (not a copy) and its size and resolution.
+        /// The pixels. Setting takes the given bitmap (not a copy) and its size and resolution;
+        /// pixels above ResolutionDpiMaxLoadable are reduced to it first.
         /// </summary>
         public virtual IBitmap64 Bitmap64
         {
             get { return Bitmap64_; }
             set
             {
+                if (value != null && !LoadRestrictionsSuspend && (value.Resolution.X > ResolutionDpiMaxLoadable.X || value.Resolution.Y > ResolutionDpiMaxLoadable.Y))
+                    value = Reduced(value, ResolutionDpiMaxLoadable);
                 Bitmap64_ = value ?? new Bitmap48bppRGB(Size.Empty, Resolution);
                 if (!Bitmap64_.Resolution.IsEmpty) ImageContext_.ImageInfo.Resolution = Bitmap64_.Resolution;
                 if (ImageContext_.ImageInfo.Frame.Size != Bitmap64_.Size)
                     ImageContext_.ImageInfo.Frame = new Rectangle(ImageContext_.ImageInfo.Frame.Location, Bitmap64_.Size);
                 OnBitmapChanged();
             }
+        }
+
+        /// <summary>
+        /// Bitmap64 at a resolution no higher than ResolutionMax: each new pixel is the mean of
+        /// the old pixels whose centres fall into it.
+        /// </summary>
+        private static IBitmap64 Reduced(IBitmap64 Bitmap64, PointF ResolutionMax)
+        {
+            float fx = Math.Min(1f, ResolutionMax.X / Bitmap64.Resolution.X);
+            float fy = Math.Min(1f, ResolutionMax.Y / Bitmap64.Resolution.Y);
+            Size sz = new Size(Math.Max(1, (int)Math.Round(Bitmap64.Size.Width * fx)), Math.Max(1, (int)Math.Round(Bitmap64.Size.Height * fy)));
+            fx = sz.Width / (float)Bitmap64.Size.Width;
+            fy = sz.Height / (float)Bitmap64.Size.Height;
+            Bitmap48bppRGB b = new Bitmap48bppRGB(sz, new PointF(Bitmap64.Resolution.X * fx, Bitmap64.Resolution.Y * fy));
+            long[,,] sum = new long[sz.Width, sz.Height, 3];
+            int[,] n = new int[sz.Width, sz.Height];
+            for (int y = 0; y < Bitmap64.Size.Height; y++)
+            {
+                int ty = Math.Min(sz.Height - 1, (int)((y + 0.5f) * fy));
+                for (int x = 0; x < Bitmap64.Size.Width; x++)
+                {
+                    int tx = Math.Min(sz.Width - 1, (int)((x + 0.5f) * fx));
+                    Color64 c = Bitmap64[x, y];
+                    sum[tx, ty, 0] += c.R; sum[tx, ty, 1] += c.G; sum[tx, ty, 2] += c.B;
+                    n[tx, ty]++;
+                }
+            }
+            for (int y = 0; y < sz.Height; y++)
+                for (int x = 0; x < sz.Width; x++)
+                    if (n[x, y] > 0)
+                        b[x, y] = Color64.FromArgb(Color64.ColorChannelMax, (int)(sum[x, y, 0] / n[x, y]), (int)(sum[x, y, 1] / n[x, y]), (int)(sum[x, y, 2] / n[x, y]));
+            return b;
         }
 
         /// <summary>
@@ -494,6 +532,14 @@ namespace BasicsWinCtrl
             ImageContext_ = ImageContext != null ? ImageContext.Clone() as ImageContext : new ImageContext();
             this.Bitmap64 = Bitmap64;
             OnImageContextChanged();
+        }
+
+        /// <summary>
+        /// Makes this image a copy of From (as AssignFrom).
+        /// </summary>
+        public void CopyFrom(BitmapManaged From)
+        {
+            AssignFrom(From);
         }
 
         /// <summary>
