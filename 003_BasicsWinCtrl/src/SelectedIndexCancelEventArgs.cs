@@ -1,0 +1,11 @@
+using System.ComponentModel;
+
+namespace BasicsWinCtrl
+{
+    /// <summary>
+    /// Arguments of a <see cref="SelectedIndexCancelEventHandler"/>.
+    /// </summary>
+    public class SelectedIndexCancelEventArgs : CancelEventArgs
+    {
+    }
+}
