@@ -461,7 +461,10 @@ namespace BasicsWinCtrl
         #region ILockableControl
 
         private bool Locked_;
-        public bool Locked { get { return Locked_; } protected set { if (Locked_ == value) return; Locked_ = value; LockedChanged?.Invoke(this, EventArgs.Empty); } }
+        /// <summary>
+        /// If true the control takes no input.
+        /// </summary>
+        public virtual bool Locked { get { return Locked_; } set { if (Locked_ == value) return; Locked_ = value; LockedChanged?.Invoke(this, EventArgs.Empty); } }
         public virtual void Unlock() { Locked = false; }
         public event EventHandler LockedChanged;
 
