@@ -318,7 +318,7 @@ namespace BasicsWinCtrl
             ProgressReporter_Add(control as IProgressReporter);
             if (control is BaseControl) ((BaseControl)control).UnitSystem = UnitSystem;
         }
-        public void Controls_AddRange(Control[] controls)
+        public void Controls_AddRange(params Control[] controls)
         {
             if (controls == null) return;
             SuspendLayout();

@@ -119,6 +119,17 @@ namespace BasicsWinCtrl
         [Category(MainCategory)]
         public event EventHandler ImageKeepAspectRatioChanged;
 
+        private ContentAlignment ImageAlignment_ = ContentAlignment.MiddleCenter;
+        /// <summary>
+        /// Location of the image (when it keeps its aspect ratio).
+        /// </summary>
+        [Category(MainCategory)]
+        public ContentAlignment ImageAlignment
+        {
+            get { return ImageAlignment_; }
+            set { ImageAlignment_ = value; Invalidate(); }
+        }
+
         private bool HideFrame_ = false;
         /// <summary>
         /// If true no frame is drawn.
@@ -150,7 +161,20 @@ namespace BasicsWinCtrl
                 if (im == null || !ImageKeepAspectRatio_ || im.Width <= 0 || im.Height <= 0) return r;
                 float f = Math.Min(r.Width / im.Width, r.Height / im.Height);
                 SizeF s = new SizeF(f * im.Width, f * im.Height);
-                return new RectangleF(r.Left + (r.Width - s.Width) / 2f, r.Top + (r.Height - s.Height) / 2f, s.Width, s.Height);
+                float x, y;
+                switch (ImageAlignment_)
+                {
+                    case ContentAlignment.TopLeft: case ContentAlignment.MiddleLeft: case ContentAlignment.BottomLeft: x = r.Left; break;
+                    case ContentAlignment.TopRight: case ContentAlignment.MiddleRight: case ContentAlignment.BottomRight: x = r.Right - s.Width; break;
+                    default: x = r.Left + (r.Width - s.Width) / 2f; break;
+                }
+                switch (ImageAlignment_)
+                {
+                    case ContentAlignment.TopLeft: case ContentAlignment.TopCenter: case ContentAlignment.TopRight: y = r.Top; break;
+                    case ContentAlignment.BottomLeft: case ContentAlignment.BottomCenter: case ContentAlignment.BottomRight: y = r.Bottom - s.Height; break;
+                    default: y = r.Top + (r.Height - s.Height) / 2f; break;
+                }
+                return new RectangleF(x, y, s.Width, s.Height);
             }
         }
         /// <summary>
