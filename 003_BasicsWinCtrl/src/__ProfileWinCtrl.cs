@@ -28,11 +28,9 @@ namespace BasicsWinCtrl
     Button         bt_Mail;
 
     /// <summary>
-    /// Assumes the command line starts with a quoted executable path and nothing follows it, so the
-    /// first character and the last two are cut off; any other form yields a wrong directory or
-    /// throws during construction.
+    /// Folder of the program's executable.
     /// </summary>
-    string StartDir = System.IO.Path.GetDirectoryName( System.Environment.CommandLine.Substring( 1, System.Environment.CommandLine.Length - 3 ) );
+    string StartDir = System.IO.Path.GetDirectoryName( System.IO.Path.GetFullPath( System.Environment.GetCommandLineArgs()[0] ) );
     bool   DataUpdated = false;
 
     public static string FileNameDefaultWithoutFileExtension
