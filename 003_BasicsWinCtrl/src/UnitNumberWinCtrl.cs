@@ -113,13 +113,17 @@ namespace BasicsWinCtrl
         public virtual double Value
         {
             get { return Value_; }
-            set
-            {
-                if (Value_.Equals(value)) return;
-                Value_ = value;
-                InvokeSmart((ss, ee) => UpdateControl());
-                ValueChanged?.Invoke(this, EventArgs.Empty);
-            }
+            set { ValueSet(value); }
+        }
+        /// <summary>
+        /// Sets the shown value [SI] (also when a derived control gives <see cref="Value"/> another meaning).
+        /// </summary>
+        private void ValueSet(double value)
+        {
+            if (Value_.Equals(value)) return;
+            Value_ = value;
+            InvokeSmart((ss, ee) => UpdateControl());
+            ValueChanged?.Invoke(this, EventArgs.Empty);
         }
         /// <summary>
         /// Fires when the value changed.
@@ -235,6 +239,16 @@ namespace BasicsWinCtrl
             set { if (SpinArrows_ == value) return; SpinArrows_ = value; UpdateLayout(); }
         }
 
+        private IRangeScalar SpinStepSizeRange_ = null;
+        /// <summary>
+        /// Range of the step [shown unit] of the spin arrows (null: no limit); the step is one unit of the last shown digit.
+        /// </summary>
+        public IRangeScalar SpinStepSizeRange
+        {
+            get { return SpinStepSizeRange_; }
+            set { SpinStepSizeRange_ = value; }
+        }
+
         private UnitLabelLocation UnitLabelLocation_ = UnitLabelLocation.Text;
         /// <summary>
         /// Where the unit is shown.
@@ -303,7 +317,7 @@ namespace BasicsWinCtrl
             double v = ToSI(UnitStd, d);
             if (!ValueRange_.Includes(v)) v = ValueRange_.Nearest(v);
             RecentlyUsed_Add(v);
-            Value = v;
+            ValueSet(v);
             UpdateControl();
             ValueEntered?.Invoke(this, EventArgs.Empty);
         }
@@ -330,6 +344,7 @@ namespace BasicsWinCtrl
             int e = txt.IndexOfAny(new char[] { 'e', 'E' });
             double shown = FromSI(uc, Value_);
             double step = dec < 0 || e >= 0 ? (e >= 0 ? Math.Pow(10, Math.Floor(Math.Log10(Math.Abs(shown) + double.Epsilon)) - 2) : 1) : Math.Pow(10, -(txt.Length - dec - 1));
+            if (SpinStepSizeRange_ != null) step = SpinStepSizeRange_.Nearest(step);
             tb_Value.Text = (shown + direction * step).ToString(CultureInfo.CurrentCulture);
             AcceptText();
         }
@@ -412,7 +427,7 @@ namespace BasicsWinCtrl
                 IUnitCast uc = UnitStd;
                 tsic.Add(ToolStripMenuItemNew("Recently used", RecentlyUsed_.Select(dx => (ToolStripItem)ToolStripMenuItemNew(ToText(uc, dx), (ss, ee) =>
                 {
-                    Value = dx;
+                    ValueSet(dx);
                     ValueEntered?.Invoke(this, EventArgs.Empty);
                 })).ToArray()));
             }
