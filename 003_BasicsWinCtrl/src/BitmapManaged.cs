@@ -35,18 +35,27 @@ namespace BasicsWinCtrl
         }
 
         /// <summary>
-        /// Resolution of an image whose resolution is not known (72 dpi), in pixels per metre.
+        /// Resolution (dpi) of an image whose resolution is not known.
         /// </summary>
         public static PointF ResolutionDpiDefault = ImageInfo.Resolution_Default;
 
+        /// <summary>
+        /// No limit.
+        /// </summary>
         public static readonly PointF ResolutionDpiMaxLoadableDefault = new PointF(float.MaxValue, float.MaxValue);
         /// <summary>
-        /// Highest resolution (dpi) an image may have to be loaded; readers reduce higher ones.
+        /// Highest resolution (dpi) pixels given to a bitmap may have; pixels of a higher
+        /// resolution are reduced to it (averaging), unless LoadRestrictionsSuspend is set.
         /// </summary>
         public static PointF ResolutionDpiMaxLoadable = ResolutionDpiMaxLoadableDefault;
 
         /// <summary>
-        /// Whether 16-bit gray and 24-bit RGB files may be loaded (otherwise only 48-bit RGB).
+        /// While true, pixels are taken regardless of ResolutionDpiMaxLoadable.
+        /// </summary>
+        public static bool LoadRestrictionsSuspend = false;
+
+        /// <summary>
+        /// Whether 16-bit gray and 24-bit RGB images can be loaded (besides 48-bit RGB).
         /// </summary>
         public static bool PixelFormatLoadable_16bppGray = true;
         public static bool PixelFormatLoadable_24bppRgb = true;
@@ -116,21 +125,19 @@ namespace BasicsWinCtrl
 
         public bool ReadOnly { get; set; }
 
+        private ArrayOfAnyType<string, object> Tags_ = new ArrayOfAnyType<string, object>();
         /// <summary>
-        /// Free data attached to the image.
+        /// Free data attached to the image, by key (e.g. the noise added to it).
         /// </summary>
-        public object Tags { get; set; }
+        public ArrayOfAnyType<string, object> Tags
+        {
+            get { return Tags_; }
+        }
 
         /// <summary>
         /// Lock to hold while reading or changing the pixels from another thread.
         /// </summary>
         public readonly object AccessLock = new object();
-
-        /// <summary>
-        /// While true, readers load the image regardless of ResolutionDpiMaxLoadable and the
-        /// PixelFormatLoadable settings.
-        /// </summary>
-        public bool LoadRestrictionsSuspend { get; set; }
 
         public RegistrationTemplate RegistrationTemplate { get; set; }
 
@@ -157,7 +164,7 @@ namespace BasicsWinCtrl
         }
 
         /// <summary>
-        /// Pixels per metre; kept in the image info and the pixel data alike.
+        /// Dots per inch; kept in the image info and the pixel data alike.
         /// </summary>
         public virtual PointF Resolution
         {
@@ -237,19 +244,54 @@ namespace BasicsWinCtrl
         private Bitmap Bitmap_;
 
         /// <summary>
-        /// The pixels. Setting takes the given bitmap (not a copy) and its size and resolution.
+        /// The pixels. Setting takes the given bitmap (not a copy) and its size and resolution;
+        /// pixels above ResolutionDpiMaxLoadable are reduced to it first.
         /// </summary>
         public virtual IBitmap64 Bitmap64
         {
             get { return Bitmap64_; }
             set
             {
+                if (value != null && !LoadRestrictionsSuspend && (value.Resolution.X > ResolutionDpiMaxLoadable.X || value.Resolution.Y > ResolutionDpiMaxLoadable.Y))
+                    value = Reduced(value, ResolutionDpiMaxLoadable);
                 Bitmap64_ = value ?? new Bitmap48bppRGB(Size.Empty, Resolution);
                 if (!Bitmap64_.Resolution.IsEmpty) ImageContext_.ImageInfo.Resolution = Bitmap64_.Resolution;
                 if (ImageContext_.ImageInfo.Frame.Size != Bitmap64_.Size)
                     ImageContext_.ImageInfo.Frame = new Rectangle(ImageContext_.ImageInfo.Frame.Location, Bitmap64_.Size);
                 OnBitmapChanged();
             }
+        }
+
+        /// <summary>
+        /// Bitmap64 at a resolution no higher than ResolutionMax: each new pixel is the mean of
+        /// the old pixels whose centres fall into it.
+        /// </summary>
+        private static IBitmap64 Reduced(IBitmap64 Bitmap64, PointF ResolutionMax)
+        {
+            float fx = Math.Min(1f, ResolutionMax.X / Bitmap64.Resolution.X);
+            float fy = Math.Min(1f, ResolutionMax.Y / Bitmap64.Resolution.Y);
+            Size sz = new Size(Math.Max(1, (int)Math.Round(Bitmap64.Size.Width * fx)), Math.Max(1, (int)Math.Round(Bitmap64.Size.Height * fy)));
+            fx = sz.Width / (float)Bitmap64.Size.Width;
+            fy = sz.Height / (float)Bitmap64.Size.Height;
+            Bitmap48bppRGB b = new Bitmap48bppRGB(sz, new PointF(Bitmap64.Resolution.X * fx, Bitmap64.Resolution.Y * fy));
+            long[,,] sum = new long[sz.Width, sz.Height, 3];
+            int[,] n = new int[sz.Width, sz.Height];
+            for (int y = 0; y < Bitmap64.Size.Height; y++)
+            {
+                int ty = Math.Min(sz.Height - 1, (int)((y + 0.5f) * fy));
+                for (int x = 0; x < Bitmap64.Size.Width; x++)
+                {
+                    int tx = Math.Min(sz.Width - 1, (int)((x + 0.5f) * fx));
+                    Color64 c = Bitmap64[x, y];
+                    sum[tx, ty, 0] += c.R; sum[tx, ty, 1] += c.G; sum[tx, ty, 2] += c.B;
+                    n[tx, ty]++;
+                }
+            }
+            for (int y = 0; y < sz.Height; y++)
+                for (int x = 0; x < sz.Width; x++)
+                    if (n[x, y] > 0)
+                        b[x, y] = Color64.FromArgb(Color64.ColorChannelMax, (int)(sum[x, y, 0] / n[x, y]), (int)(sum[x, y, 1] / n[x, y]), (int)(sum[x, y, 2] / n[x, y]));
+            return b;
         }
 
         /// <summary>
@@ -313,8 +355,7 @@ namespace BasicsWinCtrl
                         }
                         finally { bmp.UnlockBits(bd); }
                     }
-                    float dpiX = Resolution.X * 0.0254f, dpiY = Resolution.Y * 0.0254f;
-                    if (dpiX > 0 && dpiY > 0) bmp.SetResolution(dpiX, dpiY);
+                    if (Resolution.X > 0 && Resolution.Y > 0) bmp.SetResolution(Resolution.X, Resolution.Y);
                     Bitmap_ = bmp;
                 }
                 return Bitmap_;
@@ -341,6 +382,11 @@ namespace BasicsWinCtrl
             if (Bitmap_ != null) { Bitmap_.Dispose(); Bitmap_ = null; }
             if (BitmapChanged != null) BitmapChanged(this, EventArgs.Empty);
         }
+
+        /// <summary>
+        /// The region of the source (in source pixels) the image shows.
+        /// </summary>
+        public Rectangle Frame { get { return ImageContext_.ImageInfo.Frame; } }
 
         public Size Size { get { return Bitmap64_ != null ? Bitmap64_.Size : Size.Empty; } }
         public int Width { get { return Size.Width; } }
@@ -489,6 +535,14 @@ namespace BasicsWinCtrl
         }
 
         /// <summary>
+        /// Makes this image a copy of From (as AssignFrom).
+        /// </summary>
+        public void CopyFrom(BitmapManaged From)
+        {
+            AssignFrom(From);
+        }
+
+        /// <summary>
         /// Makes this image a copy of From: pixels, context, name, file and selectors.
         /// </summary>
         public virtual void AssignFrom(BitmapManaged From)
@@ -499,7 +553,7 @@ namespace BasicsWinCtrl
             Origin = From.Origin;
             BitmapType = From.BitmapType;
             ReadOnly = From.ReadOnly;
-            Tags = From.Tags;
+            Tags_ = From.Tags_.Clone() as ArrayOfAnyType<string, object>;
             RegistrationTemplate = From.RegistrationTemplate;
             RegistrationDetectionSet = From.RegistrationDetectionSet;
             FramesLengthMax_ = From.FramesLengthMax_;
@@ -540,8 +594,8 @@ namespace BasicsWinCtrl
         /// <summary>
         /// The R, G and B values of all pixels as CSV (one image row per line, R,G,B per pixel),
         /// headed by the keys BitmapManagedFileHandlerCsv reads. Without ColorRange the values are
-        /// physical (the image info range, in the units of UnitSystem), with it they are the
-        /// colour values 0..1.
+        /// physical (the image info range), with it they are the colour values 0..1; both in the
+        /// standard unit of their quantity in UnitSystem (SI when null).
         /// </summary>
         public string ToCSV(bool ColorRange, char Separator, IUnitSystem UnitSystem)
         {
@@ -585,7 +639,7 @@ namespace BasicsWinCtrl
                 sb.Append("Unit" + string.Concat(Array.ConvertAll(units, ux => Separator + ux.Standard.Name)) + "\r\n");
             }
             sb.Append("Size W x - H y" + Separator + rc.Width.ToString(ci) + Separator + rc.Height.ToString(ci) + "\r\n");
-            sb.Append("Resolution" + Separator + Resolution.X.ToString(ci) + Separator + Resolution.Y.ToString(ci) + Separator + "dpm\r\n");
+            sb.Append("Resolution" + Separator + Resolution.X.ToString(ci) + Separator + Resolution.Y.ToString(ci) + Separator + "dpi\r\n");
             float fac = 1.0f / Color64.ColorChannelMax;
             for (int y = rc.Top; y < rc.Bottom; y++)
             {
@@ -596,7 +650,7 @@ namespace BasicsWinCtrl
                     {
                         double v = c.Get(Channels[i]) * fac;
                         if (ranges[i] != null) v = ranges[i].Min + v * (ranges[i].Max - ranges[i].Min);
-                        if (units[i] != null && ranges[i] != null) v = units[i].Standard.FromSI(v);
+                        if (units[i] != null) v = units[i].Standard.FromSI(v);
                         if (x > rc.Left || i > 0) sb.Append(Separator);
                         sb.Append(v.ToString(ci));
                     }

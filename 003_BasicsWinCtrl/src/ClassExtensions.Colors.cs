@@ -6,8 +6,8 @@ using Basics;
 namespace BasicsWinCtrl
 {
     /// <summary>
-    /// Extension methods on the colour and image types (ColorChannel, ColorsRGB, ImageInfo,
-    /// BitmapManaged, IBitmap64, IBitmapF).
+    /// Extension methods on the colour and image types (ColorChannel, ColorsRGB, ColorChartingModes,
+    /// BitmapTypes, ImageInfo, BitmapManaged, IBitmap64, IBitmapF).
     /// </summary>
     public static partial class ClassExtensions
     {
@@ -110,6 +110,23 @@ namespace BasicsWinCtrl
         #region ColorsRGB
 
         /// <summary>
+        /// The channels kept, e.g. "RGB", "R-B"; the differences as "R-G difference" etc.
+        /// </summary>
+        public static string DisplayName(this ColorsRGB ColorsRGB)
+        {
+            switch (ColorsRGB)
+            {
+                case ColorsRGB.xxx: return "none";
+                case ColorsRGB.dRG: return "R-G difference";
+                case ColorsRGB.dGB: return "G-B difference";
+                case ColorsRGB.dBR: return "B-R difference";
+                case ColorsRGB.All: return "all";
+            }
+            if (!ColorsRGB.IsRegularRGB()) return ColorsRGB.ToString();
+            return ((ColorsRGB & ColorsRGB.Rxx) != 0 ? "R" : "-") + ((ColorsRGB & ColorsRGB.xGx) != 0 ? "G" : "-") + ((ColorsRGB & ColorsRGB.xxB) != 0 ? "B" : "-");
+        }
+
+        /// <summary>
         /// The channels R, G and B contained in the selection, in this order.
         /// </summary>
         public static ColorChannel[] ToColorChannels(this ColorsRGB ColorsRGB)
@@ -122,11 +139,116 @@ namespace BasicsWinCtrl
         }
 
         /// <summary>
+        /// The selection of the R, G and B channels among ColorChannels (other channels are
+        /// ignored).
+        /// </summary>
+        public static ColorsRGB ToColorsRGB(this ColorChannel[] ColorChannels)
+        {
+            ColorsRGB ret = ColorsRGB.xxx;
+            if (ColorChannels == null) return ret;
+            foreach (ColorChannel ccx in ColorChannels)
+            {
+                if (ccx == ColorChannel.R) ret |= ColorsRGB.Rxx;
+                else if (ccx == ColorChannel.G) ret |= ColorsRGB.xGx;
+                else if (ccx == ColorChannel.B) ret |= ColorsRGB.xxB;
+            }
+            return ret;
+        }
+
+        public static Icon ToIcon(this ColorsRGB ColorsRGB)
+        {
+            switch (ColorsRGB)
+            {
+                case ColorsRGB.Rxx: return Resources.Icons.PreDef.ColorConeR;
+                case ColorsRGB.xGx: return Resources.Icons.PreDef.ColorConeG;
+                case ColorsRGB.xxB: return Resources.Icons.PreDef.ColorConeB;
+                case ColorsRGB.RGx: return Resources.Icons.PreDef.ColorConeRG;
+                case ColorsRGB.xGB: return Resources.Icons.PreDef.ColorConeGB;
+                case ColorsRGB.RxB: return Resources.Icons.PreDef.ColorConeBR;
+                case ColorsRGB.RGB: return Resources.Icons.PreDef.ColorConeRGB;
+                case ColorsRGB.dRG:
+                case ColorsRGB.dGB:
+                case ColorsRGB.dBR: return Resources.Icons.PreDef.Differential;
+            }
+            return Resources.Icons.PreDef.ColorConeHalfUndefined;
+        }
+
+        /// <summary>
         /// True for a plain selection of R, G and B channels (no channel difference).
         /// </summary>
         public static bool IsRegularRGB(this ColorsRGB ColorsRGB)
         {
             return (ColorsRGB & ~ColorsRGB.RGB) == 0;
+        }
+
+        #endregion
+
+        #region ColorRange
+
+        /// <summary>
+        /// True for null or a range covering 0..1 on every channel.
+        /// </summary>
+        public static bool IsEmptyOrFullRange(this ColorRange ColorRange)
+        {
+            return ColorRange == null || ColorRange.IsFullRange;
+        }
+
+        #endregion
+
+        #region ColorChartingModes
+
+        public static bool IncludesCombined(this ColorChartingModes ColorChartingMode)
+        {
+            return (ColorChartingMode & ColorChartingModes.Combined) != 0;
+        }
+
+        public static bool IncludesSingle(this ColorChartingModes ColorChartingMode)
+        {
+            return (ColorChartingMode & ColorChartingModes.Single) != 0;
+        }
+
+        #endregion
+
+        #region BitmapTypes, LightPathModes
+
+        public static string DisplayName(this BitmapTypes BitmapType)
+        {
+            switch (BitmapType)
+            {
+                case BitmapTypes.Film: return "film";
+                case BitmapTypes.Plan: return "plan";
+            }
+            return "unknown";
+        }
+
+        public static Icon ToIcon(this BitmapTypes BitmapType)
+        {
+            switch (BitmapType)
+            {
+                case BitmapTypes.Film: return Resources.Icons.PreDef.Film;
+                case BitmapTypes.Plan: return Resources.Icons.PreDef.Plan;
+            }
+            return Resources.Icons.PreDef.Empty;
+        }
+
+        public static string DisplayName(this ImageInfo.LightPathModes LightPathMode)
+        {
+            switch (LightPathMode)
+            {
+                case ImageInfo.LightPathModes.Reflective: return "reflective";
+                case ImageInfo.LightPathModes.Transmissive: return "transmissive";
+            }
+            return "undefined";
+        }
+
+        public static Icon ToIcon(this ImageInfo.LightPathModes LightPathMode)
+        {
+            switch (LightPathMode)
+            {
+                case ImageInfo.LightPathModes.Reflective: return Resources.Icons.PreDef.BeamReflective;
+                case ImageInfo.LightPathModes.Transmissive: return Resources.Icons.PreDef.BeamTransmissive;
+            }
+            return Resources.Icons.PreDef.Empty;
         }
 
         #endregion
@@ -156,6 +278,21 @@ namespace BasicsWinCtrl
         #endregion
 
         #region IBitmap64, IBitmapF
+
+        /// <summary>
+        /// Turns the bitmap upside down (row order reversed), in place.
+        /// </summary>
+        public static void FlipVertical(this IBitmap64 Bitmap64)
+        {
+            int w = Bitmap64.Size.Width, h = Bitmap64.Size.Height;
+            for (int y = 0; y < h / 2; y++)
+                for (int x = 0; x < w; x++)
+                {
+                    Color64 c = Bitmap64[x, y];
+                    Bitmap64[x, y] = Bitmap64[x, h - 1 - y];
+                    Bitmap64[x, h - 1 - y] = c;
+                }
+        }
 
         public static int Width(this IBitmap64 Bitmap64) { return Bitmap64.Size.Width; }
 

@@ -43,6 +43,21 @@ namespace BasicsWinCtrl
             return FromArgb(R, G, B);
         }
 
+        /// <summary>
+        /// With Truncate each channel is clamped to 0 .. 1.
+        /// </summary>
+        public static ColorF FromArgb(float A, float R, float G, float B, bool Truncate)
+        {
+            if (Truncate)
+            {
+                A = Math.Max(0f, Math.Min(1f, A));
+                R = Math.Max(0f, Math.Min(1f, R));
+                G = Math.Max(0f, Math.Min(1f, G));
+                B = Math.Max(0f, Math.Min(1f, B));
+            }
+            return FromArgb(A, R, G, B);
+        }
+
         public static ColorF FromColor64(Color64 Color64)
         {
             float fac = 1.0f / Color64.ColorChannelMax;
@@ -79,9 +94,25 @@ namespace BasicsWinCtrl
                 case ColorChannel.R: return R;
                 case ColorChannel.G: return G;
                 case ColorChannel.B: return B;
-                case ColorChannel.Gray: return 0.299f * R + 0.587f * G + 0.114f * B;
+                case ColorChannel.Gray: return GetGray();
             }
             return 0f;
+        }
+
+        /// <summary>
+        /// The gray value of the colour (luminance weights 0.299, 0.587, 0.114).
+        /// </summary>
+        public float GetGray()
+        {
+            return 0.299f * R + 0.587f * G + 0.114f * B;
+        }
+
+        /// <summary>
+        /// True when R, G and B each differ by at most Tolerance.
+        /// </summary>
+        public bool SameAs(ColorF ColorF, float Tolerance)
+        {
+            return Math.Abs(R - ColorF.R) <= Tolerance && Math.Abs(G - ColorF.G) <= Tolerance && Math.Abs(B - ColorF.B) <= Tolerance;
         }
 
         public override string ToString()
