@@ -11,7 +11,7 @@ namespace BasicsWinCtrl
     /// responses into the result (BitmapConvolution_NonlinearKernelArray_Extension.Convolve).
     /// </summary>
     [DisplayName("Non-linear kernel array")]
-    [DisplayIcon("ConvolutionFilter")]
+    [DisplayIconName("ConvolutionFilter")]
     public class BitmapConvolution_NonlinearKernelArray : BitmapConvolution
     {
         public BitmapConvolution_NonlinearKernelArray()

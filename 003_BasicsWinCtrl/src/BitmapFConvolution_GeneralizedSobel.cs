@@ -13,7 +13,7 @@ namespace BasicsWinCtrl
     /// step of 1.
     /// </summary>
     [DisplayName("Generalized Sobel")]
-    [DisplayIcon("ConvolutionFilterEdgeDetectorSobel")]
+    [DisplayIconName("ConvolutionFilterEdgeDetectorSobel")]
     [Description("Generalized Sobel filter: directional derivative of the image, smoothed across the direction.")]
     public class BitmapFConvolution_GeneralizedSobel : BitmapConvolution, IBitmapFConvolution
     {

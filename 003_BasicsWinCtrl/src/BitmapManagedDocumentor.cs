@@ -8,7 +8,7 @@ using System.Drawing;
 
 namespace BasicsWinCtrl
 {
-    [System.ComponentModel.DisplayName("Parameterized image report"), DisplayIcon("DocReport")] public class BitmapManagedDocumentor: ObjectBaseChangeableModifiableExceptionRequester, IBitmapManagedDocumentor, IBitmapManagedDocumentorMem
+    [System.ComponentModel.DisplayName("Parameterized image report"), DisplayIconName("DocReport")] public class BitmapManagedDocumentor: ObjectBaseChangeableModifiableExceptionRequester, IBitmapManagedDocumentor, IBitmapManagedDocumentorMem
     {
         #region Construction
 

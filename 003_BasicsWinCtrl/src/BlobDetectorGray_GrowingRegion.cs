@@ -14,7 +14,7 @@ namespace BasicsWinCtrl
     /// whose centres are closer than BlobDistanceMin only the larger one is kept.
     /// </summary>
     [DisplayName("Growing region")]
-    [DisplayIcon("BlobDetector")]
+    [DisplayIconName("BlobDetector")]
     public class BlobDetectorGray_GrowingRegion : ObjectBaseChangeableModifiableExceptionRequester, IBlobDetectorGray, IParameterPanel
     {
         private const int ClassVersion = 0;

@@ -7,7 +7,7 @@ using Basics;
 
 namespace BasicsWinCtrl
 {
-    [DisplayName("Portable Document Format (PDF)"), Basics.FileExtension("pdf"),DisplayIcon("PdfRed")]
+    [DisplayName("Portable Document Format (PDF)"), Basics.FileExtension("pdf"),DisplayIconName("PdfRed")]
     public class DocumentWriterPdf : DocumentWriter, IDocumentWriter, IDisposable
     {
         private sharpPDF.pdfDocument pdfDoc;
