@@ -12,7 +12,7 @@ using System.Runtime.InteropServices;
 
 namespace BasicsWinCtrl
 {
-    [DisplayName("Magnifier"), DisplayIcon("MagnifierRight")]
+    [DisplayName("Magnifier"), DisplayIconName("MagnifierRight")]
     [Description("Tool to control image maginfication and auto sizing.")]
     [ImageToolStretchFactorProvider, ImageToolReadOnly]
     public class BitmapManagedTool_StretchFactor : BitmapManagedToolBase

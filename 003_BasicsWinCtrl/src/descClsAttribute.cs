@@ -12,7 +12,7 @@ namespace BasicsWinCtrl
         public readonly string DisplayName;
         public readonly string Category;
 
-        public descClsAttribute(string Description, string DisplayName, string Category)
+        public descClsAttribute(string Description, string DisplayName = null, string Category = null)
         {
             this.Description = Description;
             this.DisplayName = DisplayName;
