@@ -196,6 +196,36 @@ namespace BasicsWinCtrl
         /// <summary>Each element as an array of its own (a column).</summary>
         public static T[][] ToColumnArray<T>(this T[] Array) { return Array.Convert(x => new T[] { x }); }
 
+        /// <summary>True if both arrays hold equal elements in the same order (two nulls are the same).</summary>
+        public static bool SameAs<T>(this T[] Array1, T[] Array2)
+        {
+            if (Array1 == null || Array2 == null) return Array1 == Array2;
+            if (Array1.Length != Array2.Length) return false;
+            for (int i = 0; i < Array1.Length; i++) if (!Equals(Array1[i], Array2[i])) return false;
+            return true;
+        }
+
+        /// <summary>A copy sorted by the comparison.</summary>
+        public static T[] Sort<T>(this T[] Array, Comparison<T> Comparison)
+        {
+            if (Array == null) return null;
+            var r = (T[])Array.Clone();
+            System.Array.Sort(r, Comparison);
+            return r;
+        }
+
+        // ---------------- read-only arrays, forwarded to the array methods
+
+        public static int IndexOf<T>(this ArrayReadOnlyScalar<T> Array, T Value) { return (~Array).IndexOf(Value); }
+
+        public static int IndexOfFirst<T>(this ArrayReadOnlyScalar<T> Array, Func<T, bool> Predicate) { return (~Array).IndexOfFirst(Predicate); }
+
+        public static T[] Filter<T>(this ArrayReadOnlyScalar<T> Array, Func<T, bool> Predicate) { return (~Array).Filter(Predicate); }
+
+        public static T[] Append<T>(this ArrayReadOnlyScalar<T> Array, params T[] Items) { return (~Array).Append(Items); }
+
+        public static T[] RemoveDoublets<T>(this ArrayReadOnlyScalar<T> Array) { return (~Array).RemoveDoublets(); }
+
         // ---------------- serialization
 
         /// <summary>The object serialized into the bytes.</summary>

@@ -249,6 +249,14 @@ namespace BasicsWinCtrl
             return tss;
         }
 
+        /// <summary>Inserts a separator at <paramref name="Index"/> and returns it.</summary>
+        public static ToolStripSeparator SeparatorAdd(this ToolStripItemCollection Items, int Index)
+        {
+            var tss = new ToolStripSeparator();
+            Items.Insert(Math.Max(0, Math.Min(Index, Items.Count)), tss);
+            return tss;
+        }
+
         /// <summary>Adds a separator when the collection holds items and does not already end with one.</summary>
         public static void SeparatorAddIfNonEmpty(this ToolStripItemCollection Items)
         {
