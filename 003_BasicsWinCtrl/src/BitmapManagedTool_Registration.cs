@@ -134,7 +134,7 @@ namespace BasicsWinCtrl
                                                 // The rotation is applied to the inverse system and
                                                 // then inverted back, so csys21_Rot180 stays in the
                                                 // same 2-to-1 direction as csys21.
-                                                CoordinateSystem csys21_Rot180 = csys21.Inverse;
+                                                CoordinateSystemF csys21_Rot180 = csys21.Inverse;
                                                 csys21_Rot180.RotateSystemAt(180, ptfsCenter);
                                                 csys21_Rot180 = csys21_Rot180.Inverse;
 

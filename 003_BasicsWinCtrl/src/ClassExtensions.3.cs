@@ -226,6 +226,9 @@ namespace BasicsWinCtrl
 
         public static T[] RemoveDoublets<T>(this ArrayReadOnlyScalar<T> Array) { return (~Array).RemoveDoublets(); }
 
+        /// <summary>True for a system that exists and can be inverted.</summary>
+        public static bool IsNotNullAndRegular(this CoordinateSystemF CoordinateSystem) { return CoordinateSystem != null && CoordinateSystem.IsRegular; }
+
         // ---------------- serialization
 
         /// <summary>The object serialized into the bytes.</summary>
