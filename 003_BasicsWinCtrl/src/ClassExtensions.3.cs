@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Globalization;
+using System.ComponentModel;
 using System.Reflection;
 using Basics;
 
@@ -38,6 +39,9 @@ namespace BasicsWinCtrl
             return char.ToLower(Text[0]) + Text.Substring(1);
         }
 
+        /// <summary>The text, or <paramref name="Default"/> when it is null or empty.</summary>
+        public static string DefaultIfEmpty(this string Text, string Default) { return string.IsNullOrEmpty(Text) ? Default : Text; }
+
         /// <summary>The text when <paramref name="Condition"/> holds, else the empty string.</summary>
         public static string If(this string Text, bool Condition) { return Condition ? Text : string.Empty; }
 
@@ -49,6 +53,16 @@ namespace BasicsWinCtrl
 
         /// <summary>True if |Value| is below 1E-6.</summary>
         public static bool IsNearZero(this float Value) { return Math.Abs(Value) < 1E-6f; }
+
+        public static float ToSum(this float[] Values)
+        {
+            float s = 0;
+            for (int i = 0; i < Values.LengthSafe(); i++) s += Values[i];
+            return s;
+        }
+
+        /// <summary>The value with its unit, e.g. "1.5 mm" (see <see cref="Unit.UnitStringFromSI(double, IUnitCast)"/>).</summary>
+        public static string UnitStringFromSI(this double Value, IUnitCast UnitCast) { return Unit.UnitStringFromSI(Value, UnitCast); }
 
         public static int Sign(this int Value) { return Math.Sign(Value); }
 
@@ -94,7 +108,130 @@ namespace BasicsWinCtrl
             return dina == null ? IconDefault : Resources.Icons.Get(dina.IconName);
         }
 
+        // ---------------- properties of a type (reflection)
+
+        static PropertyInfo[] Properties(Type Type, bool BrowsableOnly)
+        {
+            var l = new List<PropertyInfo>();
+            foreach (PropertyInfo pi in Type.GetProperties(BindingFlags.Instance | BindingFlags.Public))
+            {
+                if (pi.GetIndexParameters().Length > 0) continue;
+                if (BrowsableOnly && pi.GetCustomAttributes(typeof(BrowsableAttribute), true) is object[] ba && ba.Length > 0 && !((BrowsableAttribute)ba[0]).Browsable) continue;
+                l.Add(pi);
+            }
+            return l.ToArray();
+        }
+
+        static T PropertyAttribute<T>(Type Type, string PropertyName) where T : Attribute
+        {
+            PropertyInfo pi = Type.GetProperty(PropertyName);
+            if (pi == null) return null;
+            object[] a = pi.GetCustomAttributes(typeof(T), true);
+            return a.Length > 0 ? (T)a[0] : null;
+        }
+
+        /// <summary>Names of the public instance properties; with <paramref name="BrowsableOnly"/> only those not marked [Browsable(false)].</summary>
+        public static string[] GetPropertyNames(this Type Type, bool BrowsableOnly) { return Properties(Type, BrowsableOnly).Convert(pi => pi.Name); }
+
+        public static Type[] GetPropertyTypes(this Type Type, string[] PropertyNames) { return PropertyNames.Convert(nx => Type.GetProperty(nx)?.PropertyType); }
+
+        /// <summary>The [DisplayName] of the property, else its name.</summary>
+        public static string GetPropertyDisplayName(this Type Type, string PropertyName)
+        {
+            DisplayNameAttribute dna = PropertyAttribute<DisplayNameAttribute>(Type, PropertyName);
+            return dna != null ? dna.DisplayName : PropertyName;
+        }
+
+        public static string[] GetPropertyDisplayNames(this Type Type, string[] PropertyNames) { return PropertyNames.Convert(nx => Type.GetPropertyDisplayName(nx)); }
+
+        /// <summary>The property whose display name is given, among <paramref name="PropertyNames"/>; null if none.</summary>
+        public static string GetPropertyNameFromDisplayName(this Type Type, string DisplayName, string[] PropertyNames)
+        {
+            foreach (string nx in PropertyNames ?? new string[0]) if (Type.GetPropertyDisplayName(nx) == DisplayName) return nx;
+            return null;
+        }
+
+        /// <summary>The [Description] of each property; empty where it has none.</summary>
+        public static string[] GetPropertyDescriptions(this Type Type, bool Inherit, string[] PropertyNames)
+        {
+            return PropertyNames.Convert(nx =>
+            {
+                PropertyInfo pi = Type.GetProperty(nx);
+                object[] a = pi == null ? new object[0] : pi.GetCustomAttributes(typeof(DescriptionAttribute), Inherit);
+                return a.Length > 0 ? ((DescriptionAttribute)a[0]).Description : string.Empty;
+            });
+        }
+
+        /// <summary>True for a property that cannot be written or is marked [ReadOnly(true)].</summary>
+        public static bool GetPropertyReadOnlyFlag(this Type Type, bool Inherit, string PropertyName)
+        {
+            PropertyInfo pi = Type.GetProperty(PropertyName);
+            if (pi == null || !pi.CanWrite || pi.GetSetMethod() == null) return true;
+            object[] a = pi.GetCustomAttributes(typeof(ReadOnlyAttribute), Inherit);
+            return a.Length > 0 && ((ReadOnlyAttribute)a[0]).IsReadOnly;
+        }
+
+        public static bool[] GetPropertyReadOnlyFlags(this Type Type, bool Inherit, string[] PropertyNames) { return PropertyNames.Convert(nx => Type.GetPropertyReadOnlyFlag(Inherit, nx)); }
+
+        public static object GetPropertyValue(this Type Type, string PropertyName, object Obj) { return Type.GetProperty(PropertyName)?.GetValue(Obj, null); }
+
+        public static object[] GetPropertyValues(this Type Type, string[] PropertyNames, object Obj) { return PropertyNames.Convert(nx => Type.GetPropertyValue(nx, Obj)); }
+
+        /// <summary>Values indexed [property, object].</summary>
+        public static object[,] GetPropertyValues(this Type Type, string[] PropertyNames, object[] Obj)
+        {
+            var r = new object[PropertyNames.LengthSafe(), Obj.LengthSafe()];
+            for (int p = 0; p < PropertyNames.LengthSafe(); p++)
+                for (int o = 0; o < Obj.LengthSafe(); o++)
+                    r[p, o] = Type.GetPropertyValue(PropertyNames[p], Obj[o]);
+            return r;
+        }
+
+        /// <summary>Name of the unit given by the property's [Unit]; null if it has none.</summary>
+        public static string GetPropertyUnitName(this Type Type, string PropertyName)
+        {
+            UnitAttribute ua = PropertyAttribute<UnitAttribute>(Type, PropertyName);
+            if (ua == null) return null;
+            IUnitId id = UnitAttribute.UnitIdPreDef(ua);
+            return id != null ? id.Name : ua.UnitName;
+        }
+
+        /// <summary>The units of the unit system for the properties with a [Unit].</summary>
+        public static IUnit[] GetPropertyUnits(this Type Type, IUnitSystem UnitSystem, bool Inherit, string[] PropertyNames)
+        {
+            var l = new List<IUnit>();
+            foreach (string nx in PropertyNames ?? new string[0])
+            {
+                UnitAttribute ua = PropertyAttribute<UnitAttribute>(Type, nx);
+                IUnitId id = ua == null ? null : UnitAttribute.UnitIdPreDef(ua);
+                IUnit u = id == null ? null : UnitSystem[id];
+                if (u != null && !l.Contains(u)) l.Add(u);
+            }
+            return l.ToArray();
+        }
+
         // ---------------- arrays
+
+        /// <summary>A copy keeping the first of the elements that <paramref name="Same"/> calls equal.</summary>
+        public static T[] RemoveDoublets<T>(this T[] Array, Func<T, T, bool> Same)
+        {
+            var l = new List<T>();
+            for (int i = 0; i < Array.LengthSafe(); i++)
+                if (!l.Exists(x => Same(x, Array[i]))) l.Add(Array[i]);
+            return l.ToArray();
+        }
+
+        /// <summary>A copy without the elements equal to <paramref name="Value"/>.</summary>
+        public static T[] Remove<T>(this T[] Array, T Value) { return Array.Filter(x => !Equals(x, Value)); }
+
+        /// <summary>A copy without the elements contained in <paramref name="Values"/>.</summary>
+        public static T[] Remove<T>(this T[] Array, T[] Values) { return Array.Filter(x => System.Array.IndexOf(Values ?? new T[0], x) < 0); }
+
+        /// <summary>A copy without the elements for which the predicate holds.</summary>
+        public static T[] Remove<T>(this T[] Array, Func<T, bool> Predicate) { return Array.Filter(x => !Predicate(x)); }
+
+        /// <summary>For int arrays the integers are indices, as <see cref="Basics.ClassExtensions.Remove{T}(T[], int[])"/>.</summary>
+        public static int[] Remove(this int[] Array, params int[] Indices) { return Basics.ClassExtensions.Remove(Array, Indices); }
 
         /// <summary>True if the array holds at least one element.</summary>
         public static bool IsNotNullOrEmpty<T>(this T[] Array) { return Array != null && Array.Length > 0; }

@@ -739,12 +739,12 @@ namespace BasicsWinCtrl {
         /// a negative value is floored as its positive mirror and then negated. Values out of range
         /// saturate.
         /// </summary>
-        private static int ToIntMin(this float f) { if (f > int.MaxValue) return int.MaxValue; else if (f < int.MinValue) return int.MinValue; else if (f >= 0) return (int)Math.Floor(f); else return -(int)Math.Floor(-f); }
+        public static int ToIntMin(this float f) { if (f > int.MaxValue) return int.MaxValue; else if (f < int.MinValue) return int.MinValue; else if (f >= 0) return (int)Math.Floor(f); else return -(int)Math.Floor(-f); }
         /// <summary>
         /// Rounds away from zero: 2.1 gives 3 and -2.1 gives -3. Values out of range saturate to
         /// the int limits.
         /// </summary>
-        private static int ToIntMax(this float f) { if (f > int.MaxValue) return int.MaxValue; else if (f < int.MinValue) return int.MinValue; else if (f >= 0) return (int)Math.Ceiling(f); else return -(int)Math.Ceiling(-f); }
+        public static int ToIntMax(this float f) { if (f > int.MaxValue) return int.MaxValue; else if (f < int.MinValue) return int.MinValue; else if (f >= 0) return (int)Math.Ceiling(f); else return -(int)Math.Ceiling(-f); }
         /// <summary>
         /// The double version of the float rounding: half away from zero with a 0.4999 offset, and
         /// saturating at the int limits.
