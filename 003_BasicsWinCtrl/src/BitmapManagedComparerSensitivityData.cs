@@ -231,7 +231,7 @@ namespace BasicsWinCtrl
 		{                                                                               
 			// Calls the constructor that takes an instance of the runtime type, so each subclass
 			// needs a copy constructor with that signature.
-			return Basics.ClassExtensions.New(GetType(), new Type[]{GetType()},new object[]{this});		
+			return ClassExtensions.New(GetType(), new Type[]{GetType()},new object[]{this});		
 		}                                                                               
 		public virtual void GetObjectData(string prefix, ISerializationInfo info, IStreamingContext context)            
 		{                                                                               

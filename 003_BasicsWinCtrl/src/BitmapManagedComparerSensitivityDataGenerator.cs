@@ -93,7 +93,7 @@ namespace BasicsWinCtrl
 		}
 		public virtual object Clone()                                                   
 		{                                                                               
-			return Basics.ClassExtensions.New(GetType(), new Type[]{GetType()},new object[]{this});		
+			return ClassExtensions.New(GetType(), new Type[]{GetType()},new object[]{this});		
 		}                                                                               
 		/// <summary>
 		/// Compares only the user-interface identity, the parameter type and the range. The

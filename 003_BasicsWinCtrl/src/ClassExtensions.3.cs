@@ -64,6 +64,20 @@ namespace BasicsWinCtrl
         /// <summary>The value with its unit, e.g. "1.5 mm" (see <see cref="Unit.UnitStringFromSI(double, IUnitCast)"/>).</summary>
         public static string UnitStringFromSI(this double Value, IUnitCast UnitCast) { return Unit.UnitStringFromSI(Value, UnitCast); }
 
+        /// <summary>The smallest of the value and the others.</summary>
+        public static int Min(this int Value, params int[] Others)
+        {
+            for (int i = 0; i < Others.LengthSafe(); i++) Value = Math.Min(Value, Others[i]);
+            return Value;
+        }
+
+        /// <summary>The greatest of the value and the others.</summary>
+        public static int Max(this int Value, params int[] Others)
+        {
+            for (int i = 0; i < Others.LengthSafe(); i++) Value = Math.Max(Value, Others[i]);
+            return Value;
+        }
+
         public static int Sign(this int Value) { return Math.Sign(Value); }
 
         public static int Abs(this int Value) { return Math.Abs(Value); }
@@ -301,6 +315,24 @@ namespace BasicsWinCtrl
             return l.ToArray();
         }
 
+        /// <summary>Number of elements for which the predicate holds.</summary>
+        public static int Count<T>(this T[] Array, Func<T, bool> Predicate)
+        {
+            int n = 0;
+            for (int i = 0; i < Array.LengthSafe(); i++) if (Predicate(Array[i])) n++;
+            return n;
+        }
+
+        /// <summary>The elements from <paramref name="Index"/> to the end.</summary>
+        public static T[] Section<T>(this T[] Array, int Index) { return Array.Section(Index, Math.Max(0, Array.LengthSafe() - Index)); }
+
+        /// <summary>The tag of the given name; null if there is none.</summary>
+        public static DicomTagData Find(this DicomTagData[] Tags, string Name)
+        {
+            for (int i = 0; i < Tags.LengthSafe(); i++) if (Tags[i] != null && Tags[i].Name == Name) return Tags[i];
+            return null;
+        }
+
         /// <summary>Number of elements that are not null.</summary>
         public static int CountNoneNull<T>(this T[] Array)
         {
@@ -365,6 +397,16 @@ namespace BasicsWinCtrl
 
         /// <summary>True for a system that exists and can be inverted.</summary>
         public static bool IsNotNullAndRegular(this CoordinateSystemF CoordinateSystem) { return CoordinateSystem != null && CoordinateSystem.IsRegular; }
+
+        // ---------------- ranges
+
+        public static RangeScalar<float> ToFloat(this IRangeScalar Range) { return new RangeScalar<float>((float)Range.Min, (float)Range.Max); }
+
+        /// <summary>The range with both limits multiplied by <paramref name="Factor"/>.</summary>
+        public static IRangeScalar Multiply(this IRangeScalar Range, double Factor) { return new RangeScalar(Range.Min * Factor, Range.Max * Factor); }
+
+        /// <summary><see cref="Basics.ClassExtensions.ScaleTo01(IRangeScalar, double)"/> limited to 0..1.</summary>
+        public static double ScaleTo01Truncated(this IRangeScalar Range, double Value) { return Math.Max(0, Math.Min(1, Range.ScaleTo01(Value))); }
 
         // ---------------- serialization
 

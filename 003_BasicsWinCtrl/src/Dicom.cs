@@ -18,7 +18,7 @@ namespace BasicsWinCtrl
             if(Accessor_ == null)
             {
                if(AccessorType == null) throw new Exception("Dicom.Accessor.set: " + nameof(AccessorType) + ".");
-               Accessor_ = Basics.ClassExtensions.New(AccessorType) as IDicom;
+               Accessor_ = ClassExtensions.New(AccessorType) as IDicom;
             }
             return Accessor_;
          }

@@ -24,6 +24,12 @@ namespace BasicsWinCtrl
             return new Size(Math.Max(s.Width, SizeOther.Width), Math.Max(s.Height, SizeOther.Height));
         }
 
+        /// <summary>Gives the button the size it needs for its text.</summary>
+        public static void SizeAssignDefault(this Button Button) { Button.Size = Button.SizeDefault(); }
+
+        /// <summary>The colour made fully opaque.</summary>
+        public static Color NonTranparent(this Color Color) { return System.Drawing.Color.FromArgb(255, Color); }
+
         /// <summary>Adds the items to the collection and returns them.</summary>
         public static T[] AddTo<T>(this T[] Items, ToolStripItemCollection Collection) where T : ToolStripItem
         {
