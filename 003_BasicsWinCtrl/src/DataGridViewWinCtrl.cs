@@ -493,11 +493,11 @@ namespace BasicsWinCtrl {
 			EventHandler mi_ClickEvent = delegate(object s, EventArgs e) {
 				 // The mode is recovered from the clicked item's text. Item texts must come from
 				 // DataGridViewAutoSizeColumnsMode_Name so this lookup finds them.
-				 dgv.AutoSizeColumnsMode = UnitNumberGridWinCtrl.DataGridViewAutoSizeColumnsModeFromName((s as ToolStripMenuItem).Text);
+				 dgv.AutoSizeColumnsMode = DataGridViewUnitNumberColumn.DataGridViewAutoSizeColumnsModeFromName((s as ToolStripMenuItem).Text);
 			 };
 			ToolStripMenuItem mi_SizeMode = BaseControl.ToolStripMenuItemNew(txt_mi_ColumnWidth);
 			for(int i = 0; i<Modes.Length; i++)
-				mi_SizeMode.DropDownItems.Add(BaseControl.ToolStripMenuItemNew(UnitNumberGridWinCtrl.DataGridViewAutoSizeColumnsMode_Name(Modes[i]),mi_ClickEvent, Modes[i] == dgv.AutoSizeColumnsMode));
+				mi_SizeMode.DropDownItems.Add(BaseControl.ToolStripMenuItemNew(DataGridViewUnitNumberColumn.DataGridViewAutoSizeColumnsMode_Name(Modes[i]),mi_ClickEvent, Modes[i] == dgv.AutoSizeColumnsMode));
 			tsic.Add(mi_SizeMode);
 		}
 		/// <summary>
