@@ -363,6 +363,22 @@ namespace BasicsWinCtrl
         }
 
         /// <summary>
+        /// Takes over the appearance and settings shared by the controls: colors, fonts, unit system, tool tips and spacing.
+        /// </summary>
+        public void CopyFrom(BaseControl From)
+        {
+            if (From == null) return;
+            BackColor = From.BackColor;
+            ForeColor = From.ForeColor;
+            Font = From.Font;
+            FontLabel = From.FontLabel;
+            UnitSystem = From.UnitSystem;
+            ToolTip_Active = From.ToolTip_Active;
+            dX = From.dX;
+            dY = From.dY;
+        }
+
+        /// <summary>
         /// Runs the handler on the thread of the control.
         /// </summary>
         public void InvokeSmart(EventHandler eh)

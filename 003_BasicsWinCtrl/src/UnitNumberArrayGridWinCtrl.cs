@@ -29,7 +29,7 @@ namespace BasicsWinCtrl
 		double[] Value_ = new double[0];
 		IRangeScalar ValueRange_ = RangeScalar.NegInf2PosInf;
 
-		IUnitId UnitId_ = UnitId.None;
+		IUnitId UnitId_ = Basics.UnitId.None;
 		bool ValueIsDifferential_ = false;
 
 			string Header_;
@@ -403,7 +403,7 @@ namespace BasicsWinCtrl
 							else hc = ung_Value.HeightAllRowsVisible();
 						}
 					int srh = hc;
-					ung_Value.Location = TopLeft(ClientRectangle);
+					ung_Value.Location = ClientRectangle.TopLeft();
 					ung_Value.Size = new Size(ClientSize.Width, srh);
 					// With auto height the control grows to fit all rows, whatever height was
 					// given to the grid above.
