@@ -116,8 +116,9 @@ namespace BasicsWinCtrl
             double Min = Range != null ? Range.Min : 0, Width = Range != null ? Range.Max - Range.Min : 1;
             for (int k = 0; k <= n; k++)
             {
-                double d = Math.Min(k, len);
-                if (k == n && d <= r.Count - 1 + 1e-9 && r.Count > 0 && Math.Abs(r[r.Count - 1].X - len) < 1e-6) break;
+                // Samples at every whole pixel distance, plus End when the length is not whole.
+                double d = k < n ? k : len;
+                if (k == n && n > 0 && len - (n - 1) < 1e-6) break;
                 double f = len > 0 ? d / len : 0;
                 double x = Start.X + f * (End.X - Start.X), y = Start.Y + f * (End.Y - Start.Y);
                 int x0 = (int)Math.Floor(x), y0 = (int)Math.Floor(y);
@@ -127,7 +128,6 @@ namespace BasicsWinCtrl
                 double v = (1 - fx) * (1 - fy) * Channel(Bitmap[x0, y0], ColorChannel) + fx * (1 - fy) * Channel(Bitmap[x1, y0], ColorChannel)
                          + (1 - fx) * fy * Channel(Bitmap[x0, y1], ColorChannel) + fx * fy * Channel(Bitmap[x1, y1], ColorChannel);
                 r.Add(new PointF((float)d, (float)(Min + v * Width)));
-                if (d >= len) break;
             }
             return r.ToArray();
         }
