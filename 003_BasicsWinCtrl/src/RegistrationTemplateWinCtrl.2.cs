@@ -55,7 +55,7 @@ namespace BasicsWinCtrl
                                               typeof(BitmapManagedTool_RotateFlip),
                                               typeof(BitmapManagedTool_BitmapFilter),
                                               typeof(ImageTool_RegistrationTemplate),
-                                              typeof(ImageTool_ConfigurationHistory) }
+                                              typeof(BitmapManagedEditorWinCtrl.ImageTool_ConfigurationHistory) }
             };
             // The point selector is made the active tool before the reference to it is taken, so
             // the configuration below applies to the tool that is actually in use.
