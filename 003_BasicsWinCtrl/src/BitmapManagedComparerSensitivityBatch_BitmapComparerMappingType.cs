@@ -1,11 +1,10 @@
 using System.Windows.Forms;
 using Basics;
-using Drawing;
 
 namespace BasicsWinCtrl
 {
 /// <summary>-undocumented-</summary>
-   [DisplayIcon ("SensitivityBatchBitmapComparerMappingType")]
+   [DisplayIconName("SensitivityBatchBitmapComparerMappingType")]
 public class BitmapManagedComparerSensitivityBatch_BitmapComparerMappingType:BitmapManagedComparerSensitivityBatch
    {
    /// <summary>

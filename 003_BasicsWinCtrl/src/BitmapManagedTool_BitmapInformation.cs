@@ -4,14 +4,12 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using Basics;
 using Resources;
-using CollectionExtensions;
 using Numerics;
-using WindowsForms;
 
 namespace BasicsWinCtrl
 {
   [DisplayName("Image information")]
-  [DisplayIcon("InfoRed")]
+  [DisplayIconName("InfoRed")]
   [Description("Standard information of an image and its source.")]
   [ImageToolTabPageSelection(typeof(BitmapManagedTool_BitmapRegionSelector))]
   [ImageToolReadOnly]
