@@ -41,7 +41,7 @@ namespace BasicsWinCtrl
             BitmapF_Size = From.BitmapF_Size;
             Client_Resolution = From.Client_Resolution;
             Client_Size = From.Client_Size;
-            DataChanged = From.DataChanged;
+            DataChanged_ = From.DataChanged;
         }
 
         #region Comparison map and conditions
@@ -63,7 +63,13 @@ namespace BasicsWinCtrl
         public PointF Client_Resolution { get; set; }
         public Size Client_Size { get; set; }
 
-        public bool DataChanged { get; set; }
+        private bool DataChanged_;
+        public bool DataChanged
+        {
+            get { return DataChanged_; }
+            set { if (DataChanged_ == value) return; DataChanged_ = value; DataChangedChanged?.Invoke(this, EventArgs.Empty); }
+        }
+        public event EventHandler DataChangedChanged;
 
         #endregion
 

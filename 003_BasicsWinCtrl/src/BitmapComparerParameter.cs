@@ -60,7 +60,9 @@ namespace BasicsWinCtrl
             get { return DataChanged_; }
             set
             {
+                bool Changed = DataChanged_ != value;
                 DataChanged_ = value;
+                if (Changed && DataChangedChanged != null) DataChangedChanged(this, EventArgs.Empty);
                 if (value && !SuspendDataChanged && DataModified != null)
                     DataModified(this, EventArgs.Empty);
             }
@@ -70,6 +72,8 @@ namespace BasicsWinCtrl
         /// While true, setting <see cref="DataChanged"/> raises no event.
         /// </summary>
         public bool SuspendDataChanged { get; set; }
+
+        public event EventHandler DataChangedChanged;
 
         public event EventHandler DataModified;
 

@@ -19,16 +19,6 @@ namespace BasicsWinCtrl
     {
         private const int ClassVersion = 0;
 
-        /// <summary>
-        /// Directions in which a frame is moved to the image centre.
-        /// </summary>
-        public enum FrameAdjustmentDirections
-        {
-            Horizontal,
-            Vertical,
-            HorizontalVertical,
-        }
-
         private Control ClientControl_;
         private Color FrameColor_ = Color.Blue;
 
