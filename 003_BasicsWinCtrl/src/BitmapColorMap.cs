@@ -19,9 +19,14 @@ namespace BasicsWinCtrl
             : base(From)
         { }
 
+        /// <summary>
+        /// Takes over the name, tool tip and icon of From.
+        /// </summary>
         public void CopyFrom(BitmapColorMap From)
         {
-            base.CopyFrom(From);
+            Name = From.Name;
+            ToolTipText = From.ToolTipText;
+            Icon = From.Icon;
         }
 
         /// <summary>

@@ -392,6 +392,7 @@ namespace BasicsWinCtrl
         public int Width { get { return Size.Width; } }
         public int Height { get { return Size.Height; } }
         public Rectangle Rectangle { get { return new Rectangle(Point.Empty, Size); } }
+        public SizeF SizeF { get { return Size; } }
         public RectangleF RectangleF { get { return new RectangleF(PointF.Empty, Size); } }
         public bool IsEmpty { get { return Size.Width <= 0 || Size.Height <= 0; } }
 

@@ -155,6 +155,34 @@ namespace BasicsWinCtrl
             return ret;
         }
 
+        /// <summary>
+        /// The letters of the channels kept ("RGB", "RB"), or the difference ("dRG").
+        /// </summary>
+        public static string DisplayShortName(this ColorsRGB ColorsRGB)
+        {
+            if (!ColorsRGB.IsRegularRGB()) return ColorsRGB.ToString();
+            return ((ColorsRGB & ColorsRGB.Rxx) != 0 ? "R" : string.Empty) + ((ColorsRGB & ColorsRGB.xGx) != 0 ? "G" : string.Empty) + ((ColorsRGB & ColorsRGB.xxB) != 0 ? "B" : string.Empty);
+        }
+
+        /// <summary>
+        /// The colour of the channels kept mixed (red and green give yellow); black for all three,
+        /// gray for none or a difference.
+        /// </summary>
+        public static Color ToColor(this ColorsRGB ColorsRGB)
+        {
+            switch (ColorsRGB)
+            {
+                case ColorsRGB.Rxx: return Color.Red;
+                case ColorsRGB.xGx: return Color.Green;
+                case ColorsRGB.xxB: return Color.Blue;
+                case ColorsRGB.RGx: return Color.Yellow;
+                case ColorsRGB.xGB: return Color.Cyan;
+                case ColorsRGB.RxB: return Color.Magenta;
+                case ColorsRGB.RGB: return Color.Black;
+            }
+            return Color.Gray;
+        }
+
         public static Icon ToIcon(this ColorsRGB ColorsRGB)
         {
             switch (ColorsRGB)
