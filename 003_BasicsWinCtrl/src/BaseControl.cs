@@ -18,6 +18,11 @@ namespace BasicsWinCtrl
         #region Static defaults
 
         /// <summary>
+        /// Category of the controls' own properties (in a property grid).
+        /// </summary>
+        public const string MainCategory = "Control";
+
+        /// <summary>
         /// Mode the application was started in.
         /// </summary>
         public static StartupMode StartupMode;

@@ -12,11 +12,6 @@ namespace BasicsWinCtrl
     /// </summary>
     public class BoolIndicatorWinCtrl : BaseControl
     {
-        /// <summary>
-        /// Category of the indicator's properties.
-        /// </summary>
-        public const string MainCategory = "Indicator";
-
         #region Construction
 
         public BoolIndicatorWinCtrl()
