@@ -114,9 +114,9 @@ namespace BasicsWinCtrl
         {
             return ToolStripMenuItemNew((Image)null, text, onClick, checkState, enabled, toolTipText, true);
         }
-        public static ToolStripMenuItem ToolStripMenuItemNew(string text, ToolStripItem[] dropDownItems, string toolTipText = null)
+        public static ToolStripMenuItem ToolStripMenuItemNew(string text, ToolStripItem[] dropDownItems)
         {
-            return ToolStripMenuItemNew((Image)null, text, dropDownItems, toolTipText);
+            return ToolStripMenuItemNew((Image)null, text, dropDownItems);
         }
         public static ToolStripMenuItem ToolStripMenuItemNew(Image image, string text)
         {
@@ -150,22 +150,16 @@ namespace BasicsWinCtrl
             tsmi.Available = visible;
             return tsmi;
         }
-        public static ToolStripMenuItem ToolStripMenuItemNew(Image image, string text, ToolStripItem[] dropDownItems, string toolTipText = null)
+        public static ToolStripMenuItem ToolStripMenuItemNew(Image image, string text, ToolStripItem[] dropDownItems)
         {
             ToolStripMenuItem tsmi = new ToolStripMenuItem(text, image);
             if (dropDownItems != null) tsmi.DropDownItems.AddRange(dropDownItems.Where(tsix => tsix != null).ToArray());
-            if (toolTipText != null) tsmi.ToolTipText = toolTipText;
             return tsmi;
         }
         public static ToolStripMenuItem ToolStripMenuItemNew(Image image, string text, ToolStripItem[] dropDownItems, EventHandler onClick)
         {
             ToolStripMenuItem tsmi = ToolStripMenuItemNew(image, text, dropDownItems);
             if (onClick != null) tsmi.Click += onClick;
-            return tsmi;
-        }
-        public static ToolStripMenuItem ToolStripMenuItemNew(Image image, string text, string toolTipText, string shortcutKeyDisplayString)
-        {
-            ToolStripMenuItem tsmi = new ToolStripMenuItem(text, image) { ToolTipText = toolTipText, ShortcutKeyDisplayString = shortcutKeyDisplayString };
             return tsmi;
         }
         /// <summary>
