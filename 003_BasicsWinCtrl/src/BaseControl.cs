@@ -223,9 +223,13 @@ namespace BasicsWinCtrl
         public static ContextMenuStrip ContextMenuStripNew(CancelEventHandler Opening)
         {
             ContextMenuStrip cms = new ContextMenuStrip();
-            // one dummy item lets the strip open, the handler replaces the items
+            // A placeholder item lets the strip open; it is removed before the handler builds the items, and a
+            // strip left empty does not open.
             cms.Items.Add(string.Empty);
+            cms.Opening += (ss, ee) => { cms.Items.Clear(); ee.Cancel = false; };
             if (Opening != null) cms.Opening += Opening;
+            cms.Opening += (ss, ee) => { if (cms.Items.Count == 0) ee.Cancel = true; };
+            cms.Closed += (ss, ee) => { if (cms.Items.Count == 0) cms.Items.Add(string.Empty); };
             return cms;
         }
 
