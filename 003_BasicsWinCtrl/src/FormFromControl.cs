@@ -70,7 +70,8 @@ namespace BasicsWinCtrl
             bt_About = new ToolStripDropDownButton(Resources.Icons.PreDef.Settings1.ToBitmap()) { Visible = false, DisplayStyle = ToolStripItemDisplayStyle.Image };
             bt_About.DropDownItems.Add(BaseControl.ToolStripMenuItemNew("About ...", (ss, ee) => { if (AboutDialog_ != null) AboutDialog_.ShowDialog(this); }));
             StatusStrip_ = new StatusStrip() { Visible = StatusStripVisible };
-            StatusStrip_.Items.AddRange(new ToolStripItem[] { StatusLabel, bt_About });
+            StatusProgress = new ToolStripProgressBar() { Visible = false };
+            StatusStrip_.Items.AddRange(new ToolStripItem[] { StatusLabel, StatusProgress, bt_About });
 
             ClientPanel = new Panel() { Dock = DockStyle.Fill, Padding = PaddingDefault };
             if (ClientControl_ != null)
@@ -100,6 +101,7 @@ namespace BasicsWinCtrl
 
         private StatusStrip StatusStrip_;
         private ToolStripStatusLabel StatusLabel;
+        private ToolStripProgressBar StatusProgress;
         private ToolStripDropDownButton bt_About;
         /// <summary>
         /// Status strip of the form.
@@ -198,11 +200,19 @@ namespace BasicsWinCtrl
             StatusLabel_Text = ex.Message + (ex.InnerException != null ? " (" + ex.InnerException.Message + ")" : string.Empty);
         }
         /// <summary>
-        /// Shows the progress message in the status strip.
+        /// Shows the progress message (and bar) in the status strip.
         /// </summary>
         public void ProgressStatusRequest(ProgressEventArgs args)
         {
-            if (args != null && args.Message != null) StatusLabel_Text = args.Message;
+            if (args == null) return;
+            if (InvokeRequired && IsHandleCreated) { Invoke(new Action(() => ProgressStatusRequest(args))); return; }
+            if (args.Message != null) StatusLabel_Text = args.Message;
+            bool bar = args.UseProgressBar && args.Maximum > args.Minimum && args.Value < args.Maximum;
+            StatusProgress.Visible = bar;
+            if (!bar) return;
+            StatusProgress.Minimum = args.Minimum;
+            StatusProgress.Maximum = args.Maximum;
+            StatusProgress.Value = Math.Max(args.Minimum, Math.Min(args.Maximum, args.Value));
         }
 
         #endregion
