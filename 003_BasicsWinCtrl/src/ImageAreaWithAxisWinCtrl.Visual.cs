@@ -123,14 +123,14 @@ namespace BasicsWinCtrl
                 Items.AddRange(((System.Enum.GetValues(typeof(CoordinateSystemToolModes)) as CoordinateSystemToolModes[]).Convert((CoordinateSystemToolModes cstmx)
                     => ToolStripMenuItemNew(cstmx.ToIcon().ToBitmap(ToolStripMenuItemIconSize), cstmx.DisplayName().CapitalizeFirst(), (object ss, EventArgs ee) => { CoordinateSystemToolMode = cstmx; ImageDraggingAllowed = true; }, CoordinateSystemToolMode == cstmx))));
                 Items.Add(new ToolStripSeparator());
-                Items.Add(ToolStripMenuItemNew(BaseControl.Resources.Icons.PreDef.IsoCross.ToBitmap(BaseControl.ToolStripBarIconSize), "Move pole to " + CenterCrossName, (object ss, EventArgs ee) => CoordinateSystemRotationPoleOriginal = CenterCrossLocationOriginal, CoordinateSystemRotationPoleOriginal == CenterCrossLocationOriginal, !Image_Size.IsEmpty && CenterCrossEnabled));
+                Items.Add(ToolStripMenuItemNew(Resources.Icons.PreDef.IsoCross.ToBitmap(BaseControl.ToolStripBarIconSize), "Move pole to " + CenterCrossName, (object ss, EventArgs ee) => CoordinateSystemRotationPoleOriginal = CenterCrossLocationOriginal, CoordinateSystemRotationPoleOriginal == CenterCrossLocationOriginal, !Image_Size.IsEmpty && CenterCrossEnabled));
                 // The pole is set in original coordinates, but the checked state compares the
                 // image-pixel pole. The two match only while those coordinate systems coincide.
-                Items.Add(ToolStripMenuItemNew(BaseControl.Resources.Icons.PreDef.RegistrationFit.ToBitmap(BaseControl.ToolStripBarIconSize), "Move pole to image center", (object ss, EventArgs ee) => CoordinateSystemRotationPoleOriginal = (PointF_mv)Image_Size.ToRectangle().MiddleCenter(), CoordinateSystemRotationPoleImagePixel == (PointF_mv)Image_Size.ToRectangle().MiddleCenter(), !Image_Size.IsEmpty && CenterCrossEnabled));
+                Items.Add(ToolStripMenuItemNew(Resources.Icons.PreDef.RegistrationFit.ToBitmap(BaseControl.ToolStripBarIconSize), "Move pole to image center", (object ss, EventArgs ee) => CoordinateSystemRotationPoleOriginal = (PointF_mv)Image_Size.ToRectangle().MiddleCenter(), CoordinateSystemRotationPoleImagePixel == (PointF_mv)Image_Size.ToRectangle().MiddleCenter(), !Image_Size.IsEmpty && CenterCrossEnabled));
                 Items.Add(new ToolStripSeparator());
                 // The pointer icon is recoloured from red to the pole's pointer colour. A red
                 // cross overlay marks the state where the pole is hidden.
-                Items.Add(ToolStripMenuItemNew(bps_CoordinateSystemRotationPole.PointerStyle.ToIcon().ToBitmap(BaseControl.ToolStripMenuItemIconSize).TransformHue(CDraw.Red, bps_CoordinateSystemRotationPole.PointerColor).Overlay((CoordinateSystemRotationPoleVisible ? BaseControl.Resources.Icons.PreDef.Empty : BaseControl.Resources.Icons.PreDef.OverlayCrossRed).ToBitmap(BaseControl.ToolStripMenuItemIconSize)), "Show rotation pole", (object ss, EventArgs ee) => CoordinateSystemRotationPoleVisible = !CoordinateSystemRotationPoleVisible, CoordinateSystemRotationPoleVisible));
+                Items.Add(ToolStripMenuItemNew(bps_CoordinateSystemRotationPole.PointerStyle.ToIcon().ToBitmap(BaseControl.ToolStripMenuItemIconSize).TransformHue(CDraw.Red, bps_CoordinateSystemRotationPole.PointerColor).Overlay((CoordinateSystemRotationPoleVisible ? Resources.Icons.PreDef.Empty : Resources.Icons.PreDef.OverlayCrossRed).ToBitmap(BaseControl.ToolStripMenuItemIconSize)), "Show rotation pole", (object ss, EventArgs ee) => CoordinateSystemRotationPoleVisible = !CoordinateSystemRotationPoleVisible, CoordinateSystemRotationPoleVisible));
                 Items.Add(ToolStripMenuItemNew("Move rotation pole with image", (object ss, EventArgs ee) => CoordinateSystemRotationPoleMoveWithImage = !CoordinateSystemRotationPoleMoveWithImage, CoordinateSystemRotationPoleMoveWithImage));
 
                 return Items.ToArray();
@@ -182,7 +182,7 @@ namespace BasicsWinCtrl
             {
                 var tsic = (sender as ContextMenuStrip).Items; tsic.Clear();
 
-                tsic.Add(ToolStripMenuItemNew(BaseControl.Resources.Icons.PreDef.PanelBlank.ToBitmap(BaseControl.ToolStripMenuItemIconSize), "Numeric position input", (object ss, EventArgs ee) =>
+                tsic.Add(ToolStripMenuItemNew(Resources.Icons.PreDef.PanelBlank.ToBitmap(BaseControl.ToolStripMenuItemIconSize), "Numeric position input", (object ss, EventArgs ee) =>
                 { var ppi = BitmapManagedRegistrationWinCtrl.BitmapPointSelectorPointInputDialog;
                     // The settings are copied from the parent control first and then from the
                     // form. Later copies override earlier ones, so the form settings win where
@@ -200,12 +200,12 @@ namespace BasicsWinCtrl
                 (System.Enum.GetValues(typeof(CoordinateSystemToolModes)) as CoordinateSystemToolModes[]).Convert((CoordinateSystemToolModes cstmx)
                     => ToolStripMenuItemNew(cstmx.ToIcon().ToBitmap(ToolStripMenuItemIconSize), cstmx.DisplayName(), (object ss, EventArgs ee) => CoordinateSystemToolMode = cstmx, CoordinateSystemToolMode == cstmx)).AddTo(tsic);
                 tsic.SeparatorAdd();
-                tsic.Add(ToolStripMenuItemNew((CoordinateSystemToolDecelerate ? BaseControl.Resources.Icons.PreDef.MoveSlow : BaseControl.Resources.Icons.PreDef.MoveFast).ToBitmap(BaseControl.ToolStripMenuItemIconSize), "Decelerate image movements", (object ss, EventArgs ee) => CoordinateSystemToolDecelerate = !CoordinateSystemToolDecelerate, CoordinateSystemToolDecelerate));
+                tsic.Add(ToolStripMenuItemNew((CoordinateSystemToolDecelerate ? Resources.Icons.PreDef.MoveSlow : Resources.Icons.PreDef.MoveFast).ToBitmap(BaseControl.ToolStripMenuItemIconSize), "Decelerate image movements", (object ss, EventArgs ee) => CoordinateSystemToolDecelerate = !CoordinateSystemToolDecelerate, CoordinateSystemToolDecelerate));
                 AddMenuItem_DecelerationSpeed(tsic);
                 tsic.SeparatorAdd();
 
 
-                var tsi_Options = ToolStripMenuItemNew(BaseControl.ToolStripMenuItemText_Options); tsi_Options.Image = BaseControl.Resources.Icons.PreDef.Tools1.ToBitmap(BaseControl.ToolStripMenuItemIconSize);
+                var tsi_Options = ToolStripMenuItemNew(BaseControl.ToolStripMenuItemText_Options); tsi_Options.Image = Resources.Icons.PreDef.Tools1.ToBitmap(BaseControl.ToolStripMenuItemIconSize);
                 bps_CoordinateSystemRotationPole.AddMenuItem_Options(tsi_Options.DropDownItems);
                 tsic.Add(tsi_Options);
             }
