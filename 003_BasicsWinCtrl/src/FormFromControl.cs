@@ -42,15 +42,16 @@ namespace BasicsWinCtrl
         {
         }
         /// <summary>
-        /// Form hosting the control without status strip.
+        /// Form hosting the control, without status strip.
         /// </summary>
         /// <param name="ClientControl">Hosted control.</param>
-        /// <param name="SizeAutoAdapt">If true the form adapts its size to the control.</param>
+        /// <param name="SizeFromClientControl">If true the form takes the size of the control (once; the control then fills the form).</param>
         /// <param name="Padding">Padding of the control.</param>
-        public FormFromControl(Control ClientControl, bool SizeAutoAdapt, int Padding) : this(ClientControl, false, false, false)
+        public FormFromControl(Control ClientControl, bool SizeFromClientControl, int Padding) : this(ClientControl, false, false, false)
         {
             ClientPanel.Padding = new Padding(Padding);
-            this.SizeAutoAdapt = SizeAutoAdapt;
+            if (SizeFromClientControl && ClientControl_ != null)
+                ClientSize = new Size(ClientControl_.Width + ClientPanel.Padding.Horizontal, ClientControl_.Height + ClientPanel.Padding.Vertical);
         }
         /// <summary>
         /// Form hosting the control.
