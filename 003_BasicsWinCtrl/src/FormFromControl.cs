@@ -51,7 +51,7 @@ namespace BasicsWinCtrl
         {
             ClientPanel.Padding = new Padding(Padding);
             if (SizeFromClientControl && ClientControl_ != null)
-                ClientSize = new Size(ClientControl_.Width + ClientPanel.Padding.Horizontal, ClientControl_.Height + ClientPanel.Padding.Vertical);
+                ClientSize = new Size(ClientControlSizeInitial.Width + ClientPanel.Padding.Horizontal, ClientControlSizeInitial.Height + ClientPanel.Padding.Vertical);
         }
         /// <summary>
         /// Form hosting the control.
@@ -64,6 +64,7 @@ namespace BasicsWinCtrl
         {
             SuspendLayout();
             ClientControl_ = ClientControl;
+            if (ClientControl_ != null) ClientControlSizeInitial = ClientControl_.Size;
             this.AutoLoadIniFileDefault = AutoLoadIniFileDefault;
             this.AutoSaveConfig = AutoSaveConfig;
 
@@ -94,6 +95,7 @@ namespace BasicsWinCtrl
         #region Controls
 
         private Control ClientControl_;
+        private Size ClientControlSizeInitial;
         private Panel ClientPanel;
         /// <summary>
         /// The hosted control.
