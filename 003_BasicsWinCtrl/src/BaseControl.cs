@@ -296,6 +296,11 @@ namespace BasicsWinCtrl
         public virtual bool WidthAutoAdapt { get { return WidthAutoAdapt_; } set { if (WidthAutoAdapt_ == value) return; WidthAutoAdapt_ = value; WidthAutoAdaptChanged?.Invoke(this, EventArgs.Empty); } }
         public event EventHandler WidthAutoAdaptChanged;
 
+        /// <summary>
+        /// If true the user may drag the control's data out of it.
+        /// </summary>
+        public bool AllowDrag { get; set; }
+
         private float AspectRatioPreferred_ = float.NaN;
         /// <summary>
         /// Preferred aspect ratio (width / height) of the control, <see cref="AspectRatioPreferredDefault"/> if not set.

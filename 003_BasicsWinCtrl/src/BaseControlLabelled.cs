@@ -157,6 +157,10 @@ namespace BasicsWinCtrl
             return (int)Math.Ceiling(Graphics.MeasureString(text, FontLabel, w).Height) + 2;
         }
         /// <summary>
+        /// Size of the label's text.
+        /// </summary>
+        public Size LabelTextSize { get { return string.IsNullOrEmpty(Label_.Text) ? Size.Empty : TextRenderer.MeasureText(Label_.Text, FontLabel); } }
+        /// <summary>
         /// Height of the area above the client control (label and counter control).
         /// </summary>
         public int LabelTotalHeight()
