@@ -256,7 +256,7 @@ namespace BasicsWinCtrl
                             if (!Found) mv = DefVal;
                             else if (Mode == BitmapComparerParameterGamma.GammaModes.Normalized) mv = (float)GammaBest;
                             else if (Mode == BitmapComparerParameterGamma.GammaModes.Tolerance) mv = (float)(GammaBest * Tolerance);
-                            else mv = (float)(2 * Math.Atan2(DistBest, Math.Abs(DoseBest)));
+                            else mv = (float)(2 * Math.Atan2(DistBest, Math.Abs(DoseBest)) * 180.0 / Math.PI); // degrees, the SI unit of angles here
                             if (Applicable)
                             {
                                 if (FVc[c] >= CutMin[c] && FVc[c] <= CutMax[c])
