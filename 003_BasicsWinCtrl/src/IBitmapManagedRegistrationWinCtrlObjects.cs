@@ -17,5 +17,9 @@ namespace BasicsWinCtrl
         BitmapManagedComparerNoiseWinCtrl BitmapManagedComparerNoiseWinCtrl { get; set; }
         BitmapManagedComparerAutoSearchWinCtrl BitmapManagedComparerAutoSearchWinCtrl { get; set; }
         BitmapManagedComparerSensitivityWinCtrl BitmapManagedComparerSensitivityWinCtrl { get; set; }
+        /// <summary>
+        /// The path profiled by the profile comparison.
+        /// </summary>
+        BitmapPathSelector BitmapPathSelector { get; set; }
     }
 }
