@@ -26,7 +26,7 @@ namespace BasicsWinCtrl
             try
             {
                 // Fiducial point filter presets
-                EnumSet<BitmapPointSelector.PointTypes> PointTypesFiducials = new EnumSet<BitmapPointSelector.PointTypes>(PointTypesFiducialsFromBitmapManaged(BitmapManaged));
+                EnumSet<BitmapPointSelector.PointTypes> PointTypesFiducials = new EnumSet<BitmapPointSelector.PointTypes>(PointTypesFiducialsFromBitmapManaged(BitmapManaged).ToArray());
                 // Read the property once so every step below uses the same template instance, even
                 // if the property changes meanwhile.
                 RegistrationTemplate rt = RegistrationTemplate;
