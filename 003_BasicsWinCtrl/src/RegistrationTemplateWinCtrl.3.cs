@@ -298,7 +298,7 @@ namespace BasicsWinCtrl
 					// An empty rotate/flip list is replaced by the unrotated case so that a
 					// template always tests at least one orientation.
 					if (rt.RotateFlipCases.IsNullOrEmpty())
-						rt.RotateFlipCases = [RotateFlipType.RotateNoneFlipNone];
+						rt.RotateFlipCases = new[] { RotateFlipType.RotateNoneFlipNone };
 					var registrationTemplate_RotateFlipCases = rt.RotateFlipCases.ToArray();
 
 					var index = RotateFlipItems.IndexOfFirst(rtx => rtx.Data.SameAs(registrationTemplate_RotateFlipCases));
@@ -306,7 +306,7 @@ namespace BasicsWinCtrl
 					// An unknown combination of rotations gets a new list entry named after its
 					// cases joined by commas, so it can still be shown and chosen.
 					if (index < 0)
-						RotateFlipItems = [.. RotateFlipItems.Append([new UserInterfaceItem<RotateFlipType[]> { Data = registrationTemplate_RotateFlipCases, Name = registrationTemplate_RotateFlipCases.Convert(rftx => rftx.DisplayName()).Concat(", "), Icon = Resources.Icons.PreDef.RotateFlip }])];
+						RotateFlipItems = (~RotateFlipItems).Append(new[] { new UserInterfaceItem<RotateFlipType[]> { Data = registrationTemplate_RotateFlipCases, Name = registrationTemplate_RotateFlipCases.Convert(rftx => rftx.DisplayName()).Concat(", "), Icon = Resources.Icons.PreDef.RotateFlip } });
 					else
 						cbi_RotateFlip.SelectedIndex = index;
 					cbi_RotateFlip.DropDownWidthSetAllVisible();
