@@ -18,6 +18,11 @@ namespace BasicsWinCtrl
         #region Static defaults
 
         /// <summary>
+        /// Category of the controls' own properties (in a property grid).
+        /// </summary>
+        public const string MainCategory = "Control";
+
+        /// <summary>
         /// Mode the application was started in.
         /// </summary>
         public static StartupMode StartupMode;
@@ -109,9 +114,9 @@ namespace BasicsWinCtrl
         {
             return ToolStripMenuItemNew((Image)null, text, onClick, checkState, enabled, toolTipText, true);
         }
-        public static ToolStripMenuItem ToolStripMenuItemNew(string text, ToolStripItem[] dropDownItems, string toolTipText = null)
+        public static ToolStripMenuItem ToolStripMenuItemNew(string text, ToolStripItem[] dropDownItems)
         {
-            return ToolStripMenuItemNew((Image)null, text, dropDownItems, toolTipText);
+            return ToolStripMenuItemNew((Image)null, text, dropDownItems);
         }
         public static ToolStripMenuItem ToolStripMenuItemNew(Image image, string text)
         {
@@ -145,22 +150,16 @@ namespace BasicsWinCtrl
             tsmi.Available = visible;
             return tsmi;
         }
-        public static ToolStripMenuItem ToolStripMenuItemNew(Image image, string text, ToolStripItem[] dropDownItems, string toolTipText = null)
+        public static ToolStripMenuItem ToolStripMenuItemNew(Image image, string text, ToolStripItem[] dropDownItems)
         {
             ToolStripMenuItem tsmi = new ToolStripMenuItem(text, image);
             if (dropDownItems != null) tsmi.DropDownItems.AddRange(dropDownItems.Where(tsix => tsix != null).ToArray());
-            if (toolTipText != null) tsmi.ToolTipText = toolTipText;
             return tsmi;
         }
         public static ToolStripMenuItem ToolStripMenuItemNew(Image image, string text, ToolStripItem[] dropDownItems, EventHandler onClick)
         {
             ToolStripMenuItem tsmi = ToolStripMenuItemNew(image, text, dropDownItems);
             if (onClick != null) tsmi.Click += onClick;
-            return tsmi;
-        }
-        public static ToolStripMenuItem ToolStripMenuItemNew(Image image, string text, string toolTipText, string shortcutKeyDisplayString)
-        {
-            ToolStripMenuItem tsmi = new ToolStripMenuItem(text, image) { ToolTipText = toolTipText, ShortcutKeyDisplayString = shortcutKeyDisplayString };
             return tsmi;
         }
         /// <summary>
@@ -224,9 +223,13 @@ namespace BasicsWinCtrl
         public static ContextMenuStrip ContextMenuStripNew(CancelEventHandler Opening)
         {
             ContextMenuStrip cms = new ContextMenuStrip();
-            // one dummy item lets the strip open, the handler replaces the items
+            // A placeholder item lets the strip open; it is removed before the handler builds the items, and a
+            // strip left empty does not open.
             cms.Items.Add(string.Empty);
+            cms.Opening += (ss, ee) => { cms.Items.Clear(); ee.Cancel = false; };
             if (Opening != null) cms.Opening += Opening;
+            cms.Opening += (ss, ee) => { if (cms.Items.Count == 0) ee.Cancel = true; };
+            cms.Closed += (ss, ee) => { if (cms.Items.Count == 0) cms.Items.Add(string.Empty); };
             return cms;
         }
 
