@@ -602,10 +602,11 @@ namespace BasicsWinCtrl
             {
                 var rt = RegistrationTemplateSelected_;
                 var points = ~rt.TemplatesAndMarkers;
-                var cells = ung_Fiducials.DataSource_Get();
-                for (int i = 0; i < points.Length && i < cells.Length; i++)
+                // The grid holds one column per quantity (x, y, W, H) and one row per point.
+                var columns = ung_Fiducials.DataSource_Values;
+                for (int i = 0; columns.Length >= 2 && i < points.Length && i < columns[0].Length && i < columns[1].Length; i++)
                 {
-                    PointF pt = new PointF((float)cells[i][0], (float)cells[i][1]).FromAxisUnit(AxisUnitMode, rt.RegionTemplateReferenceResolution_dpi, rt.RegionTemplateReference_pix);
+                    PointF pt = new PointF((float)columns[0][i], (float)columns[1][i]).FromAxisUnit(AxisUnitMode, rt.RegionTemplateReferenceResolution_dpi, rt.RegionTemplateReference_pix);
                     points[i] = new BitmapPointSelector(points[i]) { Point = pt };
                 }
                 rt.Assign(points, rt.RegionTemplateReference_pix, rt.RegionTemplateReferenceResolution_dpi);
