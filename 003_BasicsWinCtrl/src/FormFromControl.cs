@@ -42,15 +42,16 @@ namespace BasicsWinCtrl
         {
         }
         /// <summary>
-        /// Form hosting the control without status strip.
+        /// Form hosting the control, without status strip.
         /// </summary>
         /// <param name="ClientControl">Hosted control.</param>
-        /// <param name="SizeAutoAdapt">If true the form adapts its size to the control.</param>
+        /// <param name="SizeFromClientControl">If true the form takes the size of the control (once; the control then fills the form).</param>
         /// <param name="Padding">Padding of the control.</param>
-        public FormFromControl(Control ClientControl, bool SizeAutoAdapt, int Padding) : this(ClientControl, false, false, false)
+        public FormFromControl(Control ClientControl, bool SizeFromClientControl, int Padding) : this(ClientControl, false, false, false)
         {
             ClientPanel.Padding = new Padding(Padding);
-            this.SizeAutoAdapt = SizeAutoAdapt;
+            if (SizeFromClientControl && ClientControl_ != null)
+                ClientSize = new Size(ClientControlSizeInitial.Width + ClientPanel.Padding.Horizontal, ClientControlSizeInitial.Height + ClientPanel.Padding.Vertical);
         }
         /// <summary>
         /// Form hosting the control.
@@ -63,6 +64,7 @@ namespace BasicsWinCtrl
         {
             SuspendLayout();
             ClientControl_ = ClientControl;
+            if (ClientControl_ != null) ClientControlSizeInitial = ClientControl_.Size;
             this.AutoLoadIniFileDefault = AutoLoadIniFileDefault;
             this.AutoSaveConfig = AutoSaveConfig;
 
@@ -70,7 +72,8 @@ namespace BasicsWinCtrl
             bt_About = new ToolStripDropDownButton(Resources.Icons.PreDef.Settings1.ToBitmap()) { Visible = false, DisplayStyle = ToolStripItemDisplayStyle.Image };
             bt_About.DropDownItems.Add(BaseControl.ToolStripMenuItemNew("About ...", (ss, ee) => { if (AboutDialog_ != null) AboutDialog_.ShowDialog(this); }));
             StatusStrip_ = new StatusStrip() { Visible = StatusStripVisible };
-            StatusStrip_.Items.AddRange(new ToolStripItem[] { StatusLabel, bt_About });
+            StatusProgress = new ToolStripProgressBar() { Visible = false };
+            StatusStrip_.Items.AddRange(new ToolStripItem[] { StatusLabel, StatusProgress, bt_About });
 
             ClientPanel = new Panel() { Dock = DockStyle.Fill, Padding = PaddingDefault };
             if (ClientControl_ != null)
@@ -92,6 +95,7 @@ namespace BasicsWinCtrl
         #region Controls
 
         private Control ClientControl_;
+        private Size ClientControlSizeInitial;
         private Panel ClientPanel;
         /// <summary>
         /// The hosted control.
@@ -100,6 +104,7 @@ namespace BasicsWinCtrl
 
         private StatusStrip StatusStrip_;
         private ToolStripStatusLabel StatusLabel;
+        private ToolStripProgressBar StatusProgress;
         private ToolStripDropDownButton bt_About;
         /// <summary>
         /// Status strip of the form.
@@ -198,11 +203,19 @@ namespace BasicsWinCtrl
             StatusLabel_Text = ex.Message + (ex.InnerException != null ? " (" + ex.InnerException.Message + ")" : string.Empty);
         }
         /// <summary>
-        /// Shows the progress message in the status strip.
+        /// Shows the progress message (and bar) in the status strip.
         /// </summary>
         public void ProgressStatusRequest(ProgressEventArgs args)
         {
-            if (args != null && args.Message != null) StatusLabel_Text = args.Message;
+            if (args == null) return;
+            if (InvokeRequired && IsHandleCreated) { Invoke(new Action(() => ProgressStatusRequest(args))); return; }
+            if (args.Message != null) StatusLabel_Text = args.Message;
+            bool bar = args.UseProgressBar && args.Maximum > args.Minimum && args.Value < args.Maximum;
+            StatusProgress.Visible = bar;
+            if (!bar) return;
+            StatusProgress.Minimum = args.Minimum;
+            StatusProgress.Maximum = args.Maximum;
+            StatusProgress.Value = Math.Max(args.Minimum, Math.Min(args.Maximum, args.Value));
         }
 
         #endregion
