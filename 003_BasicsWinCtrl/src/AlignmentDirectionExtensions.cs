@@ -44,37 +44,6 @@ namespace BasicsWinCtrl
         }
     }
 
-    public static class AlignmentDiagonalExtensions
-    {
-        /// <summary>
-        /// The content alignment of the corner.
-        /// </summary>
-        public static ContentAlignment ContentAlignment(this AlignmentDiagonal Corner)
-        {
-            switch (Corner)
-            {
-                case AlignmentDiagonal.TopRight: return System.Drawing.ContentAlignment.TopRight;
-                case AlignmentDiagonal.BottomLeft: return System.Drawing.ContentAlignment.BottomLeft;
-                case AlignmentDiagonal.BottomRight: return System.Drawing.ContentAlignment.BottomRight;
-                default: return System.Drawing.ContentAlignment.TopLeft;
-            }
-        }
-
-        /// <summary>
-        /// The diagonally opposite corner.
-        /// </summary>
-        public static AlignmentDiagonal Opposite(this AlignmentDiagonal Corner)
-        {
-            switch (Corner)
-            {
-                case AlignmentDiagonal.TopRight: return AlignmentDiagonal.BottomLeft;
-                case AlignmentDiagonal.BottomLeft: return AlignmentDiagonal.TopRight;
-                case AlignmentDiagonal.BottomRight: return AlignmentDiagonal.TopLeft;
-                default: return AlignmentDiagonal.BottomRight;
-            }
-        }
-    }
-
     public static class FlipTypeExtensions
     {
         public static string DisplayName(this FlipType Flip)

@@ -19,6 +19,12 @@ namespace BasicsWinCtrl
             return Shape == BitmapRegionSelector.Shapes.Rectangle || Shape == BitmapRegionSelector.Shapes.none;
         }
 
+        /// <summary>True for the shapes with equal width and height.</summary>
+        public static bool IsSquare(this BitmapRegionSelector.Shapes Shape)
+        {
+            return Shape == BitmapRegionSelector.Shapes.Square || Shape == BitmapRegionSelector.Shapes.Circle;
+        }
+
         public static Icon ToIcon(this BitmapRegionSelector.Shapes Shape)
         {
             switch (Shape)

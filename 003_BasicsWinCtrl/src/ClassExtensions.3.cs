@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Windows.Forms;
 using System.Globalization;
 using System.ComponentModel;
 using System.Reflection;
@@ -362,8 +363,18 @@ namespace BasicsWinCtrl
             return r;
         }
 
-        /// <summary>Each element as an array of its own (a column).</summary>
-        public static T[][] ToColumnArray<T>(this T[] Array) { return Array.Convert(x => new T[] { x }); }
+        /// <summary>The columns of the matrix: element [j][i] is Matrix[i, j].</summary>
+        public static float[][] ToColumnArray(this float[,] Matrix)
+        {
+            int rows = Matrix.GetLength(0), cols = Matrix.GetLength(1);
+            var r = new float[cols][];
+            for (int j = 0; j < cols; j++)
+            {
+                r[j] = new float[rows];
+                for (int i = 0; i < rows; i++) r[j][i] = Matrix[i, j];
+            }
+            return r;
+        }
 
         /// <summary>True if both arrays hold equal elements in the same order (two nulls are the same).</summary>
         public static bool SameAs<T>(this T[] Array1, T[] Array2)
@@ -407,6 +418,36 @@ namespace BasicsWinCtrl
 
         /// <summary><see cref="Basics.ClassExtensions.ScaleTo01(IRangeScalar, double)"/> limited to 0..1.</summary>
         public static double ScaleTo01Truncated(this IRangeScalar Range, double Value) { return Math.Max(0, Math.Min(1, Range.ScaleTo01(Value))); }
+
+        // ---------------- alignments
+
+        public static HorizontalAlignment HorizontalAlignment(this ContentAlignment Align)
+        {
+            switch (Align)
+            {
+                case System.Drawing.ContentAlignment.TopLeft:
+                case System.Drawing.ContentAlignment.MiddleLeft:
+                case System.Drawing.ContentAlignment.BottomLeft: return System.Windows.Forms.HorizontalAlignment.Left;
+                case System.Drawing.ContentAlignment.TopRight:
+                case System.Drawing.ContentAlignment.MiddleRight:
+                case System.Drawing.ContentAlignment.BottomRight: return System.Windows.Forms.HorizontalAlignment.Right;
+                default: return System.Windows.Forms.HorizontalAlignment.Center;
+            }
+        }
+
+        public static VerticalAlignment VerticalAlignment(this ContentAlignment Align)
+        {
+            switch (Align)
+            {
+                case System.Drawing.ContentAlignment.TopLeft:
+                case System.Drawing.ContentAlignment.TopCenter:
+                case System.Drawing.ContentAlignment.TopRight: return BasicsWinCtrl.VerticalAlignment.Top;
+                case System.Drawing.ContentAlignment.BottomLeft:
+                case System.Drawing.ContentAlignment.BottomCenter:
+                case System.Drawing.ContentAlignment.BottomRight: return BasicsWinCtrl.VerticalAlignment.Bottom;
+                default: return BasicsWinCtrl.VerticalAlignment.Middle;
+            }
+        }
 
         // ---------------- serialization
 

@@ -14,15 +14,6 @@ namespace BasicsWinCtrl
         /// <summary>Returns the enum name in lower case, for example "left".</summary>
         public static string DisplayName(this HorizontalAlignment HorizontalAlignment) { return HorizontalAlignment.ToString().ToLower(); }
 
-        /// <summary>The content alignment combining the horizontal with the vertical alignment.</summary>
-        public static ContentAlignment ContentAlignment(this HorizontalAlignment HorizontalAlignment, VerticalAlignment VerticalAlignment)
-        {
-            int col = HorizontalAlignment == System.Windows.Forms.HorizontalAlignment.Left ? 0 : HorizontalAlignment == System.Windows.Forms.HorizontalAlignment.Center ? 1 : 2;
-            int row = VerticalAlignment == BasicsWinCtrl.VerticalAlignment.Top ? 0 : VerticalAlignment == BasicsWinCtrl.VerticalAlignment.Middle ? 1 : 2;
-            // ContentAlignment values are 1, 2, 4 (top), 16, 32, 64 (middle), 256, 512, 1024 (bottom).
-            return (ContentAlignment)(1 << (4 * row + col));
-        }
-
         /// <summary>Arrow pointing to the side; a two-sided arrow for the centre.</summary>
         public static Icon ToIconArrow(this HorizontalAlignment HorizontalAlignment)
         {

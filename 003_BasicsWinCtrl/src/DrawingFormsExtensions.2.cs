@@ -580,7 +580,7 @@ namespace BasicsWinCtrl {
         public static Cursor OverlayWith(this Cursor CursorForeground, Cursor CursorBackGround) {
 
             // size of bitmaps
-            ContentAlignment Align = ContentAlignment.MiddleCenter;
+            ContentAlignment Align = System.Drawing.ContentAlignment.MiddleCenter;
             // The canvas is the larger of the two cursor sizes in each dimension, so both fit when
             // centred.
             Rectangle RectangleBitmapSize = ToRectangle(Max(CursorForeground.Size, CursorBackGround.Size));

@@ -24,7 +24,7 @@ namespace BasicsWinCtrl
         /// <param name="arc">The <see cref="EllipticalArcF"/> defining the trajectory</param>
         public static void DrawEllipticalArcF(this System.Drawing.Graphics graphics, System.Drawing.Pen pen, EllipticalArcF arc)
         {
-            RectangleF Rec = BasicsWinCtrl.DrawingFormsExtensions.ToRectangle(PointF.Empty, new SizeF(2 * arc.RadiusMajor, 2 * arc.RadiusMinor), ContentAlignment.MiddleCenter);
+            RectangleF Rec = BasicsWinCtrl.DrawingFormsExtensions.ToRectangle(System.Drawing.PointF.Empty, new SizeF(2 * arc.RadiusMajor, 2 * arc.RadiusMinor), System.Drawing.ContentAlignment.MiddleCenter);
             float FociAngleDeg = arc.FociAngleDeg;
             // The ellipse is drawn centred at the origin in a frame rotated by the focal axis
             // angle. The rotation is undone before the translation, in reverse order, to restore
@@ -215,7 +215,7 @@ namespace BasicsWinCtrl
             // is then rotated to the direction from base to peak and moved to the base point; this
             // order keeps the rotation about the base.
             TriangleF Pointer = new TriangleF(new PointF(0, 0.5f * hlh), new PointF(0, -0.5f * hlh), new PointF(pl, 0f));
-            Pointer = Pointer.Rotate(PointF.Empty, ToPointPolarF(Rel).AlphaDeg);
+            Pointer = Pointer.Rotate(System.Drawing.PointF.Empty, ToPointPolarF(Rel).AlphaDeg);
             Pointer = Pointer.MoveBy(PointerBase);
             graphics.DrawLines(pen, ~Pointer.Lines);
         }
@@ -234,7 +234,7 @@ namespace BasicsWinCtrl
             float hlh = PointerAspectRatio * pl;
             // The geometry matches DrawPointerHead, so the filled head covers the outlined one.
             TriangleF Pointer = new TriangleF(new PointF(0, 0.5f * hlh), new PointF(0, -0.5f * hlh), new PointF(pl, 0f));
-            Pointer = Pointer.Rotate(PointF.Empty, ToPointPolarF(Rel).AlphaDeg);
+            Pointer = Pointer.Rotate(System.Drawing.PointF.Empty, ToPointPolarF(Rel).AlphaDeg);
             Pointer = Pointer.MoveBy(PointerBase);
             graphics.FillPolygon(brush, Pointer.Points);
         }
@@ -934,7 +934,7 @@ namespace BasicsWinCtrl
             // The new bitmap has the runtime type of the source and is created through its (Size,
             // PointF) constructor. It is filled from the target origin without any rotation.
             IBitmap64 Bitmap64To = Bitmap64From.GetType().New(new Type[2] { typeof(Size), typeof(PointF) }, new object[2] { FrameFrom.Size, Bitmap64From.Resolution }, null) as IBitmap64;
-            Bitmap64To.CopyFromBitmap(Bitmap64From, Point.Empty, FrameFrom);
+            Bitmap64To.CopyFromBitmap(Bitmap64From, System.Drawing.Point.Empty, FrameFrom);
             return Bitmap64To;
         }
 

@@ -310,7 +310,7 @@ namespace BasicsWinCtrl
             // must expose that constructor and implement IBitmapF.
             IBitmapF bmpF = ClassExtensions.New (BitmapFFrom.GetType (), new Type[] { typeof (Size), typeof (PointF) }, new Object[] { FrameFrom.Size, BitmapFFrom.Resolution }, (IExceptionRequester)null) as IBitmapF;
             // Cropping is a copy of FrameFrom to the origin of a bitmap exactly the frame's size.
-            CopyFromBitmap (bmpF, BitmapFFrom, Point.Empty, FrameFrom);
+            CopyFromBitmap (bmpF, BitmapFFrom, System.Drawing.Point.Empty, FrameFrom);
             return bmpF;
             }
 
@@ -322,7 +322,7 @@ namespace BasicsWinCtrl
             // As above, but the result type is chosen by the caller. It needs the same (Size,
             // PointF) constructor.
             IBitmapF bmpF = ClassExtensions.New (TypeTo, new Type[] { typeof (Size), typeof (PointF) }, new Object[] { FrameFrom.Size, BitmapFFrom.Resolution }, (IExceptionRequester)null) as IBitmapF;
-            CopyFromBitmap (bmpF, BitmapFFrom, Point.Empty, FrameFrom);
+            CopyFromBitmap (bmpF, BitmapFFrom, System.Drawing.Point.Empty, FrameFrom);
             return bmpF;
             }
 
@@ -396,7 +396,7 @@ namespace BasicsWinCtrl
             Rectangle rect = BitmapFrom.Size.ToRectangle ();
             IBitmapF bmp_To = new BitmapFloatARGB (SizeTo, pointf_resolution);
             CoordinateSystemF csf_Transformation = new CoordinateSystemF ();
-            csf_Transformation.StretchSystem (ToReciprocal (pointf_steps), PointF.Empty);
+            csf_Transformation.StretchSystem (ToReciprocal (pointf_steps), System.Drawing.PointF.Empty);
             bmp_To.Assign (BitmapFrom, csf_Transformation, BitmapInterpolationMode);
             return bmp_To;
             }

@@ -92,7 +92,7 @@ namespace BasicsWinCtrl {
 
     public static PointF Resolution(this Image Image) {
       if (Image == null)
-        return PointF.Empty;
+        return System.Drawing.PointF.Empty;
       else
         return new PointF(Image.HorizontalResolution, Image.VerticalResolution);
     }
@@ -104,7 +104,7 @@ namespace BasicsWinCtrl {
     /// </summary>
     public static PointF StretchFactorSameDimensionsAs(this Image Image, Image ImageReference) {
       if (Image == null || ImageReference == null)
-        return PointF.Empty;
+        return System.Drawing.PointF.Empty;
       else
         return new PointF(Image.Width * ImageReference.HorizontalResolution / (ImageReference.Width * Image.HorizontalResolution), Image.Height * ImageReference.VerticalResolution / (ImageReference.Height * Image.VerticalResolution));
     }
@@ -115,7 +115,7 @@ namespace BasicsWinCtrl {
     /// </summary>
     public static PointF ResolutionSameDimensionsAs(this Image Image, Image ImageReference) {
       if (Image == null || ImageReference == null)
-        return PointF.Empty;
+        return System.Drawing.PointF.Empty;
       else
         return new PointF(Image.Width * ImageReference.HorizontalResolution /ImageReference.Width, Image.Height * ImageReference.VerticalResolution / ImageReference.Height);
       }
@@ -471,23 +471,23 @@ namespace BasicsWinCtrl {
       /// </summary>
       public static Rectangle ToRectangle(this Point pt, Size sz, ContentAlignment Align) {
         switch (Align) {
-          case ContentAlignment.TopLeft      :
+          case System.Drawing.ContentAlignment.TopLeft      :
               return new Rectangle(pt, sz);
-          case ContentAlignment.TopCenter    :
+          case System.Drawing.ContentAlignment.TopCenter    :
               return new Rectangle(pt.X - sz.Width / 2, pt.Y,               sz.Width, sz.Height);
-          case ContentAlignment.TopRight     :
+          case System.Drawing.ContentAlignment.TopRight     :
               return new Rectangle(pt.X - sz.Width,     pt.Y,               sz.Width, sz.Height);
-          case ContentAlignment.MiddleLeft   : 
+          case System.Drawing.ContentAlignment.MiddleLeft   : 
               return new Rectangle(pt.X,                pt.Y - sz.Height/2, sz.Width, sz.Height);
-          case ContentAlignment.MiddleCenter : 
+          case System.Drawing.ContentAlignment.MiddleCenter : 
               return new Rectangle(pt.X - sz.Width / 2, pt.Y - sz.Height/2, sz.Width, sz.Height);
-          case ContentAlignment.MiddleRight  : 
+          case System.Drawing.ContentAlignment.MiddleRight  : 
               return new Rectangle(pt.X - sz.Width,     pt.Y - sz.Height/2, sz.Width, sz.Height);
-          case ContentAlignment.BottomLeft   :
+          case System.Drawing.ContentAlignment.BottomLeft   :
               return new Rectangle(pt.X,                pt.Y - sz.Height,   sz.Width, sz.Height);
-          case ContentAlignment.BottomCenter :
+          case System.Drawing.ContentAlignment.BottomCenter :
               return new Rectangle(pt.X - sz.Width / 2, pt.Y - sz.Height,   sz.Width, sz.Height);
-          case ContentAlignment.BottomRight  :
+          case System.Drawing.ContentAlignment.BottomRight  :
               return new Rectangle(pt.X - sz.Width,     pt.Y - sz.Height,   sz.Width, sz.Height);
           default: return new Rectangle();
         }

@@ -993,7 +993,7 @@ namespace BasicsWinCtrl
 			// Normalizing first ensures Left and Top are rounded down and Right and Bottom rounded
 			// up, regardless of the sign of the width.
 			recF = recF.Normalize();
-			return Rectangle.FromLTRB(recF.Left.ToIntMin(), recF.Top.ToIntMin(), recF.Right.ToIntMax(), recF.Bottom.ToIntMax());
+			return System.Drawing.Rectangle.FromLTRB(recF.Left.ToIntMin(), recF.Top.ToIntMin(), recF.Right.ToIntMax(), recF.Bottom.ToIntMax());
 		}
 
 		/// <summary>
@@ -1005,9 +1005,9 @@ namespace BasicsWinCtrl
 		{
 			recF=recF.Normalize();
 			// Rounds inward, so a rectangle narrower than one pixel gives Right < Left.
-			Rectangle pix= Rectangle.FromLTRB(recF.Left.ToIntMax(), recF.Top.ToIntMax(), recF.Right.ToIntMin(), recF.Bottom.ToIntMin()); 
+			Rectangle pix= System.Drawing.Rectangle.FromLTRB(recF.Left.ToIntMax(), recF.Top.ToIntMax(), recF.Right.ToIntMin(), recF.Bottom.ToIntMin()); 
 			// Only a negative extent yields Empty. A zero width or height is returned as is.
-			if(pix.Width < 0 || pix.Height < 0) 	return Rectangle.Empty; else return pix;
+			if(pix.Width < 0 || pix.Height < 0) 	return System.Drawing.Rectangle.Empty; else return pix;
 		}
 		#endregion
 

@@ -364,7 +364,7 @@ namespace BasicsWinCtrl
         {
             // Null or empty arrays give an empty rectangle. rec[0] is also part of the params
             // list, so it is enclosed twice, which leaves the result unchanged.
-            if (rec.LengthSafe() == 0) return Rectangle.Empty;
+            if (rec.LengthSafe() == 0) return System.Drawing.Rectangle.Empty;
             return rec[0].ToEnvelope(rec);
         }
         public static RectangleF ToEnvelope(this RectangleF[] recF)

@@ -1219,6 +1219,7 @@ namespace BasicsWinCtrl
 
     FlipHorizontal,
     FlipVertical,
+    NoFlipNoRotation,
   }
   #endregion
   #region Enum RotateType
