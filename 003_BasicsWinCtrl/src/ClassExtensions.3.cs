@@ -55,6 +55,9 @@ namespace BasicsWinCtrl
         /// <summary>True if |Value| is below 1E-6.</summary>
         public static bool IsNearZero(this float Value) { return Math.Abs(Value) < 1E-6f; }
 
+        /// <summary>True if |Value| is at most <paramref name="Tolerance"/>.</summary>
+        public static bool IsNearZero(this float Value, float Tolerance) { return Math.Abs(Value) <= Tolerance; }
+
         public static float ToSum(this float[] Values)
         {
             float s = 0;
