@@ -388,6 +388,15 @@ namespace BasicsWinCtrl
             return true;
         }
 
+        /// <summary>True if both arrays have the same length and their elements differ by at most <paramref name="Eps"/>.</summary>
+        public static bool SameAs(this double[] Array1, double[] Array2, double Eps)
+        {
+            if (Array1 == null || Array2 == null) return Array1 == Array2;
+            if (Array1.Length != Array2.Length) return false;
+            for (int i = 0; i < Array1.Length; i++) if (Math.Abs(Array1[i] - Array2[i]) > Eps) return false;
+            return true;
+        }
+
         /// <summary>A copy sorted by the comparison.</summary>
         public static T[] Sort<T>(this T[] Array, Comparison<T> Comparison)
         {
@@ -415,6 +424,9 @@ namespace BasicsWinCtrl
         // ---------------- ranges
 
         public static RangeScalar<float> ToFloat(this IRangeScalar Range) { return new RangeScalar<float>((float)Range.Min, (float)Range.Max); }
+
+        /// <summary>Each relative value (0..1) turned into a value of the range.</summary>
+        public static double[] ScaleFrom01(this IRangeScalar Range, double[] Values) { return Values.Convert(vx => Range.ScaleFrom01(vx)); }
 
         /// <summary>The range with both limits multiplied by <paramref name="Factor"/>.</summary>
         public static IRangeScalar Multiply(this IRangeScalar Range, double Factor) { return new RangeScalar(Range.Min * Factor, Range.Max * Factor); }
