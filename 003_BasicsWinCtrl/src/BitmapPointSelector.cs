@@ -347,11 +347,24 @@ namespace BasicsWinCtrl
         }
         public event EventHandler IsPointDraggingChanged;
 
-        bool NearPoint(Point ptClient)
+        /// <summary>Whether a client location lies on the pointer.</summary>
+        public struct HitTestInfo
+        {
+            /// <summary>True if the location lies within the pointer (its marker width, or the given distances).</summary>
+            public bool InFrame;
+        }
+
+        /// <summary>Hit test of a client location against the pointer (half its marker width in each direction).</summary>
+        public HitTestInfo HitTest(Point ptClient) { return HitTest(ptClient, (int)Math.Ceiling(0.5f * PointerMarkerWidth), (int)Math.Ceiling(0.5f * PointerMarkerWidth)); }
+
+        /// <summary>Hit test of a client location against the pointer, within <paramref name="dx"/>, <paramref name="dy"/> client pixels.</summary>
+        public HitTestInfo HitTest(Point ptClient, int dx, int dy)
         {
             PointF c = Point_.Map(System.Drawing.PointF.Empty, StretchFactor_);
-            return Math.Abs(ptClient.X - c.X) <= 0.5f * PointerMarkerWidth && Math.Abs(ptClient.Y - c.Y) <= 0.5f * PointerMarkerWidth;
+            return new HitTestInfo { InFrame = !Hide_ && Math.Abs(ptClient.X - c.X) <= dx && Math.Abs(ptClient.Y - c.Y) <= dy };
         }
+
+        bool NearPoint(Point ptClient) { return HitTest(ptClient).InFrame; }
 
         void ClientControl_Paint(object sender, PaintEventArgs e) { DrawSelector(e.Graphics); }
 

@@ -19,6 +19,13 @@ namespace BasicsWinCtrl
         /// <summary>A copy of the bitmap that keeps its pixel format.</summary>
         static Bitmap CloneQualified(Bitmap Bitmap) { return Bitmap.Clone(new System.Drawing.Rectangle(0, 0, Bitmap.Width, Bitmap.Height), Bitmap.PixelFormat); }
 
+        /// <summary>Rectangle of the size placed so that the point lies at the relative position that <paramref name="ptRef"/> has in <paramref name="recRef"/>.</summary>
+        public static RectangleF ToRectangle(this System.Drawing.PointF pt, SizeF sz, System.Drawing.PointF ptRef, RectangleF recRef)
+        {
+            System.Drawing.PointF ptRel = ptRef.ToRelative(recRef);
+            return new RectangleF(pt.X - ptRel.X * sz.Width, pt.Y - ptRel.Y * sz.Height, sz.Width, sz.Height);
+        }
+
         /// <summary>Each coordinate at most <paramref name="Value"/>.</summary>
         public static System.Drawing.PointF Min(this System.Drawing.PointF pt, float Value) { return new System.Drawing.PointF(Math.Min(pt.X, Value), Math.Min(pt.Y, Value)); }
 

@@ -6,7 +6,7 @@ namespace BasicsWinCtrl
     /// Place of the registration template settings in the tool list of the template editor.
     /// </summary>
     [DisplayName("Registration template")]
-    [DisplayIcon("Tools1")]
+    [Basics.DisplayIconName("Tools1")]
     [Description("Registration template settings.")]
     [ImageToolReadOnly]
     public class ImageTool_RegistrationTemplate : ImageToolBase
