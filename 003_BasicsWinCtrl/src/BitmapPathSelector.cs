@@ -23,6 +23,7 @@ namespace BasicsWinCtrl
             MultiLine,
             Circular,
             Elliptical,
+            PanCenter,
         }
 
         public enum PathTypes

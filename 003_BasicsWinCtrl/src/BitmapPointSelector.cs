@@ -386,6 +386,20 @@ namespace BasicsWinCtrl
 
         void ClientControl_MouseUp(object sender, MouseEventArgs e) { IsPointDragging = false; }
 
+        /// <summary>Adds the options of the point (pointer style, visibility, dragging) to the menu.</summary>
+        public void AddMenuItem_Options(ToolStripItemCollection Items)
+        {
+            var style = new ToolStripMenuItem("Pointer style");
+            foreach (PointerStyles s in Enum.GetValues(typeof(PointerStyles)))
+            {
+                PointerStyles sx = s;
+                style.DropDownItems.Add(new ToolStripMenuItem(sx.DisplayName(), sx.ToIcon().ToBitmap(IconSize.s16), (ss, ee) => { PointerStyle = sx; ClientControl_?.Invalidate(); }) { Checked = PointerStyle == sx, Enabled = !PointType_.HasFixedAppearance() });
+            }
+            Items.Add(style);
+            Items.Add(new ToolStripMenuItem("Show pointer", null, (ss, ee) => { PointerVisible = !PointerVisible; ClientControl_?.Invalidate(); }) { Checked = PointerVisible });
+            Items.Add(new ToolStripMenuItem("Point movable", null, (ss, ee) => PointDraggingAllowed = !PointDraggingAllowed) { Checked = PointDraggingAllowed_ });
+        }
+
         #endregion
 
         #region IRecurSerializable, ICloneable

@@ -105,6 +105,9 @@ namespace BasicsWinCtrl
             return ci.Invoke(Arguments);
         }
 
+        /// <summary>True if instances of the type can be made: a class that is not abstract and has a public constructor.</summary>
+        public static bool NewInvokable(this Type Type) { return Type != null && Type.IsClass && !Type.IsAbstract && Type.GetConstructors().Length > 0; }
+
         /// <summary>True if the type (or a base type) carries the attribute T.</summary>
         public static bool AttributeAssigned<T>(this Type Type) where T : Attribute { return Type != null && Type.GetCustomAttributes(typeof(T), true).Length > 0; }
 
@@ -337,6 +340,31 @@ namespace BasicsWinCtrl
             return null;
         }
 
+        /// <summary>The elements placed by the index map: element i goes to position <paramref name="Index"/>[i].</summary>
+        public static T[] SortFromIndexRevers<T>(this T[] Array, int[] Index)
+        {
+            var r = new T[Array.LengthSafe()];
+            for (int i = 0; i < Array.LengthSafe() && i < Index.LengthSafe(); i++)
+                if (Index[i] >= 0 && Index[i] < r.Length) r[Index[i]] = Array[i];
+            return r;
+        }
+
+        /// <summary>The arrays that <paramref name="Collector"/> makes of the elements, joined.</summary>
+        public static U[] Collect<T, U>(this T[] Array, Func<T, U[]> Collector)
+        {
+            var l = new List<U>();
+            for (int i = 0; i < Array.LengthSafe(); i++) l.AddRange(Collector(Array[i]) ?? new U[0]);
+            return l.ToArray();
+        }
+
+        /// <summary>A copy with the values appended that it does not hold yet.</summary>
+        public static T[] AddIfNotExists<T>(this T[] Array, params T[] Values)
+        {
+            var l = new List<T>(Array ?? new T[0]);
+            foreach (T v in Values ?? new T[0]) if (!l.Contains(v)) l.Add(v);
+            return l.ToArray();
+        }
+
         /// <summary>Number of elements that are not null.</summary>
         public static int CountNoneNull<T>(this T[] Array)
         {
@@ -433,36 +461,6 @@ namespace BasicsWinCtrl
 
         /// <summary><see cref="Basics.ClassExtensions.ScaleTo01(IRangeScalar, double)"/> limited to 0..1.</summary>
         public static double ScaleTo01Truncated(this IRangeScalar Range, double Value) { return Math.Max(0, Math.Min(1, Range.ScaleTo01(Value))); }
-
-        // ---------------- alignments
-
-        public static HorizontalAlignment HorizontalAlignment(this ContentAlignment Align)
-        {
-            switch (Align)
-            {
-                case System.Drawing.ContentAlignment.TopLeft:
-                case System.Drawing.ContentAlignment.MiddleLeft:
-                case System.Drawing.ContentAlignment.BottomLeft: return System.Windows.Forms.HorizontalAlignment.Left;
-                case System.Drawing.ContentAlignment.TopRight:
-                case System.Drawing.ContentAlignment.MiddleRight:
-                case System.Drawing.ContentAlignment.BottomRight: return System.Windows.Forms.HorizontalAlignment.Right;
-                default: return System.Windows.Forms.HorizontalAlignment.Center;
-            }
-        }
-
-        public static VerticalAlignment VerticalAlignment(this ContentAlignment Align)
-        {
-            switch (Align)
-            {
-                case System.Drawing.ContentAlignment.TopLeft:
-                case System.Drawing.ContentAlignment.TopCenter:
-                case System.Drawing.ContentAlignment.TopRight: return BasicsWinCtrl.VerticalAlignment.Top;
-                case System.Drawing.ContentAlignment.BottomLeft:
-                case System.Drawing.ContentAlignment.BottomCenter:
-                case System.Drawing.ContentAlignment.BottomRight: return BasicsWinCtrl.VerticalAlignment.Bottom;
-                default: return BasicsWinCtrl.VerticalAlignment.Middle;
-            }
-        }
 
         // ---------------- serialization
 

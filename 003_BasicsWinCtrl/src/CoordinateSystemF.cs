@@ -62,6 +62,9 @@ namespace BasicsWinCtrl
         /// <summary>Origin of the system in original coordinates.</summary>
         public PointF Vector0 { get { return Vector0_; } set { Vector0_ = value; OnDataChanged(); } }
 
+        /// <summary>The origin of the system in original coordinates (<see cref="Vector0"/>).</summary>
+        public PointF Origin { get { return Vector0_; } }
+
         /// <summary>X axis (unit step of the system) in original coordinates.</summary>
         public PointF VectorX { get { return VectorX_; } set { VectorX_ = value; OnDataChanged(); } }
 

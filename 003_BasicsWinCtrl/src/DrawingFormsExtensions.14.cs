@@ -26,6 +26,50 @@ namespace BasicsWinCtrl
             return new RectangleF(pt.X - ptRel.X * sz.Width, pt.Y - ptRel.Y * sz.Height, sz.Width, sz.Height);
         }
 
+        /// <summary>Two-letter name of the alignment, for example "TL" for top left.</summary>
+        public static string DisplayName2Char(this ContentAlignment Align)
+        {
+            switch (Align)
+            {
+                case System.Drawing.ContentAlignment.TopLeft: return "TL";
+                case System.Drawing.ContentAlignment.TopCenter: return "TC";
+                case System.Drawing.ContentAlignment.TopRight: return "TR";
+                case System.Drawing.ContentAlignment.MiddleLeft: return "ML";
+                case System.Drawing.ContentAlignment.MiddleCenter: return "MC";
+                case System.Drawing.ContentAlignment.MiddleRight: return "MR";
+                case System.Drawing.ContentAlignment.BottomLeft: return "BL";
+                case System.Drawing.ContentAlignment.BottomCenter: return "BC";
+                case System.Drawing.ContentAlignment.BottomRight: return "BR";
+                default: return "--";
+            }
+        }
+
+        /// <summary>True for no icon or an icon that has been disposed.</summary>
+        public static bool IsNullOrDisposed(this Icon Icon)
+        {
+            if (Icon == null) return true;
+            try { return Icon.Handle == IntPtr.Zero; }
+            catch (ObjectDisposedException) { return true; }
+        }
+
+        /// <summary>The pixel position in the axis unit (see <see cref="PointDbl.ToAxisUnit"/>).</summary>
+        public static System.Drawing.PointF ToAxisUnit(this System.Drawing.PointF pt, AxisUnitModes AxisUnitMode, System.Drawing.PointF ResolutionDpi, RectangleF Envelope)
+        {
+            PointDbl p = ((PointDbl)pt).ToAxisUnit(AxisUnitMode, ResolutionDpi, new RectangleDbl(Envelope.X, Envelope.Y, Envelope.Width, Envelope.Height));
+            return new System.Drawing.PointF((float)p.X, (float)p.Y);
+        }
+
+        /// <summary>The position in the axis unit turned back into pixels (see <see cref="PointDbl.ToPixelFromAxisUnit"/>).</summary>
+        public static System.Drawing.PointF FromAxisUnit(this System.Drawing.PointF pt, AxisUnitModes AxisUnitMode, System.Drawing.PointF ResolutionDpi, RectangleF Envelope)
+        {
+            PointDbl p = ((PointDbl)pt).ToPixelFromAxisUnit(AxisUnitMode, ResolutionDpi, new RectangleDbl(Envelope.X, Envelope.Y, Envelope.Width, Envelope.Height));
+            return new System.Drawing.PointF((float)p.X, (float)p.Y);
+        }
+
+        public static string ToStringConverter_StretchFactor(this float StretchFactor) { return ImageToolBase.ToStringConverter_StretchFactor(StretchFactor); }
+
+        public static string ToStringConverter_StretchFactor(this System.Drawing.PointF StretchFactor) { return ImageToolBase.ToStringConverter_StretchFactor(StretchFactor); }
+
         /// <summary>Each coordinate at most <paramref name="Value"/>.</summary>
         public static System.Drawing.PointF Min(this System.Drawing.PointF pt, float Value) { return new System.Drawing.PointF(Math.Min(pt.X, Value), Math.Min(pt.Y, Value)); }
 

@@ -590,7 +590,7 @@ namespace BasicsWinCtrl
 		{
 			// Keeps Left and moves only vertically. The point (Left, y) is interpreted with the
 			// left variant of the requested vertical alignment.
-			return new PointF(recF.Left, y).ToRectangle(recF.Size, Align.ContentAlignment(HorizontalAlignment.Left));
+			return new PointF(recF.Left, y).ToRectangle(recF.Size, Align.ContentAlignment(System.Windows.Forms.HorizontalAlignment.Left));
 		}
 
 		/// <summary>
@@ -598,7 +598,7 @@ namespace BasicsWinCtrl
 		/// </summary>
 		static public RectangleF Align(this RectangleF recF, float x, HorizontalAlignment Align)
 		{
-			return new PointF(x,recF.Top).ToRectangle(recF.Size,Align.ContentAlignment(VerticalAlignment.Top));
+			return new PointF(x,recF.Top).ToRectangle(recF.Size,Align.ContentAlignment(BasicsWinCtrl.VerticalAlignment.Top));
 		}
 
 		/// <summary>
@@ -611,11 +611,11 @@ namespace BasicsWinCtrl
 			// A value outside Left, Center and Right falls through to 0.
 			switch (Align)
 			{
-				case HorizontalAlignment.Left: 
+				case System.Windows.Forms.HorizontalAlignment.Left: 
 					return recF.Left;
-				case HorizontalAlignment.Center: 
+				case System.Windows.Forms.HorizontalAlignment.Center: 
 					return (recF.Left + recF.Right) / 2;
-				case HorizontalAlignment.Right:
+				case System.Windows.Forms.HorizontalAlignment.Right:
 					return recF.Right;
 			}
 			return 0;
@@ -631,11 +631,11 @@ namespace BasicsWinCtrl
 			// A value outside Top, Middle and Bottom falls through to 0.
 			switch (Align)
 			{
-				case VerticalAlignment.Top: 
+				case BasicsWinCtrl.VerticalAlignment.Top: 
 					return recF.Top;
-				case VerticalAlignment.Middle:
+				case BasicsWinCtrl.VerticalAlignment.Middle:
 					return (recF.Top + recF.Bottom) / 2;
-				case VerticalAlignment.Bottom: 
+				case BasicsWinCtrl.VerticalAlignment.Bottom: 
 					return recF.Bottom;
 			}
 			return 0;

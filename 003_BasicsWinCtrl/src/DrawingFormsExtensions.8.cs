@@ -654,11 +654,11 @@ namespace BasicsWinCtrl
         {
             switch (Alignment)
             {
-                case VerticalAlignment.Top:
+                case BasicsWinCtrl.VerticalAlignment.Top:
                     return 0;
-                case VerticalAlignment.Middle:
+                case BasicsWinCtrl.VerticalAlignment.Middle:
                     return 0.5f;
-                case VerticalAlignment.Bottom:
+                case BasicsWinCtrl.VerticalAlignment.Bottom:
                     return 1;
                 default:
                     break;
@@ -677,11 +677,11 @@ namespace BasicsWinCtrl
         {
             switch (Alignment)
             {
-                case VerticalAlignment.Top:
+                case BasicsWinCtrl.VerticalAlignment.Top:
                     return rec.Top;
-                case VerticalAlignment.Middle:
+                case BasicsWinCtrl.VerticalAlignment.Middle:
                     return Middle(rec);
-                case VerticalAlignment.Bottom:
+                case BasicsWinCtrl.VerticalAlignment.Bottom:
                     return rec.Bottom;
                 default:
                     break;
