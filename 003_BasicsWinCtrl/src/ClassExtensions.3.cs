@@ -436,6 +436,10 @@ namespace BasicsWinCtrl
 
         // ---------------- read-only arrays, forwarded to the array methods
 
+        public static bool IsNullOrEmpty<T>(this ArrayReadOnlyScalar<T> Array) { return Array == null || (~Array).IsNullOrEmpty(); }
+
+        public static bool IsNotNullOrEmpty<T>(this ArrayReadOnlyScalar<T> Array) { return !Array.IsNullOrEmpty(); }
+
         public static int IndexOf<T>(this ArrayReadOnlyScalar<T> Array, T Value) { return (~Array).IndexOf(Value); }
 
         public static int IndexOfFirst<T>(this ArrayReadOnlyScalar<T> Array, Func<T, bool> Predicate) { return (~Array).IndexOfFirst(Predicate); }
@@ -450,6 +454,11 @@ namespace BasicsWinCtrl
         public static bool IsNotNullAndRegular(this CoordinateSystemF CoordinateSystem) { return CoordinateSystem != null && CoordinateSystem.IsRegular; }
 
         // ---------------- ranges
+
+        /// <summary>The range as text in the unit (see <see cref="RangeScalar.ToStringConverter(IRangeScalar, IUnitCast)"/>).</summary>
+        public static string ToStringConverter(this IRangeScalar Range, IUnitCast UnitCast) { return RangeScalar.ToStringConverter(Range, UnitCast); }
+
+        public static RangeScalar ToRangeScalar(this RangeScalar<float> Range) { return new RangeScalar(Range.Min, Range.Max); }
 
         public static RangeScalar<float> ToFloat(this IRangeScalar Range) { return new RangeScalar<float>((float)Range.Min, (float)Range.Max); }
 

@@ -66,6 +66,25 @@ namespace BasicsWinCtrl
             return new System.Drawing.PointF((float)p.X, (float)p.Y);
         }
 
+        /// <summary>The rectangle made smaller by the given amounts at its left, top, right and bottom.</summary>
+        public static System.Drawing.Rectangle Deflate(this System.Drawing.Rectangle rec, int Left, int Top, int Right, int Bottom) { return new System.Drawing.Rectangle(rec.X + Left, rec.Y + Top, rec.Width - Left - Right, rec.Height - Top - Bottom); }
+
+        public static string DisplayName(this RotateFlipType RotateFlipType)
+        {
+            switch (RotateFlipType)
+            {
+                case RotateFlipType.RotateNoneFlipNone: return "Original";
+                case RotateFlipType.Rotate90FlipNone: return "Rotate 90°";
+                case RotateFlipType.Rotate180FlipNone: return "Rotate 180°";
+                case RotateFlipType.Rotate270FlipNone: return "Rotate 270°";
+                case RotateFlipType.RotateNoneFlipX: return "Flip horizontally";
+                case RotateFlipType.Rotate90FlipX: return "Rotate 90°, flip horizontally";
+                case RotateFlipType.Rotate180FlipX: return "Flip vertically";
+                case RotateFlipType.Rotate270FlipX: return "Rotate 270°, flip horizontally";
+                default: return RotateFlipType.ToString();
+            }
+        }
+
         public static string ToStringConverter_StretchFactor(this float StretchFactor) { return ImageToolBase.ToStringConverter_StretchFactor(StretchFactor); }
 
         public static string ToStringConverter_StretchFactor(this System.Drawing.PointF StretchFactor) { return ImageToolBase.ToStringConverter_StretchFactor(StretchFactor); }

@@ -8,7 +8,7 @@ namespace BasicsWinCtrl
     /// A line between two points with float coordinates; the float twin of <see cref="LineDbl"/>,
     /// whose geometry it uses.
     /// </summary>
-    public class LineF : ICloneable
+    public class LineF : IRecurSerializable, ICloneable
     {
         /// <summary>Start point.</summary>
         public PointF p1;
@@ -17,6 +17,11 @@ namespace BasicsWinCtrl
 
         /// <summary>Gets an empty LineF.</summary>
         public static LineF Empty { get { return new LineF(PointF.Empty, PointF.Empty); } }
+
+        /// <summary>For deserialization: an empty line.</summary>
+        public LineF() : this(PointF.Empty, PointF.Empty)
+        {
+        }
 
         public LineF(PointF p1, PointF p2)
         {
@@ -56,6 +61,20 @@ namespace BasicsWinCtrl
         static PointF ToPointF(PointDbl pt) { return new PointF((float)pt.X, (float)pt.Y); }
 
         public object Clone() { return new LineF(p1, p2); }
+
+        public void GetObjectData(string prefix, ISerializationInfo info, IStreamingContext context)
+        {
+            prefix += "_";
+            info.AddPointF(prefix + 1.ToString(), p1);
+            info.AddPointF(prefix + 2.ToString(), p2);
+        }
+
+        public void SetObjectData(string prefix, ISerializationInfo info, IStreamingContext context)
+        {
+            prefix += "_";
+            p1 = info.GetPointF(prefix + 1.ToString());
+            p2 = info.GetPointF(prefix + 2.ToString());
+        }
 
         public override string ToString() { return "{" + p1.ToString() + ", " + p2.ToString() + "}"; }
 
