@@ -66,6 +66,9 @@ namespace BasicsWinCtrl
             return new System.Drawing.PointF((float)p.X, (float)p.Y);
         }
 
+        /// <summary>The rectangle moved by the point.</summary>
+        public static System.Drawing.Rectangle Shift(this System.Drawing.Rectangle rec, System.Drawing.Point Shift) { return new System.Drawing.Rectangle(rec.X + Shift.X, rec.Y + Shift.Y, rec.Width, rec.Height); }
+
         /// <summary>The rectangle made smaller by the given amounts at its left, top, right and bottom.</summary>
         public static System.Drawing.Rectangle Deflate(this System.Drawing.Rectangle rec, int Left, int Top, int Right, int Bottom) { return new System.Drawing.Rectangle(rec.X + Left, rec.Y + Top, rec.Width - Left - Right, rec.Height - Top - Bottom); }
 
