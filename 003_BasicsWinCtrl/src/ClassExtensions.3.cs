@@ -48,6 +48,9 @@ namespace BasicsWinCtrl
 
         // ---------------- numbers
 
+        /// <summary>The value itself, so that float and double values convert alike.</summary>
+        public static float ToFloat(this float Value) { return Value; }
+
         public static float Max(this float Value1, float Value2) { return Math.Max(Value1, Value2); }
 
         public static float Min(this float Value1, float Value2) { return Math.Min(Value1, Value2); }

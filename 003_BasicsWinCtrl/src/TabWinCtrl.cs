@@ -1,3 +1,4 @@
+using Basics;
 namespace BasicsWinCtrl {
 
     /// <summary>

@@ -1,3 +1,4 @@
+using Basics;
 using NumericsBasics = Basics;
 using static Numerics.ClassExtensions;
 using static System.Console;
