@@ -249,7 +249,7 @@ namespace BasicsWinCtrl
         public static T[] Remove<T>(this T[] Array, T Value) { return Array.Filter(x => !Equals(x, Value)); }
 
         /// <summary>A copy without the elements contained in <paramref name="Values"/>.</summary>
-        public static T[] Remove<T>(this T[] Array, T[] Values) { return Array.Filter(x => System.Array.IndexOf(Values ?? new T[0], x) < 0); }
+        public static T[] Remove<T>(this T[] Array, params T[] Values) { return Array.Filter(x => System.Array.IndexOf(Values ?? new T[0], x) < 0); }
 
         /// <summary>A copy without the elements for which the predicate holds.</summary>
         public static T[] Remove<T>(this T[] Array, Func<T, bool> Predicate) { return Array.Filter(x => !Predicate(x)); }
@@ -460,6 +460,9 @@ namespace BasicsWinCtrl
 
         /// <summary>The range as text in the unit (see <see cref="RangeScalar.ToStringConverter(IRangeScalar, IUnitCast)"/>).</summary>
         public static string ToStringConverter(this IRangeScalar Range, IUnitCast UnitCast) { return RangeScalar.ToStringConverter(Range, UnitCast); }
+
+        /// <summary>The middle of the range.</summary>
+        public static double Center(this IRangeScalar Range) { return 0.5 * (Range.Min + Range.Max); }
 
         public static RangeScalar ToRangeScalar(this RangeScalar<float> Range) { return new RangeScalar(Range.Min, Range.Max); }
 

@@ -46,10 +46,10 @@ namespace BasicsWinCtrl
         }
 
         /// <summary>Edge length of the icon size in pixels.</summary>
-        public static int Width(IconSize Size) { return Size.ToInt(); }
+        public static int Width(this IconSize Size) { return Size.ToInt(); }
 
         /// <summary>Edge length of the icon size in pixels.</summary>
-        public static int Height(IconSize Size) { return Size.ToInt(); }
+        public static int Height(this IconSize Size) { return Size.ToInt(); }
 
         /// <summary>A copy of the image with its colours transformed by the colour matrix.</summary>
         public static Image Transform(this Image Image, ColorMatrix ColorMatrix)

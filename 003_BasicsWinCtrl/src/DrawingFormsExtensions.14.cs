@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using Basics;
 
 namespace BasicsWinCtrl
 {
@@ -65,6 +66,41 @@ namespace BasicsWinCtrl
             PointDbl p = ((PointDbl)pt).ToPixelFromAxisUnit(AxisUnitMode, ResolutionDpi, new RectangleDbl(Envelope.X, Envelope.Y, Envelope.Width, Envelope.Height));
             return new System.Drawing.PointF((float)p.X, (float)p.Y);
         }
+
+        /// <summary>The fraction of the width from the left: 0 for Left, 0.5 for Center and 1 for Right.</summary>
+        public static float ToPositionRelative(this System.Windows.Forms.HorizontalAlignment Alignment)
+        {
+            switch (Alignment)
+            {
+                case System.Windows.Forms.HorizontalAlignment.Left: return 0;
+                case System.Windows.Forms.HorizontalAlignment.Center: return 0.5f;
+                default: return 1;
+            }
+        }
+
+        /// <summary>X coordinate of the rectangle at the horizontal alignment.</summary>
+        public static float x(this System.Drawing.Rectangle rec, System.Windows.Forms.HorizontalAlignment Alignment) { return rec.Left + Alignment.ToPositionRelative() * rec.Width; }
+
+        /// <summary>Y coordinate of the rectangle at the vertical alignment.</summary>
+        public static float y(this System.Drawing.Rectangle rec, VerticalAlignment Alignment) { return rec.Top + Alignment.ToPositionRelative() * rec.Height; }
+
+        public static System.Drawing.PointF[] ToPointF(this System.Drawing.Point[] pts) { return pts.Convert(ptx => new System.Drawing.PointF(ptx.X, ptx.Y)); }
+
+        /// <summary>Each of width and height at most <paramref name="Value"/>.</summary>
+        public static Size Min(this Size sz, int Value) { return new Size(Math.Min(sz.Width, Value), Math.Min(sz.Height, Value)); }
+
+        /// <summary>Width and height neither NaN nor infinite, and not both 0.</summary>
+        public static bool IsRegularAndNonEmpty(this SizeF sz) { return !float.IsNaN(sz.Width) && !float.IsNaN(sz.Height) && !float.IsInfinity(sz.Width) && !float.IsInfinity(sz.Height) && !sz.IsEmpty; }
+
+        /// <summary>The pixel position as a length (m), given the resolution (dpi) of each axis.</summary>
+        public static System.Drawing.PointF ToLength(this System.Drawing.PointF pt, System.Drawing.PointF ResolutionDpi)
+        {
+            PointDbl p = ((PointDbl)pt).ToLength(ResolutionDpi);
+            return new System.Drawing.PointF((float)p.X, (float)p.Y);
+        }
+
+        /// <summary>The same as <see cref="FromAxisUnit"/>, named as <see cref="PointDbl.ToPixelFromAxisUnit"/>.</summary>
+        public static System.Drawing.PointF ToPixelFromAxisUnit(this System.Drawing.PointF pt, AxisUnitModes AxisUnitMode, System.Drawing.PointF ResolutionDpi, RectangleF Envelope) { return pt.FromAxisUnit(AxisUnitMode, ResolutionDpi, Envelope); }
 
         /// <summary>The rectangle moved by the point.</summary>
         public static System.Drawing.Rectangle Shift(this System.Drawing.Rectangle rec, System.Drawing.Point Shift) { return new System.Drawing.Rectangle(rec.X + Shift.X, rec.Y + Shift.Y, rec.Width, rec.Height); }
