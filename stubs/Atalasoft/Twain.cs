@@ -136,6 +136,26 @@ namespace Atalasoft.Twain
 			IsOpen = false;
 		}
 
+		/// <summary>The size of the whole scan area, in Units: the next image file's size at its
+		/// own resolution.</summary>
+		public SizeF PhysicalSize
+		{
+			get
+			{
+				string[] All = Files();
+				if (All.Length == 0) throw new InvalidOperationException("TWAIN stand-in: no image file in the folder named by " + FolderVariable + ".");
+				string File_;
+				lock (NextFileLock) File_ = All[NextFile % All.Length];
+				using (AtalaImage Image = new AtalaImage(File_))
+				{
+					if (Units == UnitType.Pixels) return Image.Size;
+					PointF Dpi_ = ToDpi(Image.Resolution);
+					double Scale = InchesPerUnit();
+					return new SizeF((float)(Image.Width / Dpi_.X / Scale), (float)(Image.Height / Dpi_.Y / Scale));
+				}
+			}
+		}
+
 		/// <summary>The size, depth and resolution the next acquisition will deliver.</summary>
 		public TwainImageInfo GetImageInfo()
 		{
