@@ -336,6 +336,15 @@ namespace BasicsWinCtrl
         }
 
         /// <summary>
+        /// Fills To with From seen through CoordinateSystem (To's pixels mapped into From),
+        /// interpolated by InterpolationMode.
+        /// </summary>
+        public static void Assign(this IBitmapF To, IBitmapF From, CoordinateSystemF CoordinateSystem, BitmapInterpolationMode InterpolationMode)
+        {
+            InterpolationMode.Interpolate(To, From, CoordinateSystem, null);
+        }
+
+        /// <summary>
         /// The size, Size.Empty for null.
         /// </summary>
         public static Size SizeSafe(this IBitmapF BitmapF)
