@@ -202,6 +202,14 @@ namespace BasicsWinCtrl
         }
 
         /// <summary>
+        /// True when the selection keeps the channel (R, G or B).
+        /// </summary>
+        public static bool Contains(this ColorsRGB ColorsRGB, ColorChannel ColorChannel)
+        {
+            return Array.IndexOf(ColorsRGB.ToColorChannels(), ColorChannel) >= 0;
+        }
+
+        /// <summary>
         /// True for a plain selection of R, G and B channels (no channel difference).
         /// </summary>
         public static bool IsRegularRGB(this ColorsRGB ColorsRGB)
@@ -342,6 +350,14 @@ namespace BasicsWinCtrl
         public static void Assign(this IBitmapF To, IBitmapF From, CoordinateSystemF CoordinateSystem, BitmapInterpolationMode InterpolationMode)
         {
             InterpolationMode.Interpolate(To, From, CoordinateSystem, null);
+        }
+
+        /// <summary>
+        /// True for a bitmap with at least one pixel.
+        /// </summary>
+        public static bool IsNotNullOrEmpty(this IBitmapF BitmapF)
+        {
+            return BitmapF != null && BitmapF.Size.Width > 0 && BitmapF.Size.Height > 0;
         }
 
         /// <summary>
