@@ -315,18 +315,24 @@ namespace BasicsWinCtrl
 
         public virtual void GetObjectData(string prefix, ISerializationInfo info, IStreamingContext context)
         {
+            // The per-channel values are written as plain arrays (channel numbers and values). The
+            // values are read back in the order they are written.
             prefix += "_";
             info.AddValue(prefix + 0.ToString(), ClassVersion);
             info.AddValue(prefix + 1.ToString(), Id.ToString());
-            info.AddValue(prefix + 2.ToString(), Name_);
-            info.AddValue(prefix + 3.ToString(), UnitId_);
-            info.AddValue(prefix + 4.ToString(), Range_);
-            RecurSerializableDrawing.AddPointF(info, prefix + 5.ToString(), Resolution_);
-            RecurSerializableDrawing.AddRectangle(info, prefix + 6.ToString(), Frame_);
-            RecurSerializableDrawing.AddPointF(info, prefix + 7.ToString(), FrameInaccuracy_);
-            info.AddValue(prefix + 8.ToString(), SourceSwappedXY_);
-            info.AddValue(prefix + 9.ToString(), (int)PixelFormat_);
-            info.AddValue(prefix + 10.ToString(), (int)LightPathMode_);
+            ColorChannel[] cn = Name_.ToIndexArray(), cu = UnitId_.ToIndexArray(), cr = Range_.ToIndexArray();
+            info.AddValue(prefix + 2.ToString(), Array.ConvertAll(cn, ccx => (int)ccx));
+            info.AddValue(prefix + 3.ToString(), Name_.ToObjectArray(cn));
+            info.AddValue(prefix + 4.ToString(), Array.ConvertAll(cu, ccx => (int)ccx));
+            info.AddValue(prefix + 5.ToString(), UnitId_.ToObjectArray(cu));
+            info.AddValue(prefix + 6.ToString(), Array.ConvertAll(cr, ccx => (int)ccx));
+            info.AddValue(prefix + 7.ToString(), Range_.ToObjectArray(cr));
+            RecurSerializableDrawing.AddPointF(info, prefix + 8.ToString(), Resolution_);
+            RecurSerializableDrawing.AddRectangle(info, prefix + 9.ToString(), Frame_);
+            RecurSerializableDrawing.AddPointF(info, prefix + 10.ToString(), FrameInaccuracy_);
+            info.AddValue(prefix + 11.ToString(), SourceSwappedXY_);
+            info.AddValue(prefix + 12.ToString(), (int)PixelFormat_);
+            info.AddValue(prefix + 13.ToString(), (int)LightPathMode_);
         }
 
         public virtual void SetObjectData(string prefix, ISerializationInfo info, IStreamingContext context)
@@ -334,15 +340,23 @@ namespace BasicsWinCtrl
             prefix += "_";
             int ClassVersion = info.GetInt32(prefix + 0.ToString());
             Id = new Guid(info.GetString(prefix + 1.ToString()));
-            Name_ = info.GetValue(prefix + 2.ToString(), typeof(ArrayOfAnyType<ColorChannel, string>)) as ArrayOfAnyType<ColorChannel, string> ?? new ArrayOfAnyType<ColorChannel, string>();
-            UnitId_ = info.GetValue(prefix + 3.ToString(), typeof(ArrayOfAnyType<ColorChannel, IUnitId>)) as ArrayOfAnyType<ColorChannel, IUnitId> ?? new ArrayOfAnyType<ColorChannel, IUnitId>();
-            Range_ = info.GetValue(prefix + 4.ToString(), typeof(ArrayOfAnyType<ColorChannel, IRangeScalar>)) as ArrayOfAnyType<ColorChannel, IRangeScalar> ?? new ArrayOfAnyType<ColorChannel, IRangeScalar>();
-            Resolution_ = RecurSerializableDrawing.GetPointF(info, prefix + 5.ToString());
-            Frame_ = RecurSerializableDrawing.GetRectangle(info, prefix + 6.ToString());
-            FrameInaccuracy_ = RecurSerializableDrawing.GetPointF(info, prefix + 7.ToString());
-            SourceSwappedXY_ = info.GetBoolean(prefix + 8.ToString());
-            PixelFormat_ = (PixelFormat)info.GetInt32(prefix + 9.ToString());
-            LightPathMode_ = (LightPathModes)info.GetInt32(prefix + 10.ToString());
+            Name_ = new ArrayOfAnyType<ColorChannel, string>(Channels(info.GetValue(prefix + 2.ToString(), typeof(int[]))), info.GetValue(prefix + 3.ToString(), typeof(string[])) as string[] ?? new string[0]);
+            ColorChannel[] cu = Channels(info.GetValue(prefix + 4.ToString(), typeof(int[])));
+            IUnitId[] units = info.GetValue(prefix + 5.ToString(), typeof(IUnitId[])) as IUnitId[] ?? new IUnitId[0];
+            UnitId_ = new ArrayOfAnyType<ColorChannel, IUnitId>(cu, Array.ConvertAll(units, uix => uix != null ? uix.ToPreDef() : null));
+            Range_ = new ArrayOfAnyType<ColorChannel, IRangeScalar>(Channels(info.GetValue(prefix + 6.ToString(), typeof(int[]))), info.GetValue(prefix + 7.ToString(), typeof(IRangeScalar[])) as IRangeScalar[] ?? new IRangeScalar[0]);
+            Resolution_ = RecurSerializableDrawing.GetPointF(info, prefix + 8.ToString());
+            Frame_ = RecurSerializableDrawing.GetRectangle(info, prefix + 9.ToString());
+            FrameInaccuracy_ = RecurSerializableDrawing.GetPointF(info, prefix + 10.ToString());
+            SourceSwappedXY_ = info.GetBoolean(prefix + 11.ToString());
+            PixelFormat_ = (PixelFormat)info.GetInt32(prefix + 12.ToString());
+            LightPathMode_ = (LightPathModes)info.GetInt32(prefix + 13.ToString());
+        }
+
+        private static ColorChannel[] Channels(object Numbers)
+        {
+            int[] n = Numbers as int[] ?? new int[0];
+            return Array.ConvertAll(n, ix => (ColorChannel)ix);
         }
 
         public override string ToString()
