@@ -475,7 +475,7 @@ namespace BasicsWinCtrl {
       );
     }
 
-    ImageAreaControl.ImageHitTestInfo IImageHitTest.ImageHitTest(Point ControlLocation) {
+    ImageHitTestInfo IImageHitTest.ImageHitTest(Point ControlLocation) {
       return ImageHitTest(ControlLocation);
     }
 
