@@ -11,9 +11,6 @@ using System.Windows.Forms;
 using static BasicsWinCtrl.ImageToolBase;
 
 namespace BasicsWinCtrl {
-    [DisplayShortName("Search")]
-    [Description("Auto search client location to optimize passing rate.")]
-    [LicenseProvider(typeof(BaseLicenseProvider))]
     public partial class BitmapManagedComparerAutoSearchWinCtrl: BitmapManagedComparerBaseWinCtrl, IBitmapManagedComparer, IBitmapComparerMappingRef, IRecurSerializable, IPausable, IAxisUnitMode {
 
         public int AddMenuItem_OptimizerOptions(ToolStripItemCollection tsic, int pos, bool ExpandGroup) { // pos = -1 add at end
