@@ -15,16 +15,6 @@ namespace BasicsWinCtrl
     {
         #region Display of the test image
 
-        /// <summary>
-        /// Which stage of the detection the test image view shows.
-        /// </summary>
-        public enum BitmapManagedDisplayModes
-        {
-            Unchanged,
-            Filtered,
-            Mapped,
-        }
-
         public BitmapManagedDisplayModes BitmapManagedDisplayMode
         {
             get { return BitmapManagedDisplayMode_; }
