@@ -24,10 +24,14 @@ namespace BasicsWinCtrl
         /// </summary>
         public static bool TabPropertyOnDefaultChangeUpdate = false;
         /// <summary>
+        /// Image size of the tabs as delivered (the default <see cref="ImageSizeDefault"/> may follow changes).
+        /// </summary>
+        public static Size ImageSizeDefaultDefault { get { return new Size(24, 24); } }
+        /// <summary>
         /// Default image size of the tabs.
         /// </summary>
         public static Size ImageSizeDefault { get { return ImageSizeDefault_; } }
-        private static Size ImageSizeDefault_ = new Size(24, 24);
+        private static Size ImageSizeDefault_ = ImageSizeDefaultDefault;
         private static bool ShowTextDefault = true, ShowImageDefault = true, RotateVerticalTextDefault = true, RotateTabDefault = false;
         private static TabWinCtrl.TabContentAlignments TabContentAlignmentDefault = TabWinCtrl.TabContentAlignmentDefault;
         private static TabAlignment AlignmentDefault = TabAlignment.Top;
