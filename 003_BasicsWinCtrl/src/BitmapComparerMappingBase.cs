@@ -41,7 +41,7 @@ namespace BasicsWinCtrl
         {
             if (Reference == null || ClientUnregistered == null) return null;
             IBitmapF Registered = new BitmapFloatARGB(Reference.Size, Reference.Resolution);
-            Registered.Assign(ClientUnregistered, CoordinateSystemRegistration != null ? CoordinateSystemRegistration : new CoordinateSystemF(), BitmapInterpolationMode);
+            BitmapInterpolationMode.Interpolate(Registered, ClientUnregistered, CoordinateSystemRegistration != null ? CoordinateSystemRegistration : new CoordinateSystemF(), null);
             return Registered;
         }
 

@@ -83,7 +83,7 @@ namespace BasicsWinCtrl
                     BitmapComparerMapping_TypesKnown = typesnew;
                     //
                     if (Parent is IProgressReporter)
-                        ((Parent as IProgressReporter).ProgressStatusRequest(BitmapComparerMapping_TypesKnown.Length.ToString() + " treatment object types assigned."));
+                        (Parent as IProgressReporter).ProgressStatusRequest(BitmapComparerMapping_TypesKnown.Length.ToString() + " treatment object types assigned.");
                 }
             }
             catch (Exception eouter)
@@ -92,7 +92,7 @@ namespace BasicsWinCtrl
                 // can take exceptions, and is rethrown otherwise.
                 eouter = new Exception(typeof(BitmapComparerMappingButtonWinCtrl).Name + ".TypeDialogEdit: Exception executing type dialog.", eouter);
                 if (Parent is IExceptionRequester)
-                    ((Parent as IExceptionRequester).ExceptionRequest(eouter));
+                    (Parent as IExceptionRequester).ExceptionRequest(eouter);
                 else
                     throw eouter;
             }

@@ -20,6 +20,7 @@ namespace BasicsWinCtrl
         {
             ColorChannelSelectorWinCtrl = new ColorChannelSelectorWinCtrl();
             ColorChannelSelectorWinCtrl.ColorChannelsChanged += ColorChannelSelectorWinCtrl_ColorChannelsChanged;
+            PassingRatesWinCtrl = new PassingRatesWinCtrl();
             SizeChanged += UpdateControlBase;
             Load += UpdateControlBase;
         }
@@ -40,8 +41,9 @@ namespace BasicsWinCtrl
         {
             Panel_ = Panel;
             Chart_ = Chart;
-            Control[] BarControls = new Control[(Buttons != null ? Buttons.Length : 0) + 1];
+            Control[] BarControls = new Control[(Buttons != null ? Buttons.Length : 0) + 2];
             if (Buttons != null) Buttons.CopyTo(BarControls, 0);
+            BarControls[BarControls.Length - 2] = PassingRatesWinCtrl;
             BarControls[BarControls.Length - 1] = ColorChannelSelectorWinCtrl;
             ButtonBar_ = new ControlArrayWinCtrl(Orientation.Horizontal, BarControls);
             if (Chart_ != null) Chart_.LabelCounterControl = ButtonBar_;
@@ -71,6 +73,10 @@ namespace BasicsWinCtrl
         public BitmapManaged ClientUnregistered { get; private set; }
         public CoordinateSystemF CoordinateSystemRegistration { get; private set; }
 
+        public IBitmapF Reference_BitmapF => Reference.IsNotNullOrEmpty() ? Reference.BitmapF : null;
+        public IBitmapF ClientRegistered_BitmapF => ClientRegistered.IsNotNullOrEmpty() ? ClientRegistered.BitmapF : null;
+        public IBitmapF ClientUnregistered_BitmapF => ClientUnregistered.IsNotNullOrEmpty() ? ClientUnregistered.BitmapF : null;
+
         /// <summary>
         /// Assigns the images to compare: the reference, the client projected onto the reference
         /// pixels, the client itself and the registration between them.
@@ -84,7 +90,7 @@ namespace BasicsWinCtrl
             Reference_Frame = Reference.IsNotNullOrEmpty() && Reference.Frames.LengthSafe() > 0 ? Reference.Frames[0] : null;
             BitmapComparerData_ = null;
             if (ReferenceAndClientRegisteredChanged != null) ReferenceAndClientRegisteredChanged(this, EventArgs.Empty);
-            if (!Pause) UpdateData();
+            if (!Pause) UpdateDataAndPassingRates();
         }
         public event EventHandler ReferenceAndClientRegisteredChanged;
 
@@ -137,7 +143,7 @@ namespace BasicsWinCtrl
                 }
                 BitmapComparerData_ = null;
                 if (BitmapComparerMappingChanged != null) BitmapComparerMappingChanged(this, EventArgs.Empty);
-                if (!Pause) UpdateData();
+                if (!Pause) UpdateDataAndPassingRates();
             }
         }
         public event EventHandler BitmapComparerMappingChanged;
@@ -150,7 +156,7 @@ namespace BasicsWinCtrl
         {
             BitmapComparerData_ = null;
             if (BitmapComparerMappingModified != null) BitmapComparerMappingModified(this, EventArgs.Empty);
-            if (!Pause) UpdateData();
+            if (!Pause) UpdateDataAndPassingRates();
         }
 
         private BitmapComparerData BitmapComparerData_;
@@ -188,6 +194,19 @@ namespace BasicsWinCtrl
         /// </summary>
         protected virtual void UpdateData() { }
 
+        /// <summary>
+        /// Passing rates of the current comparison per colour channel.
+        /// </summary>
+        public PassingRatesWinCtrl PassingRatesWinCtrl { get; private set; }
+
+        private void UpdateDataAndPassingRates()
+        {
+            UpdateData();
+            BitmapComparerData d = BitmapComparerData;
+            if (d != null) PassingRatesWinCtrl.ValueSet(d.PassingRateR, d.PassingRateG, d.PassingRateB);
+            else PassingRatesWinCtrl.ValueSet(double.NaN, double.NaN, double.NaN);
+        }
+
         #endregion
 
         #region Colours
@@ -206,6 +225,7 @@ namespace BasicsWinCtrl
                 if (Colors_ == value) return;
                 Colors_ = value;
                 ColorChannelSelectorWinCtrl.ColorChannels = ClassExtensions.ToColorChannels(value);
+                PassingRatesWinCtrl.Colors = value;
                 if (ColorsChanged != null) ColorsChanged(this, EventArgs.Empty);
                 if (ColorChannelChanged != null) ColorChannelChanged(this, EventArgs.Empty);
             }
@@ -218,7 +238,7 @@ namespace BasicsWinCtrl
         public ColorChannel ColorChannel
         {
             get { ColorChannel[] cc = ClassExtensions.ToColorChannels(Colors_); return cc.LengthSafe() > 0 ? cc[0] : ColorChannel.R; }
-            set { Colors = ClassExtensions.ToColorsRGB(value); }
+            set { Colors = ClassExtensions.ToColorsRGB(new ColorChannel[] { value }); }
         }
         public event EventHandler ColorChannelChanged;
 

@@ -43,7 +43,7 @@ namespace BasicsWinCtrl
             try
             {
                 if (BitmapManagedRegistrationWinCtrl == null) return;
-                ImageRegistrationWinCtrl irw = BitmapManagedRegistrationWinCtrl.ImageRegistrationWinCtrl;
+                var irw = BitmapManagedRegistrationWinCtrl.ImageRegistrationWinCtrl;
                 CoordinateSystemF cs = irw.CoordinateSystemRegistration.CloneSmart();
                 BitmapManaged Reference = BitmapManagedRegistrationWinCtrl.BitmapManagedReference;
                 PointF Center = Reference.IsNotNullOrEmpty() ? Reference.RectangleF.MiddleCenter() : PointF.Empty;

@@ -110,7 +110,7 @@ namespace BasicsWinCtrl
             if (Reference.IsNotNullOrEmpty())
             {
                 RectangleF Image = Reference.RectangleF;
-                RectangleF Frame = Reference_Frame.IsNotNullOrEmpty() ? Reference_Frame.Frame : Image;
+                RectangleF Frame = !Reference_Frame.IsNullOrEmpty() ? Reference_Frame.Frame : Image;
                 SpatialRotationPolePix_ReferenceRectangle = Image;
                 SpatialRotationPolePix_ReferenceResolutionDpi = Reference.Resolution;
                 switch (RotationPoleLocation)

@@ -18,9 +18,10 @@ namespace BasicsWinCtrl
         public BitmapManagedTool_BitmapFilter(BitmapManagedTool_BitmapFilter From) { }
 
         /// <summary>
-        /// Filters offered to the user.
+        /// Filters offered to the user: Gaussian blurs whose width grows with the kernel,
+        /// sigma = 0.3 ((n - 1) / 2 - 1) + 0.8 for a kernel of n x n.
         /// </summary>
-        public static BitmapFilter[] FiltersAvailable => new BitmapFilter[] { BitmapFilter.GaussianBlur33, BitmapFilter.GaussianBlur55, BitmapFilter.GaussianBlur77, BitmapFilter.GaussianBlur99 };
+        public static BitmapFilter[] FiltersAvailable => new BitmapFilter[] { BitmapFilter.GaussianBlur33(0.8), BitmapFilter.GaussianBlur55(1.1), BitmapFilter.GaussianBlur77(1.4), BitmapFilter.GaussianBlur99(1.7) };
 
         /// <summary>
         /// Replaces the image by its filtered copy.

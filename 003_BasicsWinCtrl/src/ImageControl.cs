@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.Drawing.Imaging;
 
 namespace BasicsWinCtrl
 {
@@ -75,6 +76,32 @@ namespace BasicsWinCtrl
         {
             add { StretchFactorOverlayChanged += value; }
             remove { StretchFactorOverlayChanged -= value; }
+        }
+
+        /// <summary>
+        /// The colour matrix the image is drawn with: channel selection, base matrix, range
+        /// spread, gray and invert, in this order.
+        /// </summary>
+        public ColorMatrix ColorMatrixUsed
+        {
+            get
+            {
+                ColorMatrix m = ColorChannels.ToColorMatrix();
+                if (ColorMatrixBase != null) m = ColorMatrixBase.Multiply(m);
+                if (ColorRange != null) m = m.Multiply(ColorRange.ToColorMatrixFullSpread());
+                if (Gray) m = m.ColorsGrayed();
+                if (Invert) m = m.ColorsInverted();
+                return m;
+            }
+        }
+
+        /// <summary>
+        /// Raised when anything <see cref="ColorMatrixUsed"/> is made of changed.
+        /// </summary>
+        public event EventHandler ColorMatrixUsedChanged
+        {
+            add { ColorChannelsChanged += value; ColorMatrixBaseChanged += value; ColorRangeChanged += value; GrayChanged += value; InvertChanged += value; }
+            remove { ColorChannelsChanged -= value; ColorMatrixBaseChanged -= value; ColorRangeChanged -= value; GrayChanged -= value; InvertChanged -= value; }
         }
     }
 }
