@@ -45,7 +45,7 @@ namespace BasicsWinCtrl
       Controls_Add(ir_Registrator);
       Controls_AddRange(new Control[] { pt_FiducialOffset, un_RefRangeMinR, un_RefRangeMaxR, un_RefRangeMinG, un_RefRangeMaxG, un_RefRangeMinB, un_RefRangeMaxB });
       SizeChanged += UpdateControl;
-      BitmapManagedRegistrantProjectedUpdateMode = EventDoubleSynchronizerValidationModes.Double;
+      BitmapManagedRegistrantProjectedUpdateMode = EventDoubleSynchronizerValidationModes.AfterFirstEdit;
       ShowToolButtonsDefault();
       ResumeLayout(false);
     }
@@ -60,8 +60,8 @@ namespace BasicsWinCtrl
     static ArrayOfAnyType<RangeScalar.Values, UnitNumberWinCtrl> RefRangePair(UnitNumberWinCtrl Min, UnitNumberWinCtrl Max)
     {
       var a = new ArrayOfAnyType<RangeScalar.Values, UnitNumberWinCtrl>();
-      a[RangeScalar.Values.Min] = Min;
-      a[RangeScalar.Values.Max] = Max;
+      a[RangeScalar.Values.min] = Min;
+      a[RangeScalar.Values.max] = Max;
       return a;
     }
 
@@ -181,7 +181,7 @@ namespace BasicsWinCtrl
           case EventDoubleSynchronizerValidationModes.Manual:
             eds_UpdateProjection.Enabled = false;
             break;
-          case EventDoubleSynchronizerValidationModes.PeriodAfterLastTry:
+          case EventDoubleSynchronizerValidationModes.AfterLastEdit:
             eds_UpdateProjection.ValidationPeriodAfterFirst_ms = 86400000;
             eds_UpdateProjection.ValidationPeriodAfterLast_ms = 400;
             eds_UpdateProjection.Enabled = !Pause_;
@@ -202,8 +202,8 @@ namespace BasicsWinCtrl
       switch (Mode)
       {
         case EventDoubleSynchronizerValidationModes.Manual: return "Update button must be clicked to update registrant projection.";
-        case EventDoubleSynchronizerValidationModes.PeriodAfterLastTry: return "400 ms after last change of the registration the registrant image is projected.";
-        case EventDoubleSynchronizerValidationModes.Double: return "1.4 s after first change or 400 ms after last change of the registration the registrant image is projected.";
+        case EventDoubleSynchronizerValidationModes.AfterLastEdit: return "400 ms after last change of the registration the registrant image is projected.";
+        case EventDoubleSynchronizerValidationModes.AfterFirstEdit: return "1.4 s after first change or 400 ms after last change of the registration the registrant image is projected.";
       }
       return Mode.ToString();
     }

@@ -63,6 +63,25 @@ namespace BasicsWinCtrl
 
         #endregion
 
+        #region Registration template
+
+        /// <summary>
+        /// The registration template of the image (kept with the image); setting it updates the
+        /// tool.
+        /// </summary>
+        public RegistrationTemplate RegistrationTemplate
+        {
+            get { return BitmapManaged != null ? BitmapManaged.RegistrationTemplate : null; }
+            set
+            {
+                if (BitmapManaged == null || BitmapManaged.RegistrationTemplate == value) return;
+                BitmapManaged.RegistrationTemplate = value;
+                InvalidateData();
+            }
+        }
+
+        #endregion
+
         #region Active points
 
         private BitmapPointSelector[] FiducialsActive_ = new BitmapPointSelector[0];

@@ -475,7 +475,7 @@ namespace BasicsWinCtrl
     public static string ToStringConverter_CoordinateSystemF(CoordinateSystemF CoordinateSystem, PointF StretchFactor, AxisUnitModes AxisUnitMode, PointF Resolution_dpi, Size ReferenceSize_pix, IUnitSystem UnitSystem)
     {
       if (CoordinateSystem == null) return "N/A";
-      PointF o = CoordinateSystem.Origin;
+      PointF o = CoordinateSystem.Vector0;
       string unit = "px";
       switch (AxisUnitMode)
       {

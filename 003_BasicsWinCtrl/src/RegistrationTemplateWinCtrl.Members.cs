@@ -238,7 +238,7 @@ namespace BasicsWinCtrl
                     case EventDoubleSynchronizerValidationModes.Manual:
                         eds_DetectBlobs.Enabled = false;
                         break;
-                    case EventDoubleSynchronizerValidationModes.PeriodAfterLastTry:
+                    case EventDoubleSynchronizerValidationModes.AfterLastEdit:
                         // Only the period after the last change counts; the one after the first
                         // change is set beyond reach (one day).
                         eds_DetectBlobs.ValidationPeriodAfterFirst_ms = 86400000;
@@ -596,7 +596,7 @@ namespace BasicsWinCtrl
                 var columns = ung_Fiducials.DataSource_Values;
                 for (int i = 0; columns.Length >= 2 && i < points.Length && i < columns[0].Length && i < columns[1].Length; i++)
                 {
-                    PointF pt = new PointF((float)columns[0][i], (float)columns[1][i]).FromAxisUnit(AxisUnitMode, rt.RegionTemplateReferenceResolution_dpi, rt.RegionTemplateReference_pix);
+                    PointF pt = PointFromAxisUnit(new PointF((float)columns[0][i], (float)columns[1][i]), rt.RegionTemplateReferenceResolution_dpi, rt.RegionTemplateReference_pix);
                     points[i] = new BitmapPointSelector(points[i]) { Point = pt };
                 }
                 rt.Assign(points, rt.RegionTemplateReference_pix, rt.RegionTemplateReferenceResolution_dpi);
@@ -610,6 +610,20 @@ namespace BasicsWinCtrl
             {
                 ung_Fiducials_DataValueEntered_Active = false;
             }
+        }
+
+        /// <summary>
+        /// A point given in the axis unit back in pixels of the reference: lengths (m) by the
+        /// resolution, relative values by the reference size.
+        /// </summary>
+        PointF PointFromAxisUnit(PointF pt, PointF Resolution_dpi, Rectangle Reference_pix)
+        {
+            switch (AxisUnitMode)
+            {
+                case AxisUnitModes.Length: return new PointF(pt.X / 0.0254f * Resolution_dpi.X, pt.Y / 0.0254f * Resolution_dpi.Y);
+                case AxisUnitModes.Relative: return new PointF(pt.X * Reference_pix.Width, pt.Y * Reference_pix.Height);
+            }
+            return pt;
         }
 
         void ung_Fiducials_HeaderToolTipTextChanged(object sender, EventArgs e)
@@ -810,7 +824,7 @@ namespace BasicsWinCtrl
             {
                 if (LoadDefaultIni && !DefaultIniLoaded)
                 {
-                    ConfigurationFileLoadDefault();
+                    ConfigurationFileLoadDefault(false);
                     DefaultIniLoaded = true;
                 }
                 UpdateControl();

@@ -133,10 +133,10 @@ namespace BasicsWinCtrl
             switch (Mode)
             {
                 case EventDoubleSynchronizerValidationModes.Manual:              return "Update button must be clicked to update registrant projection.";
-                case EventDoubleSynchronizerValidationModes.PeriodAfterLastTry:  return UpdateValidationPeriodAfterLast_ms.ToString() + " ms after last change of the registration coordinate system the registrant image is projected.";
+                case EventDoubleSynchronizerValidationModes.AfterLastEdit:  return UpdateValidationPeriodAfterLast_ms.ToString() + " ms after last change of the registration coordinate system the registrant image is projected.";
                 // The cast to float keeps the fraction: 1400 / 1000f gives 1.4. Integer division
                 // would give 1.
-                case EventDoubleSynchronizerValidationModes.Double:              return (((float)UpdateValidationPeriodAfterFirst_ms) / 1000f).ToString("0.#") + " s after first change of the registration coordinate system or " + UpdateValidationPeriodAfterLast_ms.ToString() + " ms after last change the registrant image is projected.";
+                case EventDoubleSynchronizerValidationModes.AfterFirstEdit:              return (((float)UpdateValidationPeriodAfterFirst_ms) / 1000f).ToString("0.#") + " s after first change of the registration coordinate system or " + UpdateValidationPeriodAfterLast_ms.ToString() + " ms after last change the registrant image is projected.";
                 // Modes that are not listed get an empty description, not an exception.
                 default:                                                         return string.Empty;
             }

@@ -156,6 +156,20 @@ namespace BasicsWinCtrl
             return Mode.ToString();
         }
 
+        public static string Description(this ScannerColorCalibration.AverageRegionModes Mode)
+        {
+            switch (Mode)
+            {
+                case ScannerColorCalibration.AverageRegionModes.Base: return "The average region is used as set, also where it leaves the region of interest.";
+                case ScannerColorCalibration.AverageRegionModes.Cut: return "Only the part of the average region inside the region of interest is used.";
+                case ScannerColorCalibration.AverageRegionModes.FullOnly: return "A calibrator is used only when its average region lies fully inside the region of interest.";
+                case ScannerColorCalibration.AverageRegionModes.Move: return "The average region is moved into the region of interest.";
+                case ScannerColorCalibration.AverageRegionModes.ProjectHorizontally: return "The average region is moved horizontally into the region of interest.";
+                case ScannerColorCalibration.AverageRegionModes.ProjectVertically: return "The average region is moved vertically into the region of interest.";
+            }
+            return Mode.ToString();
+        }
+
         public static Icon ToIcon(this ScannerColorCalibration.AverageRegionModes Mode)
         {
             switch (Mode)

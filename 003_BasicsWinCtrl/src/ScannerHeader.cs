@@ -36,6 +36,12 @@ namespace BasicsWinCtrl
         /// <summary>
         /// Width and height of the full scan frame in m.
         /// </summary>
+        /// <summary>
+        /// Who made the entry, and when.
+        /// </summary>
+        [DisplayName("Origin")]
+        public string Origin { get; set; } = ObjectBase.Origin_Default;
+
         [DisplayName("Full frame")]
         public SizeF FullFrame { get; set; } = new SizeF(float.NaN, float.NaN);
 
@@ -65,7 +71,7 @@ namespace BasicsWinCtrl
 
         public object Clone()
         {
-            return new ScannerHeader(Manufacturer, ProductName, FullFrame.Width, FullFrame.Height);
+            return new ScannerHeader(Manufacturer, ProductName, FullFrame.Width, FullFrame.Height) { Origin = Origin };
         }
 
         public override string ToString()
@@ -80,6 +86,7 @@ namespace BasicsWinCtrl
             info.AddValue(prefix + 2.ToString(), ProductName);
             info.AddValue(prefix + 3.ToString(), FullFrame.Width);
             info.AddValue(prefix + 4.ToString(), FullFrame.Height);
+            info.AddValue(prefix + 5.ToString(), Origin);
         }
 
         public void SetObjectData(string prefix, ISerializationInfo info, IStreamingContext context)
@@ -88,6 +95,7 @@ namespace BasicsWinCtrl
             Manufacturer = info.GetString(prefix + 1.ToString());
             ProductName = info.GetString(prefix + 2.ToString());
             FullFrame = new SizeF(info.GetSingle(prefix + 3.ToString()), info.GetSingle(prefix + 4.ToString()));
+            Origin = info.GetString(prefix + 5.ToString());
         }
     }
 }
