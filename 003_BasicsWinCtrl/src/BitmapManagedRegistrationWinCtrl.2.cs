@@ -61,8 +61,8 @@ namespace BasicsWinCtrl {
 				IRangeScalar rangex = ranges[Clrix];
 				IUnitId unit_idx = unit_ids[Clrix];
 
-				UnitNumberWinCtrl number_win_ctrl_min = number_win_ctrls[RangeScalar.Values.Min];
-				UnitNumberWinCtrl number_win_ctrl_max = number_win_ctrls[RangeScalar.Values.Max];
+				UnitNumberWinCtrl number_win_ctrl_min = number_win_ctrls[RangeScalar.Values.min];
+				UnitNumberWinCtrl number_win_ctrl_max = number_win_ctrls[RangeScalar.Values.max];
 
 				// Missing per-channel info falls back to the colour-channel unit and the 0..1
 				// range, so the edit fields always show a value.

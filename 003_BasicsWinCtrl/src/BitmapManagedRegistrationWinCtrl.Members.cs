@@ -612,5 +612,25 @@ namespace BasicsWinCtrl
     }
 
     #endregion
-  }
+  
+    #region IGraphicsContentControl
+
+    /// <summary>
+    /// Content is the registrant image with its axes.
+    /// </summary>
+    public void DrawContentToBitmap(Bitmap Bitmap, Rectangle BitmapTargetBound)
+    {
+      ir_Registrator.ImageAreaWithAxisWinCtrl_Registrant.DrawContentToBitmap(Bitmap, BitmapTargetBound);
+    }
+
+    public Size ContentSize => ir_Registrator.ImageAreaWithAxisWinCtrl_Registrant.ContentSize;
+
+    public Size SizeFromContentSize(Size ContentSize)
+    {
+      Size s = ir_Registrator.ImageAreaWithAxisWinCtrl_Registrant.SizeFromContentSize(ContentSize);
+      return new Size(s.Width + Width - ir_Registrator.ImageAreaWithAxisWinCtrl_Registrant.Width, s.Height + Height - ir_Registrator.ImageAreaWithAxisWinCtrl_Registrant.Height);
+    }
+
+    #endregion
+}
 }
