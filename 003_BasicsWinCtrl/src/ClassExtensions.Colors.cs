@@ -344,15 +344,6 @@ namespace BasicsWinCtrl
         }
 
         /// <summary>
-        /// Fills To with From seen through CoordinateSystem (To's pixels mapped into From),
-        /// interpolated by InterpolationMode.
-        /// </summary>
-        public static void Assign(this IBitmapF To, IBitmapF From, CoordinateSystemF CoordinateSystem, BitmapInterpolationMode InterpolationMode)
-        {
-            InterpolationMode.Interpolate(To, From, CoordinateSystem, null);
-        }
-
-        /// <summary>
         /// True for a bitmap with at least one pixel.
         /// </summary>
         public static bool IsNotNullOrEmpty(this IBitmapF BitmapF)

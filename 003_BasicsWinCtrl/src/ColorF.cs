@@ -115,14 +115,6 @@ namespace BasicsWinCtrl
             return Math.Abs(R - ColorF.R) <= Tolerance && Math.Abs(G - ColorF.G) <= Tolerance && Math.Abs(B - ColorF.B) <= Tolerance;
         }
 
-        /// <summary>
-        /// True when R, G and B are equal.
-        /// </summary>
-        public bool SameAs(ColorF ColorF)
-        {
-            return SameAs(ColorF, 0f);
-        }
-
         public override string ToString()
         {
             return "ColorF [A=" + A.ToString() + ", R=" + R.ToString() + ", G=" + G.ToString() + ", B=" + B.ToString() + "]";
