@@ -17,11 +17,6 @@ namespace BasicsWinCtrl
         #region Worker
 
         /// <summary>
-        /// The reference image as float values.
-        /// </summary>
-        private IBitmapF Reference_BitmapF => Reference != null && !Reference.IsEmpty ? Reference.BitmapF : null;
-
-        /// <summary>
         /// Asks for a new determination; it runs when the synchronizer validates.
         /// </summary>
         private void InvalidateDetermineSensitivity_Worker()

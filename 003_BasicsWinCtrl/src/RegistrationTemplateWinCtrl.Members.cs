@@ -15,6 +15,17 @@ namespace BasicsWinCtrl
     {
         #region Display of the test image
 
+        /// <summary>
+        /// Which stage of the detection the test image view shows: the original image, the
+        /// filtered image or the filtered image mapped to grey.
+        /// </summary>
+        public enum BitmapManagedDisplayModes
+        {
+            Unchanged,
+            Filtered,
+            Mapped,
+        }
+
         public BitmapManagedDisplayModes BitmapManagedDisplayMode
         {
             get { return BitmapManagedDisplayMode_; }
