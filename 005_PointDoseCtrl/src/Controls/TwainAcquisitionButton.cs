@@ -3,11 +3,11 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
 using System.Drawing.Imaging;
+using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using Basics;
 using BasicsWinCtrl;
-using Resources.Icons;
 using Image = System.Drawing.Image;
 using Rectangle = System.Drawing.Rectangle;
 
@@ -76,7 +76,7 @@ namespace PointDoseCtrl.Controls
         public bool ScanQrCodes { get; set; }
         public event EventHandler IdleImageChanged;
 
-        private static readonly Bitmap DefaultIdleImage = Resources.Icons.PreDef.ScannerBlue.ToBitmap (IconSize.Size64);
+        private static readonly Bitmap DefaultIdleImage = Resources.Icons.PreDef.ScannerBlue.ToBitmap (IconSize.s64);
         public Image IdleImage
         {
             get { return _idle; }

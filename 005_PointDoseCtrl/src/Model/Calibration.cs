@@ -100,7 +100,8 @@ namespace PointDoseCtrl.Model
       var filepath = Path.Combine (Lot.Directory, Filename);
       _calibrationFunction.Serialize (filepath);
 
-      // Expand permission to "Everyone".
+      // Expand permission to "Everyone" (Windows ACLs only; Mono on Linux has none).
+      if (PlatformID.Win32NT != Environment.OSVersion.Platform) return;
       var fileInfo = new FileInfo (filepath);
       var fs = fileInfo.GetAccessControl ();
       var fsar = new FileSystemAccessRule (new SecurityIdentifier (WellKnownSidType.WorldSid, null),

@@ -1,6 +1,7 @@
 using System;
 using System.Data.Common;
 using System.Data.Entity;
+using System.Data.Entity.Core.Common;
 using System.IO;
 using System.Security.AccessControl;
 using System.Security.Principal;
@@ -38,7 +39,8 @@ namespace PointDoseCtrl.Model
         DirectoryWithPermissions.CreateDirectory (Path.GetDirectoryName (keyValue[1]));
         File.Copy (@".\gafpt.sqlite", keyValue[1]);
 
-        // Expand permission to "Everyone".
+        // Expand permission to "Everyone" (Windows ACLs only; Mono on Linux has none).
+        if (PlatformID.Win32NT != Environment.OSVersion.Platform) return;
         var fileInfo = new FileInfo(keyValue[1]);
         var fs = fileInfo.GetAccessControl();
         var fsar = new FileSystemAccessRule (new SecurityIdentifier(WellKnownSidType.WorldSid, null),
@@ -56,6 +58,8 @@ namespace PointDoseCtrl.Model
     {
       SetProviderFactory ("System.Data.SQLite", new System.Data.SQLite.SQLiteFactory ());
       SetProviderFactory ("System.Data.SQLite.EF6", new System.Data.SQLite.EF6.SQLiteProviderFactory ());
+      SetProviderServices ("System.Data.SQLite", (DbProviderServices) System.Data.SQLite.EF6.SQLiteProviderFactory.Instance.GetService (typeof (DbProviderServices)));
+      SetProviderFactoryResolver (new SQLiteProviderFactoryResolver ());
 
       SetDatabaseInitializer(new SQLiteInitializeDatabase<GafPtContext>());
     }
