@@ -109,11 +109,12 @@ namespace PointDoseCtrl.Workflow
     }
 
     /// <summary>
-    /// The mean red, green and blue of a chip region.
+    /// The mean red, green and blue of a chip region, scaled to 0..1 (1 = Color64.ColorChannelMax).
     /// </summary>
-    static ColorF MeanColor(Basics.ArrayOfAnyType<ColorChannel, Numerics.ArrayStatistics> statistics)
+    internal static ColorF MeanColor(Basics.ArrayOfAnyType<ColorChannel, Numerics.ArrayStatistics> statistics)
     {
-      return ColorF.FromArgb((float) statistics[ColorChannel.R].Ave, (float) statistics[ColorChannel.G].Ave, (float) statistics[ColorChannel.B].Ave);
+      const float scale = Color64.ColorChannelMax;
+      return ColorF.FromArgb((float) statistics[ColorChannel.R].Ave / scale, (float) statistics[ColorChannel.G].Ave / scale, (float) statistics[ColorChannel.B].Ave / scale);
     }
   }
 }

@@ -87,8 +87,7 @@ namespace PointDoseCtrl.Workflow
       var sequence = calibrations.Max(calibration => calibration.Sequence);
       calibrations = calibrations.Where(calibration => calibration.Sequence == sequence).ToList();
 
-      var statistics = chip.Statistics(bitmap);
-      var color = ColorF.FromArgb((float) statistics[ColorChannel.R].Ave, (float) statistics[ColorChannel.G].Ave, (float) statistics[ColorChannel.B].Ave);
+      var color = CalibrationScanInfo.MeanColor(chip.Statistics(bitmap));
 
       double? dose = null;
       foreach (var highDose in new[] { false, true })
