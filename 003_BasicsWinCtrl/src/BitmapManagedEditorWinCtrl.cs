@@ -1,6 +1,4 @@
 using Basics;
-using BasicsWinCtrl.Properties;
-using Microsoft.DirectX.Direct3D;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -1291,7 +1289,7 @@ namespace BasicsWinCtrl
 	                , stTypes.Convert(tx =>
 	                ToolStripMenuItemNew
                     (
-                        Basics.DrawingFormsExtensions.DisplayIcon(tx, Resources.Icons.PreDef.Empty).ToBitmap(ToolStripMenuItemIconSize)
+                        DrawingFormsExtensions.DisplayIcon(tx, Resources.Icons.PreDef.Empty).ToBitmap(ToolStripMenuItemIconSize)
                         , tx.DisplayName()
                         , new System.EventHandler((ss, ee) =>
                         {
@@ -1343,7 +1341,7 @@ namespace BasicsWinCtrl
 	                , stTabTypes.Convert(tx =>
 	                ToolStripMenuItemNew
                     (
-                        Basics.DrawingFormsExtensions.DisplayIcon(tx, Resources.Icons.PreDef.Empty).ToBitmap(ToolStripMenuItemIconSize)
+                        DrawingFormsExtensions.DisplayIcon(tx, Resources.Icons.PreDef.Empty).ToBitmap(ToolStripMenuItemIconSize)
                         , tx.DisplayName()
                         , new System.EventHandler((ss, ee) =>
                         {
@@ -1522,7 +1520,7 @@ namespace BasicsWinCtrl
 		/// </summary>
 		[DisplayName("Configuration history")]
 		[ImageToolReadOnly]
-		[DisplayIcon("Settings2")]
+		[DisplayIconName("Settings2")]
 		[Description("Editor configuration history\n" 
 		+            "Copy, paste, load, save and select configuration sets.\n"
 		+            "A configuration includes also parameter settings of all tool tabs.")]
@@ -1580,7 +1578,7 @@ namespace BasicsWinCtrl
 		/// </summary>
 		[DisplayName("Image viewing and coordinates")]
 		[ImageToolReadOnly]
-		[DisplayIcon("CoordinateFilm")]
+		[DisplayIconName("CoordinateFilm")]
 		[Description("Image viewing and coordinates\n" 
 		+            "Select image scaling options and coordinate system.")]
 		public class BitmapManagedTool_CoordinateAndGrid: BitmapManagedToolBase, IBitmapManagedTool
