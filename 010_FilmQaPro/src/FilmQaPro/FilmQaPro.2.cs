@@ -145,7 +145,7 @@ namespace FilmQaPro
                 if (commandLineArg1 == null && !safeMode)
                 {
                     AskSelectionMode();
-                    if (_selectionResult == StartupMode.None)
+                    if (_selectionResult == StartupMode.Cancel)
                     {
                         SplashDialog.CloseDialog();
                         return;
@@ -320,31 +320,31 @@ namespace FilmQaPro
 
             switch (_selectionResult)
             {
-                case StartupMode.None:
+                case StartupMode.Cancel:
                     return;
-                case StartupMode.DoseToPlanComparision:
+                case StartupMode.DoseMapComparison:
                     objectType = typeof(TreatmentObject_DoseToPlanComparison);
-                    goto case StartupMode.CreateContainer;
+                    goto case StartupMode.ExpertMode;
 
                 case StartupMode.StarShot:
                     objectType = typeof(TreatmentObject_StarShotMultipleBitmap);
-                    goto case StartupMode.CreateContainer;
+                    goto case StartupMode.ExpertMode;
 
-                case StartupMode.PicketFence:
+                case StartupMode.MLCPicketFence:
                     objectType = typeof(TreatmentObject_PicketFence);
-                    goto case StartupMode.CreateContainer;
+                    goto case StartupMode.ExpertMode;
 
-                case StartupMode.FlatnessSymmetry:
+                case StartupMode.FlattnessSymetry:
                     objectType = typeof(TreatmentObject_FlatnessSymmetryMultipleBitmap);
-                    goto case StartupMode.CreateContainer;
+                    goto case StartupMode.ExpertMode;
                 case StartupMode.ImageOnly:
                     objectType = typeof(TreatmentObject_ImageOnlyMultipleBitmap);
-                    goto case StartupMode.CreateContainer;
-                case StartupMode.LatCorrCalibration:
+                    goto case StartupMode.ExpertMode;
+                case StartupMode.lateralCorrection:
                     objectType = typeof(TreatmentObject_MultipleStripLateralCorrectionCalibration);
-                    goto case StartupMode.CreateContainer;
+                    goto case StartupMode.ExpertMode;
 
-                case StartupMode.ShowFile:
+                case StartupMode.OpenCaseMode:
                     if (File.Exists(BaseControl.openFileAt))
                         TreatmentObjectContainerWinCtrl.TreatmentCase_Access(BaseControl.openFileAt, container);
                     else
@@ -353,12 +353,12 @@ namespace FilmQaPro
                         MessageBox.Show("The file could not be reached. It might have been relocated or deleted.", "File Not Found!",
                             MessageBoxButtons.OK, MessageBoxIcon.Hand);
                     }
-                    goto case StartupMode.CreateContainer;
+                    goto case StartupMode.ExpertMode;
 
                 default:
                     throw new ArgumentOutOfRangeException();
 
-                case StartupMode.CreateContainer:
+                case StartupMode.ExpertMode:
                 case StartupMode.PointDose:
                     if (objectType != null)
                     {
@@ -383,7 +383,7 @@ namespace FilmQaPro
             startForm.Shown += Form_Shown;
             SplashDialog.CloseDialog();
             _selectionResult = startForm.GetSelection();
-            if (_selectionResult != StartupMode.None)
+            if (_selectionResult != StartupMode.Cancel)
                 SplashDialog.StartDialog(FilmQaPro.StartUpBanner);
 
             BaseControl.StartupMode = _selectionResult;
