@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Windows.Forms;
 using System.Globalization;
 using System.ComponentModel;
 using System.Reflection;
@@ -53,6 +54,9 @@ namespace BasicsWinCtrl
 
         /// <summary>True if |Value| is below 1E-6.</summary>
         public static bool IsNearZero(this float Value) { return Math.Abs(Value) < 1E-6f; }
+
+        /// <summary>True if |Value| is at most <paramref name="Tolerance"/>.</summary>
+        public static bool IsNearZero(this float Value, float Tolerance) { return Math.Abs(Value) <= Tolerance; }
 
         public static float ToSum(this float[] Values)
         {
@@ -362,8 +366,18 @@ namespace BasicsWinCtrl
             return r;
         }
 
-        /// <summary>Each element as an array of its own (a column).</summary>
-        public static T[][] ToColumnArray<T>(this T[] Array) { return Array.Convert(x => new T[] { x }); }
+        /// <summary>The columns of the matrix: element [j][i] is Matrix[i, j].</summary>
+        public static float[][] ToColumnArray(this float[,] Matrix)
+        {
+            int rows = Matrix.GetLength(0), cols = Matrix.GetLength(1);
+            var r = new float[cols][];
+            for (int j = 0; j < cols; j++)
+            {
+                r[j] = new float[rows];
+                for (int i = 0; i < rows; i++) r[j][i] = Matrix[i, j];
+            }
+            return r;
+        }
 
         /// <summary>True if both arrays hold equal elements in the same order (two nulls are the same).</summary>
         public static bool SameAs<T>(this T[] Array1, T[] Array2)
@@ -371,6 +385,15 @@ namespace BasicsWinCtrl
             if (Array1 == null || Array2 == null) return Array1 == Array2;
             if (Array1.Length != Array2.Length) return false;
             for (int i = 0; i < Array1.Length; i++) if (!Equals(Array1[i], Array2[i])) return false;
+            return true;
+        }
+
+        /// <summary>True if both arrays have the same length and their elements differ by at most <paramref name="Eps"/>.</summary>
+        public static bool SameAs(this double[] Array1, double[] Array2, double Eps)
+        {
+            if (Array1 == null || Array2 == null) return Array1 == Array2;
+            if (Array1.Length != Array2.Length) return false;
+            for (int i = 0; i < Array1.Length; i++) if (Math.Abs(Array1[i] - Array2[i]) > Eps) return false;
             return true;
         }
 
@@ -402,11 +425,44 @@ namespace BasicsWinCtrl
 
         public static RangeScalar<float> ToFloat(this IRangeScalar Range) { return new RangeScalar<float>((float)Range.Min, (float)Range.Max); }
 
+        /// <summary>Each relative value (0..1) turned into a value of the range.</summary>
+        public static double[] ScaleFrom01(this IRangeScalar Range, double[] Values) { return Values.Convert(vx => Range.ScaleFrom01(vx)); }
+
         /// <summary>The range with both limits multiplied by <paramref name="Factor"/>.</summary>
         public static IRangeScalar Multiply(this IRangeScalar Range, double Factor) { return new RangeScalar(Range.Min * Factor, Range.Max * Factor); }
 
         /// <summary><see cref="Basics.ClassExtensions.ScaleTo01(IRangeScalar, double)"/> limited to 0..1.</summary>
         public static double ScaleTo01Truncated(this IRangeScalar Range, double Value) { return Math.Max(0, Math.Min(1, Range.ScaleTo01(Value))); }
+
+        // ---------------- alignments
+
+        public static HorizontalAlignment HorizontalAlignment(this ContentAlignment Align)
+        {
+            switch (Align)
+            {
+                case System.Drawing.ContentAlignment.TopLeft:
+                case System.Drawing.ContentAlignment.MiddleLeft:
+                case System.Drawing.ContentAlignment.BottomLeft: return System.Windows.Forms.HorizontalAlignment.Left;
+                case System.Drawing.ContentAlignment.TopRight:
+                case System.Drawing.ContentAlignment.MiddleRight:
+                case System.Drawing.ContentAlignment.BottomRight: return System.Windows.Forms.HorizontalAlignment.Right;
+                default: return System.Windows.Forms.HorizontalAlignment.Center;
+            }
+        }
+
+        public static VerticalAlignment VerticalAlignment(this ContentAlignment Align)
+        {
+            switch (Align)
+            {
+                case System.Drawing.ContentAlignment.TopLeft:
+                case System.Drawing.ContentAlignment.TopCenter:
+                case System.Drawing.ContentAlignment.TopRight: return BasicsWinCtrl.VerticalAlignment.Top;
+                case System.Drawing.ContentAlignment.BottomLeft:
+                case System.Drawing.ContentAlignment.BottomCenter:
+                case System.Drawing.ContentAlignment.BottomRight: return BasicsWinCtrl.VerticalAlignment.Bottom;
+                default: return BasicsWinCtrl.VerticalAlignment.Middle;
+            }
+        }
 
         // ---------------- serialization
 
