@@ -1,7 +1,4 @@
 using Basics;
-using Draw;
-using DrawBasics;
-using DrawBasicsInterface;
 using Numerics;
 using System;
 using System.Collections.Generic;
@@ -12,7 +9,7 @@ using System.Linq;
 namespace BasicsWinCtrl {
 
     [DisplayName("Hough filter")]
-    [DisplayIcon("ConvolutionFilterHough")]
+    [DisplayIconName("ConvolutionFilterHough")]
     [Description("Hough filter.")]
     public abstract class BitmapFConvolution_HoughBase : BitmapConvolution, IBitmapFConvolution {
 

@@ -8,14 +8,9 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Linq;
 using System.Windows.Forms;
-using static Basics.Constants;
-using static BasicsWinCtrl.MenuItemStringExtensions;
 using static BasicsWinCtrl.ImageToolBase;
 
 namespace BasicsWinCtrl {
-    [DisplayShortName("Search")]
-    [Description("Auto search client location to optimize passing rate.")]
-    [LicenseProvider(typeof(BaseLicenseProvider))]
     public partial class BitmapManagedComparerAutoSearchWinCtrl: BitmapManagedComparerBaseWinCtrl, IBitmapManagedComparer, IBitmapComparerMappingRef, IRecurSerializable, IPausable, IAxisUnitMode {
 
         public int AddMenuItem_OptimizerOptions(ToolStripItemCollection tsic, int pos, bool ExpandGroup) { // pos = -1 add at end

@@ -6,9 +6,7 @@ using System.Drawing;
 using System.Drawing.Design;
 using System.Drawing.Drawing2D;
 using System.Drawing.Imaging;
-using System.Windows.Extensions;
 using System.Windows.Forms;
-using System.Windows.Forms.Extensions;
 using Basics;
 using Numerics;
 using Ctrl = System.Windows.Forms.Control;
@@ -164,7 +162,7 @@ namespace BasicsWinCtrl {
 
 			// A single item toggles: while the worker runs it sets the cancel flag; otherwise it
 			// starts a new determination.
-			tmc_CMSender.Add(ToolStripMenuItemNew((UpdateDetermineSensitivity_Worker_Active ? UpdateDataModes.Inactive : UpdateDataModes.Active).ToIconBitmap(ComboBoxItemIconSize        ), $"{(!UpdateDetermineSensitivity_Worker_Active ? "Start determination now" : "Cancel determination")}", (ss, ee) => {if (UpdateDetermineSensitivity_Worker_Active) UpdateDetermineSensitivity_Worker_Cancel = true; else InvalidateDetermineSensitivity_Worker();}, false, true, !UpdateDetermineSensitivity_Worker_Active ? "Start to determine sensitivity values now." : "Cancel sensitivity determination process."));
+			tmc_CMSender.Add(ToolStripMenuItemNew((UpdateDetermineSensitivity_Worker_Active ? UpdateDataModes.Cancel : UpdateDataModes.Active).ToIconBitmap(ComboBoxItemIconSize        ), $"{(!UpdateDetermineSensitivity_Worker_Active ? "Start determination now" : "Cancel determination")}", (ss, ee) => {if (UpdateDetermineSensitivity_Worker_Active) UpdateDetermineSensitivity_Worker_Cancel = true; else InvalidateDetermineSensitivity_Worker();}, false, true, !UpdateDetermineSensitivity_Worker_Active ? "Start to determine sensitivity values now." : "Cancel sensitivity determination process."));
 			tmc_CMSender.SeparatorAdd();
 
 			tmc_CMSender.Add(ToolStripMenuItemNew(Resources.Icons.PreDef.New1.ToBitmap(ComboBoxItemIconSize).TransformHue(Color.Yellow, InvalidateDetermineSensitivity_Worker_OnChange ? Color.Blue : Color.Red), $"Change to {(InvalidateDetermineSensitivity_Worker_OnChange ? "manual" : "automatic")} update", (ss, ee) => InvalidateDetermineSensitivity_Worker_OnChange = !InvalidateDetermineSensitivity_Worker_OnChange, false, true, $"Toggles between automatic and manual update.\n\n\nSelected: {(InvalidateDetermineSensitivity_Worker_OnChange ? "automatic" : "manual")}"));

@@ -1,7 +1,5 @@
 using Basics;
 using Numerics;   // .SortFromIndexRevers()
-using Microsoft.DirectX;
-using Microsoft.DirectX.Direct3D;
 
 using System;
 using System.Collections.Generic;
@@ -28,7 +26,7 @@ namespace BasicsWinCtrl
             try
             {
                 // Fiducial point filter presets
-                EnumSet<BitmapPointSelector.PointTypes> PointTypesFiducials = new EnumSet<BitmapPointSelector.PointTypes>(PointTypesFiducialsFromBitmapManaged(BitmapManaged));
+                EnumSet<BitmapPointSelector.PointTypes> PointTypesFiducials = new EnumSet<BitmapPointSelector.PointTypes>(PointTypesFiducialsFromBitmapManaged(BitmapManaged).ToArray());
                 // Read the property once so every step below uses the same template instance, even
                 // if the property changes meanwhile.
                 RegistrationTemplate rt = RegistrationTemplate;
@@ -136,7 +134,7 @@ namespace BasicsWinCtrl
                                                 // The rotation is applied to the inverse system and
                                                 // then inverted back, so csys21_Rot180 stays in the
                                                 // same 2-to-1 direction as csys21.
-                                                CoordinateSystem csys21_Rot180 = csys21.Inverse;
+                                                CoordinateSystemF csys21_Rot180 = csys21.Inverse;
                                                 csys21_Rot180.RotateSystemAt(180, ptfsCenter);
                                                 csys21_Rot180 = csys21_Rot180.Inverse;
 

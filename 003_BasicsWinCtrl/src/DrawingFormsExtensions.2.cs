@@ -580,7 +580,7 @@ namespace BasicsWinCtrl {
         public static Cursor OverlayWith(this Cursor CursorForeground, Cursor CursorBackGround) {
 
             // size of bitmaps
-            ContentAlignment Align = ContentAlignment.MiddleCenter;
+            ContentAlignment Align = System.Drawing.ContentAlignment.MiddleCenter;
             // The canvas is the larger of the two cursor sizes in each dimension, so both fit when
             // centred.
             Rectangle RectangleBitmapSize = ToRectangle(Max(CursorForeground.Size, CursorBackGround.Size));
@@ -733,18 +733,18 @@ namespace BasicsWinCtrl {
         /// and 2.5 gives 3, while -2.5 gives -3. Values beyond the int range saturate to
         /// int.MaxValue or int.MinValue instead of overflowing.
         /// </summary>
-        private static int ToInt(this float f) { if (f > int.MaxValue) return int.MaxValue; else if (f < int.MinValue) return int.MinValue; else if (f >= 0) return (int)(f + 0.4999); else return (int)(f - 0.4999); }
+        public static int ToInt(this float f) { if (f > int.MaxValue) return int.MaxValue; else if (f < int.MinValue) return int.MinValue; else if (f >= 0) return (int)(f + 0.4999); else return (int)(f - 0.4999); }
         /// <summary>
         /// Rounds toward zero, not toward negative infinity: 2.7 gives 2 and -2.7 gives -2, because
         /// a negative value is floored as its positive mirror and then negated. Values out of range
         /// saturate.
         /// </summary>
-        private static int ToIntMin(this float f) { if (f > int.MaxValue) return int.MaxValue; else if (f < int.MinValue) return int.MinValue; else if (f >= 0) return (int)Math.Floor(f); else return -(int)Math.Floor(-f); }
+        public static int ToIntMin(this float f) { if (f > int.MaxValue) return int.MaxValue; else if (f < int.MinValue) return int.MinValue; else if (f >= 0) return (int)Math.Floor(f); else return -(int)Math.Floor(-f); }
         /// <summary>
         /// Rounds away from zero: 2.1 gives 3 and -2.1 gives -3. Values out of range saturate to
         /// the int limits.
         /// </summary>
-        private static int ToIntMax(this float f) { if (f > int.MaxValue) return int.MaxValue; else if (f < int.MinValue) return int.MinValue; else if (f >= 0) return (int)Math.Ceiling(f); else return -(int)Math.Ceiling(-f); }
+        public static int ToIntMax(this float f) { if (f > int.MaxValue) return int.MaxValue; else if (f < int.MinValue) return int.MinValue; else if (f >= 0) return (int)Math.Ceiling(f); else return -(int)Math.Ceiling(-f); }
         /// <summary>
         /// The double version of the float rounding: half away from zero with a 0.4999 offset, and
         /// saturating at the int limits.
