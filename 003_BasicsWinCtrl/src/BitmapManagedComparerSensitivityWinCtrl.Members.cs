@@ -17,11 +17,6 @@ namespace BasicsWinCtrl
         #region Worker
 
         /// <summary>
-        /// The reference image as float values.
-        /// </summary>
-        private IBitmapF Reference_BitmapF => Reference != null && !Reference.IsEmpty ? Reference.BitmapF : null;
-
-        /// <summary>
         /// Asks for a new determination; it runs when the synchronizer validates.
         /// </summary>
         private void InvalidateDetermineSensitivity_Worker()
@@ -89,7 +84,7 @@ namespace BasicsWinCtrl
             if (bt_DetermineSensitivity == null) return;
             InvokeSmart((ss, ee) =>
             {
-                bt_DetermineSensitivity.Image = (UpdateDetermineSensitivity_Worker_Active ? UpdateDataModes.Inactive : UpdateDataModes.Active).ToIconBitmap(ToolStripBarIconSize);
+                bt_DetermineSensitivity.Image = (UpdateDetermineSensitivity_Worker_Active ? UpdateDataModes.Cancel : UpdateDataModes.Active).ToIconBitmap(ToolStripBarIconSize);
                 bt_DetermineSensitivity.ToolTip_Caption =
                     (UpdateDetermineSensitivity_Worker_Active ? "Cancel sensitivity determination." : "Determine sensitivity values now.")
                     + "\nPoints: " + SensitivityParameterPoints + ", samples per point: " + SensitivitySamplesPerParameter
