@@ -43,6 +43,10 @@ namespace BasicsWinCtrl
             if (CopyLine) { LineStart = From.LineStart; LineLength = From.LineLength; LineIsVertical = From.LineIsVertical; }
         }
         public object Clone() { return new AxisScale(this, true); }
+        /// <summary>
+        /// Raised when a tick label is formatted; a handler may set the format of the unit.
+        /// </summary>
+        public event UnitFormatRequestedEventHandler UnitFormatRequested;
         public void Dispose() { }
 
         #region Settings
@@ -127,7 +131,14 @@ namespace BasicsWinCtrl
         {
             IUnitCast uc = Unit == null ? null : Unit.Standard;
             double x = uc == null ? v : uc.FromSI(v);
-            return x.ToString(uc != null && !string.IsNullOrEmpty(uc.Format) ? uc.Format : "g4");
+            string fmt = uc != null && !string.IsNullOrEmpty(uc.Format) ? uc.Format : "g4";
+            if (uc != null && UnitFormatRequested != null)
+            {
+                UnitFormatRequestedEventArgs a = new UnitFormatRequestedEventArgs(uc);
+                UnitFormatRequested(this, a);
+                if (!string.IsNullOrEmpty(a.Format)) fmt = a.Format;
+            }
+            return x.ToString(fmt);
         }
         private string AxisText
         {

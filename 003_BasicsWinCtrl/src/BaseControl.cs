@@ -301,6 +301,16 @@ namespace BasicsWinCtrl
         /// </summary>
         public bool AllowDrag { get; set; }
 
+        /// <summary>
+        /// Double buffering of the painting, settable from outside (owners of a panel set it on it).
+        /// </summary>
+        public new bool DoubleBuffered { get { return base.DoubleBuffered; } set { base.DoubleBuffered = value; } }
+
+        /// <summary>
+        /// Destroys the window handle (used by tab pages to free hidden clients).
+        /// </summary>
+        public new void DestroyHandle() { base.DestroyHandle(); }
+
         private float AspectRatioPreferred_ = float.NaN;
         /// <summary>
         /// Preferred aspect ratio (width / height) of the control, <see cref="AspectRatioPreferredDefault"/> if not set.
