@@ -347,11 +347,24 @@ namespace BasicsWinCtrl
         }
         public event EventHandler IsPointDraggingChanged;
 
-        bool NearPoint(Point ptClient)
+        /// <summary>Whether a client location lies on the pointer.</summary>
+        public struct HitTestInfo
+        {
+            /// <summary>True if the location lies within the pointer (its marker width, or the given distances).</summary>
+            public bool InFrame;
+        }
+
+        /// <summary>Hit test of a client location against the pointer (half its marker width in each direction).</summary>
+        public HitTestInfo HitTest(Point ptClient) { return HitTest(ptClient, (int)Math.Ceiling(0.5f * PointerMarkerWidth), (int)Math.Ceiling(0.5f * PointerMarkerWidth)); }
+
+        /// <summary>Hit test of a client location against the pointer, within <paramref name="dx"/>, <paramref name="dy"/> client pixels.</summary>
+        public HitTestInfo HitTest(Point ptClient, int dx, int dy)
         {
             PointF c = Point_.Map(System.Drawing.PointF.Empty, StretchFactor_);
-            return Math.Abs(ptClient.X - c.X) <= 0.5f * PointerMarkerWidth && Math.Abs(ptClient.Y - c.Y) <= 0.5f * PointerMarkerWidth;
+            return new HitTestInfo { InFrame = !Hide_ && Math.Abs(ptClient.X - c.X) <= dx && Math.Abs(ptClient.Y - c.Y) <= dy };
         }
+
+        bool NearPoint(Point ptClient) { return HitTest(ptClient).InFrame; }
 
         void ClientControl_Paint(object sender, PaintEventArgs e) { DrawSelector(e.Graphics); }
 
@@ -372,6 +385,20 @@ namespace BasicsWinCtrl
         }
 
         void ClientControl_MouseUp(object sender, MouseEventArgs e) { IsPointDragging = false; }
+
+        /// <summary>Adds the options of the point (pointer style, visibility, dragging) to the menu.</summary>
+        public void AddMenuItem_Options(ToolStripItemCollection Items)
+        {
+            var style = new ToolStripMenuItem("Pointer style");
+            foreach (PointerStyles s in Enum.GetValues(typeof(PointerStyles)))
+            {
+                PointerStyles sx = s;
+                style.DropDownItems.Add(new ToolStripMenuItem(sx.DisplayName(), sx.ToIcon().ToBitmap(IconSize.s16), (ss, ee) => { PointerStyle = sx; ClientControl_?.Invalidate(); }) { Checked = PointerStyle == sx, Enabled = !PointType_.HasFixedAppearance() });
+            }
+            Items.Add(style);
+            Items.Add(new ToolStripMenuItem("Show pointer", null, (ss, ee) => { PointerVisible = !PointerVisible; ClientControl_?.Invalidate(); }) { Checked = PointerVisible });
+            Items.Add(new ToolStripMenuItem("Point movable", null, (ss, ee) => PointDraggingAllowed = !PointDraggingAllowed) { Checked = PointDraggingAllowed_ });
+        }
 
         #endregion
 

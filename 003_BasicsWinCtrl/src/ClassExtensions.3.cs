@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Windows.Forms;
 using System.Globalization;
 using System.ComponentModel;
 using System.Reflection;
@@ -54,6 +55,9 @@ namespace BasicsWinCtrl
         /// <summary>True if |Value| is below 1E-6.</summary>
         public static bool IsNearZero(this float Value) { return Math.Abs(Value) < 1E-6f; }
 
+        /// <summary>True if |Value| is at most <paramref name="Tolerance"/>.</summary>
+        public static bool IsNearZero(this float Value, float Tolerance) { return Math.Abs(Value) <= Tolerance; }
+
         public static float ToSum(this float[] Values)
         {
             float s = 0;
@@ -100,6 +104,9 @@ namespace BasicsWinCtrl
             if (ci == null) throw new MissingMethodException(Type.FullName, ".ctor");
             return ci.Invoke(Arguments);
         }
+
+        /// <summary>True if instances of the type can be made: a class that is not abstract and has a public constructor.</summary>
+        public static bool NewInvokable(this Type Type) { return Type != null && Type.IsClass && !Type.IsAbstract && Type.GetConstructors().Length > 0; }
 
         /// <summary>True if the type (or a base type) carries the attribute T.</summary>
         public static bool AttributeAssigned<T>(this Type Type) where T : Attribute { return Type != null && Type.GetCustomAttributes(typeof(T), true).Length > 0; }
@@ -333,6 +340,31 @@ namespace BasicsWinCtrl
             return null;
         }
 
+        /// <summary>The elements placed by the index map: element i goes to position <paramref name="Index"/>[i].</summary>
+        public static T[] SortFromIndexRevers<T>(this T[] Array, int[] Index)
+        {
+            var r = new T[Array.LengthSafe()];
+            for (int i = 0; i < Array.LengthSafe() && i < Index.LengthSafe(); i++)
+                if (Index[i] >= 0 && Index[i] < r.Length) r[Index[i]] = Array[i];
+            return r;
+        }
+
+        /// <summary>The arrays that <paramref name="Collector"/> makes of the elements, joined.</summary>
+        public static U[] Collect<T, U>(this T[] Array, Func<T, U[]> Collector)
+        {
+            var l = new List<U>();
+            for (int i = 0; i < Array.LengthSafe(); i++) l.AddRange(Collector(Array[i]) ?? new U[0]);
+            return l.ToArray();
+        }
+
+        /// <summary>A copy with the values appended that it does not hold yet.</summary>
+        public static T[] AddIfNotExists<T>(this T[] Array, params T[] Values)
+        {
+            var l = new List<T>(Array ?? new T[0]);
+            foreach (T v in Values ?? new T[0]) if (!l.Contains(v)) l.Add(v);
+            return l.ToArray();
+        }
+
         /// <summary>Number of elements that are not null.</summary>
         public static int CountNoneNull<T>(this T[] Array)
         {
@@ -362,8 +394,18 @@ namespace BasicsWinCtrl
             return r;
         }
 
-        /// <summary>Each element as an array of its own (a column).</summary>
-        public static T[][] ToColumnArray<T>(this T[] Array) { return Array.Convert(x => new T[] { x }); }
+        /// <summary>The columns of the matrix: element [j][i] is Matrix[i, j].</summary>
+        public static float[][] ToColumnArray(this float[,] Matrix)
+        {
+            int rows = Matrix.GetLength(0), cols = Matrix.GetLength(1);
+            var r = new float[cols][];
+            for (int j = 0; j < cols; j++)
+            {
+                r[j] = new float[rows];
+                for (int i = 0; i < rows; i++) r[j][i] = Matrix[i, j];
+            }
+            return r;
+        }
 
         /// <summary>True if both arrays hold equal elements in the same order (two nulls are the same).</summary>
         public static bool SameAs<T>(this T[] Array1, T[] Array2)
@@ -371,6 +413,15 @@ namespace BasicsWinCtrl
             if (Array1 == null || Array2 == null) return Array1 == Array2;
             if (Array1.Length != Array2.Length) return false;
             for (int i = 0; i < Array1.Length; i++) if (!Equals(Array1[i], Array2[i])) return false;
+            return true;
+        }
+
+        /// <summary>True if both arrays have the same length and their elements differ by at most <paramref name="Eps"/>.</summary>
+        public static bool SameAs(this double[] Array1, double[] Array2, double Eps)
+        {
+            if (Array1 == null || Array2 == null) return Array1 == Array2;
+            if (Array1.Length != Array2.Length) return false;
+            for (int i = 0; i < Array1.Length; i++) if (Math.Abs(Array1[i] - Array2[i]) > Eps) return false;
             return true;
         }
 
@@ -384,6 +435,10 @@ namespace BasicsWinCtrl
         }
 
         // ---------------- read-only arrays, forwarded to the array methods
+
+        public static bool IsNullOrEmpty<T>(this ArrayReadOnlyScalar<T> Array) { return Array == null || (~Array).IsNullOrEmpty(); }
+
+        public static bool IsNotNullOrEmpty<T>(this ArrayReadOnlyScalar<T> Array) { return !Array.IsNullOrEmpty(); }
 
         public static int IndexOf<T>(this ArrayReadOnlyScalar<T> Array, T Value) { return (~Array).IndexOf(Value); }
 
@@ -400,7 +455,15 @@ namespace BasicsWinCtrl
 
         // ---------------- ranges
 
+        /// <summary>The range as text in the unit (see <see cref="RangeScalar.ToStringConverter(IRangeScalar, IUnitCast)"/>).</summary>
+        public static string ToStringConverter(this IRangeScalar Range, IUnitCast UnitCast) { return RangeScalar.ToStringConverter(Range, UnitCast); }
+
+        public static RangeScalar ToRangeScalar(this RangeScalar<float> Range) { return new RangeScalar(Range.Min, Range.Max); }
+
         public static RangeScalar<float> ToFloat(this IRangeScalar Range) { return new RangeScalar<float>((float)Range.Min, (float)Range.Max); }
+
+        /// <summary>Each relative value (0..1) turned into a value of the range.</summary>
+        public static double[] ScaleFrom01(this IRangeScalar Range, double[] Values) { return Values.Convert(vx => Range.ScaleFrom01(vx)); }
 
         /// <summary>The range with both limits multiplied by <paramref name="Factor"/>.</summary>
         public static IRangeScalar Multiply(this IRangeScalar Range, double Factor) { return new RangeScalar(Range.Min * Factor, Range.Max * Factor); }

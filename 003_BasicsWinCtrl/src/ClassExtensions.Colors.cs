@@ -202,6 +202,14 @@ namespace BasicsWinCtrl
         }
 
         /// <summary>
+        /// True when the selection keeps the channel (R, G or B).
+        /// </summary>
+        public static bool Contains(this ColorsRGB ColorsRGB, ColorChannel ColorChannel)
+        {
+            return Array.IndexOf(ColorsRGB.ToColorChannels(), ColorChannel) >= 0;
+        }
+
+        /// <summary>
         /// True for a plain selection of R, G and B channels (no channel difference).
         /// </summary>
         public static bool IsRegularRGB(this ColorsRGB ColorsRGB)
@@ -333,6 +341,14 @@ namespace BasicsWinCtrl
         public static ImageContext ToImageContext(this IBitmap64 Bitmap64)
         {
             return new ImageContext(new ImageInfo(Bitmap64.Size, System.Drawing.Imaging.PixelFormat.Format48bppRgb, Bitmap64.Resolution), new SourceInfo());
+        }
+
+        /// <summary>
+        /// True for a bitmap with at least one pixel.
+        /// </summary>
+        public static bool IsNotNullOrEmpty(this IBitmapF BitmapF)
+        {
+            return BitmapF != null && BitmapF.Size.Width > 0 && BitmapF.Size.Height > 0;
         }
 
         /// <summary>
