@@ -434,8 +434,8 @@ namespace BasicsWinCtrl
         ChartArgument = (ChartArguments)info.GetInt32(prefix + 19.ToString());
         ChartFunction = (ChartFunctions)info.GetInt32(prefix + 20.ToString());
         // Saved data from class version 3 on holds the enum as an integer. Older data holds a
-        // boolean under the same key: true maps to CutAndCount and false maps to ShowCurveAngles.
-        ChartFailedIterationMode = ClassVersionR >= 3 ? (ChartFailedIterationModes)info.GetInt32(prefix + 21.ToString()) : info.GetBoolean(prefix + 21.ToString()) ? ChartFailedIterationModes.CutAndCount : ChartFailedIterationModes.ShowCurveAngles;
+        // boolean under the same key: true maps to SuppressButCount and false maps to Show.
+        ChartFailedIterationMode = ClassVersionR >= 3 ? (ChartFailedIterationModes)info.GetInt32(prefix + 21.ToString()) : info.GetBoolean(prefix + 21.ToString()) ? ChartFailedIterationModes.SuppressButCount : ChartFailedIterationModes.Show;
         ChartShowAllColorChannels = info.GetBoolean(prefix + 22.ToString());
         ChartMaxNumberOfShownValues = info.GetInt32(prefix + 23.ToString());
         ShowOptimizerParmeters = info.GetBoolean(prefix + 24.ToString());
