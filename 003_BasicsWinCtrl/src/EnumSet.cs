@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-namespace BasicsWinCtrl
+namespace Basics
 {
     /// <summary>
     /// A set of values of the enum type TEnum, kept in the order of the enum's values.

@@ -1,6 +1,6 @@
 using System;
 
-namespace BasicsWinCtrl
+namespace Basics
 {
     /// <summary>
     /// Like <see cref="EventSynchronizer"/>, with two delays: <see cref="ValidationEvent"/> is raised

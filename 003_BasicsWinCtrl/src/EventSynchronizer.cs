@@ -1,6 +1,6 @@
 using System;
 
-namespace BasicsWinCtrl
+namespace Basics
 {
     /// <summary>
     /// Collects invalidations and raises <see cref="ValidationEvent"/> once, when no further
