@@ -43,6 +43,24 @@ namespace BasicsWinCtrl
         /// <summary>The text, or <paramref name="Default"/> when it is null or empty.</summary>
         public static string DefaultIfEmpty(this string Text, string Default) { return string.IsNullOrEmpty(Text) ? Default : Text; }
 
+        /// <summary>The text shortened to its first <paramref name="Head"/> and last <paramref name="Tail"/> characters joined by "...", when it is longer.</summary>
+        public static string Restrict(this string Text, int Head, int Tail)
+        {
+            if (Text == null || Text.Length <= Head + Tail + 3) return Text;
+            return Text.Substring(0, Head) + "..." + Text.Substring(Text.Length - Tail);
+        }
+
+        /// <summary>Number of occurrences of the character.</summary>
+        public static int Count(this string Text, char Character)
+        {
+            int n = 0;
+            foreach (char c in Text ?? string.Empty) if (c == Character) n++;
+            return n;
+        }
+
+        /// <summary>A copy sorted ascending (ordinal), see <see cref="Basics.ClassExtensions.Sort(string[], bool)"/>.</summary>
+        public static string[] Sort(this string[] Strings) { return Basics.ClassExtensions.Sort(Strings, true); }
+
         /// <summary>The text when <paramref name="Condition"/> holds, else the empty string.</summary>
         public static string If(this string Text, bool Condition) { return Condition ? Text : string.Empty; }
 
@@ -60,6 +78,13 @@ namespace BasicsWinCtrl
 
         /// <summary>True if |Value| is at most <paramref name="Tolerance"/>.</summary>
         public static bool IsNearZero(this float Value, float Tolerance) { return Math.Abs(Value) <= Tolerance; }
+
+        public static int ToSum(this List<int> Values)
+        {
+            int s = 0;
+            foreach (int v in Values ?? new List<int>()) s += v;
+            return s;
+        }
 
         public static float ToSum(this float[] Values)
         {
@@ -476,6 +501,17 @@ namespace BasicsWinCtrl
 
         /// <summary><see cref="Basics.ClassExtensions.ScaleTo01(IRangeScalar, double)"/> limited to 0..1.</summary>
         public static double ScaleTo01Truncated(this IRangeScalar Range, double Value) { return Math.Max(0, Math.Min(1, Range.ScaleTo01(Value))); }
+
+        // ---------------- instantiation arguments
+
+        /// <summary>True for no argument data or data without an argument.</summary>
+        public static bool IsEmpty(this IInstantiationArgument Argument) { return Argument == null || Argument.InstantiationArgument == null; }
+
+        /// <summary>True if the argument is an instance of its argument type.</summary>
+        public static bool IsValid(this IInstantiationArgument Argument)
+        {
+            return Argument != null && Argument.InstantiationArgumentType != null && Argument.InstantiationArgumentType.IsInstanceOfType(Argument.InstantiationArgument);
+        }
 
         // ---------------- serialization
 

@@ -102,6 +102,23 @@ namespace BasicsWinCtrl
         /// <summary>The same as <see cref="FromAxisUnit"/>, named as <see cref="PointDbl.ToPixelFromAxisUnit"/>.</summary>
         public static System.Drawing.PointF ToPixelFromAxisUnit(this System.Drawing.PointF pt, AxisUnitModes AxisUnitMode, System.Drawing.PointF ResolutionDpi, RectangleF Envelope) { return pt.FromAxisUnit(AxisUnitMode, ResolutionDpi, Envelope); }
 
+        public static bool IsLeft(this System.Drawing.PointF pt, System.Drawing.PointF PointCompare) { return pt.X < PointCompare.X; }
+
+        public static bool IsRight(this System.Drawing.PointF pt, System.Drawing.PointF PointCompare) { return pt.X > PointCompare.X; }
+
+        public static bool IsAbove(this System.Drawing.PointF pt, System.Drawing.PointF PointCompare) { return pt.Y < PointCompare.Y; }
+
+        public static bool IsBelow(this System.Drawing.PointF pt, System.Drawing.PointF PointCompare) { return pt.Y > PointCompare.Y; }
+
+        /// <summary>Sum of the absolute differences of red, green and blue.</summary>
+        public static int DistanceSum(this Color Color1, Color Color2) { return Math.Abs(Color1.R - Color2.R) + Math.Abs(Color1.G - Color2.G) + Math.Abs(Color1.B - Color2.B); }
+
+        /// <summary>Adds the items to the collection and returns them.</summary>
+        public static T[] AddTo<T>(this System.Windows.Forms.ToolStripItemCollection Collection, T[] Items) where T : System.Windows.Forms.ToolStripItem { return Items.AddTo(Collection); }
+
+        /// <summary>The selectors serialized into bytes.</summary>
+        public static byte[] SerializeToMem(this BitmapPointSelector[] Selectors) { return RecurSerializable.SerializeToMem(Selectors); }
+
         /// <summary>The rectangle moved by the point.</summary>
         public static System.Drawing.Rectangle Shift(this System.Drawing.Rectangle rec, System.Drawing.Point Shift) { return new System.Drawing.Rectangle(rec.X + Shift.X, rec.Y + Shift.Y, rec.Width, rec.Height); }
 
