@@ -54,17 +54,21 @@ namespace BasicsWinCtrl
             FrameSizeMin = From.FrameSizeMin;
             CursorControlInFrameOnly = From.CursorControlInFrameOnly;
             StretchFactor_ = From.StretchFactor_;
+            FrameSizeForced_ = From.FrameSizeForced_;
+            Hide_ = From.Hide_;
+            Lock = From.Lock;
         }
 
         #region Data
 
         RectangleF Frame_ = RectangleF.Empty;
-        /// <summary>The frame in image pixel coordinates.</summary>
+        /// <summary>The frame in image pixel coordinates; its size is <see cref="FrameSizeForced"/> when that is set.</summary>
         public RectangleF Frame
         {
             get { return Frame_; }
             set
             {
+                if (!FrameSizeForced_.IsEmpty) value.Size = FrameSizeForced_;
                 if (Frame_ == value) return;
                 Frame_ = value;
                 FrameChanged?.Invoke(this, EventArgs.Empty);
@@ -75,6 +79,17 @@ namespace BasicsWinCtrl
 
         /// <summary>The frame (image pixel coordinates).</summary>
         public RectangleF RectangleF { get { return Frame_; } }
+
+        /// <summary>Centre of the frame (image pixel coordinates).</summary>
+        public PointF Center { get { return new PointF(Frame_.X + 0.5f * Frame_.Width, Frame_.Y + 0.5f * Frame_.Height); } }
+
+        SizeF FrameSizeForced_ = SizeF.Empty;
+        /// <summary>A fixed size of the frame (image pixels); empty for a free size.</summary>
+        public SizeF FrameSizeForced
+        {
+            get { return FrameSizeForced_; }
+            set { FrameSizeForced_ = value; if (!value.IsEmpty) Frame = Frame_; }
+        }
 
         /// <summary>Size of the frame in whole pixels.</summary>
         public Size GetSize() { return new Size((int)Math.Round(Frame_.Width), (int)Math.Round(Frame_.Height)); }
@@ -163,8 +178,19 @@ namespace BasicsWinCtrl
             }
         }
 
+        bool Hide_ = false;
+        /// <summary>A hidden frame is not drawn.</summary>
+        public bool Hide
+        {
+            get { return Hide_; }
+            set { if (Hide_ == value) return; Hide_ = value; ClientControl_?.Invalidate(); }
+        }
+
+        /// <summary>A locked frame cannot be moved or resized with the mouse.</summary>
+        public bool Lock = false;
+
         /// <summary>Draws the frame on its client.</summary>
-        public void DrawSelector(Graphics gr) { DrawSelector(gr, FrameClientControl); }
+        public void DrawSelector(Graphics gr) { if (!Hide_) DrawSelector(gr, FrameClientControl); }
 
         #endregion
 
@@ -203,6 +229,7 @@ namespace BasicsWinCtrl
                     ClientControl_.MouseDown -= ClientControl_MouseDown;
                     ClientControl_.MouseMove -= ClientControl_MouseMove;
                     ClientControl_.MouseUp -= ClientControl_MouseUp;
+                    ClientControl_.MouseClick -= ClientControl_MouseClick;
                     ClientControl_.Invalidate();
                 }
                 ClientControl_ = value;
@@ -212,6 +239,7 @@ namespace BasicsWinCtrl
                     ClientControl_.MouseDown += ClientControl_MouseDown;
                     ClientControl_.MouseMove += ClientControl_MouseMove;
                     ClientControl_.MouseUp += ClientControl_MouseUp;
+                    ClientControl_.MouseClick += ClientControl_MouseClick;
                     ClientControl_.Invalidate();
                 }
             }
@@ -255,10 +283,19 @@ namespace BasicsWinCtrl
 
         void ClientControl_Paint(object sender, PaintEventArgs e) { DrawSelector(e.Graphics); }
 
+        /// <summary>Raised when the frame is clicked on its client.</summary>
+        public event EventHandler Click;
+
+        void ClientControl_MouseClick(object sender, MouseEventArgs e)
+        {
+            if (!Hide_ && FrameClientControl.Contains(e.Location)) Click?.Invoke(this, e);
+        }
+
         void ClientControl_MouseDown(object sender, MouseEventArgs e)
         {
-            if (!FrameDraggingAllowed_ || e.Button != MouseButtons.Left || Shape_ == Shapes.none) return;
+            if (!FrameDraggingAllowed_ || Lock || Hide_ || e.Button != MouseButtons.Left || Shape_ == Shapes.none) return;
             Dragging_ = HitTest(e.Location);
+            if (!FrameSizeForced_.IsEmpty && Dragging_ != DragModes.None) Dragging_ = DragModes.Move;
             DragStartMouse_ = e.Location;
             DragStartFrame_ = Frame_;
         }
@@ -267,7 +304,7 @@ namespace BasicsWinCtrl
         {
             if (Dragging_ == DragModes.None)
             {
-                if (FrameDraggingAllowed_ && ClientControl_ != null)
+                if (FrameDraggingAllowed_ && !Lock && !Hide_ && ClientControl_ != null)
                 {
                     DragModes hit = HitTest(e.Location);
                     if (hit != DragModes.None)

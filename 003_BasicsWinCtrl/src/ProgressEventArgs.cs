@@ -3,22 +3,26 @@ using System;
 namespace BasicsWinCtrl
 {
     /// <summary>
-    /// Progress of a job between <see cref="Minimum"/> and <see cref="Maximum"/>; a handler may set
+    /// Progress of a job between <see cref="Min"/> and <see cref="Max"/>; a handler may set
     /// <see cref="Cancel"/> when <see cref="CancelSupported"/>.
     /// </summary>
     public class ProgressEventArgs : EventArgs
     {
-        public ProgressEventArgs(string Message, int Minimum, int Maximum)
+        public ProgressEventArgs()
+        {
+        }
+
+        public ProgressEventArgs(string Message, int Min, int Max)
         {
             this.Message = Message;
-            this.Minimum = Minimum;
-            this.Maximum = Maximum;
-            this.Value = Minimum;
+            this.Min = Min;
+            this.Max = Max;
+            this.Value = Min;
         }
 
         public string Message;
-        public int Minimum;
-        public int Maximum;
+        public int Min;
+        public int Max;
         public int Value;
         public bool Cancel;
         public bool CancelSupported;
