@@ -210,12 +210,12 @@ namespace BasicsWinCtrl
             if (args == null) return;
             if (InvokeRequired && IsHandleCreated) { Invoke(new Action(() => ProgressStatusRequest(args))); return; }
             if (args.Message != null) StatusLabel_Text = args.Message;
-            bool bar = args.UseProgressBar && args.Maximum > args.Minimum && args.Value < args.Maximum;
+            bool bar = args.UseProgressBar && args.Max > args.Min && args.Value < args.Max;
             StatusProgress.Visible = bar;
             if (!bar) return;
-            StatusProgress.Minimum = args.Minimum;
-            StatusProgress.Maximum = args.Maximum;
-            StatusProgress.Value = Math.Max(args.Minimum, Math.Min(args.Maximum, args.Value));
+            StatusProgress.Minimum = args.Min;
+            StatusProgress.Maximum = args.Max;
+            StatusProgress.Value = Math.Max(args.Min, Math.Min(args.Max, args.Value));
         }
 
         #endregion
