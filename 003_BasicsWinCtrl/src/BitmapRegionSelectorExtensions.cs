@@ -10,6 +10,8 @@ namespace BasicsWinCtrl
             return Selector == null || Selector.Frame.Width <= 0 || Selector.Frame.Height <= 0 || Selector.Shape == BitmapRegionSelector.Shapes.none;
         }
 
+        public static bool IsNotNullOrEmpty(this BitmapRegionSelector Selector) { return !Selector.IsNullOrEmpty(); }
+
         /// <summary>The selected frame is the one that can be dragged.</summary>
         public static bool IsSelected(this BitmapRegionSelector Selector) { return Selector != null && Selector.FrameDraggingAllowed; }
 

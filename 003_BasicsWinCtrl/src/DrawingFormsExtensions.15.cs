@@ -1,4 +1,6 @@
+using System;
 using System.Drawing;
+using Basics;
 using System.Windows.Forms;
 
 namespace BasicsWinCtrl
@@ -32,5 +34,27 @@ namespace BasicsWinCtrl
                 default: return BasicsWinCtrl.VerticalAlignment.Middle;
             }
         }
+
+        /// <summary>The icon named by the type's <see cref="DisplayIconNameAttribute"/>; the empty icon if it has none.</summary>
+        public static Icon DisplayIcon(this Type Type) { return Type.DisplayIcon(Resources.Icons.PreDef.Empty); }
+
+        /// <summary>The icon named by the type's <see cref="DisplayIconNameAttribute"/>; <paramref name="IconDefault"/> if it has none.</summary>
+        public static Icon DisplayIcon(this Type Type, Icon IconDefault)
+        {
+            DisplayIconNameAttribute dina = Type.Attribute<DisplayIconNameAttribute>();
+            return dina == null ? IconDefault : Resources.Icons.Get(dina.IconName);
+        }
+
+        /// <summary>Mirrors the X coordinate: FlipX and FlipXY.</summary>
+        public static bool FlipsX(this FlipType Flip) { return Flip == FlipType.FlipX || Flip == FlipType.FlipXY; }
+
+        /// <summary>Mirrors the Y coordinate: FlipY and FlipXY.</summary>
+        public static bool FlipsY(this FlipType Flip) { return Flip == FlipType.FlipY || Flip == FlipType.FlipXY; }
+
+        /// <summary>The rectangle made smaller by <paramref name="Amount"/> on every side.</summary>
+        public static System.Drawing.Rectangle Deflate(this System.Drawing.Rectangle rec, int Amount) { return rec.Deflate(Amount, Amount, Amount, Amount); }
+
+        /// <summary>Adds the items to the drop-down of the menu item and returns them.</summary>
+        public static T[] AddTo<T>(this System.Windows.Forms.ToolStripMenuItem MenuItem, T[] Items) where T : System.Windows.Forms.ToolStripItem { return Items.AddTo(MenuItem.DropDownItems); }
     }
 }

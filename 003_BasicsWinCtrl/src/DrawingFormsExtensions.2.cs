@@ -757,7 +757,7 @@ namespace BasicsWinCtrl {
         /// <summary>
         /// Rounds away from zero (-2.1 gives -3) and saturates at the int limits.
         /// </summary>
-        private static int ToIntMax(this double dbl) { if (dbl > int.MaxValue) return int.MaxValue; else if (dbl < int.MinValue) return int.MinValue; else if (dbl >= 0) return (int)Math.Ceiling(dbl); else return -(int)Math.Ceiling(-dbl); }
+        public static int ToIntMax(this double dbl) { if (dbl > int.MaxValue) return int.MaxValue; else if (dbl < int.MinValue) return int.MinValue; else if (dbl >= 0) return (int)Math.Ceiling(dbl); else return -(int)Math.Ceiling(-dbl); }
 
         #endregion
 

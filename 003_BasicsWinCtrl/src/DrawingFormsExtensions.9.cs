@@ -116,7 +116,7 @@ namespace BasicsWinCtrl
         /// A copy of the image with <paramref name="Overlay"/> drawn over it, scaled to <paramref name="Scale"/>
         /// of the image size and placed at <paramref name="Align"/>.
         /// </summary>
-        public static Bitmap Overlay(this Image Image, Image Overlay, float Scale, ContentAlignment Align)
+        public static Bitmap Overlay(this Image Image, Image Overlay, float Scale, ContentAlignment Align = System.Drawing.ContentAlignment.MiddleCenter)
         {
             var bmp = new Bitmap(Image.Width, Image.Height, PixelFormat.Format32bppArgb);
             using (var gr = Graphics.FromImage(bmp))
