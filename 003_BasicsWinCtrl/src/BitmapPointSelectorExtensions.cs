@@ -173,6 +173,11 @@ namespace BasicsWinCtrl
         {
             return Basics.ClassExtensions.Filter(Selectors, bpsx => bpsx != null && Array.IndexOf(Types, bpsx.PointType) < 0);
         }
+        /// <summary>The selectors of one of the given point types.</summary>
+        public static BitmapPointSelector[] Filter(this BitmapPointSelector[] Selectors, params PointTypes[] Types)
+        {
+            return Basics.ClassExtensions.Filter(Selectors, bpsx => bpsx != null && Array.IndexOf(Types, bpsx.PointType) >= 0);
+        }
         public static bool HasFixedAppearance(this PointTypes Type) => Type switch { PointTypes.Unspecified => false, _ => true };
         public static string DisplayName(this PointTypes Type)
         {
