@@ -1,3 +1,4 @@
+using Basics;
 using System;
 using System.Drawing;
 using System.Linq;

@@ -110,12 +110,18 @@ namespace BasicsWinCtrl
             return Value;
         }
 
+        /// <summary>The value with the unit's standard cast (see <see cref="Unit.UnitStringFromSI(double, IUnit)"/>).</summary>
+        public static string UnitStringFromSI(this double Value, IUnit Unit) { return Basics.Unit.UnitStringFromSI(Value, Unit); }
+
         public static int Sign(this int Value) { return Math.Sign(Value); }
 
         public static int Abs(this int Value) { return Math.Abs(Value); }
 
         /// <summary>True for any count other than one.</summary>
         public static bool IsPlural(this int Value) { return Value != 1; }
+
+        /// <summary>The plural ending for any count other than one, else the empty string.</summary>
+        public static string IsPlural(this int Value, string Ending) { return Value != 1 ? Ending : string.Empty; }
 
         /// <summary>The number with group separators, e.g. 12,345.</summary>
         public static string ToLongString(this int Value) { return Value.ToString("N0", CultureInfo.CurrentCulture); }
@@ -402,6 +408,19 @@ namespace BasicsWinCtrl
             return n;
         }
 
+        /// <summary>Rows and columns exchanged; entries missing in shorter rows become <paramref name="Fill"/>.</summary>
+        public static T[][] ToColumnRowSwap<T>(this T[][] Array, T Fill)
+        {
+            int rows = Array.LengthSafe(), cols = Array.LengthMax();
+            var r = new T[cols][];
+            for (int c = 0; c < cols; c++)
+            {
+                r[c] = new T[rows];
+                for (int i = 0; i < rows; i++) r[c][i] = c < Array[i].LengthSafe() ? Array[i][c] : Fill;
+            }
+            return r;
+        }
+
         /// <summary>Rows and columns exchanged (the inner arrays of equal length).</summary>
         public static T[][] ToColumnRowSwap<T>(this T[][] Array)
         {
@@ -479,9 +498,6 @@ namespace BasicsWinCtrl
         /// <summary>The range as text in the unit (see <see cref="RangeScalar.ToStringConverter(IRangeScalar, IUnitCast)"/>).</summary>
         public static string ToStringConverter(this IRangeScalar Range, IUnitCast UnitCast) { return RangeScalar.ToStringConverter(Range, UnitCast); }
 
-        /// <summary>The middle of the range.</summary>
-        public static double Center(this IRangeScalar Range) { return 0.5 * (Range.Min + Range.Max); }
-
         public static RangeScalar ToRangeScalar(this RangeScalar<float> Range) { return new RangeScalar(Range.Min, Range.Max); }
 
         public static RangeScalar<float> ToFloat(this IRangeScalar Range) { return new RangeScalar<float>((float)Range.Min, (float)Range.Max); }
@@ -507,6 +523,9 @@ namespace BasicsWinCtrl
         }
 
         // ---------------- serialization
+
+        /// <summary>The object serialized into bytes.</summary>
+        public static byte[] SerializeToMem(this IRecurSerializable Obj) { return RecurSerializable.SerializeToMem(Obj); }
 
         /// <summary>The object serialized into the bytes.</summary>
         public static object DeserializeFromMem(this byte[] Bytes) { return RecurSerializable.DeserializeFromMem(Bytes); }

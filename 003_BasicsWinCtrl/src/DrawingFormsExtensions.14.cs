@@ -102,6 +102,9 @@ namespace BasicsWinCtrl
         /// <summary>The same as <see cref="FromAxisUnit"/>, named as <see cref="PointDbl.ToPixelFromAxisUnit"/>.</summary>
         public static System.Drawing.PointF ToPixelFromAxisUnit(this System.Drawing.PointF pt, AxisUnitModes AxisUnitMode, System.Drawing.PointF ResolutionDpi, RectangleF Envelope) { return pt.FromAxisUnit(AxisUnitMode, ResolutionDpi, Envelope); }
 
+        /// <summary>Squared length X² + Y².</summary>
+        public static float NormSquared(this System.Drawing.PointF pt) { return pt.X * pt.X + pt.Y * pt.Y; }
+
         public static bool IsLeft(this System.Drawing.PointF pt, System.Drawing.PointF PointCompare) { return pt.X < PointCompare.X; }
 
         public static bool IsRight(this System.Drawing.PointF pt, System.Drawing.PointF PointCompare) { return pt.X > PointCompare.X; }
