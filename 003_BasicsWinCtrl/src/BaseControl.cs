@@ -350,6 +350,17 @@ namespace BasicsWinCtrl
             ExceptionInvoker_Remove(control);
             ProgressReporter_Remove(control as IProgressReporter);
         }
+        /// <summary>
+        /// Removes all child controls the way <see cref="Controls_Remove"/> does.
+        /// </summary>
+        public void Controls_Clear()
+        {
+            SuspendLayout();
+            Control[] cs = new Control[Controls.Count];
+            Controls.CopyTo(cs, 0);
+            foreach (Control cx in cs) Controls_Remove(cx);
+            ResumeLayout();
+        }
 
         private List<Control> ControlsAssociated_ = new List<Control>();
         /// <summary>
