@@ -13,7 +13,7 @@ namespace BasicsWinCtrl
     public class PointWinCtrl : BaseControl, IAxisUnitMode
     {
         private Label lb_Text;
-        private AxisUnitNumberWinCtrl un_X, un_Y;
+        private AxisUnitNumberWinCtrl un_X, un_Y, un_Norm;
 
         public PointWinCtrl()
         {
@@ -21,9 +21,13 @@ namespace BasicsWinCtrl
             lb_Text = new Label() { AutoSize = false, TextAlign = ContentAlignment.BottomLeft };
             un_X = new AxisUnitNumberWinCtrl() { LabelText = "x", SizeAutoAdapt = true };
             un_Y = new AxisUnitNumberWinCtrl() { LabelText = "y", SizeAutoAdapt = true };
+            un_Norm = new AxisUnitNumberWinCtrl() { LabelText = "|xy|", SizeAutoAdapt = true, ReadOnly = true };
             Controls.Add(lb_Text);
             Controls_Add(un_X);
             Controls_Add(un_Y);
+            Controls_Add(un_Norm);
+            un_Norm.ContextMenuStrip_Opening += (ss, ee) => ContextMenuStrip_UnitNumber_Opening?.Invoke(ss, ee);
+            un_Norm.AxisUnitModeChanged += (ss, ee) => { AxisUnitMode = ((AxisUnitNumberWinCtrl)ss).AxisUnitMode; };
             foreach (AxisUnitNumberWinCtrl unx in new AxisUnitNumberWinCtrl[] { un_X, un_Y })
             {
                 unx.ValueEntered += (ss, ee) => ValueFromControls(true);
@@ -33,7 +37,7 @@ namespace BasicsWinCtrl
             }
             SizeChanged += (ss, ee) => UpdateControl();
             SizeAutoAdaptChanged += (ss, ee) => UpdateControl();
-            FontLabelChanged += (ss, ee) => { un_X.FontLabel = FontLabel; un_Y.FontLabel = FontLabel; UpdateControl(); };
+            FontLabelChanged += (ss, ee) => { un_X.FontLabel = FontLabel; un_Y.FontLabel = FontLabel; un_Norm.FontLabel = FontLabel; UpdateControl(); };
             ResumeLayout();
             UpdateEnvelope();
             UpdateControl();
@@ -43,6 +47,10 @@ namespace BasicsWinCtrl
 
         public AxisUnitNumberWinCtrl UnitNumberWinCtrlX { get { return un_X; } }
         public AxisUnitNumberWinCtrl UnitNumberWinCtrlY { get { return un_Y; } }
+        /// <summary>
+        /// Read-only length of the point vector, sqrt(x^2 + y^2).
+        /// </summary>
+        public AxisUnitNumberWinCtrl UnitNumberWinCtrlNorm { get { return un_Norm; } }
 
         /// <summary>
         /// Text above the numbers.
@@ -79,6 +87,7 @@ namespace BasicsWinCtrl
                 Value_ = value;
                 un_X.Value = Value_.X;
                 un_Y.Value = Value_.Y;
+                un_Norm.Value = Math.Sqrt((double)Value_.X * Value_.X + (double)Value_.Y * Value_.Y);
                 ValueChanged?.Invoke(this, EventArgs.Empty);
             }
         }
@@ -107,6 +116,8 @@ namespace BasicsWinCtrl
             IRangeScalar rx = new RangeScalar(ValueEnvelope_.Left, ValueEnvelope_.Right), ry = new RangeScalar(ValueEnvelope_.Top, ValueEnvelope_.Bottom);
             un_X.ValueRange = rx; un_X.ValueReferenceRange = rx;
             un_Y.ValueRange = ry; un_Y.ValueReferenceRange = ry;
+            IRangeScalar rn = new RangeScalar(0, Math.Sqrt((double)ValueEnvelope_.Width * ValueEnvelope_.Width + (double)ValueEnvelope_.Height * ValueEnvelope_.Height));
+            un_Norm.ValueRange = rn; un_Norm.ValueReferenceRange = rn;
         }
 
         private PointF ResolutionDpi_ = PointF.Empty;
@@ -116,7 +127,7 @@ namespace BasicsWinCtrl
         public PointF ResolutionDpi
         {
             get { return ResolutionDpi_; }
-            set { ResolutionDpi_ = value; un_X.ResolutionDpi = value.X; un_Y.ResolutionDpi = value.Y; }
+            set { ResolutionDpi_ = value; un_X.ResolutionDpi = value.X; un_Y.ResolutionDpi = value.Y; un_Norm.ResolutionDpi = 0.5f * (value.X + value.Y); }
         }
 
         private AxisUnitModes AxisUnitMode_ = AxisUnitModes.Pixel;
@@ -129,6 +140,7 @@ namespace BasicsWinCtrl
                 AxisUnitMode_ = value;
                 un_X.AxisUnitMode = value;
                 un_Y.AxisUnitMode = value;
+                un_Norm.AxisUnitMode = value;
                 AxisUnitModeChanged?.Invoke(this, EventArgs.Empty);
             }
         }
@@ -140,7 +152,7 @@ namespace BasicsWinCtrl
 
         private Orientation Orientation_ = Orientation.Horizontal;
         /// <summary>
-        /// Horizontal: x beside y, vertical: x above y.
+        /// Horizontal: x, y and the norm side by side, vertical: one above the other.
         /// </summary>
         public Orientation Orientation { get { return Orientation_; } set { Orientation_ = value; UpdateControl(); } }
 
@@ -152,7 +164,7 @@ namespace BasicsWinCtrl
         {
             get
             {
-                int h = Orientation_ == Orientation.Horizontal ? Math.Max(un_X.Height, un_Y.Height) : un_X.Height + dY + un_Y.Height;
+                int h = Orientation_ == Orientation.Horizontal ? Math.Max(Math.Max(un_X.Height, un_Y.Height), un_Norm.Height) : un_X.Height + dY + un_Y.Height + dY + un_Norm.Height;
                 return SizeFromClientSize(new Size(ClientSize.Width, TextHeight + h));
             }
         }
@@ -160,7 +172,7 @@ namespace BasicsWinCtrl
         private bool UpdateControl_Active = false;
         private void UpdateControl()
         {
-            if (UpdateControl_Active || un_Y == null) return;
+            if (UpdateControl_Active || un_Norm == null) return;
             UpdateControl_Active = true;
             try
             {
@@ -172,14 +184,16 @@ namespace BasicsWinCtrl
                 int top = cr.Top + th;
                 if (Orientation_ == Orientation.Horizontal)
                 {
-                    int w = Math.Max(0, (cr.Width - dX) / 2);
+                    int w = Math.Max(0, (cr.Width - 2 * dX) / 3);
                     un_X.Bounds = new Rectangle(cr.Left, top, w, un_X.Height);
                     un_Y.Bounds = new Rectangle(cr.Left + w + dX, top, w, un_Y.Height);
+                    un_Norm.Bounds = new Rectangle(cr.Left + 2 * (w + dX), top, w, un_Norm.Height);
                 }
                 else
                 {
                     un_X.Bounds = new Rectangle(cr.Left, top, cr.Width, un_X.Height);
                     un_Y.Bounds = new Rectangle(cr.Left, un_X.Bottom + dY, cr.Width, un_Y.Height);
+                    un_Norm.Bounds = new Rectangle(cr.Left, un_Y.Bottom + dY, cr.Width, un_Norm.Height);
                 }
                 if (SizeAutoAdapt || HeightAutoAdapt) Height = SizeUsed.Height;
             }
