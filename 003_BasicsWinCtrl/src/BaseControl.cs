@@ -408,6 +408,11 @@ namespace BasicsWinCtrl
         }
 
         /// <summary>
+        /// True if the control must be reached through Invoke (the caller is not on the control's thread).
+        /// </summary>
+        public bool InvokeNecessary() { return InvokeRequired; }
+
+        /// <summary>
         /// Runs the handler on the thread of the control.
         /// </summary>
         public void InvokeSmart(EventHandler eh)

@@ -115,6 +115,16 @@ namespace BasicsWinCtrl
         }
 
         /// <summary>
+        /// Runs the handler on the thread of the dialog.
+        /// </summary>
+        public void InvokeSmart(EventHandler eh)
+        {
+            if (eh == null) return;
+            if (InvokeRequired && IsHandleCreated) Invoke(eh, this, EventArgs.Empty);
+            else eh(this, EventArgs.Empty);
+        }
+
+        /// <summary>
         /// Gives the form the look and behaviour of a dialog.
         /// </summary>
         public static void AssignDialogProperties(Form Form)
