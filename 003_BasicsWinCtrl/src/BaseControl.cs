@@ -667,14 +667,22 @@ namespace BasicsWinCtrl
                 return;
             }
             RecurSerializable.DeserializeFlatFromFile(fn, ((IRecurSerializable)this).SetObjectData);
+            OnConfigurationLoaded(fn);
         }
+
+        /// <summary>
+        /// Raised after a configuration was loaded into the control (from its ini file, the history or the clipboard);
+        /// the sender is the source of loading.
+        /// </summary>
+        public event EventHandler ConfigurationLoaded;
+        internal void OnConfigurationLoaded(object source) { ConfigurationLoaded?.Invoke(source, EventArgs.Empty); }
 
         private List<StringWithObject<byte[]>> ConfigurationHistory_ = new List<StringWithObject<byte[]>>();
         private const int ConfigurationHistoryLengthMax = 20;
         private const string ConfigurationClipboardFormat = "BasicsWinCtrl.BaseControl.Configuration";
 
         private byte[] ConfigurationToMem() { return RecurSerializable.SerializeFlatToMem(((IRecurSerializable)this).GetObjectData); }
-        private void ConfigurationFromMem(byte[] data) { RecurSerializable.DeserializeFlatFromMem(data, ((IRecurSerializable)this).SetObjectData); }
+        private void ConfigurationFromMem(byte[] data) { RecurSerializable.DeserializeFlatFromMem(data, ((IRecurSerializable)this).SetObjectData); OnConfigurationLoaded(this); }
         private void ConfigurationHistoryAdd(string name, byte[] data)
         {
             ConfigurationHistory_.Insert(0, new StringWithObject<byte[]>(name, data));

@@ -324,7 +324,10 @@ namespace BasicsWinCtrl
                     if (AutoSaveUnitSys && File.Exists(UnitSysFileNameDefault))
                         UnitSystem.Default = RecurSerializable.DeserializeFromFile(UnitSysFileNameDefault) as IUnitSystem;
                     if (File.Exists(IniFileNameDefault))
+                    {
                         RecurSerializable.DeserializeFlatFromFile(IniFileNameDefault, SetObjectDataIni);
+                        if (ClientControl_ is BaseControl) ((BaseControl)ClientControl_).OnConfigurationLoaded(this);
+                    }
                 }
                 catch (Exception ex) { ExceptionRequest(new Exception("Unable to load configuration file '" + IniFileNameDefault + "'.", ex)); }
             }
