@@ -88,8 +88,8 @@ namespace BasicsWinCtrl
     private BitmapManaged ClientUnregistered_;
     private RectangleF Reference_Frame_Frame;
 
-    public static Basics.EnumSet<AutoSearchInitialPositions> AutoSearchInitialPositionSetDefault
-    {  get { return new Basics.EnumSet<AutoSearchInitialPositions>(AutoSearchInitialPositions.CurrentPosition, AutoSearchInitialPositions.FitFiducials,
+    public static EnumSet<AutoSearchInitialPositions> AutoSearchInitialPositionSetDefault
+    {  get { return new EnumSet<AutoSearchInitialPositions>(AutoSearchInitialPositions.CurrentPosition, AutoSearchInitialPositions.FitFiducials,
                                                                      AutoSearchInitialPositions.MatchFrameValueCenter, AutoSearchInitialPositions.MatchIsocenters); }
     }
 
