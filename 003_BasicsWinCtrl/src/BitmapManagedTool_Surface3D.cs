@@ -52,7 +52,7 @@ namespace BasicsWinCtrl
     private BitmapManaged BitmapManaged_;
 
     /// <summary>Synchronizer for delayed chart updates.</summary>
-    private Basics.EventSynchronizer es_Update;
+    private EventSynchronizer es_Update;
     /// <summary>Validation period of the update synchronizer in milliseconds.</summary>
     private int Update_ValidationPeriod_ms = 234;
 
@@ -84,7 +84,7 @@ namespace BasicsWinCtrl
       tp_Surface3D = new TabPageWinCtrl();
       tp_Surface3D.ClientControl = bc_Panel;
 
-      es_Update = new Basics.EventSynchronizer();
+      es_Update = new EventSynchronizer();
       // The synchronizer starts disabled and is only enabled while the tab page is selected, so
       // hidden pages do no chart work; invalidations collected meanwhile are validated once the
       // page is shown.
