@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.Linq;
 using System.Text;
+using Basics;
 
 namespace BasicsWinCtrl
 {
