@@ -13,7 +13,7 @@ namespace BasicsWinCtrl
     /// channels.
     /// </summary>
     [DisplayName("Image color matrix")]
-    [DisplayIcon("ColorConeRGB")]
+    [DisplayIconName("ColorConeRGB")]
     [Description("Transforms the pixel values with a color matrix: invert, gray, single channel.")]
     [ImageToolBitmapManagedProvider]
     public class BitmapManagedTool_BitmapColorMatrix : BitmapManagedToolBase, IBitmapManagedTool

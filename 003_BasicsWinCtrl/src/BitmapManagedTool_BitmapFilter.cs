@@ -9,7 +9,7 @@ namespace BasicsWinCtrl
     /// Filters (smoothes) the image with one of the predefined bitmap filters.
     /// </summary>
     [DisplayName("Image filter")]
-    [DisplayIcon("ConvolutionFilter")]
+    [DisplayIconName("ConvolutionFilter")]
     [Description("Filters the image with a predefined filter, e.g. Gaussian blur.")]
     [ImageToolBitmapManagedProvider]
     public class BitmapManagedTool_BitmapFilter : BitmapManagedToolBase, IBitmapManagedTool

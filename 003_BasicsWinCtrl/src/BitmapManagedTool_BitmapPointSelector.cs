@@ -10,7 +10,7 @@ namespace BasicsWinCtrl
     /// Sets, selects, moves and deletes the fiducials (point selectors) of the image.
     /// </summary>
     [DisplayName("Fiducial management")]
-    [DisplayIcon("BitmapPointerRegion")]
+    [DisplayIconName("BitmapPointerRegion")]
     [Description("Create, select, move and delete fiducials.")]
     [ImageToolExclusive]
     [ImageToolReadOnly]

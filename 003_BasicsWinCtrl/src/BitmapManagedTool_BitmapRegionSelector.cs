@@ -10,7 +10,7 @@ namespace BasicsWinCtrl
     /// Creates, centres, copies and deletes the frames (regions of interest) of the image.
     /// </summary>
     [DisplayName("Frame management")]
-    [DisplayIcon("Frames")]
+    [DisplayIconName("Frames")]
     [Description("Create, edit, center, copy and delete frames (regions of interest).")]
     [ImageToolExclusive]
     [ImageToolReadOnly]

@@ -9,7 +9,7 @@ namespace BasicsWinCtrl
     /// Crops the image to its first frame.
     /// </summary>
     [DisplayName("Crop")]
-    [DisplayIcon("FrameShapeRectangleFlip")]
+    [DisplayIconName("FrameShapeRectangleFlip")]
     [Description("Crops the image to the first frame.")]
     [ImageToolBitmapManagedProvider]
     public class BitmapManagedTool_Crop : BitmapManagedToolBase, IBitmapManagedTool

@@ -10,7 +10,7 @@ namespace BasicsWinCtrl
     /// Shows the values of the pixels around the cursor in a table.
     /// </summary>
     [DisplayName("Cursor neighborhood")]
-    [DisplayIcon("CursorArrowDefault")]
+    [DisplayIconName("CursorArrowDefault")]
     [Description("Shows the pixel values in the neighborhood of the cursor.")]
     [ImageToolReadOnly]
     public class BitmapManagedTool_CursorNeighborhood : BitmapManagedToolBase, IBitmapManagedTool, IImageToolWithTabPage

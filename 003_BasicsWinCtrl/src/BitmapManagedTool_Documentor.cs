@@ -10,7 +10,7 @@ namespace BasicsWinCtrl
     /// and shows them in a tab page.
     /// </summary>
     [DisplayName("Image report")]
-    [DisplayIcon("DocNew")]
+    [DisplayIconName("DocNew")]
     [Description("Settings of the report of the image.")]
     [ImageToolReadOnly]
     public class BitmapManagedTool_Documentor : BitmapManagedToolBase, IBitmapManagedTool, IImageToolWithTabPage

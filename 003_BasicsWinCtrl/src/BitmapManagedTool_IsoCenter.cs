@@ -11,7 +11,7 @@ namespace BasicsWinCtrl
     /// at the centre of the first frame.
     /// </summary>
     [DisplayName("Isocenter")]
-    [DisplayIcon("IsoCross")]
+    [DisplayIconName("IsoCross")]
     [Description("Sets the isocenter of the image by a click, at the image centre or at the frame centre.")]
     [ImageToolExclusive]
     public class BitmapManagedTool_IsoCenter : BitmapManagedToolBase, IBitmapManagedTool

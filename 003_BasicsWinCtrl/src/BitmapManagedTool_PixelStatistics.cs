@@ -11,7 +11,7 @@ namespace BasicsWinCtrl
     /// inside the frames, the whole image or at the cursor, shown in a table.
     /// </summary>
     [DisplayName("Pixel statistics")]
-    [DisplayIcon("StatisticsRed")]
+    [DisplayIconName("StatisticsRed")]
     [Description("Statistics of the pixel values inside frames, the full image or at the cursor.")]
     [ImageToolReadOnly]
     public class BitmapManagedTool_PixelStatistics : BitmapManagedToolBase, IBitmapManagedTool, IImageToolWithTabPage

@@ -13,7 +13,7 @@ namespace BasicsWinCtrl
     /// centre; the angle is turned in 45° steps.
     /// </summary>
     [DisplayName("Profiler")]
-    [DisplayIcon("DoseProfile")]
+    [DisplayIconName("DoseProfile")]
     [Description("Value profile of the image along a line through a point at a given angle.")]
     [ImageToolExclusive]
     [ImageToolReadOnly]

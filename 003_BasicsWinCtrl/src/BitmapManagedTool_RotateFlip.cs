@@ -10,7 +10,7 @@ namespace BasicsWinCtrl
     /// Rotates the image by multiples of 90° and flips it horizontally or vertically.
     /// </summary>
     [DisplayName("Rotate and flip")]
-    [DisplayIcon("RotateFlip")]
+    [DisplayIconName("RotateFlip")]
     [Description("Rotates the image by 90° steps and flips it horizontally or vertically.")]
     [ImageToolBitmapManagedProvider]
     public class BitmapManagedTool_RotateFlip : BitmapManagedToolBase, IBitmapManagedTool

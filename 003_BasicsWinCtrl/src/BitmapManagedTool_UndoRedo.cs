@@ -10,7 +10,7 @@ namespace BasicsWinCtrl
     /// Keeps the former states of the edited image and steps back (undo) and forth (redo).
     /// </summary>
     [DisplayName("Undo and redo")]
-    [DisplayIcon("Undo")]
+    [DisplayIconName("Undo")]
     [Description("Undo and redo modifications of the image.")]
     [ImageToolBitmapManagedProvider]
     public class BitmapManagedTool_UndoRedo : BitmapManagedToolBase, IBitmapManagedTool

@@ -1,4 +1,5 @@
 using System.ComponentModel;
+using Basics;
 
 namespace BasicsWinCtrl
 {
@@ -6,7 +7,7 @@ namespace BasicsWinCtrl
     /// Place of the registration template settings in the tool list of the template editor.
     /// </summary>
     [DisplayName("Registration template")]
-    [DisplayIcon("Tools1")]
+    [DisplayIconName("Tools1")]
     [Description("Registration template settings.")]
     [ImageToolReadOnly]
     public class ImageTool_RegistrationTemplate : ImageToolBase
