@@ -36,6 +36,58 @@ namespace BasicsWinCtrl
             return Type.ToParameterType().DisplayName(BitmapComparerMapping != null ? BitmapComparerMapping.BitmapComparerDataUnitId : null);
         }
 
+        public static string DisplayShortName(this SD.SensitivityDependencyTypes Type, BitmapManagedComparerSensitivityDataGenerator DataGenerator, IBitmapComparerMapping BitmapComparerMapping)
+        {
+            if (Type == SD.SensitivityDependencyTypes.SensitivityParameter)
+                return DataGenerator != null ? DataGenerator.Name : "parameter";
+            return Type.ToParameterType().DisplayShortName(BitmapComparerMapping != null ? BitmapComparerMapping.BitmapComparerDataUnitId : null);
+        }
+
+        /// <summary>
+        /// Unit of the quantity the sensitivity depends on.
+        /// </summary>
+        public static IUnitId ToUnitId(this SD.SensitivityDependencyTypes Type, BitmapManagedComparerSensitivityDataGenerator DataGenerator, IBitmapComparerMapping BitmapComparerMapping)
+        {
+            if (Type == SD.SensitivityDependencyTypes.SensitivityParameter)
+                return DataGenerator != null && DataGenerator.ParameterUnitRange != null ? DataGenerator.ParameterUnitRange.UnitId : UnitId.NoneSiOnly;
+            return Type.ToParameterType().ToUnitId(BitmapComparerMapping != null ? BitmapComparerMapping.Parameter : null);
+        }
+
+        #endregion
+
+        #region NamingFlags
+
+        public static string DisplayName(this BitmapManagedComparerSensitivityDataBlock.NamingFlags Flag)
+        {
+            switch (Flag)
+            {
+                case BitmapManagedComparerSensitivityDataBlock.NamingFlags.Tolerance: return "tolerance";
+                case BitmapManagedComparerSensitivityDataBlock.NamingFlags.Distance: return "distance";
+                case BitmapManagedComparerSensitivityDataBlock.NamingFlags.ThresholdMin: return "minimum threshold";
+                case BitmapManagedComparerSensitivityDataBlock.NamingFlags.Modification: return "modification";
+                case BitmapManagedComparerSensitivityDataBlock.NamingFlags.ReferenceBitmapProjectionMode: return "client projection";
+                case BitmapManagedComparerSensitivityDataBlock.NamingFlags.Colors: return "colors";
+                default: return Flag.ToString();
+            }
+        }
+
+        public static string Description(this BitmapManagedComparerSensitivityDataBlock.NamingFlags Flag)
+        {
+            return "The " + Flag.DisplayName() + " is added to the names of the data sets.";
+        }
+
+        public static System.Drawing.Bitmap ToIconBitmap(this BitmapManagedComparerSensitivityDataBlock.NamingFlags Flag, IconSize Size)
+        {
+            switch (Flag)
+            {
+                case BitmapManagedComparerSensitivityDataBlock.NamingFlags.Tolerance: return Resources.Icons.PreDef.Epsilon.ToBitmap(Size);
+                case BitmapManagedComparerSensitivityDataBlock.NamingFlags.Distance: return Resources.Icons.PreDef.RangeAbsoluteMm.ToBitmap(Size);
+                case BitmapManagedComparerSensitivityDataBlock.NamingFlags.ThresholdMin: return Resources.Icons.PreDef.Threshold.ToBitmap(Size);
+                case BitmapManagedComparerSensitivityDataBlock.NamingFlags.Colors: return Resources.Icons.PreDef.ColorBlocksRGBYW.ToBitmap(Size);
+                default: return Resources.Icons.PreDef.Empty.ToBitmap(Size);
+            }
+        }
+
         #endregion
 
         #region SensitivityValueTypes
@@ -66,23 +118,28 @@ namespace BasicsWinCtrl
         }
 
         /// <summary>
-        /// The value of one run for a colour channel: the result of each comparison of the run
-        /// combined over its samples (arithmetic or geometric average, or the worst one).
+        /// The value of one run: per comparison of the run, the results of the colour channels
+        /// compounded (arithmetic or geometric average, or the worst channel), then averaged over
+        /// the comparisons.
         /// </summary>
-        private static double RunValue(FT Function, SD Run, BitmapManagedComparerAutoSearchWinCtrl.AutoSearchTargetModes Compounding, ColorChannel ColorChannel)
+        private static double RunValue(FT Function, SD Run, BitmapManagedComparerAutoSearchWinCtrl.AutoSearchTargetModes Compounding, ColorChannel[] ColorChannels)
         {
-            double[] v = Run.BitmapComparerData.LengthSafe() > 0 ? Run.BitmapComparerData.Where(bcdx => bcdx != null).Select(bcdx => Function.ValueGet(bcdx, ColorChannel)).ToArray() : new double[0];
-            if (v.Length == 0) return double.NaN;
-            switch (Compounding)
+            if (Run.BitmapComparerData.LengthSafe() == 0 || ColorChannels.LengthSafe() == 0) return double.NaN;
+            double[] v = Run.BitmapComparerData.Where(bcdx => bcdx != null).Select(bcdx =>
             {
-                case BitmapManagedComparerAutoSearchWinCtrl.AutoSearchTargetModes.GeometricAverage:
-                    return Math.Exp(v.Average(x => Math.Log(x)));
-                case BitmapManagedComparerAutoSearchWinCtrl.AutoSearchTargetModes.Extremum:
-                    // The worst result: the lowest passing rate, the highest of the other measures.
-                    return Function == FT.PassingRate || Function == FT.PassedPixels ? v.Min() : v.Max();
-                default:
-                    return v.Average();
-            }
+                double[] c = ColorChannels.Select(ccx => Function.ValueGet(bcdx, ccx)).ToArray();
+                switch (Compounding)
+                {
+                    case BitmapManagedComparerAutoSearchWinCtrl.AutoSearchTargetModes.GeometricAverage:
+                        return Math.Exp(c.Average(x => Math.Log(x)));
+                    case BitmapManagedComparerAutoSearchWinCtrl.AutoSearchTargetModes.Extremum:
+                        // The worst channel: the lowest passing rate, the highest of the other measures.
+                        return Function == FT.PassingRate || Function == FT.PassedPixels ? c.Min() : c.Max();
+                    default:
+                        return c.Average();
+                }
+            }).ToArray();
+            return v.Length > 0 ? v.Average() : double.NaN;
         }
 
         /// <summary>
@@ -90,7 +147,7 @@ namespace BasicsWinCtrl
         /// runs, their difference (optionally relative to the reference value), the sensitivity
         /// (difference per change of the parameter), or the parameter values themselves.
         /// </summary>
-        public static double[] SensitivityValues(this SD.SensitivityValueTypes Type, SD.SensitivityValueModes Mode, bool Relative, BitmapManagedComparerAutoSearchWinCtrl.AutoSearchTargetModes Compounding, ColorChannel ColorChannel, BitmapManagedComparerSensitivityDataBlock SensitivityDataBlock)
+        public static double[] SensitivityValues(this SD.SensitivityValueTypes Type, SD.SensitivityValueModes Mode, bool Relative, BitmapManagedComparerAutoSearchWinCtrl.AutoSearchTargetModes Compounding, ColorChannel[] ColorChannels, BitmapManagedComparerSensitivityDataBlock SensitivityDataBlock)
         {
             SD[] runs = SensitivityDataBlock.SensitivityData ?? new SD[0];
             SD[] refs = SensitivityDataBlock.SensitivityDataRef ?? new SD[0];
@@ -99,8 +156,8 @@ namespace BasicsWinCtrl
             for (int i = 0; i < runs.Length; i++)
             {
                 SD run = runs[i], rf = i < refs.Length ? refs[i] : null;
-                double value = run != null ? RunValue(f, run, Compounding, ColorChannel) : double.NaN;
-                double reference = rf != null ? RunValue(f, rf, Compounding, ColorChannel) : double.NaN;
+                double value = run != null ? RunValue(f, run, Compounding, ColorChannels) : double.NaN;
+                double reference = rf != null ? RunValue(f, rf, Compounding, ColorChannels) : double.NaN;
                 double argument = run != null ? run.ParameterStatistics.Ave : double.NaN;
                 double argumentRef = rf != null ? rf.ParameterStatistics.Ave : 0.0;
                 double v;
