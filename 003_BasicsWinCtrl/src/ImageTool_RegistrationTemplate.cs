@@ -1,5 +1,4 @@
 using System.ComponentModel;
-using Basics;
 
 namespace BasicsWinCtrl
 {
@@ -7,7 +6,7 @@ namespace BasicsWinCtrl
     /// Place of the registration template settings in the tool list of the template editor.
     /// </summary>
     [DisplayName("Registration template")]
-    [DisplayIconName("Tools1")]
+    [Basics.DisplayIconName("Tools1")]
     [Description("Registration template settings.")]
     [ImageToolReadOnly]
     public class ImageTool_RegistrationTemplate : ImageToolBase
