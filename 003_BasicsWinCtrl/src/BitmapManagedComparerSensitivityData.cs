@@ -129,7 +129,7 @@ namespace BasicsWinCtrl
 				{
 					if (SensitivityParameterType != null && SensitivityParameterType.AttributeAssigned <UnitAttribute>())
 					{
-						UnitAttribute[] Units							= SensitivityParameterType.Attribute<UnitAttribute>(false);
+						UnitAttribute[] Units							= (UnitAttribute[])SensitivityParameterType.GetCustomAttributes(typeof(UnitAttribute), false);
 						if (Units.LengthSafe() > 0)
 						{
 							UnitAttribute ua							= Units[0];

@@ -26,7 +26,7 @@ namespace BasicsWinCtrl
 			{
 				// The attribute check above guarantees at least one attribute, so index 0 is
 				// always valid here.
-				UnitAttribute[]							Units											= ParameterType.Attribute<UnitAttribute>();
+				UnitAttribute[]							Units											= new UnitAttribute[] { ParameterType.Attribute<UnitAttribute>() };
 				UnitAttribute							ua												= Units[0];
 				ParameterUnitId													= UnitAttribute.UnitIdPreDef(ua, UnitId.NoneSiOnly);
 			}
@@ -111,6 +111,8 @@ namespace BasicsWinCtrl
 		public virtual int						ModificationHashCode				{ get; protected set; }
 		public virtual string					ModificationDisplayName				{ get; protected set; }
 		public virtual string					ModificationDisplayShortName		{ get; protected set; }
+		/// <summary>Short name of the generator type (its DisplayShortName), used in the display names of the sensitivity data.</summary>
+		public virtual string					ShortName							{ get { return GetType().DisplayShortName(); } }
 		UnitRangeScalar							ParameterUnitRange_;															
 		public virtual UnitRangeScalar			ParameterUnitRange													
 		{																														
@@ -152,7 +154,7 @@ namespace BasicsWinCtrl
 														BitmapRegionSelector Reference_Frame, 
 														CoordinateSystemF CoordinateSystemRegistration,
 														BitmapInterpolationMode BitmapInterpolationMode,
-														ProgressEventHandler ProgressEventHandler);
+														ProgressEventHandler ProgressReport);
 		public abstract BitmapManagedComparerSensitivityData SensitivityDataNewObject();
 	}
 	public abstract class BitmapManagedComparerSensitivityDataGenerator<TParameter> : BitmapManagedComparerSensitivityDataGenerator
@@ -195,7 +197,7 @@ namespace BasicsWinCtrl
 			}
 			return	BitmapComparerData;
 		}
-		public override BitmapManagedComparerSensitivityData SensitivityData(double ParameterValue, int Length, IBitmapComparerMapping BitmapComparerMapping, IBitmapF Reference_BitmapF, ArrayOfAnyType<ColorChannel, IRangeScalar> Reference_Range, IBitmapF ClientUnregistered_BitmapF, ArrayOfAnyType<ColorChannel, IRangeScalar> ClientUnregistered_Range, BitmapRegionSelector Reference_Frame, CoordinateSystemF CoordinateSystemRegistration, BitmapInterpolationMode BitmapInterpolationMode, ProgressEventHandler ProgressEventHandler)
+		public override BitmapManagedComparerSensitivityData SensitivityData(double ParameterValue, int Length, IBitmapComparerMapping BitmapComparerMapping, IBitmapF Reference_BitmapF, ArrayOfAnyType<ColorChannel, IRangeScalar> Reference_Range, IBitmapF ClientUnregistered_BitmapF, ArrayOfAnyType<ColorChannel, IRangeScalar> ClientUnregistered_Range, BitmapRegionSelector Reference_Frame, CoordinateSystemF CoordinateSystemRegistration, BitmapInterpolationMode BitmapInterpolationMode, ProgressEventHandler ProgressReport)
 		{
 		// Builds one run: generate the parameters, check them, then compare once per parameter.
 		// The array lengths stay equal because BitmapComparerData is sized from the checked
@@ -221,7 +223,7 @@ namespace BasicsWinCtrl
 			// entry in the results.
 			for (int s = 0; s < Length; s++)
 			{
-				SensitivityData.BitmapComparerData[s]							= Compare(SensitivityData.Parameters[s], BitmapComparerMapping, Reference_BitmapF, Reference_Range, ClientUnregistered_BitmapF, ClientUnregistered_Range, Reference_Frame, CoordinateSystemRegistration, BitmapInterpolationMode, ProgressEventHandler);
+				SensitivityData.BitmapComparerData[s]							= Compare(SensitivityData.Parameters[s], BitmapComparerMapping, Reference_BitmapF, Reference_Range, ClientUnregistered_BitmapF, ClientUnregistered_Range, Reference_Frame, CoordinateSystemRegistration, BitmapInterpolationMode, ProgressReport);
 			}
 			return																SensitivityData;
 		}
