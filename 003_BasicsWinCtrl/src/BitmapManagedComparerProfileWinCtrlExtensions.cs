@@ -49,7 +49,7 @@ namespace BasicsWinCtrl
                 // The difference reuses the comparison icon with the delta icon laid over it at
                 // factor 0.45, keeping it recognisable as a comparison while still being
                 // distinguishable from the plain one.
-                case BitmapManagedComparerProfileWinCtrl.ProfileDataElements.ReferenceMinusClient: return Resources.Icons.PreDef.ProfileModeComparison.ToBitmap(Size).Overlay(Resources.Icons.PreDef.DeltaBlue.ToBitmap( Size),  0.45f);
+                case BitmapManagedComparerProfileWinCtrl.ProfileDataElements.ReferenceMinusClient: return Resources.Icons.PreDef.ProfileModeComparison.ToBitmap(Size).Overlay(Resources.Icons.PreDef.DeltaBlue.ToBitmap( Size),  0.45f, System.Drawing.ContentAlignment.MiddleCenter);
                 // Unlisted elements get the empty icon rather than throwing, keeping lists and
                 // menus drawable.
                 default: return Resources.Icons.PreDef.Empty.ToBitmap(Size);

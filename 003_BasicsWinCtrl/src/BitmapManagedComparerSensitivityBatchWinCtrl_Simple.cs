@@ -238,7 +238,7 @@ public class BitmapManagedComparerSensitivityBatchWinCtrl_Simple:BaseControl
             var BatchObjects = BatchMode.ToBatchObjects (BitmapManagedComparerSensitivityDataBlock) as object[];
             // Samples-per-parameter, data count and generator are taken from the last data block
             // only.
-            int SamplesPerParameter = BitmapManagedComparerSensitivityDataBlock.Last ().SensitivitySamplesPerParameter.ToIntMax ();
+            int SamplesPerParameter = ((float)BitmapManagedComparerSensitivityDataBlock.Last ().SensitivitySamplesPerParameter).ToIntMax ();
             int SensitivityDataCount = BitmapManagedComparerSensitivityDataBlock.Last ().SensitivityData.LengthSafe ();
             var DataGenerator = BitmapManagedComparerSensitivityDataBlock.Last ().DataGenerator;
             BitmapManagedComparerSensitivityDataGenerator DataGenerator_i;

@@ -1,0 +1,25 @@
+using System;
+using System.Collections.Generic;
+
+namespace BasicsWinCtrl
+{
+    public static partial class ClassExtensions
+    {
+        /// <summary>
+        /// A copy of <paramref name="Array"/> with those of <paramref name="Values"/> appended for which
+        /// <paramref name="Same"/> finds no equal element yet (in the array or among the values already added).
+        /// A null array counts as empty. Used by the comparer mapping selector to keep one entry per type.
+        /// </summary>
+        public static T[] AddIfNotExists<T>(this T[] Array, Func<T, T, bool> Same, params T[] Values)
+        {
+            var l = new List<T>(Array ?? new T[0]);
+            foreach (T v in Values ?? new T[0])
+            {
+                bool found = false;
+                foreach (T x in l) if (Same(x, v)) { found = true; break; }
+                if (!found) l.Add(v);
+            }
+            return l.ToArray();
+        }
+    }
+}
