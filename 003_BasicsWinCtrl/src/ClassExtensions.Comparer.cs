@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Basics;
 
 namespace BasicsWinCtrl
 {
@@ -21,5 +22,12 @@ namespace BasicsWinCtrl
             }
             return l.ToArray();
         }
+
+        /// <summary>
+        /// The SI value as text in the unit <paramref name="Unit"/> (value and unit string), as
+        /// <see cref="Basics.Unit.UnitStringFromSI(double, IUnit)"/>. The comparer display names use it
+        /// with the units the unit system hands out.
+        /// </summary>
+        public static string UnitStringFromSI(this double Value, IUnit Unit) { return Basics.Unit.UnitStringFromSI(Value, Unit); }
     }
 }

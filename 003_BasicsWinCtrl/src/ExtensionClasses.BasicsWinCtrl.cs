@@ -492,10 +492,10 @@ namespace BasicsWinCtrl
                     return Parameter.ReferenceMappingRangeRelative.Min;
 
                 case BitmapManagedComparerPassingRateVsParameterWinCtrl.ParameterTypes.ReferenceMappedValueAbsolute:
-                    return Parameter.ReferenceMappingRangeAbsolute.Center;
+                    return Parameter.ReferenceMappingRangeAbsolute.Center();
 
                 case BitmapManagedComparerPassingRateVsParameterWinCtrl.ParameterTypes.ReferenceMappedValueRelative:
-                    return Parameter.ReferenceMappingRangeRelative.Center;
+                    return Parameter.ReferenceMappingRangeRelative.Center();
 
                 case BitmapManagedComparerPassingRateVsParameterWinCtrl.ParameterTypes.ClientNoiseAbsolute:
                 case BitmapManagedComparerPassingRateVsParameterWinCtrl.ParameterTypes.ClientNoiseRelative:
