@@ -1289,7 +1289,7 @@ namespace BasicsWinCtrl
 	                , stTypes.Convert(tx =>
 	                ToolStripMenuItemNew
                     (
-                        DrawingFormsExtensions.DisplayIcon(tx, Resources.Icons.PreDef.Empty).ToBitmap(ToolStripMenuItemIconSize)
+                        ClassExtensions.DisplayIcon(tx, Resources.Icons.PreDef.Empty).ToBitmap(ToolStripMenuItemIconSize)
                         , tx.DisplayName()
                         , new System.EventHandler((ss, ee) =>
                         {
@@ -1341,7 +1341,7 @@ namespace BasicsWinCtrl
 	                , stTabTypes.Convert(tx =>
 	                ToolStripMenuItemNew
                     (
-                        DrawingFormsExtensions.DisplayIcon(tx, Resources.Icons.PreDef.Empty).ToBitmap(ToolStripMenuItemIconSize)
+                        ClassExtensions.DisplayIcon(tx, Resources.Icons.PreDef.Empty).ToBitmap(ToolStripMenuItemIconSize)
                         , tx.DisplayName()
                         , new System.EventHandler((ss, ee) =>
                         {
