@@ -162,7 +162,7 @@ namespace BasicsWinCtrl
     public event EventHandler BitmapManagedRegistrantProjectionDataChanged;
     private IBitmapF BitmapManagedRegistrantProjected_BitmapF_ARGB;
     private bool BitmapManagedRegistrantProjected_UpdateActive => BitmapManagedRegistrantProjected_ != null;
-    private bool BitmapManagedRegistrantProjected_ProgressStatusRequest = true;
+    public bool BitmapManagedRegistrantProjected_ProgressStatusRequest = true;
     private readonly CancelEventArgs BitmapManagedRegistrantProjectedEventInvokingArgs = new CancelEventArgs();
     private TimeSpan ts_RegistrantUpdate = TimeSpan.Zero;
 
@@ -314,7 +314,7 @@ namespace BasicsWinCtrl
     /// <summary>
     /// The isocenter of the registrant (else its centre) in pixels.
     /// </summary>
-    private PointF IsoCenterRegistrant => IsoCenterOf(BitmapManagedRegistrant_);
+    public PointF IsoCenterRegistrant => IsoCenterOf(BitmapManagedRegistrant_);
     public PointF IsoCenterReference => IsoCenterOf(BitmapManagedReference_);
 
     private void BitmapManagedReferenceIsocenter_PointChanged(object sender, EventArgs e)
@@ -333,7 +333,7 @@ namespace BasicsWinCtrl
     private BitmapPointSelector[] SurrogateReferenceFiducials = new BitmapPointSelector[0];
     private bool SurrogateReferenceFiduciaActive_;
 
-    private void SurrogateReferenceFiducials_Assign()
+    public void SurrogateReferenceFiducials_Assign()
     {
       CoordinateSystemF cs = ir_Registrator.CoordinateSystemRegistration;
       SurrogateReferenceFiducials = BitmapManagedRegistrantFiducials.Convert(bpsx => new BitmapPointSelector(bpsx) { Point = cs != null ? cs.ToOrg(bpsx.Point) : bpsx.Point });
@@ -523,7 +523,7 @@ namespace BasicsWinCtrl
       return tssi_FiducialIsocrossEdit;
     }
 
-    private ToolStripItem ToolStripItemBitmapPathSelector(IconSize IconSize)
+    public ToolStripItem ToolStripItemBitmapPathSelector(IconSize IconSize)
     {
       if (tssi_BitmapPathSelector == null)
       {
@@ -533,7 +533,7 @@ namespace BasicsWinCtrl
       return tssi_BitmapPathSelector;
     }
 
-    private bool ShowBitmapPathSelector { get; set; }
+    public bool ShowBitmapPathSelector { get; set; }
 
     /// <summary>
     /// Shows the reference range fields and the fiducial offset field.
@@ -613,6 +613,27 @@ namespace BasicsWinCtrl
 
     #endregion
   
+    #region Image views
+
+    /// <summary>The registrant view of the registrator.</summary>
+    public ImageAreaWithAxisWinCtrl ImageAreaWithAxisWinCtrl_Registrant => ir_Registrator.ImageAreaWithAxisWinCtrl_Registrant;
+    /// <summary>The reference view of the registrator.</summary>
+    public ImageAreaWithAxisWinCtrl ImageAreaWithAxisWinCtrl_Reference => ir_Registrator.ImageAreaWithAxisWinCtrl_Reference;
+
+    private static BitmapPointSelectorPointInputDialog BitmapPointSelectorPointInputDialog_;
+    /// <summary>Shared dialog for the numeric input of a point's position (made on first use).</summary>
+    public static BitmapPointSelectorPointInputDialog BitmapPointSelectorPointInputDialog
+    {
+      get
+      {
+        if (BitmapPointSelectorPointInputDialog_ == null || BitmapPointSelectorPointInputDialog_.IsDisposed)
+          BitmapPointSelectorPointInputDialog_ = new BitmapPointSelectorPointInputDialog();
+        return BitmapPointSelectorPointInputDialog_;
+      }
+    }
+
+    #endregion
+
     #region IGraphicsContentControl
 
     /// <summary>

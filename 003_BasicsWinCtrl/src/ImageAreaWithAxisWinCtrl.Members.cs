@@ -498,5 +498,23 @@ namespace BasicsWinCtrl
     }
 
     #endregion
-  }
+  
+    #region Coordinate system values
+
+    /// <summary>Rotation [deg] of the overlay coordinate system (0 without one).</summary>
+    public double CoordinateSystem_GetAngleDeg()
+    {
+      CoordinateSystemF cs = CoordinateSystem;
+      return cs != null ? cs.AngleDegX : 0;
+    }
+
+    /// <summary>Offset [pixel] of the overlay coordinate system (empty without one).</summary>
+    public PointF CoordinateSystem_GetOffsetPix()
+    {
+      CoordinateSystemF cs = CoordinateSystem;
+      return cs != null ? cs.Vector0 : PointF.Empty;
+    }
+
+    #endregion
+}
 }
