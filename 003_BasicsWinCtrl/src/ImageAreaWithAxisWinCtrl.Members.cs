@@ -499,6 +499,16 @@ namespace BasicsWinCtrl
 
     #endregion
   
+    #region Menu
+
+    /// <summary>Appends the display options sub menu; returns the number of items added.</summary>
+    public int AddMenuItem_OptionsChart(ToolStripItemCollection tsic)
+    {
+      return AddMenuItem_OptionsChart(tsic, null, tsic.Count);
+    }
+
+    #endregion
+
     #region Coordinate system values
 
     /// <summary>Rotation [deg] of the overlay coordinate system (0 without one).</summary>
