@@ -17,7 +17,7 @@ namespace BasicsWinCtrl
     /// New() creates an object of TypeDefault (the main program sets it); the derived classes add
     /// the reading and writing of image files.
     /// </summary>
-    public abstract class BitmapManaged : IRecurSerializable, ICloneable, IDisposable
+    public abstract class BitmapManaged : ObjectBaseExceptionRequester, IRecurSerializable, ICloneable
     {
         const int ClassVersion = 0;
 
@@ -95,11 +95,6 @@ namespace BasicsWinCtrl
             CopyFrom(Bitmap64, ImageContext);
         }
 
-        ~BitmapManaged()
-        {
-            Dispose(false);
-        }
-
         #endregion
 
         #region identity
@@ -115,11 +110,6 @@ namespace BasicsWinCtrl
         /// The file the image was read from, null if none.
         /// </summary>
         public Uri Uri { get; set; }
-
-        /// <summary>
-        /// Where the image comes from (program, device), as given by its reader.
-        /// </summary>
-        public string Origin { get; set; }
 
         public BitmapTypes BitmapType { get; set; }
 
@@ -745,19 +735,17 @@ namespace BasicsWinCtrl
 
         #region IDisposable
 
-        public void Dispose()
+        /// <summary>
+        /// Releases the display bitmap.
+        /// </summary>
+        public override void Dispose()
         {
-            Dispose(true);
-            GC.SuppressFinalize(this);
-        }
-
-        protected virtual void Dispose(bool disposing)
-        {
-            if (disposing && Bitmap_ != null)
+            if (Bitmap_ != null)
             {
                 Bitmap_.Dispose();
                 Bitmap_ = null;
             }
+            base.Dispose();
         }
 
         #endregion

@@ -95,7 +95,7 @@ namespace BasicsWinCtrl
         /// <summary>
         /// Reads the channel value of a ColorF (0 for channels a ColorF does not hold).
         /// </summary>
-        public static Func<ColorF, float> ToColorFFilter(this ColorChannel ColorChannel)
+        public static Func<ColorF, double> ToColorFFilter(this ColorChannel ColorChannel)
         {
             return cf => cf.Get(ColorChannel);
         }
