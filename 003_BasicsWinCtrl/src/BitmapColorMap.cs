@@ -51,6 +51,34 @@ namespace BasicsWinCtrl
         }
 
         /// <summary>
+        /// Maps every pixel of the image, in place. With AdjustRange the value ranges of the image
+        /// info follow the map, so that the pixels keep their physical values: the map is taken
+        /// as linear per channel (as a colour range spread is), from the colours it gives for
+        /// black and white.
+        /// </summary>
+        public void Map(BitmapManaged BitmapManaged, bool AdjustRange)
+        {
+            IBitmapF bf = BitmapManaged.BitmapF;
+            Map(bf);
+            if (AdjustRange)
+            {
+                ColorF c0 = ColorFMap(ColorF.FromArgb(1f, 0f, 0f, 0f));
+                ColorF c1 = ColorFMap(ColorF.FromArgb(1f, 1f, 1f, 1f));
+                ImageInfo ii = BitmapManaged.ImageContext.ImageInfo;
+                foreach (ColorChannel ccx in new[] { ColorChannel.R, ColorChannel.G, ColorChannel.B })
+                {
+                    IRangeScalar r = ii.Range[ccx];
+                    double a = c0.Get(ccx), b = c1.Get(ccx) - c0.Get(ccx);
+                    if (r == null || b == 0) continue;
+                    // value' = a + b * value, physical = Min + value * Width
+                    double w = r.Max - r.Min;
+                    ii.Range[ccx] = new RangeScalar(r.Min - a / b * w, r.Min + (1 - a) / b * w);
+                }
+            }
+            BitmapManaged.BitmapF = bf;
+        }
+
+        /// <summary>
         /// The panel to edit the parameters, for an image with ImageInfo; null when there are none.
         /// </summary>
         public virtual Control ParameterWinCtrl(ImageInfo ImageInfo)
