@@ -151,11 +151,11 @@ namespace BasicsWinCtrl
 			}
 			if (csr_Frame.IsEmpty)
 				return PointF.Empty;
-			// Index 0 holds per-channel x and index 1 per-channel y. Only the requested channels
+			// The value centre holds a point per channel (x and y). Only the requested channels
 			// are combined.
 			var valueCenter = Reference_BitmapF.ValueCenter(csr_Frame.ToRectangle());
-			double[] db = cc.Convert(c => valueCenter[0][(int)c]);
-			double[] df = cc.Convert(c => valueCenter[1][(int)c]);
+			double[] db = cc.Convert(c => (double)valueCenter[c].X);
+			double[] df = cc.Convert(c => (double)valueCenter[c].Y);
 			switch (AutoSearchTargetMode)
 			{
 				// Extremum takes the smallest x and the smallest y independently, so the point
@@ -212,7 +212,7 @@ namespace BasicsWinCtrl
 				un_StatIterations.Width = wh;
 				// The row is placed by its tallest control so that all of the statistics share one
 				// top edge.
-				var hm = Basics.ClassExtensions.Max(un_StatError.Height, un_StatSpatialSensitivity.Height, un_StatTimePerIteration.Height, un_StatTimeTotal.Height, un_StatIterations.Height);
+				var hm = ClassExtensions.Max(un_StatError.Height, un_StatSpatialSensitivity.Height, un_StatTimePerIteration.Height, un_StatTimeTotal.Height, un_StatIterations.Height);
 				un_StatError.Location = new Point(db.Left, db.Bottom- hm);
 				un_StatSpatialSensitivity.Location = new Point(un_StatError.Right + dx, un_StatError.Top);
 				un_StatTimePerIteration.Location = new Point(un_StatSpatialSensitivity.Right + dx, un_StatError.Top);

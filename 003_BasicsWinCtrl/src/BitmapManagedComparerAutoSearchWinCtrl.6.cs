@@ -195,7 +195,7 @@ namespace BasicsWinCtrl {
             // name without " position", or the member count.
             ToolStripMenuItem tsmiAutoSearchInitialPositions = ToolStripMenuItemNew(IconBitmapInitialPositionSet, "Verified initial positions" + (AutoSearchInitialPositionSet.ContainsAll() ? " (all)" : AutoSearchInitialPositionSet.Count == 0 ? " (off)" : AutoSearchInitialPositionSet.Count == 1 ? " (" + AutoSearchInitialPositionSet[0].DisplayName().ToLower().Replace(" position", string.Empty) + ")" : " (" + AutoSearchInitialPositionSet.Count + ")"),
                 ((AutoSearchInitialPositions[])Enum.GetValues(typeof(AutoSearchInitialPositions))).Sort((asipx1, asipx2) => asipx1.DisplayName().CompareTo(asipx2.DisplayName())).Convert(asipx => ToolStripMenuItemNew(asipx.ToIconBitmap(BaseControl.ToolStripBarIconSize), asipx.DisplayName(),
-                (ss, ee) => { if (AutoSearchInitialPositionSetSingleSelection) AutoSearchInitialPositionSet.Assign(asipx); else AutoSearchInitialPositionSet.Invert(asipx); }, AutoSearchInitialPositionSet.Contains(asipx), true, asipx.Description()
+                (ss, ee) => { if (AutoSearchInitialPositionSetSingleSelection) AutoSearchInitialPositionSet.Assign(new[] { asipx }); else AutoSearchInitialPositionSet.Invert(asipx); }, AutoSearchInitialPositionSet.Contains(asipx), true, asipx.Description()
                     ))
                 );
 

@@ -440,6 +440,23 @@ namespace BasicsWinCtrl
             return "The iteration counter shows the number of " + Mode.DisplayName() + ".";
         }
 
+        /// <summary>
+        /// The iteration count that the statistics show for the search data block: all recorded
+        /// iterations, those that reduced the objective function, or the others. 0 for no data.
+        /// </summary>
+        public static int GetValue(this AS.IterationNumberDisplayModes Mode, AS.SearchDataBlock SearchDataBlock)
+        {
+            if (SearchDataBlock == null || SearchDataBlock.SearchData == null) return 0;
+            int total = SearchDataBlock.SearchData.Length, succeeded = 0;
+            foreach (AS.SearchData sd in SearchDataBlock.SearchData) if (sd != null && sd.ObjectiveFctValueReduced) succeeded++;
+            switch (Mode)
+            {
+                case AS.IterationNumberDisplayModes.Succeeded: return succeeded;
+                case AS.IterationNumberDisplayModes.Failed: return total - succeeded;
+                default: return total;
+            }
+        }
+
         #endregion
 
         #region SearchDataBlock
