@@ -24,6 +24,19 @@ namespace BasicsWinCtrl
         }
 
         /// <summary>
+        /// The elements at <paramref name="Indices"/>, in that order (the counterpart of
+        /// FilterToIndices: the sensitivity table keeps or drops its marked rows so). Indices
+        /// outside the array are skipped; a null array or index list gives an empty array.
+        /// </summary>
+        public static T[] Filter<T>(this T[] Array, int[] Indices)
+        {
+            var l = new List<T>();
+            if (Array == null || Indices == null) return l.ToArray();
+            foreach (int i in Indices) if (i >= 0 && i < Array.Length) l.Add(Array[i]);
+            return l.ToArray();
+        }
+
+        /// <summary>
         /// The SI value as text in the unit <paramref name="Unit"/> (value and unit string), as
         /// <see cref="Basics.Unit.UnitStringFromSI(double, IUnit)"/>. The comparer display names use it
         /// with the units the unit system hands out.
