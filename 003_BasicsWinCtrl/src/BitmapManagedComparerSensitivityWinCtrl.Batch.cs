@@ -73,9 +73,9 @@ namespace BasicsWinCtrl {
       case BitmapManagedComparerSensitivityBatchModes.DataGeneratorParameter:
         return (BitmapManagedComparerSensitivityWinCtrl.BitmapManagedComparerSensitivityDataGeneratorDefault.RemoveDoublets((dgx1, dgx2) => dgx1.SameAs(dgx2)));
       case BitmapManagedComparerSensitivityBatchModes.BitmapComparerMappingType:
-        return (~BitmapComparerMappingButtonWinCtrl.BitmapComparerMapping_TypesKnown.Convert(ntwox => ntwox.Object as IBitmapComparerMapping).RemoveDoublets((bcmx1, bcmx2) => bcmx1.SameAs(bcmx2)));
+        return ((~BitmapComparerMappingButtonWinCtrl.BitmapComparerMapping_TypesKnown).Convert(ntwox => ntwox.Object as IBitmapComparerMapping).RemoveDoublets((bcmx1, bcmx2) => bcmx1.SameAs(bcmx2)));
       case BitmapManagedComparerSensitivityBatchModes.BitmapComparerMappingParameter:
-        return (~BitmapComparerMappingButtonWinCtrl.BitmapComparerMapping_TypesKnown.Convert(ntwox => ntwox.Object as IBitmapComparerMapping).RemoveDoublets((bcmx1, bcmx2) => bcmx1.SameAs(bcmx2)));
+        return ((~BitmapComparerMappingButtonWinCtrl.BitmapComparerMapping_TypesKnown).Convert(ntwox => ntwox.Object as IBitmapComparerMapping).RemoveDoublets((bcmx1, bcmx2) => bcmx1.SameAs(bcmx2)));
       case BitmapManagedComparerSensitivityBatchModes.BitmapConvolutionFilterType:
         return (BitmapManagedComparerSensitivityWinCtrl.BitmapConvolutionFilterAvailable.Convert(bcx => bcx.GetType()).RemoveDoublets());
       case BitmapManagedComparerSensitivityBatchModes.BitmapConvolutionFilterParameter:
