@@ -84,7 +84,7 @@ namespace BasicsWinCtrl
             if (bt_DetermineSensitivity == null) return;
             InvokeSmart((ss, ee) =>
             {
-                bt_DetermineSensitivity.Image = (UpdateDetermineSensitivity_Worker_Active ? UpdateDataModes.Cancel : UpdateDataModes.Active).ToIconBitmap(ToolStripBarIconSize);
+                bt_DetermineSensitivity.Image = (UpdateDetermineSensitivity_Worker_Active ? Resources.Icons.PreDef.Cancel : Resources.Icons.PreDef.Refresh).ToBitmap(ToolStripBarIconSize);
                 bt_DetermineSensitivity.ToolTip_Caption =
                     (UpdateDetermineSensitivity_Worker_Active ? "Cancel sensitivity determination." : "Determine sensitivity values now.")
                     + "\nPoints: " + SensitivityParameterPoints + ", samples per point: " + SensitivitySamplesPerParameter

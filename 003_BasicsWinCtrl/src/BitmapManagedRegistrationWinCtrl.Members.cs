@@ -528,7 +528,7 @@ namespace BasicsWinCtrl
       if (tssi_BitmapPathSelector == null)
       {
         tssi_BitmapPathSelector = new ToolStripSelectorItem { ToolTipText = "Path profile" };
-        tssi_BitmapPathSelector.Images(BitmapPathSelector.Shapes.PanCenter.ToIcon().ToBitmap(IconSize));
+        tssi_BitmapPathSelector.Images(BitmapPathSelector.Shapes.Line.ToIcon().ToBitmap(IconSize));
       }
       return tssi_BitmapPathSelector;
     }
