@@ -301,6 +301,16 @@ namespace BasicsWinCtrl
         /// </summary>
         public bool AllowDrag { get; set; }
 
+        /// <summary>
+        /// Double buffering of the painting, settable from outside (owners of a panel set it on it).
+        /// </summary>
+        public new bool DoubleBuffered { get { return base.DoubleBuffered; } set { base.DoubleBuffered = value; } }
+
+        /// <summary>
+        /// Destroys the window handle (used by tab pages to free hidden clients).
+        /// </summary>
+        public new void DestroyHandle() { base.DestroyHandle(); }
+
         private float AspectRatioPreferred_ = float.NaN;
         /// <summary>
         /// Preferred aspect ratio (width / height) of the control, <see cref="AspectRatioPreferredDefault"/> if not set.
@@ -339,6 +349,17 @@ namespace BasicsWinCtrl
             Controls.Remove(control);
             ExceptionInvoker_Remove(control);
             ProgressReporter_Remove(control as IProgressReporter);
+        }
+        /// <summary>
+        /// Removes all child controls the way <see cref="Controls_Remove"/> does.
+        /// </summary>
+        public void Controls_Clear()
+        {
+            SuspendLayout();
+            Control[] cs = new Control[Controls.Count];
+            Controls.CopyTo(cs, 0);
+            foreach (Control cx in cs) Controls_Remove(cx);
+            ResumeLayout();
         }
 
         private List<Control> ControlsAssociated_ = new List<Control>();
@@ -385,6 +406,11 @@ namespace BasicsWinCtrl
             dX = From.dX;
             dY = From.dY;
         }
+
+        /// <summary>
+        /// True if the control must be reached through Invoke (the caller is not on the control's thread).
+        /// </summary>
+        public bool InvokeNecessary() { return InvokeRequired; }
 
         /// <summary>
         /// Runs the handler on the thread of the control.
@@ -641,14 +667,22 @@ namespace BasicsWinCtrl
                 return;
             }
             RecurSerializable.DeserializeFlatFromFile(fn, ((IRecurSerializable)this).SetObjectData);
+            OnConfigurationLoaded(fn);
         }
+
+        /// <summary>
+        /// Raised after a configuration was loaded into the control (from its ini file, the history or the clipboard);
+        /// the sender is the source of loading.
+        /// </summary>
+        public event EventHandler ConfigurationLoaded;
+        internal void OnConfigurationLoaded(object source) { ConfigurationLoaded?.Invoke(source, EventArgs.Empty); }
 
         private List<StringWithObject<byte[]>> ConfigurationHistory_ = new List<StringWithObject<byte[]>>();
         private const int ConfigurationHistoryLengthMax = 20;
         private const string ConfigurationClipboardFormat = "BasicsWinCtrl.BaseControl.Configuration";
 
         private byte[] ConfigurationToMem() { return RecurSerializable.SerializeFlatToMem(((IRecurSerializable)this).GetObjectData); }
-        private void ConfigurationFromMem(byte[] data) { RecurSerializable.DeserializeFlatFromMem(data, ((IRecurSerializable)this).SetObjectData); }
+        private void ConfigurationFromMem(byte[] data) { RecurSerializable.DeserializeFlatFromMem(data, ((IRecurSerializable)this).SetObjectData); OnConfigurationLoaded(this); }
         private void ConfigurationHistoryAdd(string name, byte[] data)
         {
             ConfigurationHistory_.Insert(0, new StringWithObject<byte[]>(name, data));

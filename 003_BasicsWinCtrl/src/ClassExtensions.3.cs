@@ -43,10 +43,31 @@ namespace BasicsWinCtrl
         /// <summary>The text, or <paramref name="Default"/> when it is null or empty.</summary>
         public static string DefaultIfEmpty(this string Text, string Default) { return string.IsNullOrEmpty(Text) ? Default : Text; }
 
+        /// <summary>The text shortened to its first <paramref name="Head"/> and last <paramref name="Tail"/> characters joined by "...", when it is longer.</summary>
+        public static string Restrict(this string Text, int Head, int Tail)
+        {
+            if (Text == null || Text.Length <= Head + Tail + 3) return Text;
+            return Text.Substring(0, Head) + "..." + Text.Substring(Text.Length - Tail);
+        }
+
+        /// <summary>Number of occurrences of the character.</summary>
+        public static int Count(this string Text, char Character)
+        {
+            int n = 0;
+            foreach (char c in Text ?? string.Empty) if (c == Character) n++;
+            return n;
+        }
+
+        /// <summary>A copy sorted ascending (ordinal), see <see cref="Basics.ClassExtensions.Sort(string[], bool)"/>.</summary>
+        public static string[] Sort(this string[] Strings) { return Basics.ClassExtensions.Sort(Strings, true); }
+
         /// <summary>The text when <paramref name="Condition"/> holds, else the empty string.</summary>
         public static string If(this string Text, bool Condition) { return Condition ? Text : string.Empty; }
 
         // ---------------- numbers
+
+        /// <summary>The value itself, so that float and double values convert alike.</summary>
+        public static float ToFloat(this float Value) { return Value; }
 
         public static float Max(this float Value1, float Value2) { return Math.Max(Value1, Value2); }
 
@@ -57,6 +78,13 @@ namespace BasicsWinCtrl
 
         /// <summary>True if |Value| is at most <paramref name="Tolerance"/>.</summary>
         public static bool IsNearZero(this float Value, float Tolerance) { return Math.Abs(Value) <= Tolerance; }
+
+        public static int ToSum(this List<int> Values)
+        {
+            int s = 0;
+            foreach (int v in Values ?? new List<int>()) s += v;
+            return s;
+        }
 
         public static float ToSum(this float[] Values)
         {
@@ -105,6 +133,9 @@ namespace BasicsWinCtrl
             return ci.Invoke(Arguments);
         }
 
+        /// <summary>True if instances of the type can be made: a class that is not abstract and has a public constructor.</summary>
+        public static bool NewInvokable(this Type Type) { return Type != null && Type.IsClass && !Type.IsAbstract && Type.GetConstructors().Length > 0; }
+
         /// <summary>True if the type (or a base type) carries the attribute T.</summary>
         public static bool AttributeAssigned<T>(this Type Type) where T : Attribute { return Type != null && Type.GetCustomAttributes(typeof(T), true).Length > 0; }
 
@@ -116,15 +147,8 @@ namespace BasicsWinCtrl
             return a.Length > 0 ? (T)a[0] : null;
         }
 
-        /// <summary>The icon named by the type's <see cref="DisplayIconNameAttribute"/>; the empty icon if it has none.</summary>
-        public static Icon DisplayIcon(this Type Type) { return Type.DisplayIcon(Resources.Icons.PreDef.Empty); }
-
-        /// <summary>The icon named by the type's <see cref="DisplayIconNameAttribute"/>; <paramref name="IconDefault"/> if it has none.</summary>
-        public static Icon DisplayIcon(this Type Type, Icon IconDefault)
-        {
-            DisplayIconNameAttribute dina = Type.Attribute<DisplayIconNameAttribute>();
-            return dina == null ? IconDefault : Resources.Icons.Get(dina.IconName);
-        }
+        /// <summary>The display name of the type (see <see cref="Basics.ClassExtensions.DisplayName(Type)"/>).</summary>
+        public static string DisplayName(this Type Type) { return Basics.ClassExtensions.DisplayName(Type); }
 
         // ---------------- properties of a type (reflection)
 
@@ -243,7 +267,7 @@ namespace BasicsWinCtrl
         public static T[] Remove<T>(this T[] Array, T Value) { return Array.Filter(x => !Equals(x, Value)); }
 
         /// <summary>A copy without the elements contained in <paramref name="Values"/>.</summary>
-        public static T[] Remove<T>(this T[] Array, T[] Values) { return Array.Filter(x => System.Array.IndexOf(Values ?? new T[0], x) < 0); }
+        public static T[] Remove<T>(this T[] Array, params T[] Values) { return Array.Filter(x => System.Array.IndexOf(Values ?? new T[0], x) < 0); }
 
         /// <summary>A copy without the elements for which the predicate holds.</summary>
         public static T[] Remove<T>(this T[] Array, Func<T, bool> Predicate) { return Array.Filter(x => !Predicate(x)); }
@@ -337,6 +361,31 @@ namespace BasicsWinCtrl
             return null;
         }
 
+        /// <summary>The elements placed by the index map: element i goes to position <paramref name="Index"/>[i].</summary>
+        public static T[] SortFromIndexRevers<T>(this T[] Array, int[] Index)
+        {
+            var r = new T[Array.LengthSafe()];
+            for (int i = 0; i < Array.LengthSafe() && i < Index.LengthSafe(); i++)
+                if (Index[i] >= 0 && Index[i] < r.Length) r[Index[i]] = Array[i];
+            return r;
+        }
+
+        /// <summary>The arrays that <paramref name="Collector"/> makes of the elements, joined.</summary>
+        public static U[] Collect<T, U>(this T[] Array, Func<T, U[]> Collector)
+        {
+            var l = new List<U>();
+            for (int i = 0; i < Array.LengthSafe(); i++) l.AddRange(Collector(Array[i]) ?? new U[0]);
+            return l.ToArray();
+        }
+
+        /// <summary>A copy with the values appended that it does not hold yet.</summary>
+        public static T[] AddIfNotExists<T>(this T[] Array, params T[] Values)
+        {
+            var l = new List<T>(Array ?? new T[0]);
+            foreach (T v in Values ?? new T[0]) if (!l.Contains(v)) l.Add(v);
+            return l.ToArray();
+        }
+
         /// <summary>Number of elements that are not null.</summary>
         public static int CountNoneNull<T>(this T[] Array)
         {
@@ -408,6 +457,10 @@ namespace BasicsWinCtrl
 
         // ---------------- read-only arrays, forwarded to the array methods
 
+        public static bool IsNullOrEmpty<T>(this ArrayReadOnlyScalar<T> Array) { return Array == null || (~Array).IsNullOrEmpty(); }
+
+        public static bool IsNotNullOrEmpty<T>(this ArrayReadOnlyScalar<T> Array) { return !Array.IsNullOrEmpty(); }
+
         public static int IndexOf<T>(this ArrayReadOnlyScalar<T> Array, T Value) { return (~Array).IndexOf(Value); }
 
         public static int IndexOfFirst<T>(this ArrayReadOnlyScalar<T> Array, Func<T, bool> Predicate) { return (~Array).IndexOfFirst(Predicate); }
@@ -423,6 +476,14 @@ namespace BasicsWinCtrl
 
         // ---------------- ranges
 
+        /// <summary>The range as text in the unit (see <see cref="RangeScalar.ToStringConverter(IRangeScalar, IUnitCast)"/>).</summary>
+        public static string ToStringConverter(this IRangeScalar Range, IUnitCast UnitCast) { return RangeScalar.ToStringConverter(Range, UnitCast); }
+
+        /// <summary>The middle of the range.</summary>
+        public static double Center(this IRangeScalar Range) { return 0.5 * (Range.Min + Range.Max); }
+
+        public static RangeScalar ToRangeScalar(this RangeScalar<float> Range) { return new RangeScalar(Range.Min, Range.Max); }
+
         public static RangeScalar<float> ToFloat(this IRangeScalar Range) { return new RangeScalar<float>((float)Range.Min, (float)Range.Max); }
 
         /// <summary>Each relative value (0..1) turned into a value of the range.</summary>
@@ -434,34 +495,15 @@ namespace BasicsWinCtrl
         /// <summary><see cref="Basics.ClassExtensions.ScaleTo01(IRangeScalar, double)"/> limited to 0..1.</summary>
         public static double ScaleTo01Truncated(this IRangeScalar Range, double Value) { return Math.Max(0, Math.Min(1, Range.ScaleTo01(Value))); }
 
-        // ---------------- alignments
+        // ---------------- instantiation arguments
 
-        public static HorizontalAlignment HorizontalAlignment(this ContentAlignment Align)
-        {
-            switch (Align)
-            {
-                case System.Drawing.ContentAlignment.TopLeft:
-                case System.Drawing.ContentAlignment.MiddleLeft:
-                case System.Drawing.ContentAlignment.BottomLeft: return System.Windows.Forms.HorizontalAlignment.Left;
-                case System.Drawing.ContentAlignment.TopRight:
-                case System.Drawing.ContentAlignment.MiddleRight:
-                case System.Drawing.ContentAlignment.BottomRight: return System.Windows.Forms.HorizontalAlignment.Right;
-                default: return System.Windows.Forms.HorizontalAlignment.Center;
-            }
-        }
+        /// <summary>True for no argument data or data without an argument.</summary>
+        public static bool IsEmpty(this IInstantiationArgument Argument) { return Argument == null || Argument.InstantiationArgument == null; }
 
-        public static VerticalAlignment VerticalAlignment(this ContentAlignment Align)
+        /// <summary>True if the argument is an instance of its argument type.</summary>
+        public static bool IsValid(this IInstantiationArgument Argument)
         {
-            switch (Align)
-            {
-                case System.Drawing.ContentAlignment.TopLeft:
-                case System.Drawing.ContentAlignment.TopCenter:
-                case System.Drawing.ContentAlignment.TopRight: return BasicsWinCtrl.VerticalAlignment.Top;
-                case System.Drawing.ContentAlignment.BottomLeft:
-                case System.Drawing.ContentAlignment.BottomCenter:
-                case System.Drawing.ContentAlignment.BottomRight: return BasicsWinCtrl.VerticalAlignment.Bottom;
-                default: return BasicsWinCtrl.VerticalAlignment.Middle;
-            }
+            return Argument != null && Argument.InstantiationArgumentType != null && Argument.InstantiationArgumentType.IsInstanceOfType(Argument.InstantiationArgument);
         }
 
         // ---------------- serialization
