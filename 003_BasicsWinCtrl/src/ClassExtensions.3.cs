@@ -110,9 +110,6 @@ namespace BasicsWinCtrl
             return Value;
         }
 
-        /// <summary>The value with the unit's standard cast (see <see cref="Unit.UnitStringFromSI(double, IUnit)"/>).</summary>
-        public static string UnitStringFromSI(this double Value, IUnit Unit) { return Basics.Unit.UnitStringFromSI(Value, Unit); }
-
         public static int Sign(this int Value) { return Math.Sign(Value); }
 
         public static int Abs(this int Value) { return Math.Abs(Value); }
@@ -524,8 +521,7 @@ namespace BasicsWinCtrl
 
         // ---------------- serialization
 
-        /// <summary>The object serialized into bytes.</summary>
-        public static byte[] SerializeToMem(this IRecurSerializable Obj) { return RecurSerializable.SerializeToMem(Obj); }
+
 
         /// <summary>The object serialized into the bytes.</summary>
         public static object DeserializeFromMem(this byte[] Bytes) { return RecurSerializable.DeserializeFromMem(Bytes); }
