@@ -153,6 +153,16 @@ namespace BasicsWinCtrl
         /// <summary>The display name of the type (see <see cref="Basics.ClassExtensions.DisplayName(Type)"/>).</summary>
         public static string DisplayName(this Type Type) { return Basics.ClassExtensions.DisplayName(Type); }
 
+        /// <summary>The icon named by the type's <see cref="DisplayIconNameAttribute"/>; the empty icon if it has none.</summary>
+        public static Icon DisplayIcon(this Type Type) { return Type.DisplayIcon(Resources.Icons.PreDef.Empty); }
+
+        /// <summary>The icon named by the type's <see cref="DisplayIconNameAttribute"/>; <paramref name="IconDefault"/> if it has none.</summary>
+        public static Icon DisplayIcon(this Type Type, Icon IconDefault)
+        {
+            DisplayIconNameAttribute dina = Type.Attribute<DisplayIconNameAttribute>();
+            return dina == null ? IconDefault : Resources.Icons.Get(dina.IconName);
+        }
+
         // ---------------- properties of a type (reflection)
 
         static PropertyInfo[] Properties(Type Type, bool BrowsableOnly)

@@ -22,6 +22,15 @@ namespace BasicsWinCtrl
         {
         }
 
+        /// <summary>The extent along X.</summary>
+        public RangeScalar RangeX { get { return new RangeScalar(Location.X, Location.X + Size.Width); } }
+
+        /// <summary>The extent along Y.</summary>
+        public RangeScalar RangeY { get { return new RangeScalar(Location.Y, Location.Y + Size.Height); } }
+
+        /// <summary>The extent along Z.</summary>
+        public RangeScalar RangeZ { get { return new RangeScalar(Location.Z, Location.Z + Size.Depth); } }
+
         public override string ToString() { return "{Location=" + Location.ToString() + ", Size=" + Size.ToString() + "}"; }
     }
 }

@@ -35,16 +35,6 @@ namespace BasicsWinCtrl
             }
         }
 
-        /// <summary>The icon named by the type's <see cref="DisplayIconNameAttribute"/>; the empty icon if it has none.</summary>
-        public static Icon DisplayIcon(this Type Type) { return Type.DisplayIcon(Resources.Icons.PreDef.Empty); }
-
-        /// <summary>The icon named by the type's <see cref="DisplayIconNameAttribute"/>; <paramref name="IconDefault"/> if it has none.</summary>
-        public static Icon DisplayIcon(this Type Type, Icon IconDefault)
-        {
-            DisplayIconNameAttribute dina = Type.Attribute<DisplayIconNameAttribute>();
-            return dina == null ? IconDefault : Resources.Icons.Get(dina.IconName);
-        }
-
         /// <summary>Mirrors the X coordinate: FlipX and FlipXY.</summary>
         public static bool FlipsX(this FlipType Flip) { return Flip == FlipType.FlipX || Flip == FlipType.FlipXY; }
 
