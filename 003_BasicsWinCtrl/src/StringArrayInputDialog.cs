@@ -177,7 +177,7 @@ namespace BasicsWinCtrl {
           Items.Add(ToolStripMenuItemNew(Resources.Icons.PreDef.DeleteRed.ToBitmap(ToolStripBarIconSize),
             "Clear input string", new EventHandler((object ss, EventArgs ee) => TextBox[Idx].Text = string.Empty),
             false, true, "Clears this input string."));
-          SeparatorAdd(Items);
+          Items.SeparatorAdd();
           Items.Add(
             ToolStripMenuItemNew(
               (Resources.Icons.PreDef.Empty.ToBitmap(ToolStripBarIconSize)

@@ -281,12 +281,12 @@ namespace BasicsWinCtrl {
             // becomes 3.
             pos=System.Math.Max(0,System.Math.Min(n,pos));
             if (TabModeUserChangeable) {
-                System.Drawing.Bitmap bm=ToIcon(TabMode).ToBitmap(ToolStripMenuItemIconSize);
+                System.Drawing.Bitmap bm=TabMode.ToIcon().ToBitmap(ToolStripMenuItemIconSize);
                 string name="Tab content";
                 // The submenu has one entry per TabModes value, and the entry equal to the current
                 // mode is checked. Clicking an entry sets TabMode to that value.
                 System.Windows.Forms.ToolStripMenuItem tsmic=ToolStripMenuItemNew(bm,name,((TabModes[])System.Enum.GetValues(typeof(TabModes))).Convert(tmx => {
-                    System.Drawing.Bitmap bm1=ToIcon(tmx).ToBitmap(ToolStripMenuItemIconSize);
+                    System.Drawing.Bitmap bm1=tmx.ToIcon().ToBitmap(ToolStripMenuItemIconSize);
                     return ToolStripMenuItemNew(bm1,tmx.DisplayName(),(ss,ee) => TabMode=tmx,checkState:TabMode==tmx); }));
                 // With ExpandList, the submenu entries are moved into tsic at pos and the parent
                 // item is discarded; otherwise the parent item itself is inserted.
