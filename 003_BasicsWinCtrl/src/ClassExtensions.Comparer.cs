@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Basics;
 
 namespace BasicsWinCtrl
 {
@@ -34,5 +35,12 @@ namespace BasicsWinCtrl
             foreach (int i in Indices) if (i >= 0 && i < Array.Length) l.Add(Array[i]);
             return l.ToArray();
         }
+
+        /// <summary>
+        /// The SI value as text in the unit <paramref name="Unit"/> (value and unit string), as
+        /// <see cref="Basics.Unit.UnitStringFromSI(double, IUnit)"/>. The comparer display names use it
+        /// with the units the unit system hands out.
+        /// </summary>
+        public static string UnitStringFromSI(this double Value, IUnit Unit) { return Basics.Unit.UnitStringFromSI(Value, Unit); }
     }
 }

@@ -40,5 +40,8 @@ namespace BasicsWinCtrl
                 ctl.Size = next;
             }
         }
+
+        /// <summary>The object serialized to bytes by <see cref="RecurSerializable.SerializeToMem(object)"/> (the documentor keeps its views so).</summary>
+        public static byte[] SerializeToMem(this IRecurSerializable Obj) { return RecurSerializable.SerializeToMem(Obj); }
     }
 }
