@@ -380,6 +380,22 @@ namespace BasicsWinCtrl
       set { FiducialFitMode_ = value; }
     }
 
+    private FiducialAutoFitModes FiducialAutoFitMode_ = FiducialAutoFitModes.Never;
+    /// <summary>
+    /// When the fiducial fit runs by itself (chosen in the fiducial fit menu).
+    /// </summary>
+    public FiducialAutoFitModes FiducialAutoFitMode
+    {
+      get { return FiducialAutoFitMode_; }
+      set
+      {
+        if (FiducialAutoFitMode_ == value) return;
+        FiducialAutoFitMode_ = value;
+        FiducialAutoFitModeChanged?.Invoke(this, EventArgs.Empty);
+      }
+    }
+    public event EventHandler FiducialAutoFitModeChanged;
+
     private FiducialEditModes FiducialEditMode = FiducialEditModes.Fiducials;
     private bool FiducialEditModeUserChangeable = true;
 

@@ -304,5 +304,25 @@ namespace BasicsWinCtrl
         }
 
         #endregion
-    }
+    
+        #region IPausable
+
+        private bool Pause_;
+        /// <summary>
+        /// Workers of the tool (fiducial detection) wait while paused.
+        /// </summary>
+        public bool Pause
+        {
+            get { return Pause_; }
+            set
+            {
+                if (Pause_ == value) return;
+                Pause_ = value;
+                PauseChanged?.Invoke(this, EventArgs.Empty);
+            }
+        }
+        public event EventHandler PauseChanged;
+
+        #endregion
+}
 }

@@ -132,7 +132,7 @@ namespace BasicsWinCtrl
 
     #region Constants and presets
 
-    private static readonly object ToolStripItemStretchFactorTag = "StretchFactor", ToolStripItemGridTag = "Grid", ToolStripItemAlignmentsTag = "Alignments",
+    private static readonly string ToolStripItemStretchFactorTag = "StretchFactor", ToolStripItemGridTag = "Grid", ToolStripItemAlignmentsTag = "Alignments",
       ToolStripItemRotationPoleTag = "RotationPole", ToolStripItemDecelerateTag = "Decelerate", ToolStripItemUndoTag = "Undo", ToolStripItemRedoTag = "Redo";
 
     private const string txt_ImageGrid = "image grid";
@@ -499,6 +499,49 @@ namespace BasicsWinCtrl
 
     #endregion
   
+    #region Undo and redo of several steps
+
+    /// <summary>Goes Steps entries back in the coordinate system buffer (0: the current one).</summary>
+    private void Undo(int Steps) => CoordinateSystemFromUndoRedo(CoordinateSystemUndoRedo.Undo(Steps));
+    /// <summary>Goes Steps entries forward in the coordinate system buffer (0: the current one).</summary>
+    private void Redo(int Steps) => CoordinateSystemFromUndoRedo(CoordinateSystemUndoRedo.Redo(Steps));
+
+    #endregion
+
+    #region IRecurSerializable
+
+    const int ClassVersion = 0;
+
+    /// <summary>Stores the display settings (units, axes, centre cross, tool, overlay).</summary>
+    public virtual void GetObjectData(string prefix, ISerializationInfo info, IStreamingContext context)
+    {
+      prefix += "_";
+      info.AddValue(prefix + 0.ToString(), ClassVersion);
+      info.AddValue(prefix + 1.ToString(), (int)AxisUnitMode);
+      info.AddValue(prefix + 2.ToString(), ShowAxis);
+      info.AddValue(prefix + 3.ToString(), CenterCrossEnabled);
+      info.AddValue(prefix + 4.ToString(), (int)CoordinateSystemToolMode);
+      info.AddValue(prefix + 5.ToString(), CoordinateSystemToolDecelerate);
+      info.AddValue(prefix + 6.ToString(), CoordinateSystemToolDeceleration);
+      info.AddValue(prefix + 7.ToString(), ImageOverlayOpacity);
+    }
+
+    /// <summary>Restores what GetObjectData stored.</summary>
+    public virtual void SetObjectData(string prefix, ISerializationInfo info, IStreamingContext context)
+    {
+      prefix += "_";
+      info.GetInt32(prefix + 0.ToString());
+      AxisUnitMode = (AxisUnitModes)info.GetInt32(prefix + 1.ToString());
+      ShowAxis = info.GetBoolean(prefix + 2.ToString());
+      CenterCrossEnabled = info.GetBoolean(prefix + 3.ToString());
+      CoordinateSystemToolMode = (CoordinateSystemToolModes)info.GetInt32(prefix + 4.ToString());
+      CoordinateSystemToolDecelerate = info.GetBoolean(prefix + 5.ToString());
+      CoordinateSystemToolDeceleration = info.GetSingle(prefix + 6.ToString());
+      ImageOverlayOpacity = info.GetSingle(prefix + 7.ToString());
+    }
+
+    #endregion
+
     #region Menu
 
     /// <summary>Appends the display options sub menu; returns the number of items added.</summary>

@@ -858,5 +858,42 @@ namespace BasicsWinCtrl
         }
 
         #endregion
-    }
+    
+        #region IRecurSerializable
+
+        /// <summary>
+        /// Stores the panel settings (display of the test image, template regions, units,
+        /// detection updates) and the edited template.
+        /// </summary>
+        public virtual void GetObjectData(string prefix, ISerializationInfo info, IStreamingContext context)
+        {
+            prefix += "_";
+            info.AddValue(prefix + 0.ToString(), ClassVersion);
+            info.AddValue(prefix + 1.ToString(), (int)BitmapManagedDisplayMode);
+            info.AddValue(prefix + 2.ToString(), ShowTemplateRegions);
+            info.AddValue(prefix + 3.ToString(), (int)AxisUnitMode);
+            info.AddValue(prefix + 4.ToString(), (int)DetectionUpdateMode);
+            info.AddValue(prefix + 5.ToString(), RegistrationTemplateSelected_ != null);
+            if (RegistrationTemplateSelected_ != null) RegistrationTemplateSelected_.GetObjectData(prefix + 6.ToString(), info, context);
+        }
+
+        /// <summary>Restores what GetObjectData stored.</summary>
+        public virtual void SetObjectData(string prefix, ISerializationInfo info, IStreamingContext context)
+        {
+            prefix += "_";
+            info.GetInt32(prefix + 0.ToString());
+            BitmapManagedDisplayMode = (BitmapManagedDisplayModes)info.GetInt32(prefix + 1.ToString());
+            ShowTemplateRegions = info.GetBoolean(prefix + 2.ToString());
+            AxisUnitMode = (AxisUnitModes)info.GetInt32(prefix + 3.ToString());
+            DetectionUpdateMode = (EventDoubleSynchronizerValidationModes)info.GetInt32(prefix + 4.ToString());
+            if (info.GetBoolean(prefix + 5.ToString()))
+            {
+                var rt = new RegistrationTemplate();
+                rt.SetObjectData(prefix + 6.ToString(), info, context);
+                RegistrationTemplateSelected = rt;
+            }
+        }
+
+        #endregion
+}
 }
