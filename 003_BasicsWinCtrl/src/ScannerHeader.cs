@@ -27,6 +27,18 @@ namespace BasicsWinCtrl
             FullFrame = new SizeF(FrameWidth, FrameHeight);
         }
 
+        /// <summary>
+        /// Header of the scanner a TWAIN source describes; its frame (given in mm) becomes
+        /// FullFrame in m.
+        /// </summary>
+        public ScannerHeader(SourceInfo SourceInfo)
+        {
+            if (SourceInfo == null) return;
+            Manufacturer = SourceInfo.Manufacturer;
+            ProductName = SourceInfo.ProductName;
+            FullFrame = new SizeF(SourceInfo.FrameWidth / 1000f, SourceInfo.FrameHeight / 1000f);
+        }
+
         [DisplayName("Manufacturer")]
         public string Manufacturer { get; set; }
 
