@@ -296,9 +296,9 @@ public static string DisplayName(this RangeScalar.Values Value)
 {
 	switch (Value)
 	{
-		case RangeScalar.Values.Minimum:
+		case RangeScalar.Values.min:
 			return "minimum";
-		case RangeScalar.Values.Maximum:
+		case RangeScalar.Values.max:
 			return "maximum";
 	}
 	return Value.ToString();
@@ -310,9 +310,9 @@ public static Icon ToIcon(this RangeScalar.Values Value)
 {
 	switch (Value)
 	{
-		case RangeScalar.Values.Minimum:
+		case RangeScalar.Values.min:
 			return Icons.PreDef.MoveDown;
-		case RangeScalar.Values.Maximum:
+		case RangeScalar.Values.max:
 			return Icons.PreDef.MoveUp;
 	}
 	return Icons.PreDef.Empty;
