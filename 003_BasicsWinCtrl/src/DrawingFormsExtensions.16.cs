@@ -35,6 +35,9 @@ namespace BasicsWinCtrl
             return bmp;
         }
 
+        /// <summary>A copy of the image scaled to the size.</summary>
+        public static Bitmap ToBitmap(this Image Image, Size Size) { return new Bitmap(Image, Size); }
+
         /// <summary>The alignment turned clockwise by the rotation: top left turned by 90 degree becomes top right.</summary>
         public static System.Drawing.ContentAlignment Rotate(System.Drawing.ContentAlignment Align, RotateType Rotate)
         {
