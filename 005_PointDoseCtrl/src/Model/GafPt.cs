@@ -121,6 +121,11 @@ namespace PointDoseCtrl.Model
       {
         return false;
       }
+      catch (CryptographicException)
+      {
+        // Text encrypted with another key mostly fails its padding check.
+        return false;
+      }
     }
 
     public void AttachLot(GafPtContext context)
