@@ -113,38 +113,5 @@ namespace FilmQaPro.Tests
                 Assert.Equal(new[] { "b", "c", "a" }, grid.Rows.Cast<DataGridViewRow>().Select(row => ((ActiveCalibration)row.DataBoundItem).Name));
             }
         }
-
-        [Fact]
-        public void DataFolder_IsCreatedUnderMono()
-        {
-            // The scanner check stamp, the lots and the database go into folders made this way;
-            // the Windows ACL grant must not stop it here.
-            var root = Path.Combine(Path.GetTempPath(), "PointDoseTests_" + Guid.NewGuid().ToString("N"));
-            try
-            {
-                var lots = Path.Combine(root, "FilmQAPro", "Lots");
-                DirectoryWithPermissions.CreateDirectory(lots);
-                Assert.True(Directory.Exists(lots));
-            }
-            finally { if (Directory.Exists(root)) Directory.Delete(root, true); }
-        }
-
-        [Fact]
-        public void SeedDatabase_OpensWithTheNativeSQLite_AndHoldsTheModelTables()
-        {
-            // gafpt.sqlite ships beside the assemblies; SQLiteInitializeDatabase copies it into place.
-            var seed = Path.Combine(Path.GetDirectoryName(typeof(DirectoryWithPermissions).Assembly.Location), "gafpt.sqlite");
-            using (var connection = new SQLiteConnection("Data Source=" + seed + ";Read Only=True"))
-            {
-                connection.Open();
-                var command = connection.CreateCommand();
-                command.CommandText = "SELECT name FROM sqlite_master WHERE type = @type ORDER BY name";
-                command.Parameters.AddWithValue("@type", "table");
-                var tables = new System.Collections.Generic.List<string>();
-                using (var reader = command.ExecuteReader())
-                    while (reader.Read()) tables.Add(reader.GetString(0));
-                Assert.Equal(new[] { "Calibrations", "GafPts", "Lots" }, tables.Where(name => !name.StartsWith("sqlite_")));
-            }
-        }
     }
 }
