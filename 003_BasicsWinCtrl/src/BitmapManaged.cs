@@ -72,6 +72,17 @@ namespace BasicsWinCtrl
             return bm;
         }
 
+        /// <summary>
+        /// Reads the image file FileName into a new object of TypeDefault (through its
+        /// constructor taking the file name and a text) and names it Name.
+        /// </summary>
+        public static BitmapManaged New(string FileName, string Name)
+        {
+            BitmapManaged bm = Activator.CreateInstance(TypeDefault, new object[] { FileName, Name }) as BitmapManaged;
+            bm.Name = Name;
+            return bm;
+        }
+
         public static BitmapManaged New(Size Size, PointF Resolution)
         {
             BitmapManaged bm = New();

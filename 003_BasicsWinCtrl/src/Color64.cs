@@ -87,6 +87,17 @@ namespace BasicsWinCtrl
             return 0;
         }
 
+        /// <summary>
+        /// The values of the channels of the selection, in the order R, G, B.
+        /// </summary>
+        public int[] ToArray(ColorsRGB ColorsRGB)
+        {
+            ColorChannel[] ccs = ColorsRGB.ToColorChannels();
+            int[] ret = new int[ccs.Length];
+            for (int i = 0; i < ccs.Length; i++) ret[i] = Get(ccs[i]);
+            return ret;
+        }
+
         public static bool operator ==(Color64 Color1, Color64 Color2)
         {
             return Color1.A == Color2.A && Color1.R == Color2.R && Color1.G == Color2.G && Color1.B == Color2.B;
