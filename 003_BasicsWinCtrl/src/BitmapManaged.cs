@@ -424,6 +424,54 @@ namespace BasicsWinCtrl
         }
 
         /// <summary>
+        /// Moves the image content by (dX, dY) pixels after turning it by AngleDeg about the image
+        /// centre; pixels moved in from outside are white. With Selectors the frames, fiducials
+        /// and paths move along (by the shift); with Interpolate the pixels are read bilinearly,
+        /// else from the nearest pixel. The change is announced by BitmapUpdate.
+        /// </summary>
+        public void Translate(float dX, float dY, float AngleDeg, bool Selectors, bool Interpolate)
+        {
+            Size sz = Size;
+            Bitmap48bppRGB b = new Bitmap48bppRGB(sz, Resolution);
+            double a = AngleDeg * Math.PI / 180.0, cos = Math.Cos(a), sin = Math.Sin(a);
+            double cx = (sz.Width - 1) / 2.0, cy = (sz.Height - 1) / 2.0;
+            Color64 white = Color64.FromArgb(Color64.ColorChannelMax, Color64.ColorChannelMax, Color64.ColorChannelMax);
+            IBitmapF bf = Interpolate ? BitmapF : null;
+            for (int y = 0; y < sz.Height; y++)
+                for (int x = 0; x < sz.Width; x++)
+                {
+                    // Source point: the target point moved back and turned back about the centre.
+                    double ux = x - dX - cx, uy = y - dY - cy;
+                    double sx = cos * ux + sin * uy + cx, sy = -sin * ux + cos * uy + cy;
+                    if (sx < -0.5 || sy < -0.5 || sx > sz.Width - 0.5 || sy > sz.Height - 0.5) { b[x, y] = white; continue; }
+                    if (!Interpolate) { b[x, y] = Bitmap64_[Math.Min(sz.Width - 1, (int)Math.Round(sx)), Math.Min(sz.Height - 1, (int)Math.Round(sy))]; continue; }
+                    int x0 = Math.Max(0, Math.Min(sz.Width - 1, (int)Math.Floor(sx))), y0 = Math.Max(0, Math.Min(sz.Height - 1, (int)Math.Floor(sy)));
+                    int x1 = Math.Min(sz.Width - 1, x0 + 1), y1 = Math.Min(sz.Height - 1, y0 + 1);
+                    float fx = (float)Math.Max(0, Math.Min(1, sx - x0)), fy = (float)Math.Max(0, Math.Min(1, sy - y0));
+                    ColorF c00 = bf[x0, y0], c10 = bf[x1, y0], c01 = bf[x0, y1], c11 = bf[x1, y1];
+                    Func<float, float, float, float, float> mix = (v00, v10, v01, v11) => (v00 * (1 - fx) + v10 * fx) * (1 - fy) + (v01 * (1 - fx) + v11 * fx) * fy;
+                    b[x, y] = ColorF.FromArgb(1f, mix(c00.R, c10.R, c01.R, c11.R), mix(c00.G, c10.G, c01.G, c11.G), mix(c00.B, c10.B, c01.B, c11.B)).ToColor64();
+                }
+            Bitmap64_ = b;
+            if (Selectors)
+            {
+                PointF d = new PointF(dX, dY);
+                foreach (BitmapRegionSelector brsx in ~Frames_) brsx.Frame = new RectangleF(brsx.Frame.X + dX, brsx.Frame.Y + dY, brsx.Frame.Width, brsx.Frame.Height);
+                foreach (BitmapPointSelector bpsx in ~Fiducials_) bpsx.Point = new PointF(bpsx.Point.X + dX, bpsx.Point.Y + dY);
+                foreach (BitmapPathSelector bpsx in ~Paths_) if (bpsx.Path != null) bpsx.Path = bpsx.Path.MoveBy(d);
+            }
+        }
+
+        /// <summary>
+        /// Renews the display copy of the pixels; with RaiseEvent BitmapChanged is raised.
+        /// </summary>
+        public void BitmapUpdate(bool RaiseEvent)
+        {
+            if (Bitmap_ != null) { Bitmap_.Dispose(); Bitmap_ = null; }
+            if (RaiseEvent && BitmapChanged != null) BitmapChanged(this, EventArgs.Empty);
+        }
+
+        /// <summary>
         /// A new image (of the same type) holding one channel of this one in R, G and B; named
         /// after the channel.
         /// </summary>

@@ -183,6 +183,14 @@ namespace BasicsWinCtrl
             return Color.Gray;
         }
 
+        /// <summary>
+        /// The selection holding just the channel (R, G or B; none for others).
+        /// </summary>
+        public static ColorsRGB ToColorsRGB(this ColorChannel ColorChannel)
+        {
+            return new[] { ColorChannel }.ToColorsRGB();
+        }
+
         public static Icon ToIcon(this ColorsRGB ColorsRGB)
         {
             switch (ColorsRGB)
@@ -304,6 +312,11 @@ namespace BasicsWinCtrl
         public static bool IsNotNullOrEmpty(this BitmapManaged BitmapManaged)
         {
             return BitmapManaged != null && !BitmapManaged.IsEmpty;
+        }
+
+        public static bool IsNotNull(this BitmapManaged BitmapManaged)
+        {
+            return BitmapManaged != null;
         }
 
         public static bool IsNullOrEmpty(this BitmapManaged BitmapManaged)

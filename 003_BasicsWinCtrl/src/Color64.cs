@@ -98,6 +98,11 @@ namespace BasicsWinCtrl
             return ret;
         }
 
+        public static explicit operator Color64(Color Color)
+        {
+            return FromColor32(Color);
+        }
+
         public static bool operator ==(Color64 Color1, Color64 Color2)
         {
             return Color1.A == Color2.A && Color1.R == Color2.R && Color1.G == Color2.G && Color1.B == Color2.B;
