@@ -492,10 +492,10 @@ namespace BasicsWinCtrl
                     return Parameter.ReferenceMappingRangeRelative.Min;
 
                 case BitmapManagedComparerPassingRateVsParameterWinCtrl.ParameterTypes.ReferenceMappedValueAbsolute:
-                    return Parameter.ReferenceMappingRangeAbsolute.Center();
+                    return 0.5 * (Parameter.ReferenceMappingRangeAbsolute.Min + Parameter.ReferenceMappingRangeAbsolute.Max);
 
                 case BitmapManagedComparerPassingRateVsParameterWinCtrl.ParameterTypes.ReferenceMappedValueRelative:
-                    return Parameter.ReferenceMappingRangeRelative.Center();
+                    return 0.5 * (Parameter.ReferenceMappingRangeRelative.Min + Parameter.ReferenceMappingRangeRelative.Max);
 
                 case BitmapManagedComparerPassingRateVsParameterWinCtrl.ParameterTypes.ClientNoiseAbsolute:
                 case BitmapManagedComparerPassingRateVsParameterWinCtrl.ParameterTypes.ClientNoiseRelative:
