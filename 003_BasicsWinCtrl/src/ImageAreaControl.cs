@@ -159,7 +159,7 @@ namespace BasicsWinCtrl
 				HTI.ImageLocation = CoordinateSystemImageStretched.FromOrg(ControlLocation);
 				// The color is read from the screen, so it reflects what is displayed after color
 				// matrices and overlay blending, not the source pixel.
-				HTI.Color64 = (Color64)ScreenColor(PointToScreen(ControlLocation));
+				HTI.Color64 = Color64.FromColor32(ScreenColor(PointToScreen(ControlLocation)));
 			}
 			return HTI;
 		}
