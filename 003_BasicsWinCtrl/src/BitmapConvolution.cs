@@ -28,6 +28,14 @@ namespace BasicsWinCtrl
             get { return GetType().DisplayIcon(); }
         }
 
+        /// <summary>
+        /// Tool tip of the filter: the Description attribute of its type.
+        /// </summary>
+        public virtual string ToolTipText
+        {
+            get { return GetType().Description(); }
+        }
+
         public virtual void GetObjectData(string prefix, ISerializationInfo info, IStreamingContext context)
         {
         }

@@ -10,6 +10,7 @@ namespace BasicsWinCtrl
     {
         string Name { get; }
         Icon Icon { get; }
+        string ToolTipText { get; }
         bool SameAs(IBitmapFConvolution BitmapFConvolution);
         BitmapConvolutionImageInfo Convolve(IBitmapF FromBitmapF, IBitmapF ToBitmapF, BitmapRegionSelector[] Frames, ProgressEventHandler ProgressReport);
     }
