@@ -28,15 +28,15 @@ namespace BasicsWinCtrl
         }
 
         /// <summary>
-        /// Header of the scanner a TWAIN source describes; its frame (given in mm) becomes
-        /// FullFrame in m.
+        /// Header of the scanner a TWAIN source describes; the inverse of
+        /// ClassExtensions.ToSourceInfo, so the frame is taken over as it is.
         /// </summary>
         public ScannerHeader(SourceInfo SourceInfo)
         {
             if (SourceInfo == null) return;
             Manufacturer = SourceInfo.Manufacturer;
             ProductName = SourceInfo.ProductName;
-            FullFrame = new SizeF(SourceInfo.FrameWidth / 1000f, SourceInfo.FrameHeight / 1000f);
+            FullFrame = new SizeF(SourceInfo.FrameWidth, SourceInfo.FrameHeight);
         }
 
         [DisplayName("Manufacturer")]
