@@ -343,6 +343,35 @@ namespace BasicsWinCtrl
                 }
         }
 
+        public static ArrayOfAnyType<ColorChannel, Numerics.ArrayStatistics> Statistics(this IBitmap64 Bitmap64, Rectangle Frame)
+        {
+            return Statistics(Bitmap64, Frame, null);
+        }
+
+        /// <summary>
+        /// Per channel R, G, B the statistics of the values (fractions 0..1 of the channel
+        /// maximum) of the pixels in Frame (clipped to the bitmap) for which InSelector (null: all)
+        /// is true.
+        /// </summary>
+        public static ArrayOfAnyType<ColorChannel, Numerics.ArrayStatistics> Statistics(this IBitmap64 Bitmap64, Rectangle Frame, Func<int, int, bool> InSelector)
+        {
+            Rectangle rc = Rectangle.Intersect(Frame, new Rectangle(Point.Empty, Bitmap64.Size));
+            List<double> r = new List<double>(), g = new List<double>(), b = new List<double>();
+            double f = 1.0 / Color64.ColorChannelMax;
+            for (int y = rc.Top; y < rc.Bottom; y++)
+                for (int x = rc.Left; x < rc.Right; x++)
+                {
+                    if (InSelector != null && !InSelector(x, y)) continue;
+                    Color64 c = Bitmap64[x, y];
+                    r.Add(c.R * f); g.Add(c.G * f); b.Add(c.B * f);
+                }
+            var ret = new ArrayOfAnyType<ColorChannel, Numerics.ArrayStatistics>();
+            ret[ColorChannel.R] = new Numerics.ArrayStatistics(r.ToArray());
+            ret[ColorChannel.G] = new Numerics.ArrayStatistics(g.ToArray());
+            ret[ColorChannel.B] = new Numerics.ArrayStatistics(b.ToArray());
+            return ret;
+        }
+
         public static int Width(this IBitmap64 Bitmap64) { return Bitmap64.Size.Width; }
 
         public static int Height(this IBitmap64 Bitmap64) { return Bitmap64.Size.Height; }
