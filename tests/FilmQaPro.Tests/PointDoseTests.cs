@@ -9,7 +9,6 @@ using System.Linq;
 using System.Windows.Forms;
 using BasicsWinCtrl;
 using FilmQaWinCtrl;
-using PointDoseCtrl;
 using PointDoseCtrl.Controls;
 using PointDoseCtrl.Model;
 using Xunit;
