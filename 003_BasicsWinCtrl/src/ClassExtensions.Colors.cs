@@ -183,6 +183,14 @@ namespace BasicsWinCtrl
             return Color.Gray;
         }
 
+        /// <summary>
+        /// The selection holding just the channel (R, G or B; none for others).
+        /// </summary>
+        public static ColorsRGB ToColorsRGB(this ColorChannel ColorChannel)
+        {
+            return new[] { ColorChannel }.ToColorsRGB();
+        }
+
         public static Icon ToIcon(this ColorsRGB ColorsRGB)
         {
             switch (ColorsRGB)
@@ -306,6 +314,11 @@ namespace BasicsWinCtrl
             return BitmapManaged != null && !BitmapManaged.IsEmpty;
         }
 
+        public static bool IsNotNull(this BitmapManaged BitmapManaged)
+        {
+            return BitmapManaged != null;
+        }
+
         public static bool IsNullOrEmpty(this BitmapManaged BitmapManaged)
         {
             return BitmapManaged == null || BitmapManaged.IsEmpty;
@@ -328,6 +341,35 @@ namespace BasicsWinCtrl
                     Bitmap64[x, y] = Bitmap64[x, h - 1 - y];
                     Bitmap64[x, h - 1 - y] = c;
                 }
+        }
+
+        public static ArrayOfAnyType<ColorChannel, Numerics.ArrayStatistics> Statistics(this IBitmap64 Bitmap64, Rectangle Frame)
+        {
+            return Statistics(Bitmap64, Frame, null);
+        }
+
+        /// <summary>
+        /// Per channel R, G, B the statistics of the values (fractions 0..1 of the channel
+        /// maximum) of the pixels in Frame (clipped to the bitmap) for which InSelector (null: all)
+        /// is true.
+        /// </summary>
+        public static ArrayOfAnyType<ColorChannel, Numerics.ArrayStatistics> Statistics(this IBitmap64 Bitmap64, Rectangle Frame, Func<int, int, bool> InSelector)
+        {
+            Rectangle rc = Rectangle.Intersect(Frame, new Rectangle(Point.Empty, Bitmap64.Size));
+            List<double> r = new List<double>(), g = new List<double>(), b = new List<double>();
+            double f = 1.0 / Color64.ColorChannelMax;
+            for (int y = rc.Top; y < rc.Bottom; y++)
+                for (int x = rc.Left; x < rc.Right; x++)
+                {
+                    if (InSelector != null && !InSelector(x, y)) continue;
+                    Color64 c = Bitmap64[x, y];
+                    r.Add(c.R * f); g.Add(c.G * f); b.Add(c.B * f);
+                }
+            var ret = new ArrayOfAnyType<ColorChannel, Numerics.ArrayStatistics>();
+            ret[ColorChannel.R] = new Numerics.ArrayStatistics(r.ToArray());
+            ret[ColorChannel.G] = new Numerics.ArrayStatistics(g.ToArray());
+            ret[ColorChannel.B] = new Numerics.ArrayStatistics(b.ToArray());
+            return ret;
         }
 
         public static int Width(this IBitmap64 Bitmap64) { return Bitmap64.Size.Width; }
