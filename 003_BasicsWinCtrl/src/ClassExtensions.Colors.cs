@@ -218,6 +218,37 @@ namespace BasicsWinCtrl
         }
 
         /// <summary>
+        /// The icon of the selection as a bitmap of the icon size, in gray (luminance weights
+        /// 0.3086, 0.6094, 0.0820) and/or with inverted colours when asked.
+        /// </summary>
+        public static Bitmap ToBitmap(this ColorsRGB ColorsRGB, IconSize Size, bool Gray, bool Invert)
+        {
+            Bitmap src = ColorsRGB.ToIcon().ToBitmap(Size);
+            if (!Gray && !Invert) return src;
+            float[][] m = new float[][] { new float[] { 1, 0, 0, 0, 0 }, new float[] { 0, 1, 0, 0, 0 }, new float[] { 0, 0, 1, 0, 0 }, new float[] { 0, 0, 0, 1, 0 }, new float[] { 0, 0, 0, 0, 1 } };
+            if (Gray)
+            {
+                float[] w = { 0.3086f, 0.6094f, 0.0820f };
+                for (int i = 0; i < 3; i++) m[i] = new float[] { w[i], w[i], w[i], 0, 0 };
+            }
+            if (Invert)
+            {
+                // 1 - value on R, G and B: the colour rows change sign, the offset row adds 1.
+                for (int i = 0; i < 3; i++) for (int j = 0; j < 3; j++) m[i][j] = -m[i][j];
+                m[4] = new float[] { 1, 1, 1, 0, 1 };
+            }
+            Bitmap ret = new Bitmap(src.Width, src.Height, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
+            using (Graphics g = Graphics.FromImage(ret))
+            using (System.Drawing.Imaging.ImageAttributes ia = new System.Drawing.Imaging.ImageAttributes())
+            {
+                ia.SetColorMatrix(new System.Drawing.Imaging.ColorMatrix(m));
+                g.DrawImage(src, new Rectangle(0, 0, src.Width, src.Height), 0, 0, src.Width, src.Height, GraphicsUnit.Pixel, ia);
+            }
+            src.Dispose();
+            return ret;
+        }
+
+        /// <summary>
         /// True for a plain selection of R, G and B channels (no channel difference).
         /// </summary>
         public static bool IsRegularRGB(this ColorsRGB ColorsRGB)
