@@ -125,7 +125,7 @@ namespace BasicsWinCtrl
             // Color -> monochrome
             if (BitmapFilter != null)
                 BitmapFiltering.Filter (Bitmap64, BitmapFilter);
-            IBitmapFGray BitmapGray = DrawingFormsExtensions.ToBitmapFGray (Bitmap64, MapFFloat: Color64ToFloat.Map, delProgress: ProgressEventHandler);
+            IBitmapFGray BitmapGray = DrawingFormsExtensions.ToBitmapFGray (Bitmap64, Color64ToFloat.Map, ProgressEventHandler);
 
             // Blobs
             IBlobData [] BlobDatas = BlobDetectorGray_.Blobs (BitmapGray, ProgressEventHandler);
