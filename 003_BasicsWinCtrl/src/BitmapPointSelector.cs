@@ -270,7 +270,7 @@ namespace BasicsWinCtrl
             {
                 using (var pen = new Pen(WithOpacity(RegionColor), 1f))
                 {
-                    PointF[] pts = Region_.Points.Convert(ptx => ptx.Map(System.Drawing.PointF.Empty, StretchFactor_));
+                    PointF[] pts = Region_.Points.Convert(ptx => ToClient(ptx));
                     if (RegionVisible) gr.DrawPolygon(pen, pts);
                     if (EnvelopeVisible)
                     {
@@ -279,7 +279,7 @@ namespace BasicsWinCtrl
                     }
                 }
             }
-            PointF c = Point_.Map(System.Drawing.PointF.Empty, StretchFactor_);
+            PointF c = ToClient(Point_);
             DrawSelector(gr, c.ToRectangle(new SizeF(PointerMarkerWidth, PointerMarkerWidth), System.Drawing.ContentAlignment.MiddleCenter));
         }
 
@@ -298,8 +298,17 @@ namespace BasicsWinCtrl
         /// <summary>The stretch factor follows that of the client when it has one.</summary>
         public bool ClientControlLinkToStretchFactor = false;
 
-        /// <summary>The client maps image to client coordinates itself (its coordinate transition).</summary>
+        /// <summary>Client positions go through <see cref="CoordinateTransition"/> instead of the stretch factor.</summary>
         public bool ClientControlWithCoordinateTransition = false;
+
+        /// <summary>Transition between image (ImagePointFrom) and client (ImagePointTo) positions.</summary>
+        public ICoordinateTransitionF CoordinateTransition { get; set; }
+
+        bool UseTransition { get { return ClientControlWithCoordinateTransition && CoordinateTransition != null; } }
+
+        PointF ToClient(PointF ptImage) { return UseTransition ? CoordinateTransition.ImagePointTo(ptImage) : ptImage.Map(System.Drawing.PointF.Empty, StretchFactor_); }
+
+        PointF FromClient(PointF ptClient) { return UseTransition ? CoordinateTransition.ImagePointFrom(ptClient) : new PointF(ptClient.X / StretchFactor_.X, ptClient.Y / StretchFactor_.Y); }
 
         /// <summary>The mouse cursor changes only near the point.</summary>
         public bool CursorControlInFrameOnly = false;
@@ -360,7 +369,7 @@ namespace BasicsWinCtrl
         /// <summary>Hit test of a client location against the pointer, within <paramref name="dx"/>, <paramref name="dy"/> client pixels.</summary>
         public HitTestInfo HitTest(Point ptClient, int dx, int dy)
         {
-            PointF c = Point_.Map(System.Drawing.PointF.Empty, StretchFactor_);
+            PointF c = ToClient(Point_);
             return new HitTestInfo { InFrame = !Hide_ && Math.Abs(ptClient.X - c.X) <= dx && Math.Abs(ptClient.Y - c.Y) <= dy };
         }
 
@@ -376,7 +385,7 @@ namespace BasicsWinCtrl
         void ClientControl_MouseMove(object sender, MouseEventArgs e)
         {
             if (IsPointDragging_)
-                Point = new PointF(e.X / StretchFactor_.X, e.Y / StretchFactor_.Y);
+                Point = FromClient(e.Location);
             else if (ClientControl_ != null && PointDraggingAllowed_ && !Lock && !Hide_)
             {
                 if (NearPoint(e.Location)) ClientControl_.Cursor = Cursors.Hand;

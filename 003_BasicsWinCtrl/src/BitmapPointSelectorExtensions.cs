@@ -168,18 +168,6 @@ namespace BasicsWinCtrl
         /// Only Unspecified lets the user pick the style and colours; every other type takes them
         /// from the tables above.
         /// </summary>
-        /// <summary>The selectors that are not of one of the given point types.</summary>
-        public static BitmapPointSelector[] Remove(this BitmapPointSelector[] Selectors, params PointTypes[] Types)
-        {
-            return Basics.ClassExtensions.Filter(Selectors, bpsx => bpsx != null && Array.IndexOf(Types, bpsx.PointType) < 0);
-        }
-        /// <summary>The selectors of one of the given point types.</summary>
-        public static BitmapPointSelector[] Filter(this BitmapPointSelector[] Selectors, params PointTypes[] Types)
-        {
-            return Basics.ClassExtensions.Filter(Selectors, bpsx => bpsx != null && Array.IndexOf(Types, bpsx.PointType) >= 0);
-        }
-        /// <summary>The selectors of one of the point types in the set.</summary>
-        public static BitmapPointSelector[] Filter(this BitmapPointSelector[] Selectors, Basics.EnumSet<PointTypes> Types) { return Selectors.Filter(Types == null ? new PointTypes[0] : Types.ToArray()); }
         public static bool HasFixedAppearance(this PointTypes Type) => Type switch { PointTypes.Unspecified => false, _ => true };
         public static string DisplayName(this PointTypes Type)
         {

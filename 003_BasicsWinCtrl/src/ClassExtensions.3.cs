@@ -518,6 +518,26 @@ namespace BasicsWinCtrl
         /// <summary><see cref="Basics.ClassExtensions.ScaleTo01(IRangeScalar, double)"/> limited to 0..1.</summary>
         public static double ScaleTo01Truncated(this IRangeScalar Range, double Value) { return Math.Max(0, Math.Min(1, Range.ScaleTo01(Value))); }
 
+        // ---------------- point and region selectors
+
+        /// <summary>The selectors that are not of one of the given point types.</summary>
+        public static BitmapPointSelector[] Remove(this BitmapPointSelector[] Selectors, params BitmapPointSelector.PointTypes[] Types)
+        {
+            return Basics.ClassExtensions.Filter(Selectors, bpsx => bpsx != null && System.Array.IndexOf(Types, bpsx.PointType) < 0);
+        }
+        /// <summary>The selectors of one of the given point types.</summary>
+        public static BitmapPointSelector[] Filter(this BitmapPointSelector[] Selectors, params BitmapPointSelector.PointTypes[] Types)
+        {
+            return Basics.ClassExtensions.Filter(Selectors, bpsx => bpsx != null && System.Array.IndexOf(Types, bpsx.PointType) >= 0);
+        }
+        /// <summary>The selectors of one of the point types in the set.</summary>
+        public static BitmapPointSelector[] Filter(this BitmapPointSelector[] Selectors, Basics.EnumSet<BitmapPointSelector.PointTypes> Types) { return Selectors.Filter(Types == null ? new BitmapPointSelector.PointTypes[0] : Types.ToArray()); }
+        /// <summary>The frames of one of the given region types.</summary>
+        public static BitmapRegionSelector[] Filter(this BitmapRegionSelector[] Selectors, params BitmapRegionSelector.RegionTypes[] Types)
+        {
+            return Basics.ClassExtensions.Filter(Selectors, brsx => brsx != null && System.Array.IndexOf(Types, brsx.RegionType) >= 0);
+        }
+
         // ---------------- instantiation arguments
 
         /// <summary>True for no argument data or data without an argument.</summary>

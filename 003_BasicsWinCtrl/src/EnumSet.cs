@@ -1,16 +1,15 @@
 using System;
-using System.Collections.Generic;
+using System.Collections;
 
 namespace Basics
 {
     /// <summary>
-    /// A set of values of the enum type TEnum, kept in the order of the enum's values.
+    /// A set of values of the enum type TEnum: a list without repeats, kept in the order of the
+    /// enum's values.
     /// </summary>
-    public class EnumSet<TEnum> : ICloneable where TEnum : struct
+    public class EnumSet<TEnum> : ArrayList where TEnum : struct
     {
         static readonly TEnum[] AllValues = (TEnum[])Enum.GetValues(typeof(TEnum));
-
-        readonly List<TEnum> Items_ = new List<TEnum>();
 
         public EnumSet()
         {
@@ -21,11 +20,9 @@ namespace Basics
             Assign(Values);
         }
 
-        public int Count { get { return Items_.Count; } }
+        public new TEnum this[int Index] { get { return (TEnum)base[Index]; } }
 
-        public TEnum this[int Index] { get { return Items_[Index]; } }
-
-        public bool Contains(TEnum Value) { return Items_.Contains(Value); }
+        public bool Contains(TEnum Value) { return base.Contains(Value); }
 
         /// <summary>True if at least one of the values is in the set.</summary>
         public bool ContainsOne(params TEnum[] Values)
@@ -45,47 +42,53 @@ namespace Basics
         public void Add(TEnum Value)
         {
             if (Contains(Value)) return;
-            Items_.Add(Value);
-            Sort();
+            base.Add(Value);
+            SortByEnumOrder();
         }
 
         /// <summary>Adds every value of the enum.</summary>
         public void AddAll() { Assign(AllValues); }
 
-        public void Remove(TEnum Value) { Items_.Remove(Value); }
+        public void Remove(TEnum Value) { base.Remove(Value); }
 
         /// <summary>Replaces the content by the given values.</summary>
         public void Assign(TEnum[] Values)
         {
-            Items_.Clear();
+            base.Clear();
             if (Values != null)
-                foreach (var v in Values) if (!Items_.Contains(v)) Items_.Add(v);
-            Sort();
+                foreach (var v in Values) if (!Contains(v)) base.Add(v);
+            SortByEnumOrder();
         }
 
         /// <summary>Removes the values that are in the set and adds those that are not.</summary>
         public void Invert(params TEnum[] Values)
         {
             foreach (var v in Values)
-                if (Contains(v)) Items_.Remove(v); else Items_.Add(v);
-            Sort();
+                if (Contains(v)) base.Remove(v); else base.Add(v);
+            SortByEnumOrder();
         }
 
-        public TEnum[] ToArray() { return Items_.ToArray(); }
+        public new TEnum[] ToArray() { return (TEnum[])base.ToArray(typeof(TEnum)); }
 
         public bool SameAs(EnumSet<TEnum> Set)
         {
             if (Set == null || Set.Count != Count) return false;
-            foreach (var v in Items_) if (!Set.Contains(v)) return false;
+            foreach (TEnum v in this) if (!Set.Contains(v)) return false;
             return true;
         }
 
-        public EnumSet<TEnum> Clone() { return new EnumSet<TEnum>(ToArray()); }
+        public new EnumSet<TEnum> Clone() { return new EnumSet<TEnum>(ToArray()); }
 
-        object ICloneable.Clone() { return Clone(); }
+        void SortByEnumOrder() { base.Sort(Comparer.Create((a, b) => Array.IndexOf(AllValues, (TEnum)a).CompareTo(Array.IndexOf(AllValues, (TEnum)b)))); }
 
-        void Sort() { Items_.Sort((a, b) => Array.IndexOf(AllValues, a).CompareTo(Array.IndexOf(AllValues, b))); }
+        public override string ToString() { return string.Join(", ", ToArray()); }
 
-        public override string ToString() { return string.Join(", ", Items_); }
+        class Comparer : IComparer
+        {
+            readonly Comparison<object> Comparison_;
+            Comparer(Comparison<object> Comparison) { Comparison_ = Comparison; }
+            public static Comparer Create(Comparison<object> Comparison) { return new Comparer(Comparison); }
+            public int Compare(object x, object y) { return Comparison_(x, y); }
+        }
     }
 }
