@@ -396,7 +396,31 @@ namespace BasicsWinCtrl
         void ClientControl_MouseUp(object sender, MouseEventArgs e) { IsPointDragging = false; }
 
         /// <summary>Adds the options of the point (pointer style, visibility, dragging) to the menu.</summary>
-        public void AddMenuItem_Options(ToolStripItemCollection Items)
+        public void AddMenuItem_Options(ToolStripItemCollection Items) { AddMenuItem_Options(Items, true, true, null); }
+
+        /// <summary>
+        /// Adds the options of the point to the menu: pointer style and visibility with
+        /// <paramref name="WithAppearance"/>, dragging with <paramref name="WithDragging"/>;
+        /// <paramref name="OnChange"/> follows every change made through them.
+        /// </summary>
+        public void AddMenuItem_Options(ToolStripItemCollection Items, bool WithAppearance, bool WithDragging, Action OnChange)
+        {
+            int n = Items.Count;
+            var tmp = new ToolStrip();
+            AddMenuItem_OptionsAll(tmp.Items);
+            ToolStripItem[] all = tmp.Items.RemoveAll();
+            for (int i = 0; i < all.Length; i++)
+            {
+                bool dragging = i == all.Length - 1;
+                if (dragging ? !WithDragging : !WithAppearance) continue;
+                if (OnChange != null) all[i].Click += (ss, ee) => OnChange();
+                if (all[i] is ToolStripMenuItem tsmi && OnChange != null)
+                    foreach (ToolStripItem sub in tsmi.DropDownItems) sub.Click += (ss, ee) => OnChange();
+                Items.Add(all[i]);
+            }
+        }
+
+        void AddMenuItem_OptionsAll(ToolStripItemCollection Items)
         {
             var style = new ToolStripMenuItem("Pointer style");
             foreach (PointerStyles s in Enum.GetValues(typeof(PointerStyles)))

@@ -356,6 +356,14 @@ namespace BasicsWinCtrl
             return l.ToArray();
         }
 
+        /// <summary>The elements that are of type U.</summary>
+        public static U[] Filter<T, U>(this T[] Array) where U : class
+        {
+            var l = new List<U>();
+            for (int i = 0; i < Array.LengthSafe(); i++) if (Array[i] is U u) l.Add(u);
+            return l.ToArray();
+        }
+
         /// <summary>Number of elements for which the predicate holds.</summary>
         public static int Count<T>(this T[] Array, Func<T, bool> Predicate)
         {

@@ -109,25 +109,30 @@ namespace BasicsWinCtrl
             return bmp;
         }
 
-        /// <summary>A copy of the image with <paramref name="Overlay"/> drawn over it, covering the whole image.</summary>
-        public static Bitmap Overlay(this Image Image, Image Overlay) { return Image.Overlay(Overlay, 1f, System.Drawing.ContentAlignment.MiddleCenter); }
+        /// <summary>A copy of the image with <paramref name="image"/> drawn over it, covering the whole image.</summary>
+        public static Bitmap Overlay(this Image Image, Image image) { return Image.Overlay(image, 1f, System.Drawing.ContentAlignment.MiddleCenter); }
 
         /// <summary>
-        /// A copy of the image with <paramref name="Overlay"/> drawn over it, scaled to <paramref name="Scale"/>
-        /// of the image size and placed at <paramref name="Align"/>.
+        /// A copy of the image with <paramref name="image"/> drawn over it, scaled to <paramref name="scale"/>
+        /// of the image size and placed at <paramref name="align"/>.
         /// </summary>
-        public static Bitmap Overlay(this Image Image, Image Overlay, float Scale, ContentAlignment Align = System.Drawing.ContentAlignment.MiddleCenter)
+        public static Bitmap Overlay(this Image Image, Image image, float scale, ContentAlignment align = System.Drawing.ContentAlignment.MiddleCenter)
+        {
+            return Image.Overlay(image, new SizeF(Image.Width * scale, Image.Height * scale), align);
+        }
+
+        /// <summary>A copy of the image with <paramref name="image"/> drawn over it in the given size, placed at <paramref name="align"/>.</summary>
+        public static Bitmap Overlay(this Image Image, Image image, SizeF size, ContentAlignment align)
         {
             var bmp = new Bitmap(Image.Width, Image.Height, PixelFormat.Format32bppArgb);
             using (var gr = Graphics.FromImage(bmp))
             {
                 gr.InterpolationMode = InterpolationMode.HighQualityBicubic;
                 gr.DrawImage(Image, new Rectangle(0, 0, bmp.Width, bmp.Height));
-                if (Overlay != null)
+                if (image != null)
                 {
-                    var sz = new SizeF(bmp.Width * Scale, bmp.Height * Scale);
                     RectangleF full = new RectangleF(0, 0, bmp.Width, bmp.Height);
-                    gr.DrawImage(Overlay, ToRectangle(full.PointF(Align), sz, Align));
+                    gr.DrawImage(image, ToRectangle(full.PointF(align), size, align));
                 }
             }
             return bmp;

@@ -51,6 +51,14 @@ namespace Basics
             else if (Enabled_) Timer_.Start();
         }
 
+        /// <summary>Raises <see cref="ValidationEvent"/> at once and drops a pending invalidation.</summary>
+        public void ValidateNow()
+        {
+            Timer_.Stop();
+            Invalidated_ = false;
+            ValidationEvent?.Invoke(this, EventArgs.Empty);
+        }
+
         /// <summary>Drops a pending invalidation.</summary>
         public void VoidInvalidation()
         {
