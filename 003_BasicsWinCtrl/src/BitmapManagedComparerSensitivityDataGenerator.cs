@@ -26,7 +26,7 @@ namespace BasicsWinCtrl
 			{
 				// The attribute check above guarantees at least one attribute, so index 0 is
 				// always valid here.
-				UnitAttribute[]							Units											= new UnitAttribute[] { ParameterType.Attribute<UnitAttribute>() };
+				UnitAttribute[]							Units											= ParameterType.Attribute<UnitAttribute>();
 				UnitAttribute							ua												= Units[0];
 				ParameterUnitId													= UnitAttribute.UnitIdPreDef(ua, UnitId.NoneSiOnly);
 			}

@@ -142,12 +142,14 @@ namespace BasicsWinCtrl
         /// <summary>True if the type (or a base type) carries the attribute T.</summary>
         public static bool AttributeAssigned<T>(this Type Type) where T : Attribute { return Type != null && Type.GetCustomAttributes(typeof(T), true).Length > 0; }
 
-        /// <summary>The attribute T of the type (or a base type); null if it has none.</summary>
-        public static T Attribute<T>(this Type Type) where T : Attribute
+        /// <summary>The attributes T of the type (or a base type); empty if it has none.</summary>
+        public static T[] Attribute<T>(this Type Type) where T : Attribute
         {
-            if (Type == null) return null;
+            if (Type == null) return new T[0];
             object[] a = Type.GetCustomAttributes(typeof(T), true);
-            return a.Length > 0 ? (T)a[0] : null;
+            var r = new T[a.Length];
+            for (int i = 0; i < a.Length; i++) r[i] = (T)a[i];
+            return r;
         }
 
         /// <summary>The display name of the type (see <see cref="Basics.ClassExtensions.DisplayName(Type)"/>).</summary>
@@ -159,8 +161,8 @@ namespace BasicsWinCtrl
         /// <summary>The icon named by the type's <see cref="DisplayIconNameAttribute"/>; <paramref name="IconDefault"/> if it has none.</summary>
         public static Icon DisplayIcon(this Type Type, Icon IconDefault)
         {
-            DisplayIconNameAttribute dina = Type.Attribute<DisplayIconNameAttribute>();
-            return dina == null ? IconDefault : Resources.Icons.Get(dina.IconName);
+            DisplayIconNameAttribute[] dina = Type.Attribute<DisplayIconNameAttribute>();
+            return dina.Length == 0 ? IconDefault : Resources.Icons.Get(dina[0].IconName);
         }
 
         // ---------------- properties of a type (reflection)
