@@ -92,7 +92,7 @@ namespace BasicsWinCtrl
         static bool SameAs(float f1, float f2) { return f1 == f2 || Math.Abs(f1 - f2) <= 1E-6f * Math.Max(1f, Math.Max(Math.Abs(f1), Math.Abs(f2))); }
 
         /// <summary>The coordinates as an array { X, Y }.</summary>
-        public static float[] XY(this PointF pt) { return new float[] { pt.X, pt.Y }; }
+        public static double[] XY(this PointF pt) { return new double[] { pt.X, pt.Y }; }
 
         /// <summary>(1/X, 1/Y).</summary>
         public static PointF ToReciprocal(this PointF pt) { return new PointF(1f / pt.X, 1f / pt.Y); }

@@ -73,10 +73,10 @@ namespace BasicsWinCtrl
         public static Rectangle Deflate(this Rectangle rec, Size sz) { return new Rectangle(rec.X + sz.Width, rec.Y + sz.Height, rec.Width - 2 * sz.Width, rec.Height - 2 * sz.Height); }
 
         /// <summary>The size as an array { Width, Height }.</summary>
-        public static float[] WH(this SizeF sz) { return new float[] { sz.Width, sz.Height }; }
+        public static double[] WH(this SizeF sz) { return new double[] { sz.Width, sz.Height }; }
 
         /// <summary>The location as an array { X, Y }.</summary>
-        public static float[] XY(this RectangleF rec) { return new float[] { rec.X, rec.Y }; }
+        public static double[] XY(this RectangleF rec) { return new double[] { rec.X, rec.Y }; }
 
         /// <summary>The size with its unit, e.g. "210 x 297 mm".</summary>
         public static string ToUnitString(this SizeF sz, IUnitCast UnitCast) { return UnitCast.FromSI(sz.Width).ToString(UnitCast.Format) + " x " + UnitCast.FromSI(sz.Height).ToString(UnitCast.Format) + " " + UnitCast.ShortName; }
@@ -85,6 +85,8 @@ namespace BasicsWinCtrl
         public static PolygonF ToPolygon(this PointF[] pts) { return new PolygonF(false, pts); }
 
         public static float Average(this float[] Values) { return Values.LengthSafe() == 0 ? float.NaN : Values.ToSum() / Values.Length; }
+
+        public static double Average(this double[] Values) { return Values.LengthSafe() == 0 ? double.NaN : Values.ToSum() / Values.Length; }
 
         // ---------------- bitmaps and colours
 

@@ -314,11 +314,12 @@ namespace BasicsWinCtrl
             return a;
         }
 
-        /// <summary>Inserts the items at <paramref name="Index"/>, keeping their order.</summary>
-        public static void InsertRange(this ToolStripItemCollection Items, int Index, ToolStripItem[] Range)
+        /// <summary>Inserts the items at <paramref name="Index"/>, keeping their order; returns how many were inserted.</summary>
+        public static int InsertRange(this ToolStripItemCollection Items, int Index, ToolStripItem[] Range)
         {
-            if (Range == null) return;
+            if (Range == null) return 0;
             for (int i = 0; i < Range.Length; i++) Items.Insert(Math.Min(Index + i, Items.Count), Range[i]);
+            return Range.Length;
         }
     }
 }
