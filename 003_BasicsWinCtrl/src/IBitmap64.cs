@@ -13,5 +13,7 @@ namespace BasicsWinCtrl
         PointF Resolution { get; set; }
         Color64 this[int iX, int iY] { get; set; }
         Color64 this[Point pt] { get; set; }
+        /// <summary>The bytes of a row (the stored row itself, not a copy).</summary>
+        byte[] this[int Row] { get; }
     }
 }
