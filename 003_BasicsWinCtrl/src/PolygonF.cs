@@ -285,6 +285,25 @@ namespace BasicsWinCtrl
             return Polygon;
         }
 
+        /// <summary>
+        /// The part of <paramref name="Polygon"/> inside this polygon, whatever the direction this polygon runs in:
+        /// the side of the edges that holds the mean of this polygon's points is taken as the inside.
+        /// As <see cref="IntersectingPolygon(PolygonF, bool)"/>, this needs a convex polygon (e.g. a pixel square).
+        /// An empty polygon is returned when this polygon has fewer than three points.
+        /// </summary>
+        public PolygonF IntersectingPolygon(PolygonF Polygon)
+        {
+            PointF[] P = this.Points;
+            if (P == null || P.Length < 3) return new PolygonF();
+            double sx = 0, sy = 0;
+            foreach (PointF px in P) { sx += px.X; sy += px.Y; }
+            PointF Mean = new PointF((float)(sx / P.Length), (float)(sy / P.Length));
+            foreach (var l in ~this.Lines)
+                if (l.p1 != l.p2)
+                    return IntersectingPolygon(Polygon, l.IsPointAtRight(Mean));
+            return new PolygonF();
+        }
+
         public PolygonF Restrict(LineF Line, bool IntersectionAtRight)
         {
             if(this.Length == 0)
