@@ -1,4 +1,3 @@
-using TorteRenBasics;
 using openDicom.DataStructure;
 
 
