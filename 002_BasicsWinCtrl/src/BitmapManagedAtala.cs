@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 using System.IO;
 
-using Basics;
 using Atalasoft.Imaging;
 using Atalasoft.Imaging.Codec;
 using Atalasoft.Imaging.Memory;
@@ -50,13 +49,14 @@ namespace BasicsWinCtrl
         /// </summary>
         private static PointF ResolutionDpi(Dpi Dpi)
         {
-            // PixelsPerMeter has no cast in AtalaClassExtension.ToUnitCast.
-            if (Dpi.Units == ResolutionUnit.PixelsPerMeter)
+            double Factor;
+            switch (Dpi.Units)
             {
-                IUnitCast dpm = Basics.Unit.Resolution["dpm"];
-                return new PointF((float)dpm.ToSI(Dpi.X), (float)dpm.ToSI(Dpi.Y));
+                case ResolutionUnit.DotsPerCentimeter: Factor = 2.54; break;
+                case ResolutionUnit.PixelsPerMeter: Factor = 0.0254; break;
+                default: Factor = 1.0; break;
             }
-            return Dpi.ToPointDpi();
+            return new PointF((float)(Dpi.X * Factor), (float)(Dpi.Y * Factor));
         }
 
         private void AssignFromAtalaImage(AtalaImage AtalaImage)
