@@ -113,6 +113,21 @@ namespace BasicsWinCtrl
         public new event EventHandler ValueChanged;
 
         /// <summary>
+        /// Sets the value given in the axis unit of <paramref name="UnitId"/>.
+        /// </summary>
+        public void ValueSet(double value, IUnitId UnitId)
+        {
+            Value = UnitId.ToAxisUnitMode().FromAxisUnitValue(value, ResolutionDpi_, ValueReferenceRange_);
+        }
+        /// <summary>
+        /// The value in the axis unit of <paramref name="UnitId"/>.
+        /// </summary>
+        public double ValueGet(IUnitId UnitId)
+        {
+            return UnitId.ToAxisUnitMode().ToAxisUnitValue(ValuePix_, ResolutionDpi_, ValueReferenceRange_);
+        }
+
+        /// <summary>
         /// Range of the value [pixel].
         /// </summary>
         public new IRangeScalar ValueRange

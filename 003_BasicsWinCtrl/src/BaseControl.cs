@@ -269,6 +269,28 @@ namespace BasicsWinCtrl
 
         #region Layout
 
+        [System.Runtime.InteropServices.DllImport("user32.dll")]
+        private static extern IntPtr SendMessage(IntPtr hWnd, int msg, IntPtr wParam, IntPtr lParam);
+        private const int WM_SETREDRAW = 0x000B;
+        private static bool IsWindows { get { return Environment.OSVersion.Platform == PlatformID.Win32NT; } }
+        /// <summary>
+        /// Stops the control from redrawing until <see cref="ResumeDrawing"/> (where the window messages are missing, its layout is suspended instead).
+        /// </summary>
+        public static void SuspendDrawing(Control control)
+        {
+            if (IsWindows) SendMessage(control.Handle, WM_SETREDRAW, IntPtr.Zero, IntPtr.Zero);
+            else control.SuspendLayout();
+        }
+        /// <summary>
+        /// Lets the control redraw again after <see cref="SuspendDrawing"/> and redraws it.
+        /// </summary>
+        public static void ResumeDrawing(Control control)
+        {
+            if (IsWindows) SendMessage(control.Handle, WM_SETREDRAW, new IntPtr(1), IntPtr.Zero);
+            else control.ResumeLayout();
+            control.Refresh();
+        }
+
         private int dX_ = 3, dY_ = 3;
         /// <summary>
         /// Horizontal spacing of the controls.
@@ -335,7 +357,9 @@ namespace BasicsWinCtrl
             ExceptionInvoker_Add(control);
             ProgressReporter_Add(control as IProgressReporter);
             if (control is BaseControl) ((BaseControl)control).UnitSystem = UnitSystem;
+            Control_Added?.Invoke(this, control);
         }
+        public event ControlsChangedEventHandler Control_Added;
         public void Controls_AddRange(params Control[] controls)
         {
             if (controls == null) return;
@@ -349,7 +373,9 @@ namespace BasicsWinCtrl
             Controls.Remove(control);
             ExceptionInvoker_Remove(control);
             ProgressReporter_Remove(control as IProgressReporter);
+            Control_Removed?.Invoke(this, control);
         }
+        public event ControlsChangedEventHandler Control_Removed;
         /// <summary>
         /// Removes all child controls the way <see cref="Controls_Remove"/> does.
         /// </summary>
@@ -360,7 +386,9 @@ namespace BasicsWinCtrl
             Controls.CopyTo(cs, 0);
             foreach (Control cx in cs) Controls_Remove(cx);
             ResumeLayout();
+            Control_Cleared?.Invoke(this, EventArgs.Empty);
         }
+        public event EventHandler Control_Cleared;
 
         private List<Control> ControlsAssociated_ = new List<Control>();
         /// <summary>
@@ -378,6 +406,11 @@ namespace BasicsWinCtrl
                 bc.UnitSystem = UnitSystem;
                 bc.ToolTip_Active = ToolTip_Active;
             }
+        }
+        public void ControlsAssociated_AddRange(params Control[] controls)
+        {
+            if (controls == null) return;
+            foreach (Control cx in controls) ControlsAssociated_Add(cx);
         }
         public void ControlsAssociated_Remove(Control control)
         {

@@ -95,7 +95,7 @@ namespace BasicsWinCtrl {
                 Color64[] Cols = cols.ToArray<Color64>();
                 // Squared distance of each sample from the centre, in the same order as cols; the
                 // centre itself gets 0.
-                double[] PtF = ptF.ToArray<PointF>().Convert(px => ptBmpF.Subtract(px).NormSqr());
+                double[] PtF = ptF.ToArray<PointF>().Convert(px => (double)ptBmpF.Subtract(px).NormSqr());
                 Func<Color64, double>[] func;
                 // Chooses, for every channel, between the range-scaled and the plain translation.
                 if (ScaleToRange)

@@ -1004,7 +1004,7 @@ namespace BasicsWinCtrl
                     BitmapManagedReference.Frames[0].ClientControl = _bmrRegistrar.ImageAreaWithAxisWinCtrl_Registrant.ImageAreaControl;
                     BitmapManagedReference.Frames[0].StretchFactor = _bmrRegistrar.ImageAreaWithAxisWinCtrl_Registrant.StretchFactorOverlay;
                 }
-                _bmrRegistrar.Assign(BitmapManagedReference, BitmapManagedRegistrant);
+                _bmrRegistrar.BitmapManagedSet(BitmapManagedReference, BitmapManagedRegistrant);
                 // The projection is computed synchronously so the first tab update already works
                 // on the new pair.
                 _bmrRegistrar.UpdateBitmapManagedRegistrantProjectedNow();
@@ -1487,20 +1487,20 @@ namespace BasicsWinCtrl
         /// </summary>
         private void UpdateBitmapManagedRegistrantProjectedUpdateMode()
         {
-            // Active uses int.MaxValue for both delays, so timing never triggers an update through
-            // this path. Moderate updates 290 ms after the last change. Immediate also updates at
+            // Manual uses int.MaxValue for both delays, so timing never triggers an update through
+            // this path. AfterLastEdit updates 290 ms after the last change. AfterFirstEdit also updates at
             // most 1054 ms after the first change, even during a continuous drag.
             switch (BitmapManagedRegistrantProjectedUpdateMode)
             {
-                case EventDoubleSynchronizerValidationModes.Active:
+                case EventDoubleSynchronizerValidationModes.Manual:
                     eds_UpdateFrameData.ValidationPeriodAfterFirst_ms = int.MaxValue;
                     eds_UpdateFrameData.ValidationPeriodAfterLast_ms = int.MaxValue;
                     break;
-                case EventDoubleSynchronizerValidationModes.Moderate:
+                case EventDoubleSynchronizerValidationModes.AfterLastEdit:
                     eds_UpdateFrameData.ValidationPeriodAfterFirst_ms = int.MaxValue;
                     eds_UpdateFrameData.ValidationPeriodAfterLast_ms = UpdateValidationPeriodAfterLast_ms;
                     break;
-                case EventDoubleSynchronizerValidationModes.Immediate:
+                case EventDoubleSynchronizerValidationModes.AfterFirstEdit:
                     eds_UpdateFrameData.ValidationPeriodAfterFirst_ms = UpdateValidationPeriodAfterFirst_ms;
                     eds_UpdateFrameData.ValidationPeriodAfterLast_ms = UpdateValidationPeriodAfterLast_ms;
                     break;

@@ -137,6 +137,14 @@ namespace BasicsWinCtrl
             }
         }
         public event EventHandler BitmapManagedSelectedIndexChanged;
+        /// <summary>
+        /// The first marked bitmap, or null when nothing is marked.
+        /// </summary>
+        public BitmapManaged BitmapManagedSelected()
+        {
+            int i = BitmapManagedSelectedIndex;
+            return i < 0 || i >= BitmapManaged_.Length ? null : BitmapManaged_[i];
+        }
 
         public virtual string Name
         {

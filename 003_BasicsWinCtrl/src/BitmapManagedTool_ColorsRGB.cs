@@ -265,7 +265,7 @@ using static ClassExtensions;
 									// Takes the union of all frame envelopes as the scan
 									// rectangle, then counts only pixels that lie inside at least
 									// one frame.
-									~Frames.Iterate (brsx => Envelope = brsx.Frame.ToEnvelope (Envelope));
+									(~Frames).Iterate (brsx => Envelope = brsx.Frame.ToEnvelope (Envelope));
 									var stat = BitmapManaged.Bitmap64.Statistics (
 										Envelope.ToRectangle (),
 										(ixx, iyx) => {

@@ -420,6 +420,10 @@ namespace BasicsWinCtrl
 
     public ListView ListView => lv_Flags;
 
+    public CheckBoxListWinCtrl() : this(new object[0])
+    {
+    }
+
     public CheckBoxListWinCtrl(object[] Labels) : this(Labels, true)
     {
     }

@@ -75,7 +75,7 @@ namespace BasicsWinCtrl
 
             bt_Clear = new ButtonWinCtrl (Resources.Icons.PreDef.DeleteRed);
             bt_OpenFile = new ButtonWinCtrl (Resources.Icons.PreDef.FolderOpenRadiation);
-            ca_Buttons = new ControlArrayWinCtrl (Orientation.Horizontal, bt_Clear, bt_OpenFile);
+            ca_Buttons = new ControlArrayWinCtrl (System.Windows.Forms.Orientation.Horizontal, bt_Clear, bt_OpenFile);
             ca_Buttons.dX = 0;
             ca_Buttons.dY = 0;
             ca_Buttons.dXYconst = true;

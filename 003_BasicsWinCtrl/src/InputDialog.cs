@@ -45,6 +45,14 @@ namespace BasicsWinCtrl
         /// </summary>
         public Control ClientControl { get { return InputWinCtrl_; } }
 
+        /// <summary>
+        /// Size of the dialog for the given client area size.
+        /// </summary>
+        public new Size SizeFromClientSize(Size clientSize)
+        {
+            return base.SizeFromClientSize(clientSize);
+        }
+
         private bool SizeAutoAdapt_ = false;
         /// <summary>
         /// If true the dialog adapts its height to the input control.

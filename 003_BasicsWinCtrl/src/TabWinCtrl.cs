@@ -342,7 +342,7 @@ namespace BasicsWinCtrl {
             int n=tsic.Count;
             pos=System.Math.Max(0,System.Math.Min(n,pos));
             if (TabImageSizeUserChangeable) {
-                System.Drawing.Bitmap bm=ImageSize.ToIconBitmap(ToolStripMenuItemIconSize);
+                System.Drawing.Image bm=ImageSize.ToIconBitmap(ToolStripMenuItemIconSize);
                 string name="Tab image size ("+ImageSize.Width.ToString()+" x "+ImageSize.Height.ToString()+")";
                 System.Windows.Forms.ToolStripMenuItem tsmic=ToolStripMenuItemNew(bm,name,ImageSizeDim_PreDef.Convert(ix => {
                     return ToolStripMenuItemNew(ix.ToString()+" x "+ix.ToString(),(ss,ee) => {

@@ -217,7 +217,7 @@ namespace BasicsWinCtrl
             {
                 // A null unit falls back to NoneSiOnly. Only the axis unit is watched, so unit
                 // system changes refresh this control.
-                if (value == null) { value = UnitId.NoneSiOnly; } if (as_Axis.Unit == value) { return; } as_Axis.Unit = UnitSystem[value]; UnitsWatched = new IUnitId[1] { as_Axis.Unit.Id }; InvokeSmart(UpdateControl);
+                if (value == null) { value = Basics.UnitId.NoneSiOnly; } if (as_Axis.Unit == value) { return; } as_Axis.Unit = UnitSystem[value]; UnitsWatched = new IUnitId[1] { as_Axis.Unit.Id }; InvokeSmart(UpdateControl);
                 if (UnitIdChanged != null) { UnitIdChanged(this, EventArgs.Empty); }
             }
         }
