@@ -142,12 +142,14 @@ namespace BasicsWinCtrl
         /// <summary>True if the type (or a base type) carries the attribute T.</summary>
         public static bool AttributeAssigned<T>(this Type Type) where T : Attribute { return Type != null && Type.GetCustomAttributes(typeof(T), true).Length > 0; }
 
-        /// <summary>The attribute T of the type (or a base type); null if it has none.</summary>
-        public static T Attribute<T>(this Type Type) where T : Attribute
+        /// <summary>The attributes T of the type (or a base type); empty if it has none.</summary>
+        public static T[] Attribute<T>(this Type Type) where T : Attribute
         {
-            if (Type == null) return null;
+            if (Type == null) return new T[0];
             object[] a = Type.GetCustomAttributes(typeof(T), true);
-            return a.Length > 0 ? (T)a[0] : null;
+            var r = new T[a.Length];
+            for (int i = 0; i < a.Length; i++) r[i] = (T)a[i];
+            return r;
         }
 
         /// <summary>The display name of the type (see <see cref="Basics.ClassExtensions.DisplayName(Type)"/>).</summary>
@@ -159,8 +161,8 @@ namespace BasicsWinCtrl
         /// <summary>The icon named by the type's <see cref="DisplayIconNameAttribute"/>; <paramref name="IconDefault"/> if it has none.</summary>
         public static Icon DisplayIcon(this Type Type, Icon IconDefault)
         {
-            DisplayIconNameAttribute dina = Type.Attribute<DisplayIconNameAttribute>();
-            return dina == null ? IconDefault : Resources.Icons.Get(dina.IconName);
+            DisplayIconNameAttribute[] dina = Type.Attribute<DisplayIconNameAttribute>();
+            return dina.Length == 0 ? IconDefault : Resources.Icons.Get(dina[0].IconName);
         }
 
         // ---------------- properties of a type (reflection)
@@ -356,6 +358,14 @@ namespace BasicsWinCtrl
             return l.ToArray();
         }
 
+        /// <summary>The elements that are of type U.</summary>
+        public static U[] Filter<T, U>(this T[] Array) where U : class
+        {
+            var l = new List<U>();
+            for (int i = 0; i < Array.LengthSafe(); i++) if (Array[i] is U u) l.Add(u);
+            return l.ToArray();
+        }
+
         /// <summary>Number of elements for which the predicate holds.</summary>
         public static int Count<T>(this T[] Array, Func<T, bool> Predicate)
         {
@@ -517,6 +527,26 @@ namespace BasicsWinCtrl
 
         /// <summary><see cref="Basics.ClassExtensions.ScaleTo01(IRangeScalar, double)"/> limited to 0..1.</summary>
         public static double ScaleTo01Truncated(this IRangeScalar Range, double Value) { return Math.Max(0, Math.Min(1, Range.ScaleTo01(Value))); }
+
+        // ---------------- point and region selectors
+
+        /// <summary>The selectors that are not of one of the given point types.</summary>
+        public static BitmapPointSelector[] Remove(this BitmapPointSelector[] Selectors, params BitmapPointSelector.PointTypes[] Types)
+        {
+            return Basics.ClassExtensions.Filter(Selectors, bpsx => bpsx != null && System.Array.IndexOf(Types, bpsx.PointType) < 0);
+        }
+        /// <summary>The selectors of one of the given point types.</summary>
+        public static BitmapPointSelector[] Filter(this BitmapPointSelector[] Selectors, params BitmapPointSelector.PointTypes[] Types)
+        {
+            return Basics.ClassExtensions.Filter(Selectors, bpsx => bpsx != null && System.Array.IndexOf(Types, bpsx.PointType) >= 0);
+        }
+        /// <summary>The selectors of one of the point types in the set.</summary>
+        public static BitmapPointSelector[] Filter(this BitmapPointSelector[] Selectors, Basics.EnumSet<BitmapPointSelector.PointTypes> Types) { return Selectors.Filter(Types == null ? new BitmapPointSelector.PointTypes[0] : Types.ToArray()); }
+        /// <summary>The frames of one of the given region types.</summary>
+        public static BitmapRegionSelector[] Filter(this BitmapRegionSelector[] Selectors, params BitmapRegionSelector.RegionTypes[] Types)
+        {
+            return Basics.ClassExtensions.Filter(Selectors, brsx => brsx != null && System.Array.IndexOf(Types, brsx.RegionType) >= 0);
+        }
 
         // ---------------- instantiation arguments
 
