@@ -176,6 +176,19 @@ namespace BasicsWinCtrl
             }
         }
         /// <summary>
+        /// Distance [pixel] between two major ticks along the line: in X for a horizontal line, in Y for a vertical one; empty without two ticks.
+        /// </summary>
+        public PointF TickMajorOffset
+        {
+            get
+            {
+                double[] major = MajorValues();
+                if (major.Length < 2) return PointF.Empty;
+                float d = (float)((major[1] - major[0]) / Range.Width * Math.Abs(LineLength));
+                return LineIsVertical ? new PointF(0, d) : new PointF(d, 0);
+            }
+        }
+        /// <summary>
         /// How far the tick labels reach beyond the ends of the line.
         /// </summary>
         public float LineLengthExcess

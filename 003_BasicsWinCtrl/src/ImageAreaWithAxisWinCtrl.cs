@@ -432,7 +432,7 @@ namespace BasicsWinCtrl
 				{
 				if (bt_Undo==null)
 					{
-					bt_Undo = new ButtonWinCtrl(Resources.Icons.PreDef.Undo.ToBitmap(ComboBoxIconSize));
+					bt_Undo = new ButtonWinCtrl(Resources.Icons.PreDef.Undo.ToBitmap(ComboBoxItemIconSize));
 					bt_Undo.ImagePadding = ButtonImagePadding;
 					bt_Undo.PushButtonMode = true;
 					bt_Undo.PushButtonEventRepeater = false;
@@ -452,7 +452,7 @@ namespace BasicsWinCtrl
 				{
 				if (bt_Redo==null)
 					{
-					bt_Redo = new ButtonWinCtrl(Resources.Icons.PreDef.Redo.ToBitmap(ComboBoxIconSize));
+					bt_Redo = new ButtonWinCtrl(Resources.Icons.PreDef.Redo.ToBitmap(ComboBoxItemIconSize));
 					bt_Redo.ImagePadding = ButtonImagePadding;
 					bt_Redo.PushButtonMode = true;
 					bt_Redo.PushButtonEventRepeater = false;
@@ -469,7 +469,7 @@ namespace BasicsWinCtrl
 			{
 			if (tsb_Undo==null)
 				{
-				tsb_Undo = new ToolStripButton(Resources.Icons.PreDef.Undo.ToBitmap(ComboBoxIconSize));
+				tsb_Undo = new ToolStripButton(Resources.Icons.PreDef.Undo.ToBitmap(ComboBoxItemIconSize));
 				tsb_Undo.Tag = ToolStripItemUndoTag;
 				// The action runs on mouse down with the left button, not on Click.
 				tsb_Undo.MouseDown += delegate(Object ss, MouseEventArgs ee) {if (ee.Button==MouseButtons.Left) ButtonUndo_Click(tsb_Undo, EventArgs.Empty);};
@@ -484,7 +484,7 @@ namespace BasicsWinCtrl
 			{
 			if (tsb_Redo==null)
 				{
-				tsb_Redo = new ToolStripButton(Resources.Icons.PreDef.Redo.ToBitmap(ComboBoxIconSize));
+				tsb_Redo = new ToolStripButton(Resources.Icons.PreDef.Redo.ToBitmap(ComboBoxItemIconSize));
 				tsb_Redo.Tag = ToolStripItemRedoTag;
 				tsb_Redo.MouseDown += delegate(Object ss, MouseEventArgs ee) {if (ee.Button==MouseButtons.Left) ButtonRedo_Click(tsb_Redo, EventArgs.Empty);};
 				tsb_Redo.Enabled = CoordinateSystemUndoRedo.CanRedo;
@@ -707,7 +707,7 @@ namespace BasicsWinCtrl
 					+ "\nAuto fit: "+StretchFactorAutoFitMode.DisplayName()
 					;
 
-			Bitmap img = Resources.Icons.PreDef.MagnifierRight.ToBitmap(ComboBoxIconSize);
+			Bitmap img = Resources.Icons.PreDef.MagnifierRight.ToBitmap(ComboBoxItemIconSize);
 
 			if (bt_StretchFactor!=null)
 				{
@@ -745,7 +745,7 @@ namespace BasicsWinCtrl
 			{
 			// The grid icon depends on which grids are shown, so unlike the stretch factor button
 			// the images are rebuilt on every update.
-			Bitmap img = ImageGridIcon.ToBitmap(ComboBoxIconSize);
+			Bitmap img = ImageGridIcon.ToBitmap(ComboBoxItemIconSize);
 			String ToolTipText = "Image scaling grid\nSelect whether horizontal and vertical scaling lines are shown.\nClick to change settings.";
 
 			if (bt_Grid!=null)

@@ -43,6 +43,7 @@ namespace BasicsWinCtrl
         {
             public string Name;
             public double[] X, Y;
+            public bool Points;
         }
         private class ChartPanel : Panel { public ChartPanel() { DoubleBuffered = true; ResizeRedraw = true; } }
 
@@ -182,7 +183,12 @@ namespace BasicsWinCtrl
         /// </summary>
         public void DataSource_Value(string Name, double[] X, double[] Y)
         {
-            Data.Add(new Series() { Name = Name ?? string.Empty, X = X ?? new double[0], Y = Y ?? new double[0] });
+            DataSource_Value(Name, X, Y, false);
+        }
+        /// <param name="Points">If true the series is drawn as points only, without a line.</param>
+        public void DataSource_Value(string Name, double[] X, double[] Y, bool Points)
+        {
+            Data.Add(new Series() { Name = Name ?? string.Empty, X = X ?? new double[0], Y = Y ?? new double[0], Points = Points });
         }
         /// <summary>
         /// Fixed ranges [SI] of the axes (null: from the data).
@@ -355,8 +361,8 @@ namespace BasicsWinCtrl
                 using (Pen p = new Pen(SeriesColor(i), 1.5f))
                 using (Brush b = new SolidBrush(SeriesColor(i)))
                 {
-                    if (LineStyle_ != DashStyle.Custom && pts.Count > 1) { p.DashStyle = LineStyle_; g.DrawLines(p, pts.ToArray()); }
-                    if (LineStyle_ == DashStyle.Custom || pts.Count < 20) foreach (PointF px in pts) g.FillEllipse(b, px.X - 2, px.Y - 2, 4, 4);
+                    if (!sx.Points && LineStyle_ != DashStyle.Custom && pts.Count > 1) { p.DashStyle = LineStyle_; g.DrawLines(p, pts.ToArray()); }
+                    if (sx.Points || LineStyle_ == DashStyle.Custom || pts.Count < 20) foreach (PointF px in pts) g.FillEllipse(b, px.X - 2, px.Y - 2, 4, 4);
                 }
             }
             g.ResetClip();
