@@ -94,7 +94,7 @@ namespace BasicsWinCtrl
       {
       // A type may carry several FileExtension attributes; their extensions are merged into one
       // list with duplicates removed.
-      return ((FileExtensionAttribute[])Type.GetCustomAttributes(typeof(FileExtensionAttribute), true)).Convert(
+      return Type.Attribute<FileExtensionAttribute>().Convert(
         delegate (FileExtensionAttribute feax) { return feax.FileExtension; } ).Merge().RemoveDoublets();
       } // static public string[] FileExtensionFromType(Type Type)
 
