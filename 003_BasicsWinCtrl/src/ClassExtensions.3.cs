@@ -11,6 +11,26 @@ namespace BasicsWinCtrl
 {
     public static partial class ClassExtensions
     {
+        // ---------------- EventDoubleSynchronizerValidationModes (Basics enum; only 003 menus show it)
+
+        /// <summary>Short name of the mode for menus and tool tips.</summary>
+        public static string DisplayName(this EventDoubleSynchronizerValidationModes Mode)
+        {
+            switch (Mode)
+            {
+                case EventDoubleSynchronizerValidationModes.Manual: return "Manual";
+                case EventDoubleSynchronizerValidationModes.AfterLastEdit: return "After last edit";
+                case EventDoubleSynchronizerValidationModes.AfterFirstEdit: return "After first edit";
+            }
+            return Mode.ToString();
+        }
+
+        /// <summary>Icon of the mode: refresh for manual validation, a green go for the automatic ones.</summary>
+        public static Bitmap ToImage(this EventDoubleSynchronizerValidationModes Mode, IconSize IconSize)
+        {
+            return (Mode == EventDoubleSynchronizerValidationModes.Manual ? Resources.Icons.PreDef.Refresh : Resources.Icons.PreDef.EditGoGreen).ToBitmap(IconSize);
+        }
+
         // ---------------- strings
 
         /// <summary>The text with its first character in upper case.</summary>
