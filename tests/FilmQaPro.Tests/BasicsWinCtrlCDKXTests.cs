@@ -7,8 +7,6 @@ namespace FilmQaPro.Tests
     /// <summary>
     /// Selectors of 003 (cluster D) as the image tools use them: the pixel statistics inside a region
     /// selector and the profile along a path selector.
-    /// Pending: BitmapRegionSelector, BitmapPathSelector, BitmapManagedTool_PixelStatistics and
-    /// BitmapPathProfileWinCtrl are still in NotYetBuilding (cascade from other parts' gaps).
     /// </summary>
     public class BasicsWinCtrlCDKXTests
     {
