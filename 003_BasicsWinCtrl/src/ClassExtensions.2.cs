@@ -519,6 +519,20 @@ namespace BasicsWinCtrl
 
         
         /// <summary>
+        /// Sets the property <paramref name="PropertyName"/> of <paramref name="Obj"/> from the text <paramref name="Value"/>,
+        /// converted to the property's type by <see cref="FormatterBaseTypes"/> (as the data table variants do).
+        /// </summary>
+        public static void SetPropertyValue(this Type Type, String PropertyName, String Value, object Obj)
+        {
+            if (Obj == null)
+                throw (new Exception("ClassExtensions.SetPropertyValue: Target object Obj cannot not be null."));
+            PropertyInfo pi = Type.GetProperty(PropertyName);
+            if (pi == null)
+                throw (new Exception("ClassExtensions.SetPropertyValue: Property '" + PropertyName + "' not found, PropertyInfo is null."));
+            pi.SetValue(Obj, FormatterBaseTypes(pi.PropertyType, PropertyName, Value), null);
+        }
+
+        /// <summary>
         /// Sets the property value of the property, whose display name is mapped to a row of the specified data table.
         /// Property name is determined from the mapping between display name and propery name.
         /// </summary>

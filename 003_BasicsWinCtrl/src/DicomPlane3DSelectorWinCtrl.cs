@@ -553,7 +553,7 @@ namespace BasicsWinCtrl
 				BitmapFArray = info.GetValue(prefix + 4.ToString(), typeof(IBitmapF[])) as IBitmapF[];
 				BitmapCube3D_Z_m = info.GetValue(prefix + 5.ToString(), typeof(float[])) as float[];
 				Guid BitmapCube3DUnitId_Guid = new Guid(info.GetString(prefix + 6.ToString()));
-				BitmapCube3DUnitId = UnitSystem.Default.Ids.First(uix => uix.Guid == BitmapCube3DUnitId_Guid);
+				BitmapCube3DUnitId = Basics.UnitSystem.Default.Ids.First(uix => uix.Guid == BitmapCube3DUnitId_Guid);
 				// Tags are not serialized, so after restoring there are none.
 				DicomTagDataArray = null;
 			}
