@@ -913,7 +913,7 @@ namespace BasicsWinCtrl
 
             // Each selected kind counts once per colour channel for channel-based charts, and once
             // for profiles. Example: 3 channels with Histogram and IsoLines gives 6.
-            int nImages = DocumentImages.ToArray().Count(dix => NumberOfImages(dix, Colors));
+            int nImages = System.Linq.Enumerable.Sum(DocumentImages.ToArray(), dix => NumberOfImages(dix, Colors));
             // This is the first estimate of the page count, from the number of selected chart
             // kinds (not charts per channel) over the smaller of the preferred block area and
             // DocumentImagesPerPageMax. It is replaced once the grid is known.

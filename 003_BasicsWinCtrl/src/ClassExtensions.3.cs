@@ -395,6 +395,18 @@ namespace BasicsWinCtrl
         }
 
         /// <summary>The elements from <paramref name="Index"/> to the end.</summary>
+        /// <summary>
+        /// <paramref name="Length"/> elements from <paramref name="Index"/> on. With <paramref name="Pad"/> the result always has
+        /// <paramref name="Length"/> elements, default-filled past the end (as Basics' Section(Index, Length)); without, it stops at the end of the array.
+        /// </summary>
+        public static T[] Section<T>(this T[] Array, int Index, int Length, bool Pad)
+        {
+            if (Pad) return Array.Section(Index, Length);
+            int n = Math.Max(0, Math.Min(Length, Array.LengthSafe() - Math.Max(0, Index)));
+            T[] r = new T[n];
+            for (int i = 0; i < n; i++) r[i] = Array[Math.Max(0, Index) + i];
+            return r;
+        }
         public static T[] Section<T>(this T[] Array, int Index) { return Array.Section(Index, Math.Max(0, Array.LengthSafe() - Index)); }
 
         /// <summary>The tag of the given name; null if there is none.</summary>

@@ -100,9 +100,20 @@ namespace BasicsWinCtrl
             return cf => cf.Get(ColorChannel);
         }
 
-        public static Func<Color64, int> ToColor64Filter(this ColorChannel ColorChannel)
+        /// <summary>
+        /// Channel weights that select the channel (as <see cref="Histogram_Bitmap64.ColorFilter"/> takes them):
+        /// pure red, green or blue for R, G, B; equal weights (white) for any other channel.
+        /// </summary>
+        public static Color64 ToColor64Filter(this ColorChannel ColorChannel)
         {
-            return c64 => c64.Get(ColorChannel);
+            int m = Color64.ColorChannelMax;
+            switch (ColorChannel)
+            {
+                case ColorChannel.R: return Color64.FromArgb(m, 0, 0);
+                case ColorChannel.G: return Color64.FromArgb(0, m, 0);
+                case ColorChannel.B: return Color64.FromArgb(0, 0, m);
+            }
+            return Color64.FromArgb(m, m, m);
         }
 
         #endregion
