@@ -48,6 +48,19 @@ namespace BasicsWinCtrl
             return bmp;
         }
 
+        /// <summary>
+        /// The icon as a bitmap of the given size; with <paramref name="Gray"/> in shades of gray (saturation 0, as for a disabled look).
+        /// (The flag's meaning is inferred; the one original caller passes false, which gives the plain bitmap.)
+        /// </summary>
+        public static Bitmap ToBitmap(this Icon Icon, IconSize Size, bool Gray)
+        {
+            Bitmap bmp = Icon.ToBitmap(Size);
+            if (!Gray) return bmp;
+            var gray = new Bitmap(bmp.TransformToGray());
+            bmp.Dispose();
+            return gray;
+        }
+
         /// <summary>The icon as a bitmap of the given size, rotated and flipped.</summary>
         public static Bitmap ToBitmap(this Icon Icon, IconSize Size, RotateFlipType RotateFlipType)
         {
