@@ -1,0 +1,108 @@
+using System;
+using System.Drawing;
+using System.IO;
+using Basics;
+using BasicsWinCtrl;
+using Xunit;
+
+namespace FilmQaPro.Tests
+{
+    public class BasicsWinCtrlABTests
+    {
+        /// <summary>
+        /// A 3 x 2 image whose 16-bit channels are no multiples of 257, so an 8-bit detour would
+        /// show.
+        /// </summary>
+        static BitmapManaged Image48()
+        {
+            BitmapManaged bm = BitmapManaged.New(new Size(3, 2), new PointF(150f, 75f));
+            IBitmap64 b = bm.Bitmap64;
+            for (int y = 0; y < 2; y++)
+                for (int x = 0; x < 3; x++)
+                    b[x, y] = Color64.FromArgb(Color64.ColorChannelMax, 1000 * x + 7, 20000 + 301 * y, 65535 - 1234 * (x + y));
+            bm.Bitmap64 = b;
+            bm.Name = "img48";
+            return bm;
+        }
+
+        [Fact]
+        public void Image48_FileWrittenAndReadBack_KeepsPixelsResolutionAndValueRange()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "ABTests_" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            try
+            {
+                BitmapManaged bm = Image48();
+                bm.ImageContext.ImageInfo.RangeSetRGB(0.5, 4.0);
+                string f = Path.Combine(dir, "img48.BmpMng");
+                IFileHandler<BitmapManaged> fh = BitmapManagedFileHandlerColl.FileExtensionToFileHandler(Path.GetExtension(f), true, true);
+                Assert.NotNull(fh);
+                fh.Writer(bm, f);
+                BitmapManaged back = fh.Reader(f);
+
+                Assert.NotNull(back);
+                Assert.Equal(bm.Size, back.Size);
+                Assert.Equal(bm.Resolution, back.Resolution);
+                for (int y = 0; y < 2; y++)
+                    for (int x = 0; x < 3; x++)
+                    {
+                        Assert.Equal(bm.Bitmap64[x, y].R, back.Bitmap64[x, y].R);
+                        Assert.Equal(bm.Bitmap64[x, y].G, back.Bitmap64[x, y].G);
+                        Assert.Equal(bm.Bitmap64[x, y].B, back.Bitmap64[x, y].B);
+                    }
+                Assert.Equal(4.0, back.ImageContext.ImageInfo.Range[ColorChannel.G].Max);
+            }
+            finally { Directory.Delete(dir, true); }
+        }
+
+        [Fact]
+        public void BitmapChannel_PutsTheChannelIntoRGB_WithItsRangeAndName()
+        {
+            BitmapManaged bm = Image48();
+            bm.ImageContext.ImageInfo.Range[ColorChannel.G] = new RangeScalar(2, 3);
+            bm.ImageContext.ImageInfo.Name[ColorChannel.G] = "dose";
+
+            BitmapManaged g = bm.BitmapChannel(ColorChannel.G);
+
+            Assert.Equal(bm.Size, g.Size);
+            Color64 c = g.Bitmap64[2, 1];
+            Assert.Equal(20301, c.R);
+            Assert.Equal(20301, c.G);
+            Assert.Equal(20301, c.B);
+            Assert.Equal(3.0, g.ImageContext.ImageInfo.Range[ColorChannel.R].Max);
+            Assert.Equal("dose", g.ImageContext.ImageInfo.Name[ColorChannel.B]);
+            // The source keeps its own ranges.
+            Assert.Equal(1.0, bm.ImageContext.ImageInfo.Range[ColorChannel.R].Max);
+        }
+
+        [Fact]
+        public void ColorRange_OfTheImage_IsThePerChannelMinMaxAsFractions()
+        {
+            ColorRange cr = Image48().ColorRange;
+            double f = 1.0 / Color64.ColorChannelMax;
+            Assert.Equal(7 * f, cr.RangeR.Min, 9);
+            Assert.Equal(2007 * f, cr.RangeR.Max, 9);
+            Assert.Equal(20000 * f, cr.RangeG.Min, 9);
+            Assert.Equal(20301 * f, cr.RangeG.Max, 9);
+            Assert.Equal((65535 - 1234 * 3) * f, cr.RangeB.Min, 9);
+            Assert.Equal(1.0, cr.RangeB.Max, 9);
+            Assert.False(cr.IsFullRange);
+            Assert.True(ColorRange.FullRange.IsFullRange);
+        }
+
+        [Fact]
+        public void BitmapF_ToAndFrom16Bit_TruncatesOutOfRangeValues()
+        {
+            BitmapManaged bm = BitmapManaged.New(new Size(2, 1), new PointF(72, 72));
+            BitmapFloatARGB bf = new BitmapFloatARGB(new Size(2, 1), new PointF(72, 72));
+            bf[0, 0] = ColorF.FromArgb(1f, 0.5f, -0.2f, 1.7f);
+            bf[1, 0] = ColorF.FromArgb(1f, 0f, 1f, 0.25f);
+            bm.BitmapF = bf;
+            Assert.Equal(32768, bm.Bitmap64[0, 0].R);
+            Assert.Equal(0, bm.Bitmap64[0, 0].G);
+            Assert.Equal(65535, bm.Bitmap64[0, 0].B);
+            ColorF back = bm.BitmapF[1, 0];
+            Assert.Equal(0.25f, back.B, 4);
+        }
+    }
+}
