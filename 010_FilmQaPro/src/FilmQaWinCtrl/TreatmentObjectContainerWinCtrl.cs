@@ -39,7 +39,7 @@ namespace FilmQaWinCtrl
             ts_Case.Items.Add(ToolStripMenuItemNew("Open case ...", (ss, ee) => InvokeOpenCase()));
             ts_Case.Items.Add(ToolStripMenuItemNew("Save case", (ss, ee) => InvokeSaveCase(false)));
             ts_Case.Items.Add(ToolStripMenuItemNew("Save case as ...", (ss, ee) => InvokeSaveCase(true)));
-            ts_Case.Items.Add(ToolStripMenuItemNew("Add", TreatmentObjectTypes.Select(tx => (ToolStripItem)ToolStripMenuItemNew(tx.DisplayName(), (ss, ee) => InvokeAddObject(tx))).ToArray()));
+            ts_Case.Items.Add(ToolStripMenuItemNew("Add", TreatmentObjectTypes.Select(tx => (ToolStripItem)ToolStripMenuItemNew(Basics.ClassExtensions.DisplayName(tx), (ss, ee) => InvokeAddObject(tx))).ToArray()));
             ts_Case.Items.Add(ToolStripMenuItemNew("Save object as ...", (ss, ee) => InvokeSaveObject()));
             Controls_Add(tb_Tabs);
             Controls.Add(ts_Case);
@@ -147,7 +147,7 @@ namespace FilmQaWinCtrl
                 UpdateTabs();
                 tb_Tabs.SelectedIndex = tb_Tabs.Tabs.Length - 1;
             }
-            catch (Exception ex) { ExceptionRequest("Unable to add '" + TObjType.DisplayName() + "'.", ex); }
+            catch (Exception ex) { ExceptionRequest("Unable to add '" + Basics.ClassExtensions.DisplayName(TObjType) + "'.", ex); }
         }
 
         private void InvokeSaveObject()
