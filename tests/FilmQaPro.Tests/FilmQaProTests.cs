@@ -88,10 +88,10 @@ namespace FilmQaPro.Tests
         [Fact]
         public void TreatmentCaseOpenRefusesAFileOfAnotherKind()
         {
-            string fn = TempFile(".Calib");
+            string fn = TempFile(FileDialogsFilmQa.PathManagerTreatmentCase.Ext);
             try
             {
-                new CalibrationFunction(new[] { Point(100) }).Serialize(fn);
+                RecurSerializable.SerializeToFile(fn, new[] { "not a case" });
 
                 Assert.Throws<Exception>(() => TreatmentCase.Open(fn));
             }
