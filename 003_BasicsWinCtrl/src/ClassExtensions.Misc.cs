@@ -1,4 +1,5 @@
 using System;
+using System.Windows.Forms;
 using Basics;
 using Numerics;
 
@@ -32,6 +33,24 @@ namespace BasicsWinCtrl
                 if (idx >= 0) return unit[idx];
             }
             return null;
+        }
+
+        /// <summary>
+        /// Inserts at <paramref name="pos"/> the menu to select the unit's standard cast (<see cref="UnitWinCtrl.ToolStripMenuItemFromUnit"/>).
+        /// </summary>
+        /// <returns>Number of inserted items.</returns>
+        public static int UnitSelectorAdd(this ToolStripItemCollection tsic, int pos, IUnit unit)
+        {
+            return tsic.UnitSelectorAdd(pos, false, unit);
+        }
+        /// <param name="ExpandList">If true the casts are inserted directly, else as drop down list of one item.</param>
+        public static int UnitSelectorAdd(this ToolStripItemCollection tsic, int pos, bool ExpandList, IUnit unit)
+        {
+            int n = tsic.Count;
+            ToolStripMenuItem tsmi = UnitWinCtrl.ToolStripMenuItemFromUnit("Unit", unit);
+            if (ExpandList) tsic.InsertRange(pos, tsmi.DropDownItems.RemoveAll());
+            else tsic.Insert(pos, tsmi);
+            return tsic.Count - n;
         }
 
         #endregion
