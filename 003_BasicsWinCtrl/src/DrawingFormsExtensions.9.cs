@@ -275,25 +275,6 @@ namespace BasicsWinCtrl
             return tss;
         }
 
-        /// <summary>
-        /// Inserts at <paramref name="Index"/> a menu item whose drop down selects the standard cast of <paramref name="Unit"/>
-        /// (<see cref="UnitWinCtrl.ToolStripMenuItemFromUnit"/>); with <paramref name="WithFormat"/> a second item selecting the
-        /// unit's number format follows. Nothing is inserted for a null unit. Returns the number of items inserted.
-        /// (The meaning of the flag is inferred: the original caller passes true in a chart menu, without saying more.)
-        /// </summary>
-        public static int UnitSelectorAdd(this ToolStripItemCollection Items, int Index, bool WithFormat, Basics.IUnit Unit)
-        {
-            if (Unit == null) return 0;
-            Index = Math.Max(0, Math.Min(Index, Items.Count));
-            string name = Unit.Id != null ? Unit.Id.Name : "Unit";
-            Items.Insert(Index, UnitWinCtrl.ToolStripMenuItemFromUnit(name + " unit", Unit));
-            if (!WithFormat) return 1;
-            Items.Insert(Index + 1, UnitWinCtrl.ToolStripMenuItemFromUnitFormat(name + " format", Unit));
-            return 2;
-        }
-        /// <summary>Inserts at <paramref name="Index"/> the unit selector of <paramref name="Unit"/> without the format selector.</summary>
-        public static int UnitSelectorAdd(this ToolStripItemCollection Items, int Index, Basics.IUnit Unit) { return Items.UnitSelectorAdd(Index, false, Unit); }
-
         /// <summary>Adds a separator when the collection holds items and does not already end with one.</summary>
         public static void SeparatorAddIfNonEmpty(this ToolStripItemCollection Items)
         {
