@@ -33,6 +33,7 @@ namespace FilmQaPro.Tests
         static PointDoseTests()
         {
             DbConfiguration.Loaded += (sender, args) => args.ReplaceService<IDbConnectionFactory>((factory, key) => new TemporaryDatabase());
+            AppDomain.CurrentDomain.ProcessExit += (sender, args) => { if (Directory.Exists(DatabaseFolder)) Directory.Delete(DatabaseFolder, true); };
         }
 
         static string QrText(Bitmap qrCode) { return new ZXing.BarcodeReader().Decode(qrCode)?.Text; }
@@ -87,11 +88,44 @@ namespace FilmQaPro.Tests
                     Assert.Equal(dose, stored.CalibrationFunction.Dose(red), 9);
                 }
             }
-            finally
+            finally { if (Directory.Exists(lotDirectory)) Directory.Delete(lotDirectory, true); }
+        }
+
+        [Fact]
+        public void ActiveCalibrationList_ShowsTheStoredLowAndHighCalibrations()
+        {
+            long lotId = 80000000 + new Random().Next(1000000);
+            var lotDirectory = new Lot { Id = lotId }.Directory;
+            try
             {
-                if (Directory.Exists(lotDirectory)) Directory.Delete(lotDirectory, true);
-                if (Directory.Exists(DatabaseFolder)) Directory.Delete(DatabaseFolder, true);
+                using (var context = new GafPtContext())
+                {
+                    var chip = new GafPt { Serial = 7, LotId = lotId, Expiration = DateTime.Now.AddDays(30) };
+                    chip.Validate(context);
+                    chip.AttachLot(context);
+                    var points = new[] { 0.9f, 0.7f, 0.5f }.Select((value, i) => new ColorCalibrationPoint { xVal = ColorF.FromArgb(value, value, value), yRef = ColorF.FromArgb(i * 40, i * 40, i * 40) }).ToArray();
+                    foreach (var highDose in new[] { false, true })
+                    {
+                        var calibration = new Calibration { Lot = chip.Lot, Name = "list", Active = true, SinceExposure = TimeSpan.FromMinutes(30), HighDose = highDose, Sequence = 0, Created = DateTime.Now, CalibrationFunction = new CalibrationFunction(points) };
+                        context.Calibrations.Add(calibration);
+                        calibration.SaveCalibration();
+                    }
+                    context.SaveChanges();
+                }
+                using (var form = new Form())
+                {
+                    var list = new ActiveCalibrationList();
+                    form.Controls.Add(list);
+                    form.Show();
+                    var grid = list.Controls.Find("calibrationsView", true).OfType<DataGridView>().Single();
+                    var rows = grid.Rows.Cast<DataGridViewRow>().Select(row => (ActiveCalibration)row.DataBoundItem).Where(row => row.LotId == lotId).ToArray();
+                    Assert.Equal(new[] { "High (>= 80 cGy)", "Low (<= 80 cGy)" }, rows.Select(row => row.DoseRange).OrderBy(range => range));
+                    Assert.All(rows, row => Assert.Equal(("list", 1L), (row.Name, row.NumberOfCalibrations)));
+                    // The chart dialog (a double click on a row) is not opened here: its
+                    // CalibrationFunctionWinCtrl is a BaseControl, whose units check the licence.
+                }
             }
+            finally { if (Directory.Exists(lotDirectory)) Directory.Delete(lotDirectory, true); }
         }
 
         [Fact]
