@@ -11,6 +11,26 @@ namespace BasicsWinCtrl
 {
     public static partial class ClassExtensions
     {
+        // ---------------- EventDoubleSynchronizerValidationModes (Basics enum; only 003 menus show it)
+
+        /// <summary>Short name of the mode for menus and tool tips.</summary>
+        public static string DisplayName(this EventDoubleSynchronizerValidationModes Mode)
+        {
+            switch (Mode)
+            {
+                case EventDoubleSynchronizerValidationModes.Manual: return "Manual";
+                case EventDoubleSynchronizerValidationModes.AfterLastEdit: return "After last edit";
+                case EventDoubleSynchronizerValidationModes.AfterFirstEdit: return "After first edit";
+            }
+            return Mode.ToString();
+        }
+
+        /// <summary>Icon of the mode: refresh for manual validation, a green go for the automatic ones.</summary>
+        public static Bitmap ToImage(this EventDoubleSynchronizerValidationModes Mode, IconSize IconSize)
+        {
+            return (Mode == EventDoubleSynchronizerValidationModes.Manual ? Resources.Icons.PreDef.Refresh : Resources.Icons.PreDef.EditGoGreen).ToBitmap(IconSize);
+        }
+
         // ---------------- strings
 
         /// <summary>The text with its first character in upper case.</summary>
@@ -142,12 +162,14 @@ namespace BasicsWinCtrl
         /// <summary>True if the type (or a base type) carries the attribute T.</summary>
         public static bool AttributeAssigned<T>(this Type Type) where T : Attribute { return Type != null && Type.GetCustomAttributes(typeof(T), true).Length > 0; }
 
-        /// <summary>The attribute T of the type (or a base type); null if it has none.</summary>
-        public static T Attribute<T>(this Type Type) where T : Attribute
+        /// <summary>The attributes T of the type (or a base type); empty if it has none.</summary>
+        public static T[] Attribute<T>(this Type Type) where T : Attribute
         {
-            if (Type == null) return null;
+            if (Type == null) return new T[0];
             object[] a = Type.GetCustomAttributes(typeof(T), true);
-            return a.Length > 0 ? (T)a[0] : null;
+            var r = new T[a.Length];
+            for (int i = 0; i < a.Length; i++) r[i] = (T)a[i];
+            return r;
         }
 
         /// <summary>The display name of the type (see <see cref="Basics.ClassExtensions.DisplayName(Type)"/>).</summary>
@@ -159,8 +181,8 @@ namespace BasicsWinCtrl
         /// <summary>The icon named by the type's <see cref="DisplayIconNameAttribute"/>; <paramref name="IconDefault"/> if it has none.</summary>
         public static Icon DisplayIcon(this Type Type, Icon IconDefault)
         {
-            DisplayIconNameAttribute dina = Type.Attribute<DisplayIconNameAttribute>();
-            return dina == null ? IconDefault : Resources.Icons.Get(dina.IconName);
+            DisplayIconNameAttribute[] dina = Type.Attribute<DisplayIconNameAttribute>();
+            return dina.Length == 0 ? IconDefault : Resources.Icons.Get(dina[0].IconName);
         }
 
         // ---------------- properties of a type (reflection)
@@ -353,6 +375,14 @@ namespace BasicsWinCtrl
         {
             var l = new List<int>();
             for (int i = 0; i < Array.LengthSafe(); i++) if (Predicate(Array[i])) l.Add(i);
+            return l.ToArray();
+        }
+
+        /// <summary>The elements that are of type U.</summary>
+        public static U[] Filter<T, U>(this T[] Array) where U : class
+        {
+            var l = new List<U>();
+            for (int i = 0; i < Array.LengthSafe(); i++) if (Array[i] is U u) l.Add(u);
             return l.ToArray();
         }
 

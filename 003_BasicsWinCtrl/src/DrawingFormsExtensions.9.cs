@@ -48,6 +48,19 @@ namespace BasicsWinCtrl
             return bmp;
         }
 
+        /// <summary>
+        /// The icon as a bitmap of the given size; with <paramref name="Gray"/> in shades of gray (saturation 0, as for a disabled look).
+        /// (The flag's meaning is inferred; the one original caller passes false, which gives the plain bitmap.)
+        /// </summary>
+        public static Bitmap ToBitmap(this Icon Icon, IconSize Size, bool Gray)
+        {
+            Bitmap bmp = Icon.ToBitmap(Size);
+            if (!Gray) return bmp;
+            var gray = new Bitmap(bmp.TransformToGray());
+            bmp.Dispose();
+            return gray;
+        }
+
         /// <summary>The icon as a bitmap of the given size, rotated and flipped.</summary>
         public static Bitmap ToBitmap(this Icon Icon, IconSize Size, RotateFlipType RotateFlipType)
         {
@@ -109,25 +122,30 @@ namespace BasicsWinCtrl
             return bmp;
         }
 
-        /// <summary>A copy of the image with <paramref name="Overlay"/> drawn over it, covering the whole image.</summary>
-        public static Bitmap Overlay(this Image Image, Image Overlay) { return Image.Overlay(Overlay, 1f, System.Drawing.ContentAlignment.MiddleCenter); }
+        /// <summary>A copy of the image with <paramref name="image"/> drawn over it, covering the whole image.</summary>
+        public static Bitmap Overlay(this Image Image, Image image) { return Image.Overlay(image, 1f, System.Drawing.ContentAlignment.MiddleCenter); }
 
         /// <summary>
-        /// A copy of the image with <paramref name="Overlay"/> drawn over it, scaled to <paramref name="Scale"/>
-        /// of the image size and placed at <paramref name="Align"/>.
+        /// A copy of the image with <paramref name="image"/> drawn over it, scaled to <paramref name="scale"/>
+        /// of the image size and placed at <paramref name="align"/>.
         /// </summary>
-        public static Bitmap Overlay(this Image Image, Image Overlay, float Scale, ContentAlignment Align = System.Drawing.ContentAlignment.MiddleCenter)
+        public static Bitmap Overlay(this Image Image, Image image, float scale, ContentAlignment align = System.Drawing.ContentAlignment.MiddleCenter)
+        {
+            return Image.Overlay(image, new SizeF(Image.Width * scale, Image.Height * scale), align);
+        }
+
+        /// <summary>A copy of the image with <paramref name="image"/> drawn over it in the given size, placed at <paramref name="align"/>.</summary>
+        public static Bitmap Overlay(this Image Image, Image image, SizeF size, ContentAlignment align)
         {
             var bmp = new Bitmap(Image.Width, Image.Height, PixelFormat.Format32bppArgb);
             using (var gr = Graphics.FromImage(bmp))
             {
                 gr.InterpolationMode = InterpolationMode.HighQualityBicubic;
                 gr.DrawImage(Image, new Rectangle(0, 0, bmp.Width, bmp.Height));
-                if (Overlay != null)
+                if (image != null)
                 {
-                    var sz = new SizeF(bmp.Width * Scale, bmp.Height * Scale);
                     RectangleF full = new RectangleF(0, 0, bmp.Width, bmp.Height);
-                    gr.DrawImage(Overlay, ToRectangle(full.PointF(Align), sz, Align));
+                    gr.DrawImage(image, ToRectangle(full.PointF(align), size, align));
                 }
             }
             return bmp;
@@ -309,11 +327,12 @@ namespace BasicsWinCtrl
             return a;
         }
 
-        /// <summary>Inserts the items at <paramref name="Index"/>, keeping their order.</summary>
-        public static void InsertRange(this ToolStripItemCollection Items, int Index, ToolStripItem[] Range)
+        /// <summary>Inserts the items at <paramref name="Index"/>, keeping their order; returns how many were inserted.</summary>
+        public static int InsertRange(this ToolStripItemCollection Items, int Index, ToolStripItem[] Range)
         {
-            if (Range == null) return;
+            if (Range == null) return 0;
             for (int i = 0; i < Range.Length; i++) Items.Insert(Math.Min(Index + i, Items.Count), Range[i]);
+            return Range.Length;
         }
     }
 }
