@@ -97,5 +97,34 @@ namespace FilmQaPro.Tests
             }
             finally { File.Delete(fn); }
         }
+
+        [Fact]
+        public void StartupFormReturnsTheModeClicked()
+        {
+            using (var sf = new StartupForm { recentCases = new string[0], recentDidSet = true })
+            {
+                sf.Shown += (ss, ee) =>
+                {
+                    Button bt = AllControls(sf).OfType<Button>().First(bx => Equals(bx.Tag, StartupMode.StarShot));
+                    bt.PerformClick();
+                };
+                Assert.Equal(StartupMode.StarShot, sf.GetSelection());
+            }
+        }
+
+        [Fact]
+        public void StartupFormClosedWithoutAChoiceIsCancel()
+        {
+            using (var sf = new StartupForm())
+            {
+                sf.Shown += (ss, ee) => sf.Close();
+                Assert.Equal(StartupMode.Cancel, sf.GetSelection());
+            }
+        }
+
+        static System.Collections.Generic.IEnumerable<Control> AllControls(Control c)
+        {
+            foreach (Control cx in c.Controls) { yield return cx; foreach (Control ccx in AllControls(cx)) yield return ccx; }
+        }
     }
 }
