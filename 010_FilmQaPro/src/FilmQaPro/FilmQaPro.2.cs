@@ -275,8 +275,7 @@ namespace FilmQaPro
                             }
                             else
                             {
-                                bmt.BitmapFromFile(commandLineArg1);
-                                bmt.Name = Path.GetFileNameWithoutExtension(commandLineArg1);
+                                bmt = BitmapManaged.New(commandLineArg1, Path.GetFileNameWithoutExtension(commandLineArg1));
                             }
                             TreatmentObject_ImageOnlyMultipleBitmap to = new TreatmentObject_ImageOnlyMultipleBitmap();
                             to.AddBitmapManagedArray(new BitmapManaged[] { bmt });

@@ -144,8 +144,7 @@ namespace FilmQaWinCtrl
             }
             else
             {
-                bmt.BitmapFromFile(FileName);
-                bmt.Name = Path.GetFileNameWithoutExtension(FileName);
+                bmt = BitmapManaged.New(FileName, Path.GetFileNameWithoutExtension(FileName));
             }
             return bmt;
         }
