@@ -5,15 +5,15 @@ using Numerics;
 namespace BasicsWinCtrl
 {
     /// <summary>
-    /// Histogram of the pixel values of a 64 bit bitmap: the value of a pixel is the mean of its
-    /// colour channels weighted by <see cref="ColorFilter"/> (a channel filter such as pure red
-    /// selects that channel), in colour channel units.
+    /// Histogram of the pixel values of a 64 bit bitmap: the value of a pixel is what
+    /// <see cref="ColorFilter"/> reads from it (e.g. one colour channel), by default the mean of
+    /// its colour channels, in colour channel units.
     /// </summary>
     [DisplayName("Bitmap histogram")]
     public class Histogram_Bitmap64 : Histogram_Simple
     {
         private IBitmap64 Bitmap64_;
-        private Color64 ColorFilter_ = Color64.FromArgb(Color64.ColorChannelMax, Color64.ColorChannelMax, Color64.ColorChannelMax);
+        private Func<Color64, int> ColorFilter_ = c => (c.R + c.G + c.B) / 3;
 
         public Histogram_Bitmap64() { }
         public Histogram_Bitmap64(Histogram_Bitmap64 From) : base(From)
@@ -32,9 +32,9 @@ namespace BasicsWinCtrl
         }
 
         /// <summary>
-        /// Weights of the colour channels.
+        /// Value of a pixel.
         /// </summary>
-        public Color64 ColorFilter
+        public Func<Color64, int> ColorFilter
         {
             get { return ColorFilter_; }
             set { if (ColorFilter_ == value) return; ColorFilter_ = value; UpdateValues(); }
@@ -44,15 +44,12 @@ namespace BasicsWinCtrl
         {
             if (Bitmap64_ == null) { base.Value = new double[0]; return; }
             System.Drawing.Size S = Bitmap64_.Size;
-            double wr = ColorFilter_.R, wg = ColorFilter_.G, wb = ColorFilter_.B, w = wr + wg + wb;
-            if (w <= 0) { wr = wg = wb = 1; w = 3; }
             double[] v = new double[S.Width * S.Height];
             int k = 0;
             for (int y = 0; y < S.Height; y++)
                 for (int x = 0; x < S.Width; x++)
                 {
-                    Color64 c = Bitmap64_[x, y];
-                    v[k++] = (wr * c.R + wg * c.G + wb * c.B) / w;
+                    v[k++] = ColorFilter_(Bitmap64_[x, y]);
                 }
             base.Value = v;
         }
