@@ -101,20 +101,12 @@ namespace BasicsWinCtrl
         }
 
         /// <summary>
-        /// The channel as colour filter (channel weights): pure red for R and so on, the gray
-        /// weights for Gray, white (all channels alike) for the others.
+        /// Reads the channel value of a Color64 (<see cref="Color64.Get"/>), the pixel value function
+        /// <see cref="Histogram_Bitmap64.ColorFilter"/> takes.
         /// </summary>
-        public static Color64 ToColor64Filter(this ColorChannel ColorChannel)
+        public static Func<Color64, int> ToColor64Filter(this ColorChannel ColorChannel)
         {
-            int m = Color64.ColorChannelMax;
-            switch (ColorChannel)
-            {
-                case ColorChannel.R: return Color64.FromArgb(m, m, 0, 0);
-                case ColorChannel.G: return Color64.FromArgb(m, 0, m, 0);
-                case ColorChannel.B: return Color64.FromArgb(m, 0, 0, m);
-                case ColorChannel.Gray: return Color64.FromArgb(m, (int)Math.Round(0.299 * m), (int)Math.Round(0.587 * m), (int)Math.Round(0.114 * m));
-            }
-            return Color64.FromArgb(m, m, m);
+            return c64 => c64.Get(ColorChannel);
         }
 
         #endregion
