@@ -220,6 +220,11 @@ namespace BasicsWinCtrl
             set { LightPathMode_ = value; OnDataModified(); }
         }
 
+        /// <summary>
+        /// Set on a scan target: the acquisition loads these parameters into the source.
+        /// </summary>
+        public bool LoadParameters { get; set; }
+
         private ArrayOfAnyType<string, CoordinateSystemF> CoordinateSystem_ = new ArrayOfAnyType<string, CoordinateSystemF>();
         /// <summary>
         /// Registrations of this image: the coordinate system to each reference image, keyed by
