@@ -122,6 +122,36 @@ namespace FilmQaPro.Tests
             }
         }
 
+        [Fact]
+        public void WithoutLicenceTheStartOffersTheLicenceRequestAndExits()
+        {
+            var seen = new System.Collections.Generic.List<string>();
+            Exception failure = null;
+            var t = new System.Threading.Thread(() =>
+            {
+                var timer = new Timer { Interval = 300 };
+                timer.Tick += (s, e) =>
+                {
+                    foreach (Form fx in Application.OpenForms.Cast<Form>().ToArray())
+                    {
+                        if (!fx.Visible || seen.Contains(fx.Text + "#" + fx.GetHashCode())) continue;
+                        seen.Add(fx.Text + "#" + fx.GetHashCode());
+                        var p = AllControls(fx).OfType<ProfileWinCtrl>().FirstOrDefault();
+                        if (p != null) { p.Button_Ok.PerformClick(); continue; }
+                        AllControls(fx).OfType<Button>().FirstOrDefault(b => b.Text.Replace("&", "") is "Yes" or "OK")?.PerformClick();
+                    }
+                };
+                timer.Start();
+                try { global::FilmQaPro.FilmQaPro.Main(new string[0]); } catch (Exception ex) { failure = ex; }
+                timer.Dispose();
+            });
+            t.SetApartmentState(System.Threading.ApartmentState.STA);
+            t.Start();
+            Assert.True(t.Join(60000));
+            Assert.Null(failure);
+            Assert.Contains(seen, s => s.StartsWith("Local License data#"));
+        }
+
         static System.Collections.Generic.IEnumerable<Control> AllControls(Control c)
         {
             foreach (Control cx in c.Controls) { yield return cx; foreach (Control ccx in AllControls(cx)) yield return ccx; }
