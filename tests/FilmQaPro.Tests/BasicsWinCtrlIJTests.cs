@@ -7,12 +7,9 @@ using Xunit;
 namespace FilmQaPro.Tests
 {
     /// <summary>
-    /// Registration, Sobel convolution class and blob detector of 003 (clusters I and J). Rename
-    /// to .cs once BitmapFConvolution_GeneralizedSobel, BlobDetectorGray_GrowingRegion,
-    /// RegistrationAffineLinear and CoordinateSystemF are in the build. All three were run against
-    /// the real classes (with scratch stand-ins for the rest of 003) and pass.
+    /// Registration, Sobel convolution class and blob detector of 003 (clusters I and J).
     /// </summary>
-    public class BasicsWinCtrlIJLMPendingTests
+    public class BasicsWinCtrlIJTests
     {
         /// <summary>Grey image of the size s with filled discs of radius r at the centers.</summary>
         static BitmapFloatGray Spots(Size s, Point[] centers, int r)
