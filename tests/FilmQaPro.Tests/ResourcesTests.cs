@@ -30,9 +30,11 @@ namespace FilmQaPro.Tests
         [Fact]
         public void IconNamedByAttributeLoads()
         {
-            var attribute = typeof(Numerics.OptimizerVector_SystematicWalk).GetCustomAttribute<Basics.DisplayIconNameAttribute>();
+            // The tools' icons are read from their [DisplayIconName] attribute by Type.DisplayIcon (003).
+            var icon = BasicsWinCtrl.ClassExtensions.DisplayIcon(typeof(BasicsWinCtrl.BitmapManagedTool_IsoMap), null);
 
-            Assert.NotNull(Resources.Icons.Get(attribute.IconName).ToBitmap());
+            Assert.NotNull(icon);
+            Assert.NotNull(icon.ToBitmap());
         }
 
         [Fact]
