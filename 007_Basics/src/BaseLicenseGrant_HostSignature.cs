@@ -89,7 +89,7 @@ namespace Basics {
 					names_verified.AddRange(license_names);
 				}
 				if (license_names.Length == 0 && BaseLicenseGrant_HostKey.InitialDirectory != null && Directory.Exists(BaseLicenseGrant_HostKey.InitialDirectory)) {
-					license_names = Directory.GetFiles(BaseLicenseGrant_HostKey.InitialDirectory, LicenseFileMask);
+					license_names = Directory.GetFiles(Path.GetDirectoryName(BaseLicenseGrant_HostKey.InitialDirectory), LicenseFileMask);
 					names_verified.AddRange(license_names);
 				}
 
