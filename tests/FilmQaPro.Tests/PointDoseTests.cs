@@ -11,6 +11,7 @@ using BasicsWinCtrl;
 using FilmQaWinCtrl;
 using PointDoseCtrl.Controls;
 using PointDoseCtrl.Model;
+using PointDoseCtrl.Workflow;
 using Xunit;
 
 namespace FilmQaPro.Tests
@@ -146,5 +147,101 @@ namespace FilmQaPro.Tests
                 Assert.Equal(new[] { "b", "c", "a" }, grid.Rows.Cast<DataGridViewRow>().Select(row => ((ActiveCalibration)row.DataBoundItem).Name));
             }
         }
+
+        // Typed doses (cGy) of the jig slots 1 to 7 and the grey (0..1) each chip shows on the scan:
+        // the more dose, the darker.
+        static readonly double[] SlotDoses = { 0, 25, 50, 80, 150, 250, 400 };
+        static float Grey(double dose) { return (float)(0.85 - dose / 1000); }
+
+        // A 72 dpi scan of the jig with each slot's 16 by 16 chip region filled with its grey.
+        static BitmapManaged JigScan()
+        {
+            var scan = BitmapManaged.New(new Size(200, 800), new PointF(72, 72));
+            var pixels = scan.Bitmap64;
+            for (int slot = 0; slot < SlotDoses.Length; slot++)
+            {
+                var (_, x0, y0) = ScannedChip.JigGeometry[slot + 1];
+                var value = (int)(Grey(SlotDoses[slot]) * Color64.ColorChannelMax);
+                for (int y = y0; y < y0 + 16; y++)
+                    for (int x = x0; x < x0 + 16; x++)
+                        pixels[x, y] = Color64.FromArgb(Color64.ColorChannelMax, value, value, value);
+            }
+            scan.Bitmap64 = pixels;
+            return scan;
+        }
+
+        // As FilmCalibrationControl joins them: each slot's signed chip is read from its QR code,
+        // validated and saved, its dose typed, the lot's sequence taken, and one timed scan added.
+        static void CalibrateLot(long lotId, TimeSpan sinceExposure)
+        {
+            var info = new CalibrationScanInfo();
+            using (var context = new GafPtContext())
+            {
+                for (int slot = 0; slot < SlotDoses.Length; slot++)
+                {
+                    var (location, x, y) = ScannedChip.JigGeometry[slot + 1];
+                    var label = new GafPt { Serial = 101 + slot, LotId = lotId, Expiration = DateTime.Now.AddDays(30) }.Sign(GafPt.DefaultKey);
+                    var chip = new ScannedCalibrationChip(QrCode(label), null, location, x, y);
+                    Assert.Equal((101L + slot, lotId), (chip.Serial.Value, chip.GafPt.LotId));
+                    Assert.True(chip.ValidateAndSave(context, out var error, out var warning), error);
+                    chip.Exposure = SlotDoses[slot];
+                    info.Chips.Add(chip);
+                }
+                var lot = context.Lots.Find(lotId);
+                info.CalibrationSequence = lot.Calibrations != null && lot.Calibrations.Any() ? lot.Calibrations.Max(calibration => calibration.Sequence) + 1 : 0;
+                info.AddScan(context, JigScan(), sinceExposure, "jig");
+                context.SaveChanges();
+            }
+            Assert.Single(info.Scans);
+        }
+
+        // (Lot numbers stay below 2^24: a chip's signed code holds three bytes of it.)
+        [Fact]
+        public void CalibrationScan_StoresTheLowAndHighDoseCalibrationsOfTheLot()
+        {
+            long lotId = 12000000 + new Random().Next(1000000);
+            var lotDirectory = new Lot { Id = lotId }.Directory;
+            try
+            {
+                CalibrateLot(lotId, TimeSpan.FromMinutes(20));
+                using (var context = new GafPtContext())
+                {
+                    var stored = context.Calibrations.Where(calibration => calibration.LotId == lotId).OrderBy(calibration => calibration.HighDose).ToArray();
+                    Assert.Equal(new[] { false, true }, stored.Select(calibration => calibration.HighDose));
+                    Assert.All(stored, calibration => Assert.Equal(("jig", true, TimeSpan.FromMinutes(20), 0L), (calibration.Name, calibration.Active, calibration.SinceExposure, calibration.Sequence)));
+                    Assert.All(stored, calibration => Assert.True(File.Exists(Path.Combine(lotDirectory, calibration.Filename))));
+                    Assert.Equal(SlotDoses.Length, context.GafPts.Count(chip => chip.LotId == lotId));
+                }
+            }
+            finally { if (Directory.Exists(lotDirectory)) Directory.Delete(lotDirectory, true); }
+        }
+
+        [Fact]
+        public void Reader_GivesAChipsDoseThroughTheLotsCalibration()
+        {
+            long lotId = 13000000 + new Random().Next(1000000);
+            var lotDirectory = new Lot { Id = lotId }.Directory;
+            try
+            {
+                CalibrateLot(lotId, TimeSpan.FromMinutes(20));
+                // A patient's chip of that lot in slot 3, as dark as the 50 cGy calibration chip
+                // (the scan of the jig above), read 25 minutes after its exposure.
+                var (location, x, y) = ScannedChip.JigGeometry[3];
+                var label = new GafPt { Serial = 500, LotId = lotId, Expiration = DateTime.Now.AddDays(30) }.Sign(GafPt.DefaultKey);
+                using (var reader = new PointReaderControl())
+                {
+                    var chip = new GafPtChip(QrCode(label), null, location, x, y);
+                    var dose = reader.Dose(chip, JigScan(), TimeSpan.FromMinutes(25));
+                    Assert.InRange(dose.Value, 45, 55);
+
+                    var otherLot = new GafPtChip(QrCode(new GafPt { Serial = 501, LotId = lotId + 1, Expiration = DateTime.Now.AddDays(30) }.Sign(GafPt.DefaultKey)), null, location, x, y);
+                    Assert.Null(reader.Dose(otherLot, JigScan(), TimeSpan.FromMinutes(25)));
+                }
+            }
+            finally { if (Directory.Exists(lotDirectory)) Directory.Delete(lotDirectory, true); }
+        }
+
+        // The scanner check (ScannerCheckControl) is not tested here: its pass/fail runs only in
+        // the handler of its TWAIN button's AcquiredImage, on the images that button acquired.
     }
 }
