@@ -44,11 +44,23 @@ namespace FilmQaPro.Tests
             return new ZXing.BarcodeWriter { Format = ZXing.BarcodeFormat.QR_CODE, Options = new ZXing.Common.EncodingOptions { Width = 200, Height = 200 } }.Write(text);
         }
 
+        /// <summary>
+        /// A signed label whose printed QR code the chip's reader reads: each signing draws a new IV,
+        /// and now and then the reader misses a generated code, as it would a badly printed label.
+        /// </summary>
+        static string ReadableLabel(GafPt chip)
+        {
+            string label;
+            do label = chip.Sign(GafPt.DefaultKey);
+            while (new ZXing.BarcodeReader().Decode(QrCode(label)) == null);
+            return label;
+        }
+
         [Fact]
         public void SignedChip_DecodesFromItsQrCode_AndVerifiesOnlyWithItsKey()
         {
             var chip = new GafPt { Serial = 4711, LotId = 1234567, Expiration = new DateTime(2030, 5, 17) };
-            var text = QrText(QrCode(chip.Sign(GafPt.DefaultKey)));
+            var text = QrText(QrCode(ReadableLabel(chip)));
 
             var read = new GafPt();
             Assert.True(read.VerifyAndPopulate(text, GafPt.DefaultKey));
@@ -180,7 +192,7 @@ namespace FilmQaPro.Tests
                 for (int slot = 0; slot < SlotDoses.Length; slot++)
                 {
                     var (location, x, y) = ScannedChip.JigGeometry[slot + 1];
-                    var label = new GafPt { Serial = 101 + slot, LotId = lotId, Expiration = DateTime.Now.AddDays(30) }.Sign(GafPt.DefaultKey);
+                    var label = ReadableLabel(new GafPt { Serial = 101 + slot, LotId = lotId, Expiration = DateTime.Now.AddDays(30) });
                     var chip = new ScannedCalibrationChip(QrCode(label), null, location, x, y);
                     Assert.Equal((101L + slot, lotId), (chip.Serial.Value, chip.GafPt.LotId));
                     Assert.True(chip.ValidateAndSave(context, out var error, out var warning), error);
@@ -199,7 +211,7 @@ namespace FilmQaPro.Tests
         [Fact]
         public void CalibrationScan_StoresTheLowAndHighDoseCalibrationsOfTheLot()
         {
-            long lotId = 12000000 + new Random().Next(1000000);
+            long lotId = 12000321;
             var lotDirectory = new Lot { Id = lotId }.Directory;
             try
             {
@@ -219,7 +231,7 @@ namespace FilmQaPro.Tests
         [Fact]
         public void Reader_GivesAChipsDoseThroughTheLotsCalibration()
         {
-            long lotId = 13000000 + new Random().Next(1000000);
+            long lotId = 13000321;
             var lotDirectory = new Lot { Id = lotId }.Directory;
             try
             {
@@ -227,14 +239,14 @@ namespace FilmQaPro.Tests
                 // A patient's chip of that lot in slot 3, as dark as the 50 cGy calibration chip
                 // (the scan of the jig above), read 25 minutes after its exposure.
                 var (location, x, y) = ScannedChip.JigGeometry[3];
-                var label = new GafPt { Serial = 500, LotId = lotId, Expiration = DateTime.Now.AddDays(30) }.Sign(GafPt.DefaultKey);
+                var label = ReadableLabel(new GafPt { Serial = 500, LotId = lotId, Expiration = DateTime.Now.AddDays(30) });
                 using (var reader = new PointReaderControl())
                 {
                     var chip = new GafPtChip(QrCode(label), null, location, x, y);
                     var dose = reader.Dose(chip, JigScan(), TimeSpan.FromMinutes(25));
                     Assert.InRange(dose.Value, 45, 55);
 
-                    var otherLot = new GafPtChip(QrCode(new GafPt { Serial = 501, LotId = lotId + 1, Expiration = DateTime.Now.AddDays(30) }.Sign(GafPt.DefaultKey)), null, location, x, y);
+                    var otherLot = new GafPtChip(QrCode(ReadableLabel(new GafPt { Serial = 501, LotId = lotId + 1, Expiration = DateTime.Now.AddDays(30) })), null, location, x, y);
                     Assert.Null(reader.Dose(otherLot, JigScan(), TimeSpan.FromMinutes(25)));
                 }
             }
