@@ -195,6 +195,20 @@ namespace BasicsWinCtrl
         protected virtual void UpdateData() { }
 
         /// <summary>
+        /// The comparison values of <see cref="BitmapComparerData"/> as an image named after the
+        /// mapping, null when there is no comparison.
+        /// </summary>
+        protected BitmapManaged BitmapComparerDataMap()
+        {
+            BitmapComparerData d = BitmapComparerData;
+            if (d == null || d.BitmapF == null) return null;
+            BitmapManaged bm = BitmapManaged.New(d.BitmapF.Size, d.BitmapF.Resolution);
+            bm.BitmapF = d.BitmapF;
+            bm.Name = (BitmapComparerMapping != null ? BitmapComparerMapping.DisplayName : "comparison") + " map";
+            return bm;
+        }
+
+        /// <summary>
         /// Passing rates of the current comparison per colour channel.
         /// </summary>
         public PassingRatesWinCtrl PassingRatesWinCtrl { get; private set; }

@@ -26,14 +26,7 @@ namespace BasicsWinCtrl
 
         protected override void UpdateData()
         {
-            BitmapComparerData d = BitmapComparerData;
-            BitmapManaged bm = null;
-            if (d != null && d.BitmapF != null)
-            {
-                bm = BitmapManaged.New(d.BitmapF.Size, d.BitmapF.Resolution);
-                bm.BitmapF = d.BitmapF;
-                bm.Name = (BitmapComparerMapping != null ? BitmapComparerMapping.DisplayName : "comparison") + " map";
-            }
+            BitmapManaged bm = BitmapComparerDataMap();
             ComparisonMap = bm;
             BitmapManagedEditorWinCtrl.BitmapManaged = bm;
             ComparisonMapChanged?.Invoke(this, EventArgs.Empty);
