@@ -148,6 +148,17 @@ namespace BasicsWinCtrl
         /// <summary>A new instance of the type made by the constructor that takes the arguments.</summary>
         public static object New(this Type Type, params object[] Arguments) { return Activator.CreateInstance(Type, Arguments); }
 
+        /// <summary>A new instance of the type made by its parameterless constructor; on failure the exception goes to the requester and null is returned.</summary>
+        public static object New(this Type Type, IExceptionRequester er) { return Type.New(new object[0], er); }
+
+        /// <summary>A new instance of the type made by the constructor that takes the arguments; on failure the exception goes to the requester and null is returned.</summary>
+        public static object New(this Type Type, object[] Arguments, IExceptionRequester er)
+        {
+            try { return Activator.CreateInstance(Type, Arguments); }
+            catch (Exception e) { er.ExceptionRequest(e); }
+            return null;
+        }
+
         /// <summary>A new instance of the type made by the constructor with the given parameter types.</summary>
         public static object New(this Type Type, Type[] ParameterTypes, object[] Arguments)
         {
