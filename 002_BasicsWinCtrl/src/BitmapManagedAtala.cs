@@ -23,6 +23,10 @@ namespace BasicsWinCtrl
             : base(Bitmap64, ImageContext)
         { }
 
+        public BitmapManagedAtala(Size Size, PointF Resolution)
+            : base(Size, Resolution)
+        { }
+
         /// <summary>
         /// Reads the first image of the file FileName (TIFF, PNG, or any format a decoder is
         /// registered for).

@@ -106,6 +106,15 @@ namespace BasicsWinCtrl
             CopyFrom(Bitmap64, ImageContext);
         }
 
+        /// <summary>
+        /// Empty pixels of the size and resolution (as New(Size, PointF)).
+        /// </summary>
+        protected BitmapManaged(Size Size, PointF Resolution)
+            : this()
+        {
+            Bitmap64 = new Bitmap48bppRGB(Size, Resolution);
+        }
+
         #endregion
 
         #region identity

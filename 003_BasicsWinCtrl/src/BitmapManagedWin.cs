@@ -18,6 +18,10 @@ namespace BasicsWinCtrl
             : base(Bitmap64, ImageContext)
         { }
 
+        public BitmapManagedWin(Size Size, PointF Resolution)
+            : base(Size, Resolution)
+        { }
+
         /// <summary>
         /// Takes over the pixels and resolution of Bitmap.
         /// </summary>
