@@ -52,6 +52,7 @@ namespace BasicsWinCtrl
                 // Types that do not implement IFileHandler<BitmapManaged> are silently dropped,
                 // and a null assignment leaves an empty registry.
                 HandlerTypes_ = (~value).Filter(tx => (typeof(IFileHandler<BitmapManaged>)).IsAssignableFrom(tx));
+                FileDialogs.PathManagerBitmapExtsSet(FileDialogs.PathManagerBitmap);
             }
         }
 

@@ -21,7 +21,7 @@ namespace BasicsWinCtrl
             return pm;
         }
 
-        public static readonly IPathManager PathManagerBitmap = NewPathManager("Bitmaps", null, null);
+        public static readonly IPathManager PathManagerBitmap = PathManagerBitmapExtsSet(NewPathManager("Bitmaps", null, null));
         public static readonly IPathManager PathManagerAssemblies = NewPathManager("Assemblies", ".dll", "Assembly");
         public static readonly IPathManager PathManagerFiducialColl = NewPathManager("Fiducials", ".fid", "Fiducial pattern collection");
         public static readonly IPathManager PathManagerUnitNumberProfile = NewPathManager("Profiles", null, null);
@@ -48,6 +48,16 @@ namespace BasicsWinCtrl
             return string.Join("|", parts);
         }
 
+        /// <summary>Gives the bitmap path manager the extensions (with their dot) of the registered image file handlers.</summary>
+        internal static IPathManager PathManagerBitmapExtsSet(IPathManager PathManager)
+        {
+            (PathManager as PathManager).ExtAlternativeClear();
+            foreach (Type tx in BitmapManagedFileHandlerColl.HandlerTypes.ToArray())
+                foreach (string ext in BitmapManagedFileHandlerColl.FileExtensionFromType(tx) ?? new string[0])
+                    PathManager.ExtAlternativeAdd("." + ext, tx.DisplayName());
+            return PathManager;
+        }
+
         /// <summary>Filter of the image file types, read or written by the registered file handlers.</summary>
         static string FilterBitmap(bool WithReader, bool WithWriter)
         {
@@ -56,7 +66,7 @@ namespace BasicsWinCtrl
             {
                 foreach (string ext in BitmapManagedFileHandlerColl.FileExtensionFromType(tx) ?? new string[0])
                     if (BitmapManagedFileHandlerColl.FileExtensionToType(ext, WithReader, WithWriter).LengthSafe() > 0)
-                        parts.Add(tx.DisplayName() + " (*" + ext + ")|*" + ext);
+                        parts.Add(tx.DisplayName() + " (*." + ext + ")|*." + ext);
             }
             parts.Add("All files (*.*)|*.*");
             return string.Join("|", parts);

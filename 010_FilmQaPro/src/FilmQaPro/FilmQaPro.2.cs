@@ -36,6 +36,7 @@ namespace FilmQaPro
             {
                 TwainAcquisitionWinCtrl.TwainType = typeof(TwainAtala);
                 BitmapManaged.TypeDefault = typeof(BitmapManagedAtala);
+                BitmapManagedFileHandlerColl.HandlerTypes_Insert(0, typeof(BitmapManagedFileHandlerTif), typeof(BitmapManagedFileHandlerPng));
                 DicomWinCtrl.DicomType = typeof(DicomAtala);
                 DosePlanReaderTypes.DicomType = typeof(DicomOpenDicom);
                 DicomPlane3DSelectorWinCtrl.DicomType = typeof(DicomOpenDicom);

@@ -161,7 +161,7 @@ namespace FilmQaWinCtrl
             {
                 Multiselect = true,
                 InitialDirectory = FileDialogs.PathManagerBitmap.Directory,
-                Filter = "Images (" + string.Join(", ", exts.Select(ex => "*" + ex)) + ")|" + string.Join(";", exts.Select(ex => "*" + ex)) + "|All files (*.*)|*.*",
+                Filter = "Images (" + string.Join(", ", exts.Select(ex => "*." + ex)) + ")|" + string.Join(";", exts.Select(ex => "*." + ex)) + "|All files (*.*)|*.*",
             })
             {
                 if (ofd.ShowDialog() != DialogResult.OK) return new BitmapManaged[0];
