@@ -340,7 +340,7 @@ namespace Basics {
 				// Casts with different Guids are never the same, whatever their coefficients.
 				if (uc.Id.Guid != this.Id.Guid)
 					return false;
-				if (!(Math.Abs(ulc.Setoff / Setoff_ - 1.0) <= DoubleEps * Math.Max(DoubleEps, Math.Abs(Setoff_))))
+				if (ulc.Setoff != Setoff_ && !(Math.Abs(ulc.Setoff / Setoff_ - 1.0) <= DoubleEps * Math.Max(DoubleEps, Math.Abs(Setoff_))))
 					return false;
 				if (!(Math.Abs(ulc.Multiplier / Multiplier_ - 1.0) <= DoubleEps * Math.Max(DoubleEps, Math.Abs(Multiplier_))))
 					return false;

@@ -30,6 +30,13 @@ namespace FilmQaPro.Tests
         }
 
         [Fact]
+        public void UnitLinearCast_SameAs_EqualSetoffsIncludingZero_DifferentSetoffsNot()
+        {
+            Assert.True(UnitId.Length.SI.IsSI());
+            Assert.False(new UnitLinearCast(UnitId.Temperature, "Celsius", "C", 1.0, -273.15).IsSI());
+        }
+
+        [Fact]
         public void RecurSerializable_FileRoundTrip_AndWrongKeyRefused()
         {
             string dir = TempDir(), f = Path.Combine(dir, "range.bin");
