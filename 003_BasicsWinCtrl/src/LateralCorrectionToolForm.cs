@@ -42,8 +42,9 @@ namespace BasicsWinCtrl
 			DirectoryInfo d = new DirectoryInfo(pathName);
 			FileInfo[] Files = d.GetFiles("*.txt");
 
+			// Name, not ToString(): on Mono ToString() gives the full path (.NET Framework: the name).
 			for(int i=0;i<Files.Length;i++) {
-				scannersListBox.Items.Add(Files[i].ToString().Replace(".txt",""));
+				scannersListBox.Items.Add(Files[i].Name.Replace(".txt",""));
 			}
 
 			_pixelFormatAcceptableDefault = new EnumSet<PixelFormat>(
