@@ -1,13 +1,14 @@
 using System;
 using System.ComponentModel;
+using System.IO;
 using System.Windows.Forms;
 using Basics;
 
 namespace BasicsWinCtrl
 {
     /// <summary>
-    /// Holds the image report settings (<see cref="BitmapManagedDocumentor"/>) of the edited image
-    /// and shows them in a tab page.
+    /// Holds the image report settings (<see cref="BitmapManagedDocumentor"/>) of the edited image,
+    /// shows them in a tab page and makes the report (PDF) from its menu.
     /// </summary>
     [DisplayName("Image report")]
     [DisplayIconName("DocNew")]
@@ -48,8 +49,41 @@ namespace BasicsWinCtrl
         public override ToolStripItem[] ToolStripBarItems(IconSize ImageSize)
         {
             ToolStripMenuItem mi = new ToolStripMenuItem(Resources.Icons.PreDef.DocNew.ToBitmap(ImageSize)) { ToolTipText = "Image report settings." };
+            ToolStripMenuItem miCreate = new ToolStripMenuItem("Create report as ...", Resources.Icons.PreDef.PdfRed.ToBitmap(ImageSize), (ss, ee) => ReportCreate());
+            mi.DropDownOpening += (ss, ee) => miCreate.Enabled = BitmapManaged.IsNotNullOrEmpty();
+            mi.DropDownItems.Add(miCreate);
             mi.DropDownItems.Add(new ToolStripMenuItem("Reset report settings", null, (ss, ee) => Documentor.ResetToDefault()));
             return new ToolStripItem[] { mi };
+        }
+
+        private const string FileFilter = "Portable Document Format (*.pdf)|*.pdf|All files (*.*)|*.*";
+
+        /// <summary>
+        /// Asks for a PDF file name, has the documentor write the report of the edited image into
+        /// a PDF writer (progress to the client control) and saves it to that file.
+        /// </summary>
+        private void ReportCreate()
+        {
+            try
+            {
+                ProgressStatusRequest("Accessing file dialog ...");
+                using (SaveFileDialog sfd = new SaveFileDialog { Filter = FileFilter, DefaultExt = "pdf", Title = "Save image report", FileName = BitmapManaged.Name })
+                {
+                    if (sfd.ShowDialog() != DialogResult.OK) return;
+                    if (ClientControl != null) ClientControl.Update();
+                    using (DocumentWriterPdf dw = new DocumentWriterPdf(BitmapManaged.Name))
+                    {
+                        if (!Documentor.Create(dw, (ss, ee) => ProgressStatusRequest(ee))) return;
+                        using (FileStream fs = new FileStream(sfd.FileName, FileMode.Create))
+                            dw.Write(fs);
+                    }
+                    ProgressStatusRequest("Image report saved to '" + sfd.FileName + "'");
+                }
+            }
+            catch (Exception exc)
+            {
+                ExceptionRequest("Exception creating the report of image '" + BitmapManaged?.Name + "'.", exc);
+            }
         }
 
         public override void GetObjectData(string prefix, ISerializationInfo info, IStreamingContext context)
