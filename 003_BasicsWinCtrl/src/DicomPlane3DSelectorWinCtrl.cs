@@ -439,8 +439,8 @@ namespace BasicsWinCtrl
 			float[] BitmapCube3D_Z_m = new float[BitmapManagedArray.Length].Assign(ix => (ix * BitmapCube3DDistance_m).ToFloat());
 			// check if 'Grid Frame Offset Vector' exists
 			if (TagData_FrameOffsetVector != null)
-			{	// cast data to array
-				object[] Data = TagData_FrameOffsetVector.Data as object[];
+			{	// cast data to array; a single value, which the reader keeps as a scalar, is an array of one
+				object[] Data = TagData_FrameOffsetVector.Data as object[] ?? new object[] { TagData_FrameOffsetVector.Data };
 				// The offsets are only used when there is at least one per slice. Extra entries
 				// beyond the slice count are ignored.
 				if (Data.Length >= BitmapCube3D_Z_m.Length)
