@@ -325,6 +325,18 @@ namespace BasicsWinCtrl
         }
 
         /// <summary>
+        /// Takes pixels in physical values of the unit UnitId (the reverse of BitmapFScaledToSI):
+        /// each channel's value range goes into the image info, the pixels become 0..1 of it.
+        /// </summary>
+        public void BitmapFScaledFromSI(IBitmapF BitmapFSI, IUnitId UnitId)
+        {
+            ArrayOfAnyType<ColorChannel, IRangeScalar> range = BitmapFSI.Range();
+            BitmapF = BitmapFSI.Normalize(range);
+            ImageContext_.ImageInfo.Range = range;
+            ImageContext_.ImageInfo.UnitIdSetRGB(UnitId);
+        }
+
+        /// <summary>
         /// A System.Drawing copy of the pixels for display (32 bpp), made again after each change.
         /// </summary>
         public virtual Bitmap Bitmap

@@ -249,7 +249,9 @@ namespace BasicsWinCtrl
       if (!CubeValid) return;
       IBitmapF bf = Interpolate(Plane, Position_m);
       BitmapManaged bm = BitmapManaged.New(bf.Size, bf.Resolution);
-      bm.BitmapF = bf;
+      // The slices hold values of the cube's unit (dose in Gy when dose scaling is given); the
+      // plane keeps them as 0..1 of their range, as the slices were read.
+      bm.BitmapFScaledFromSI(bf, BitmapCube3DUnitId);
       bm.Name = Plane.DisplayName() + " at " + (1000 * Position_m).ToString("0.#") + " mm";
       BitmapInterpolated_ = bm;
       bme_ResultImage.BitmapManaged = bm;
