@@ -231,7 +231,8 @@ namespace BasicsWinCtrl
             ToolStripMenuItem mp = ToolStripMenuItemNew(ParameterType.ToIconBitmap(ToolStripMenuItemIconSize, null), "Parameter");
             foreach (ParameterTypes p in Enum.GetValues(typeof(ParameterTypes)))
             {
-                if (p == ParameterTypes.undefined) continue;
+                // Resolutions and smoothing are not varied by Evaluate, so they are not offered.
+                if (p == ParameterTypes.undefined || p == ParameterTypes.ReferenceResolution || p == ParameterTypes.ClientResolution || p == ParameterTypes.ClientSmoothing) continue;
                 ParameterTypes px = p;
                 mp.DropDownItems.Add(ToolStripMenuItemNew(px.ToIconBitmap(ToolStripMenuItemIconSize, null), px.DisplayName(null), (ss, ee) => ParameterType = px, ParameterType == px, true, px.Description(null)));
             }
