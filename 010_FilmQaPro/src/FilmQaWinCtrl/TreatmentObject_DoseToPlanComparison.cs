@@ -77,11 +77,15 @@ namespace FilmQaWinCtrl
             if (bmr_Result == null)
             {
                 bmr_Result = new BitmapManagedRegistrationAndResultTabWinCtrl { Dock = DockStyle.Fill };
+                // The result control starts paused; it computes only while it is shown (as the
+                // plane selector dialog does for its control).
+                bmr_Result.VisibleChanged += (ss, ee) => (ss as BitmapManagedRegistrationAndResultTabWinCtrl).Pause = !(ss as Control).Visible;
                 bc_Panel.Controls_Add(bmr_Result);
             }
             bmr_Result.Assign(Plan_, Film_);
             ewc_Empty.Visible = false;
             bmr_Result.Visible = true;
+            bmr_Result.Pause = !bmr_Result.Visible;
         }
 
         protected override void OnFromFile()
