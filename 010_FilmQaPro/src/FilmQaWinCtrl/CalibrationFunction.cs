@@ -119,6 +119,25 @@ namespace FilmQaWinCtrl
             return n > 0 ? sum / n : double.NaN;
         }
 
+        /// <summary>
+        /// The dose map of a scanned film: the dose of each pixel's colour (<see cref="Dose"/>) in
+        /// R, G and B, in the unit of absorbed dose; the film's name, selectors and context stay.
+        /// </summary>
+        public BitmapManaged DoseMap(BitmapManaged Film)
+        {
+            IBitmapF bf = Film.BitmapF;
+            BitmapFloatARGB dose = new BitmapFloatARGB(bf.Size, bf.Resolution);
+            for (int y = 0; y < bf.Size.Height; y++)
+                for (int x = 0; x < bf.Size.Width; x++)
+                {
+                    float d = (float)Dose(bf[x, y]);
+                    dose[x, y] = ColorF.FromArgb(1f, d, d, d);
+                }
+            BitmapManaged bm = Film.Clone() as BitmapManaged;
+            bm.BitmapFScaledFromSI(dose, UnitId.RadiationAbsorbedDose);
+            return bm;
+        }
+
         /// <summary>Saves the calibration function to a file.</summary>
         public void Serialize(string FileName)
         {

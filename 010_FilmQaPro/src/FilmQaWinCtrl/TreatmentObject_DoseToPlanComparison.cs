@@ -1,4 +1,5 @@
 using System.ComponentModel;
+using System.IO;
 using System.Windows.Forms;
 using Basics;
 using BasicsWinCtrl;
@@ -91,7 +92,10 @@ namespace FilmQaWinCtrl
         protected override void OnFromFile()
         {
             BitmapManaged[] bms = BitmapManagedFromFileDialog();
-            if (bms.Length > 0) Film = bms[0];
+            // The film is compared as dose: through the default calibration function, when its
+            // file exists.
+            string fn = FileDialogsFilmQa.CalibrationFunctionFileNameDefault(null);
+            if (bms.Length > 0) Film = File.Exists(fn) ? new CalibrationFunction(fn).DoseMap(bms[0]) : bms[0];
         }
 
         protected override void OnFromDicomFile() { PlanFromDicom(); }
