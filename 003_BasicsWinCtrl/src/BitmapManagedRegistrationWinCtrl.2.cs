@@ -272,6 +272,7 @@ namespace BasicsWinCtrl {
 					// Invoke event.
 
 					if (BitmapManagedRegistrantProjectedEventInvoked != null) BitmapManagedRegistrantProjectedEventInvoked(this, EventArgs.Empty);
+					if (BitmapManagedRegistrantProjectionDataChanged != null) BitmapManagedRegistrantProjectionDataChanged(this, EventArgs.Empty);
 				})); // Main control thread delegate.
 			}
 			catch (Exception exc) { // This needs to be caught in case the registration window is already closed.

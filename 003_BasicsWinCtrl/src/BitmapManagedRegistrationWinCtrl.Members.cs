@@ -42,6 +42,9 @@ namespace BasicsWinCtrl
       es_ColorMatrix = new EventSynchronizer { EnableOnInvalidation = true };
       es_ColorMatrix.ValidationEvent += (ss, ee) => InvokeSmart((sss, eee) => UpdateColorMatrix(ColorMatrixMode));
 
+      // Moving the registrant stores the registration on it and projects it anew.
+      ir_Registrator.CoordinateSystemRegistrationChanged += (ss, ee) => { UpdateCoordinateSystemToBitmap(); InvalidateBitmapManagedRegistrantProjected(); };
+
       Controls_Add(ir_Registrator);
       Controls_AddRange(new Control[] { pt_FiducialOffset, un_RefRangeMinR, un_RefRangeMaxR, un_RefRangeMinG, un_RefRangeMaxG, un_RefRangeMinB, un_RefRangeMaxB });
       SizeChanged += UpdateControl;
