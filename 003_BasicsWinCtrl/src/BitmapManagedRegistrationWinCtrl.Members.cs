@@ -44,6 +44,8 @@ namespace BasicsWinCtrl
 
       // Moving the registrant stores the registration on it and projects it anew.
       ir_Registrator.CoordinateSystemRegistrationChanged += (ss, ee) => { UpdateCoordinateSystemToBitmap(); InvalidateBitmapManagedRegistrantProjected(); };
+      ir_Registrator.ToolStripRegistrant.ItemClicked += ir_Registrator_ToolStripRegistrant_ItemClicked;
+      ir_Registrator.ToolStripRegistrant.ContextMenuStrip.Opening += ir_Registrator_ToolStripRegistrant_ContextMenuStrip_Opening;
 
       Controls_Add(ir_Registrator);
       Controls_AddRange(new Control[] { pt_FiducialOffset, un_RefRangeMinR, un_RefRangeMaxR, un_RefRangeMinG, un_RefRangeMaxG, un_RefRangeMinB, un_RefRangeMaxB });

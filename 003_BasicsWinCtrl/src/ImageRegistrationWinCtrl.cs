@@ -33,6 +33,7 @@ namespace BasicsWinCtrl
       iaw_Reference.ContextMenuStrip = ContextMenuStripNew((ss, ee) => ContextMenuStrip_Reference_Opening?.Invoke(ss, ee));
       iaw_Registrant.ContextMenuStrip = ContextMenuStripNew((ss, ee) => ContextMenuStrip_Registrant_Opening?.Invoke(ss, ee));
       ts_Registrant.ContextMenuStrip = ContextMenuStripNew((ss, ee) => ContextMenuStrip_ToolStripBar_Opening?.Invoke(ss, ee));
+      ToolStripShowFrame = true;
       SizeChanged += (ss, ee) => UpdateControl();
       Load += (ss, ee) => UpdateControl();
       ResumeLayout(false);
@@ -198,7 +199,28 @@ namespace BasicsWinCtrl
 
     public bool ToolStripShowImageOverlayOpacity { get; set; }
     public bool ToolStripShowImageOverlayOpacityUserChangeable { get; set; } = true;
-    public bool ToolStripShowFrame { get; set; } = true;
+    private ToolStripMenuItem tsmi_Frame;
+    private bool ToolStripShowFrame_;
+    /// <summary>
+    /// Shows the region of interest item (tag "Frame") on the tool bar; the registration control
+    /// fills its drop-down when it is clicked.
+    /// </summary>
+    public bool ToolStripShowFrame
+    {
+      get { return ToolStripShowFrame_; }
+      set
+      {
+        ToolStripShowFrame_ = value;
+        if (tsmi_Frame == null)
+        {
+          tsmi_Frame = new ToolStripMenuItem(Resources.Icons.PreDef.FrameShapeRectangle.ToBitmap(ToolStripMenuItemIconSize)) { Tag = "Frame", ToolTipText = "Region of interest", DisplayStyle = ToolStripItemDisplayStyle.Image };
+          // The placeholder lets the drop-down open; the click rebuilds its items.
+          tsmi_Frame.DropDownItems.Add(new ToolStripSeparator());
+        }
+        if (!value) ts_Registrant.Items.Remove(tsmi_Frame);
+        else if (!ts_Registrant.Items.Contains(tsmi_Frame)) ts_Registrant.Items.Add(tsmi_Frame);
+      }
+    }
     public bool ToolStripShowFrameUserChangeable { get; set; } = true;
     public bool ToolStripShowDecelerate { get; set; } = true;
     public bool ToolStripShowDecelerateUserChangeable { get; set; } = true;
