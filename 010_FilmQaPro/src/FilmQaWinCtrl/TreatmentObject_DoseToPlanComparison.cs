@@ -1,4 +1,5 @@
 using System.ComponentModel;
+using System.IO;
 using System.Windows.Forms;
 using Basics;
 using BasicsWinCtrl;
@@ -77,17 +78,24 @@ namespace FilmQaWinCtrl
             if (bmr_Result == null)
             {
                 bmr_Result = new BitmapManagedRegistrationAndResultTabWinCtrl { Dock = DockStyle.Fill };
+                // The result control starts paused; it computes only while it is shown (as the
+                // plane selector dialog does for its control).
+                bmr_Result.VisibleChanged += (ss, ee) => (ss as BitmapManagedRegistrationAndResultTabWinCtrl).Pause = !(ss as Control).Visible;
                 bc_Panel.Controls_Add(bmr_Result);
             }
             bmr_Result.Assign(Plan_, Film_);
             ewc_Empty.Visible = false;
             bmr_Result.Visible = true;
+            bmr_Result.Pause = !bmr_Result.Visible;
         }
 
         protected override void OnFromFile()
         {
             BitmapManaged[] bms = BitmapManagedFromFileDialog();
-            if (bms.Length > 0) Film = bms[0];
+            // The film is compared as dose: through the default calibration function, when its
+            // file exists.
+            string fn = FileDialogsFilmQa.CalibrationFunctionFileNameDefault(null);
+            if (bms.Length > 0) Film = File.Exists(fn) ? new CalibrationFunction(fn).DoseMap(bms[0]) : bms[0];
         }
 
         protected override void OnFromDicomFile() { PlanFromDicom(); }
