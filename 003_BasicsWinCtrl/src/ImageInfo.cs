@@ -26,9 +26,10 @@ namespace BasicsWinCtrl
         }
 
         /// <summary>
-        /// Resolution of an image whose resolution is not known: 72 dpi.
+        /// Resolution of an image whose resolution is not known: 96 dpi, the resolution the
+        /// point-dose scan frames are given in (TwainAcquisitionButton).
         /// </summary>
-        public static PointF Resolution_Default = new PointF(72f, 72f);
+        public static PointF Resolution_Default = new PointF(96f, 96f);
 
         public ImageInfo()
         {

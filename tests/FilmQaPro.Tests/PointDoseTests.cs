@@ -165,10 +165,11 @@ namespace FilmQaPro.Tests
         static readonly double[] SlotDoses = { 0, 25, 50, 80, 150, 250, 400 };
         static float Grey(double dose) { return (float)(0.85 - dose / 1000); }
 
-        // A 72 dpi scan of the jig with each slot's 16 by 16 chip region filled with its grey.
+        // A scan of the jig (at the scan frames' resolution) with each slot's 16 by 16 chip region
+        // filled with its grey.
         static BitmapManaged JigScan()
         {
-            var scan = BitmapManaged.New(new Size(200, 800), new PointF(72, 72));
+            var scan = BitmapManaged.New(new Size(200, 800), ImageInfo.Resolution_Default);
             var pixels = scan.Bitmap64;
             for (int slot = 0; slot < SlotDoses.Length; slot++)
             {
