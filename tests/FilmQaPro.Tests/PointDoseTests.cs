@@ -185,7 +185,7 @@ namespace FilmQaPro.Tests
 
         // As FilmCalibrationControl joins them: each slot's signed chip is read from its QR code,
         // validated and saved, its dose typed, the lot's sequence taken, and one timed scan added.
-        static void CalibrateLot(long lotId, TimeSpan sinceExposure)
+        static CalibrationScanInfo CalibrateLot(long lotId, TimeSpan sinceExposure)
         {
             var info = new CalibrationScanInfo();
             using (var context = new GafPtContext())
@@ -206,6 +206,7 @@ namespace FilmQaPro.Tests
                 context.SaveChanges();
             }
             Assert.Single(info.Scans);
+            return info;
         }
 
         // (Lot numbers stay below 2^24: a chip's signed code holds three bytes of it.)
@@ -216,7 +217,9 @@ namespace FilmQaPro.Tests
             var lotDirectory = new Lot { Id = lotId }.Directory;
             try
             {
-                CalibrateLot(lotId, TimeSpan.FromMinutes(20));
+                var scan = CalibrateLot(lotId, TimeSpan.FromMinutes(20)).Scans[0];
+                // The charts' points: each chip's grey (0..1) against its dose.
+                Assert.All(scan.CalibrationTableLow.Concat(scan.CalibrationTableHigh), point => Assert.Equal(Grey(point.yRef.R), point.xVal.R, 4));
                 using (var context = new GafPtContext())
                 {
                     var stored = context.Calibrations.Where(calibration => calibration.LotId == lotId).OrderBy(calibration => calibration.HighDose).ToArray();

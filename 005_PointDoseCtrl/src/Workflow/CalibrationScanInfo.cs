@@ -109,12 +109,12 @@ namespace PointDoseCtrl.Workflow
     }
 
     /// <summary>
-    /// The mean red, green and blue of a chip region, scaled to 0..1 (1 = Color64.ColorChannelMax).
+    /// The mean red, green and blue of a chip region, as fractions 0..1 of the channel maximum
+    /// (the values of IBitmap64.Statistics).
     /// </summary>
     internal static ColorF MeanColor(Basics.ArrayOfAnyType<ColorChannel, Numerics.ArrayStatistics> statistics)
     {
-      const float scale = Color64.ColorChannelMax;
-      return ColorF.FromArgb((float) statistics[ColorChannel.R].Ave / scale, (float) statistics[ColorChannel.G].Ave / scale, (float) statistics[ColorChannel.B].Ave / scale);
+      return ColorF.FromArgb((float) statistics[ColorChannel.R].Ave, (float) statistics[ColorChannel.G].Ave, (float) statistics[ColorChannel.B].Ave);
     }
   }
 }
