@@ -252,6 +252,19 @@ namespace FilmQaPro.Tests
 
                     var otherLot = new GafPtChip(QrCode(ReadableLabel(new GafPt { Serial = 501, LotId = lotId + 1, Expiration = DateTime.Now.AddDays(30) })), null, location, x, y);
                     Assert.Null(reader.Dose(otherLot, JigScan(), TimeSpan.FromMinutes(25)));
+
+                    // Switched off in the active calibration list, the lot's calibrations are read no more.
+                    using (var form = new Form())
+                    {
+                        var list = new ActiveCalibrationList();
+                        form.Controls.Add(list);
+                        form.Show();
+                        list.Controls.Find("editCheckBox", true).OfType<CheckBox>().Single().Checked = true;
+                        var grid = list.Controls.Find("calibrationsView", true).OfType<DataGridView>().Single();
+                        foreach (var row in grid.Rows.Cast<DataGridViewRow>().Where(row => ((ActiveCalibration)row.DataBoundItem).LotId == lotId))
+                            row.Cells["activeDataGridViewCheckBoxColumn"].Value = false;
+                    }
+                    Assert.Null(reader.Dose(chip, JigScan(), TimeSpan.FromMinutes(25)));
                 }
             }
             finally { if (Directory.Exists(lotDirectory)) Directory.Delete(lotDirectory, true); }

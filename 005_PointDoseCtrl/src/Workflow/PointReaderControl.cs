@@ -45,20 +45,22 @@ namespace PointDoseCtrl.Workflow
       }
     }
 
-    List<Calibration> _activeCalibrations;
-
     /// <summary>
-    /// Reloads the active calibrations (after a film calibration completed or one was switched).
+    /// Drops the context (after a film calibration completed), so the next read goes through a
+    /// fresh one.
     /// </summary>
     public void RefreshContext()
     {
       GafPointContext = null;
-      _activeCalibrations = null;
     }
 
+    /// <summary>
+    /// The active calibrations as the database holds them when a chip is read, so a calibration
+    /// switched off in the active calibration list is no longer used.
+    /// </summary>
     List<Calibration> ActiveCalibrations
     {
-      get { return _activeCalibrations ?? (_activeCalibrations = GafPointContext.Calibrations.Include(calibration => calibration.Lot).Where(calibration => calibration.Active).ToList()); }
+      get { return GafPointContext.Calibrations.Include(calibration => calibration.Lot).Where(calibration => calibration.Active).ToList(); }
     }
 
     /// <summary>
