@@ -22,17 +22,6 @@ namespace PointDoseCtrl.Workflow
       InitializeComponent();
     }
 
-    /// <summary>
-    /// The patient the chips are read for.
-    /// </summary>
-    public PatientInfo Patient
-    {
-      get
-      {
-        return new PatientInfo { LastName = lastNameTextBox.Text, FirstName = firstNameTextBox.Text, ID = idTextBox.Text, DoB = dobPicker.Value.Date };
-      }
-    }
-
     GafPtContext _gafPointContext;
     GafPtContext GafPointContext
     {
@@ -137,25 +126,11 @@ namespace PointDoseCtrl.Workflow
 
     private void InitializeComponent()
     {
-      patientGroupBox = new GroupBox();
-      lastNameTextBox = new TextBox();
-      firstNameTextBox = new TextBox();
-      idTextBox = new TextBox();
-      dobPicker = new DateTimePicker();
       exposureTimePicker = new DateTimePicker();
       scanButton = new TwainAcquisitionButton();
       scanImage = new ScanImageControl();
       dosesView = new DataGridView();
       SuspendLayout();
-
-      patientGroupBox.Text = "Patient";
-      patientGroupBox.Location = new Point(3, 3);
-      patientGroupBox.Size = new Size(260, 150);
-      AddLabelled(patientGroupBox, "Last Name:", lastNameTextBox, 20);
-      AddLabelled(patientGroupBox, "First Name:", firstNameTextBox, 50);
-      AddLabelled(patientGroupBox, "ID:", idTextBox, 80);
-      dobPicker.Format = DateTimePickerFormat.Short;
-      AddLabelled(patientGroupBox, "Date of Birth:", dobPicker, 110);
 
       exposureTimePicker.Format = DateTimePickerFormat.Time;
       exposureTimePicker.ShowUpDown = true;
@@ -189,7 +164,6 @@ namespace PointDoseCtrl.Workflow
       scanImage.MinimumSize = new Size(259, 915);
       scanImage.Size = new Size(259, 915);
 
-      Controls.Add(patientGroupBox);
       Controls.Add(scanButton);
       Controls.Add(dosesView);
       Controls.Add(scanImage);
@@ -199,19 +173,6 @@ namespace PointDoseCtrl.Workflow
       PerformLayout();
     }
 
-    static void AddLabelled(Control parent, string text, Control control, int y)
-    {
-      parent.Controls.Add(new Label { Text = text, Location = new Point(6, y + 3), AutoSize = true });
-      control.Location = new Point(97, y);
-      control.Size = new Size(155, 20);
-      parent.Controls.Add(control);
-    }
-
-    private GroupBox patientGroupBox;
-    private TextBox lastNameTextBox;
-    private TextBox firstNameTextBox;
-    private TextBox idTextBox;
-    private DateTimePicker dobPicker;
     private DateTimePicker exposureTimePicker;
     private TwainAcquisitionButton scanButton;
     private ScanImageControl scanImage;
