@@ -165,10 +165,11 @@ namespace FilmQaPro.Tests
         static readonly double[] SlotDoses = { 0, 25, 50, 80, 150, 250, 400 };
         static float Grey(double dose) { return (float)(0.85 - dose / 1000); }
 
-        // A 72 dpi scan of the jig with each slot's 16 by 16 chip region filled with its grey.
+        // A scan of the jig (at the scan frames' resolution) with each slot's 16 by 16 chip region
+        // filled with its grey.
         static BitmapManaged JigScan()
         {
-            var scan = BitmapManaged.New(new Size(200, 800), new PointF(72, 72));
+            var scan = BitmapManaged.New(new Size(200, 800), ImageInfo.Resolution_Default);
             var pixels = scan.Bitmap64;
             for (int slot = 0; slot < SlotDoses.Length; slot++)
             {
@@ -184,7 +185,7 @@ namespace FilmQaPro.Tests
 
         // As FilmCalibrationControl joins them: each slot's signed chip is read from its QR code,
         // validated and saved, its dose typed, the lot's sequence taken, and one timed scan added.
-        static void CalibrateLot(long lotId, TimeSpan sinceExposure)
+        static CalibrationScanInfo CalibrateLot(long lotId, TimeSpan sinceExposure)
         {
             var info = new CalibrationScanInfo();
             using (var context = new GafPtContext())
@@ -205,6 +206,7 @@ namespace FilmQaPro.Tests
                 context.SaveChanges();
             }
             Assert.Single(info.Scans);
+            return info;
         }
 
         // (Lot numbers stay below 2^24: a chip's signed code holds three bytes of it.)
@@ -215,7 +217,9 @@ namespace FilmQaPro.Tests
             var lotDirectory = new Lot { Id = lotId }.Directory;
             try
             {
-                CalibrateLot(lotId, TimeSpan.FromMinutes(20));
+                var scan = CalibrateLot(lotId, TimeSpan.FromMinutes(20)).Scans[0];
+                // The charts' points: each chip's grey (0..1) against its dose.
+                Assert.All(scan.CalibrationTableLow.Concat(scan.CalibrationTableHigh), point => Assert.Equal(Grey(point.yRef.R), point.xVal.R, 4));
                 using (var context = new GafPtContext())
                 {
                     var stored = context.Calibrations.Where(calibration => calibration.LotId == lotId).OrderBy(calibration => calibration.HighDose).ToArray();
@@ -248,6 +252,19 @@ namespace FilmQaPro.Tests
 
                     var otherLot = new GafPtChip(QrCode(ReadableLabel(new GafPt { Serial = 501, LotId = lotId + 1, Expiration = DateTime.Now.AddDays(30) })), null, location, x, y);
                     Assert.Null(reader.Dose(otherLot, JigScan(), TimeSpan.FromMinutes(25)));
+
+                    // Switched off in the active calibration list, the lot's calibrations are read no more.
+                    using (var form = new Form())
+                    {
+                        var list = new ActiveCalibrationList();
+                        form.Controls.Add(list);
+                        form.Show();
+                        list.Controls.Find("editCheckBox", true).OfType<CheckBox>().Single().Checked = true;
+                        var grid = list.Controls.Find("calibrationsView", true).OfType<DataGridView>().Single();
+                        foreach (var row in grid.Rows.Cast<DataGridViewRow>().Where(row => ((ActiveCalibration)row.DataBoundItem).LotId == lotId))
+                            row.Cells["activeDataGridViewCheckBoxColumn"].Value = false;
+                    }
+                    Assert.Null(reader.Dose(chip, JigScan(), TimeSpan.FromMinutes(25)));
                 }
             }
             finally { if (Directory.Exists(lotDirectory)) Directory.Delete(lotDirectory, true); }
