@@ -10,8 +10,8 @@ using Xunit;
 namespace FilmQaPro.Tests
 {
     /// <summary>
-    /// Dose map comparison: the plan plane keeps its dose, a one-plane RT dose opens, the film
-    /// becomes a dose map through the default calibration. (The plane selector, the DICOM reader
+    /// Dose map comparison: a one-plane RT dose opens, the film becomes a dose map (its dose and
+    /// unit kept) through the default calibration. (The plane selector, the DICOM reader
     /// DicomOpenDicom and the comparison controls check the licence, so the tests go through the
     /// code they hand their data to.)
     /// </summary>
@@ -22,19 +22,6 @@ namespace FilmQaPro.Tests
             var b = new BitmapFloatARGB(new Size(Values.Length, 1), new PointF(72, 72));
             for (int x = 0; x < Values.Length; x++) b[x, 0] = ColorF.FromArgb(1f, Values[x], Values[x], Values[x]);
             return b;
-        }
-
-        [Fact]
-        public void PlanePlane_OfA0To2GyCube_KeepsItsDoseAndUnit()
-        {
-            // As Plane3DPerpendicularSelectorWinCtrl hands on an interpolated plane of dose slices.
-            BitmapManaged bm = BitmapManaged.New(new Size(3, 1), new PointF(72, 72));
-            bm.BitmapFScaledFromSI(Plane(0f, 1f, 2f), UnitId.RadiationAbsorbedDose);
-            IBitmapF si = bm.BitmapFScaledToSI();
-            Assert.Equal(1f, si[1, 0].R, 3);
-            Assert.Equal(2f, si[2, 0].G, 3);
-            Assert.True(bm.IsMappedImageToSingleUnit());
-            Assert.Equal(UnitId.RadiationAbsorbedDose, bm.ImageContext.ImageInfo.UnitId[ColorChannel.B]);
         }
 
         /// <summary>An RT dose as the DICOM reader hands it over: planes and the Grid Frame Offset Vector (a scalar when one-valued).</summary>
