@@ -28,12 +28,13 @@ namespace BasicsWinCtrl
             {
                 BitmapManagedAtala bm = new BitmapManagedAtala(FileName, Str_Origin);
                 // When the default bitmap type is the Atala one, the loaded object is returned as
-                // is; otherwise its pixels and a cloned image info are copied into a new
+                // is; otherwise its pixels, a cloned image info and its name are copied into a new
                 // default-type bitmap.
                 if (BitmapManaged.TypeDefault == typeof(BitmapManagedAtala)) return bm;
                 BitmapManaged bmnew = BitmapManaged.New(bm.Size, bm.Resolution);
                 bmnew.BitmapF = bm.BitmapF;
                 bmnew.ImageContext.ImageInfo = bm.ImageContext.ImageInfo.CloneSmart();
+                bmnew.Name = bm.Name;
                 return bmnew;
             }
             catch (Exception e)
@@ -92,6 +93,7 @@ namespace BasicsWinCtrl
                 BitmapManaged bmnew = BitmapManaged.New(bm.Size, bm.Resolution);
                 bmnew.BitmapF = bm.BitmapF;
                 bmnew.ImageContext.ImageInfo = bm.ImageContext.ImageInfo.CloneSmart();
+                bmnew.Name = bm.Name;
                 return bmnew;
             }
             catch (Exception e)

@@ -29,13 +29,14 @@ namespace BasicsWinCtrl
 
         /// <summary>
         /// Reads the first image of the file FileName (TIFF, PNG, or any format a decoder is
-        /// registered for).
+        /// registered for); the image is named after the file without extension.
         /// </summary>
         public BitmapManagedAtala(string FileName, string Origin)
         {
             using (AtalaImage AtalaImage = new AtalaImage(FileName))
                 AssignFromAtalaImage(AtalaImage);
             this.Origin = Origin;
+            Name = Path.GetFileNameWithoutExtension(FileName);
             Uri = new Uri(Path.GetFullPath(FileName));
         }
 

@@ -14,7 +14,7 @@ namespace BasicsWinCtrl
     /// ImageContext (meaning of the values, frame in the source, source device), a name, the file
     /// it came from, and the selectors placed on it (frames, fiducials, paths). BitmapF gives the
     /// pixels as floats 0..1; Bitmap a System.Drawing.Bitmap for display.
-    /// New() creates an object of TypeDefault (the main program sets it); the derived classes add
+    /// New() creates an object of TypeDefault (BitmapManagedWin unless set); the derived classes add
     /// the reading and writing of image files.
     /// </summary>
     public abstract class BitmapManaged : ObjectBaseExceptionRequester, IRecurSerializable, ICloneable

@@ -150,7 +150,7 @@ namespace BasicsWinCtrl
 							// Per-channel value centres inside the current frame, worked out once
 							// at build time. Moving the frame afterwards does not update these
 							// targets until the menu is rebuilt.
-							ArrayOfAnyType<ColorChannel, PointF> ValueCenter_Frame = BitmapManagedReference_BitmapF.ValueCenter(ir_Registrator.Frame.Frame.ToRectangle());
+							ArrayOfAnyType<ColorChannel, PointF> ValueCenter_Frame = BitmapManagedReference_BitmapF.ValueCenter(Frame.ToRectangle());
 
 							// Adds one item per RGB channel. The label combines the unit short
 							// name and the channel name, both in lower case.

@@ -133,7 +133,9 @@ namespace BasicsWinCtrl
       BitmapManagedSetActive = true;
       try
       {
+        if (BitmapManagedReference_ != null) BitmapManagedReference_.FramesChanged -= BitmapManagedReference_FramesChanged;
         BitmapManagedReference_ = Reference;
+        if (Reference != null) Reference.FramesChanged += BitmapManagedReference_FramesChanged;
         BitmapManagedRegistrant_ = Registrant;
         BitmapManagedReferenceRangeOrg = Reference != null && Reference.ImageContext.ImageInfo != null ? Reference.ImageContext.ImageInfo.Range.CloneSmart() : null;
         ir_Registrator.BitmapManagedReference = Reference;
@@ -145,6 +147,7 @@ namespace BasicsWinCtrl
       {
         BitmapManagedSetActive = false;
       }
+      BitmapManagedReferenceSelectionFrameUpdate();
       InvalidateBitmapManagedRegistrantProjected();
       BitmapManagedChanged?.Invoke(this, EventArgs.Empty);
     }
@@ -262,6 +265,29 @@ namespace BasicsWinCtrl
     }
     public event EventHandler BitmapManagedReferenceSelectionFrameChanged;
     public event EventHandler BitmapManagedReferenceSelectionFrameFrameChanged;
+
+    private BitmapRegionSelector BitmapManagedReferenceSelectionFrame_;
+
+    /// <summary>
+    /// Follows the reference's selection frame: the registrator shows it (the Frame items move
+    /// it), BitmapManagedReferenceSelectionFrameChanged is raised when it becomes another one, and
+    /// BitmapManagedReferenceSelectionFrameFrameChanged (through the selector's FrameChanged) when
+    /// its rectangle changes.
+    /// </summary>
+    private void BitmapManagedReferenceSelectionFrameUpdate()
+    {
+      BitmapRegionSelector brs = BitmapManagedReferenceSelectionFrame;
+      if (brs == BitmapManagedReferenceSelectionFrame_) return;
+      ir_Registrator.Frame = brs;
+      if (BitmapManagedReferenceSelectionFrame_ != null) BitmapManagedReferenceSelectionFrame_.FrameChanged -= BitmapManagedReferenceSelectionFrame_FrameChanged;
+      BitmapManagedReferenceSelectionFrame_ = brs;
+      if (brs != null) brs.FrameChanged += BitmapManagedReferenceSelectionFrame_FrameChanged;
+      BitmapManagedReferenceSelectionFrameChanged?.Invoke(this, EventArgs.Empty);
+    }
+
+    private void BitmapManagedReference_FramesChanged(object sender, EventArgs e) => BitmapManagedReferenceSelectionFrameUpdate();
+
+    private void BitmapManagedReferenceSelectionFrame_FrameChanged(object sender, EventArgs e) => BitmapManagedReferenceSelectionFrameFrameChanged?.Invoke(this, EventArgs.Empty);
 
     private static readonly float[] DefaultSelectorFrameArea_PreDef = new float[] { 0.25f, 0.5f, 0.75f, 0.9f };
     private bool DefaultSelectorFrameArea_CompensateAngle = true;

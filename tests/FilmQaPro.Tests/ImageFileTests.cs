@@ -24,7 +24,7 @@ namespace FilmQaPro.Tests
         }
 
         [Fact]
-        public void FilmFormats_RegisteredAsMainDoes_ReachTheBitmapPathManagerAndTheFilters()
+        public void FilmFormats_RegisteredAsMainDoes_ReachTheBitmapPathManagerAndTheFiltersAndNameTheFilm()
         {
             try
             {
@@ -32,7 +32,11 @@ namespace FilmQaPro.Tests
                 IPathManager pm = FileDialogs.PathManagerBitmap;
                 Assert.Equal(".tif", pm.Ext);
                 Assert.True(pm.ExtAlternative.IndexOf(".png") >= 0);
-                Assert.IsType<BitmapManagedFileHandlerTif>(BitmapManagedFileHandlerColl.FileExtensionToFileHandler(".tiff", true, false));
+                var tif = BitmapManagedFileHandlerColl.FileExtensionToFileHandler(".tiff", true, false);
+                Assert.IsType<BitmapManagedFileHandlerTif>(tif);
+                string file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "film 7.tif");
+                tif.Writer(new BitmapManagedAtala(new Size(3, 2), new PointF(72, 72)), file);
+                Assert.Equal("film 7", tif.Reader(file).Name);
                 string filter = FileDialogs.BitmapFileSaveDialog.Filter;
                 Assert.Contains("|*.tif|", filter);
                 Assert.Contains("|*.png|", filter);
