@@ -261,7 +261,8 @@ namespace BasicsWinCtrl
     public int AddMenuItem_Tools(ToolStripItemCollection tsic) => AddMenuItem_Tools(tsic, tsic.Count);
 
     /// <summary>
-    /// Menu items of the region of interest: remove it or make it the whole reference.
+    /// Menu items of the region of interest: remove it or make it the whole reference. Both act on
+    /// the reference's frames, whose FramesChanged makes the owner set Frame again.
     /// </summary>
     public int AddMenuItem_FrameOptions(ToolStripItemCollection tsic)
     {
@@ -269,10 +270,20 @@ namespace BasicsWinCtrl
       tsic.Add(ToolStripMenuItemNew("Region of interest: whole image", (ss, ee) =>
       {
         if (BitmapManagedReference_ != null)
-          Frame = new BitmapRegionSelector { Frame = new RectangleF(PointF.Empty, BitmapManagedReference_.Size) };
+          ReferenceRegionOfInterestReplace(new BitmapRegionSelector { Frame = new RectangleF(PointF.Empty, BitmapManagedReference_.Size) });
       }, false, BitmapManagedReference_ != null, null));
-      tsic.Add(ToolStripMenuItemNew("Remove region of interest", (ss, ee) => Frame = null, false, Frame_ != null, null));
+      tsic.Add(ToolStripMenuItemNew("Remove region of interest", (ss, ee) => ReferenceRegionOfInterestReplace(null), false, Frame_ != null, null));
       return tsic.Count - N;
+    }
+
+    /// <summary>
+    /// Puts brs first in the reference's frames in place of the region of interest (Frame), or only
+    /// takes that out when brs is null; exclusion regions stay.
+    /// </summary>
+    private void ReferenceRegionOfInterestReplace(BitmapRegionSelector brs)
+    {
+      BitmapRegionSelector[] frames = (~BitmapManagedReference_.Frames).Filter(brsx => brsx != Frame_);
+      BitmapManagedReference_.Frames = brs != null ? new[] { brs }.Append(frames) : frames;
     }
 
     #endregion
