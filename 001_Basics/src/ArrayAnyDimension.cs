@@ -500,6 +500,8 @@ namespace Basics {
 			Length_			= info.GetValue<int[]>(prefix + 8.ToString());
 			Length2			= info.GetValue<int[]>(prefix + 9.ToString());
 			Idx2			= info.GetValue<int[]>(prefix + 10.ToString());
+			Idx1			= 0;
+			if (Idx2 != null) for (int i = 0; i < LengthLength_; i++) if (i != Idx0 && Array.IndexOf(Idx2, i) < 0) Idx1 = i;
 			Idx2_Offset		= info.GetValue<ulong[]>(prefix + 11.ToString());
 			Arr1			= info.GetValue<T[]>(prefix + 12.ToString());
 			Arr				= info.GetValue<T[][]>(prefix + 13.ToString());

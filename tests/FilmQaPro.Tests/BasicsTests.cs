@@ -56,6 +56,18 @@ namespace FilmQaPro.Tests
         }
 
         [Fact]
+        public void ArrayAnyDimension_Rank3_RestoredFromSerializedData_ReadsTheSameCells()
+        {
+            // Lengths {2,5,3} pair dimensions 1 and 2 into the outer array.
+            var a = new ArrayAnyDimension<double>(2, 5, 3);
+            for (int i = 0; i < 2; i++) for (int j = 0; j < 5; j++) for (int k = 0; k < 3; k++) a[i, j, k] = 100 * i + 10 * j + k;
+            byte[] mem = RecurSerializable.SerializeFlatToMem((p, info, c) => a.GetObjectData(p + "a", info, c));
+            var back = new ArrayAnyDimension<double>(1);
+            RecurSerializable.DeserializeFlatFromMem(mem, (p, info, c) => back.SetObjectData(p + "a", info, c));
+            for (int i = 0; i < 2; i++) for (int j = 0; j < 5; j++) for (int k = 0; k < 3; k++) Assert.Equal(100 * i + 10 * j + k, back[i, j, k]);
+        }
+
+        [Fact]
         public void DigitalSignature_EncryptDecryptRoundTrip_TamperedRefused()
         {
             var sender = DigitalSignature.PrivateKeyNew();
