@@ -84,10 +84,12 @@ namespace Basics {
   /// </summary>
   public int IndexOf(ObjType Obj) {
    int n = lst_History.Count;
-   if (n == 0 || CompareObjType(Obj, lst_History[0]) < 0)
+   if (n == 0 || CompareObjType(Obj, lst_History[0]) <= 0)
     return 0;
    if (CompareObjType(Obj, lst_History[n-1]) > 0)
     return -n;
+   if (CompareObjType(Obj, lst_History[n-1]) == 0)
+    return n-1;
    int lo = 0;
    int hi = n-1;
    for (;;) {
@@ -107,6 +109,7 @@ namespace Basics {
   public void Add(ObjType Obj) {
    if (lst_History.Count == 0) {
     lst_History.Add(Obj); 
+    if (ObjectsChanged != null) ObjectsChanged(this, EventArgs.Empty);
     return;
    }
    int i = IndexOf(Obj);
@@ -120,9 +123,9 @@ namespace Basics {
    if (ObjectsChanged != null) ObjectsChanged(this, EventArgs.Empty);
   }
   public object Clone() {
-   // Only the items and the limit are copied. The comparer comes from the default constructor, and
-   // handlers and Tag are not copied.
+   // Only the items, the limit and the comparer are copied. Handlers and Tag are not copied.
    BufferSorted<ObjType> lc = new BufferSorted<ObjType>();
+   lc.CompareObjType = CompareObjType;
    lc.lst_History.AddRange(lst_History);
    lc.LengthMax_ = LengthMax_;
    return lc;

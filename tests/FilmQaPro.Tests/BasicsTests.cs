@@ -112,6 +112,14 @@ namespace FilmQaPro.Tests
         }
 
         [Fact]
+        public void BufferSorted_AddingItemsEqualToTheFirstOrLast_StoresNoDuplicate()
+        {
+            var buffer = new BufferSorted<int>();
+            foreach (int v in new[] { 10, 20, 30, 40, 40, 10 }) buffer.Add(v);
+            Assert.Equal(new[] { 10, 20, 30, 40 }, buffer.Objects);
+        }
+
+        [Fact]
         public void UndoRedoAndHistoryBuffers_KeepOrderAndLimits()
         {
             var ur = new UndoRedoBuffer<string>(3);
