@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 
 namespace Basics
 {
@@ -30,7 +31,7 @@ namespace Basics
             else if (double.IsNegativeInfinity(val))
                 sRaw = @"double.NegativeInfinity";
             else
-                sRaw = val.ToString(DblFormat);
+                sRaw = val.ToString(DblFormat, CultureInfo.InvariantCulture);
             string sDbl;
             if (sRaw.Length < DblLengthMin)
             {
