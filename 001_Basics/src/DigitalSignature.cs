@@ -275,10 +275,9 @@ namespace Basics
 
         public static bool IsHexString(string s)
         {
-            int Result;
-            if (!int.TryParse(s, out Result))
+            if (string.IsNullOrEmpty(s))
                 return false;
-            return HexValue.IndexOf(Result) >= 0;
+            return s.All(c => Uri.IsHexDigit(c));
         }
 
         public static class Sender
