@@ -86,17 +86,18 @@ namespace Basics
         public static string Origin_User(string Origin)
         {
             if (Origin == null) return Origin;
-            // Only AM/PM-style origins are split; for any other form the whole string is returned
-            // as the user name.
-            if (!Origin.EndsWith("AM") && !Origin.EndsWith("PM")) return Origin;
+            // With an AM/PM ending the last three words are taken as date, time and marker,
+            // otherwise the last two as date and time; if they do not parse, the whole string is
+            // returned as the user name.
+            int nparts = (Origin.EndsWith("AM") || Origin.EndsWith("PM")) ? 3 : 2;
             String[] ostr = Origin.Split(' ');
-            if (ostr.Length < 3) return Origin;
+            if (ostr.Length < nparts) return Origin;
             DateTime dt = DateTime.MinValue;
-            int idtstr = ostr.Length - 3;
-            if (DateTime.TryParse(ostr[idtstr] + " " + ostr[idtstr + 1] + " " + ostr[idtstr + 2], out dt))
+            int idtstr = ostr.Length - nparts;
+            if (DateTime.TryParse(String.Join(" ", ostr, idtstr, nparts), out dt))
             {
-                // The user name is rebuilt from every word before the last three, so spaces inside
-                // it are kept.
+                // The user name is rebuilt from every word before the date and time words, so
+                // spaces inside it are kept.
                 String User = ostr[0]; for (int k = 1; k < idtstr; k++) User += " " + ostr[k];
                 return User;
             }
@@ -129,15 +130,15 @@ namespace Basics
         /// <returns>True if the string is an origin.</returns>
         public static bool IsOriginString(string str)
         {
-            // A valid origin has exactly three words: a name that contains a backslash, then a
-            // parsable date, then a parsable time.
+            // A valid origin has three words (four when the time ends with an AM/PM marker): a
+            // name that contains a backslash, then a parsable date, then a parsable time.
             if (str.IsNullOrTrimmedEmpty()) return false;
             string[] ostr = str.Split(new string[] { " " }, StringSplitOptions.RemoveEmptyEntries);
-            if (ostr.Length != 3) return false;
+            if (ostr.Length != 3 && !(ostr.Length == 4 && (ostr[3] == "AM" || ostr[3] == "PM"))) return false;
             if (ostr[0].IndexOf('\\') < 0) return false;
             DateTime dt;
             if (!DateTime.TryParse(ostr[1], out dt)) return false;
-            if (!DateTime.TryParse(ostr[2], out dt)) return false;
+            if (!DateTime.TryParse(String.Join(" ", ostr, 2, ostr.Length - 2), out dt)) return false;
             return true;
         }
         /// <summary>

@@ -112,6 +112,21 @@ namespace FilmQaPro.Tests
         }
 
         [Fact]
+        public void ObjectBase_OriginsOf24HourAnd12HourCultures_GiveTheUserAndAreOrigins()
+        {
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            var dt = new DateTime(2026, 12, 13, 21, 3, 4);
+            try
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = System.Globalization.CultureInfo.InvariantCulture;
+                Assert.Equal(@"DOMAIN\user", ObjectBase.Origin_User(ObjectBase.Origin_Get(@"DOMAIN\user", dt)));
+                System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("en-US");
+                Assert.True(ObjectBase.IsOriginString(ObjectBase.Origin_Get(@"DOMAIN\user", dt)));
+            }
+            finally { System.Threading.Thread.CurrentThread.CurrentCulture = culture; }
+        }
+
+        [Fact]
         public void BufferSorted_AddingItemsEqualToTheFirstOrLast_StoresNoDuplicate()
         {
             var buffer = new BufferSorted<int>();
