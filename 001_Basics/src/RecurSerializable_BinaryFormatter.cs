@@ -146,9 +146,9 @@ namespace Basics
 			}
 			if (objType==null)
 			{
-				if (sArr.Length>2)
+				Uri uri;
+				if (sArr.Length>2 && Uri.TryCreate(sArr[2], UriKind.Absolute, out uri))
 				{
-					Uri uri = new Uri(sArr[2]);
 					if (File.Exists(uri.AbsolutePath))
 					{
 						Assembly assembly = Assembly.LoadFile(uri.AbsolutePath);
