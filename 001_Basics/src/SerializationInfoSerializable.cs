@@ -173,6 +173,17 @@ namespace Basics {
           for (int i = 0; i < val.Length; i++) this.AddValue(name + i.ToString(), val[iLBnd + i]);
         } else this.AddValue(name, null as System.Type);
       }
+      private void AddValueArray(string name, Array val) {
+        // The layout holds one dimension, and only objects, Guids and enums can be written as elements;
+        // any other array is stored as null, as before.
+        Type TE = val.GetType().GetElementType();
+        if (val.Rank != 1 || (TE.IsValueType && TE != typeof(Guid) && !TE.IsEnum)) {this.AddValue(name, null as System.Type); return;}
+        this.AddValue(name, TE);
+        this.BinWriter.Write(val.Length);
+        this.BinWriter.Write(val.GetLowerBound(0));
+        int i = 0;
+        foreach (object o in val) {this.AddValue(name + i.ToString(), o); i++;}
+      }
       public void AddValue(string name, object val, Type type) {this.AddValue(name, val);} // type is encoded in serialized objects, external one not needed
       public void AddValue(string name, object val) {
         if (val == null) {
@@ -202,7 +213,7 @@ namespace Basics {
             else if (T == typeof(short[]))    {this.AddValue(name + 0.ToString(), (int)ObjTypeCase.ArrayInt16);    this.AddValue(name + 1.ToString(), val as short[]);}
             else if (T == typeof(byte[]))     {this.AddValue(name + 0.ToString(), (int)ObjTypeCase.ArrayByte);     this.AddValue(name + 1.ToString(), val as byte[]);}
             else if (T == typeof(Type[]))     {this.AddValue(name + 0.ToString(), (int)ObjTypeCase.ArrayType);     this.AddValue(name + 1.ToString(), val as Type[]);}
-            else if (T.IsArray)               {this.AddValue(name + 0.ToString(), (int)ObjTypeCase.ArrayObject);   this.AddValue(name + 1.ToString(), val as object[]);}
+            else if (T.IsArray)               {this.AddValue(name + 0.ToString(), (int)ObjTypeCase.ArrayObject);   this.AddValueArray(name + 1.ToString(), (Array)val);}
             else if (val is Guid)             {this.AddValue(name + 0.ToString(), (int)ObjTypeCase.Guid);          this.AddValue(name + 1.ToString(), (Guid)val);}
             else if (val is Type)             {this.AddValue(name + 0.ToString(), (int)ObjTypeCase.Type);          this.AddValue(name + 1.ToString(), (Type)val);}
             else if (val is Enum)             {this.AddValue(name + 0.ToString(), (int)ObjTypeCase.Enum);          this.AddValue(name + 1.ToString(), (Enum)val);}
@@ -327,7 +338,7 @@ namespace Basics {
       public void AddValue(string name, bool val) {this.BinWriter.Write(name); this.BinWriter.Write(val);}
       public void AddValue(string name, System.Type val) {string result = null; if (val != null) {System.Reflection.AssemblyName an = val.Assembly.GetName(); result = val.FullName + "," + an.Name;     if ((!(val.Assembly.GlobalAssemblyCache)) && (val.Assembly != System.Reflection.Assembly.GetExecutingAssembly()) && (val.Assembly != System.Reflection.Assembly.GetCallingAssembly())) result += "," + an.CodeBase;} this.AddValue(name, result);}
       public void AddValue(string name, Guid val) {this.AddValue(name, val.ToString());}
-      public void AddValue(string name, Enum val) {System.Type type = val.GetType(); this.AddValue(name, type); this.BinWriter.Write(Enum.GetName(type, val));}
+      public void AddValue(string name, Enum val) {System.Type type = val.GetType(); this.AddValue(name, type); this.BinWriter.Write(val.ToString());}
       //---------------------------------------------------------------------
       public void SetType(System.Type type) {}// used only for internal BinaryFormatter application
       //---------------------------------------------------------------------

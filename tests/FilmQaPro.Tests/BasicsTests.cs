@@ -56,6 +56,19 @@ namespace FilmQaPro.Tests
         }
 
         [Fact]
+        public void SerializeFlat_GuidArrayAndCombinedFlagsEnum_ComeBack()
+        {
+            var ids = new[] { Guid.NewGuid(), Guid.NewGuid() };
+            var attributes = FileAttributes.ReadOnly | FileAttributes.Hidden;
+            byte[] mem = RecurSerializable.SerializeFlatToMem((p, info, c) => { info.AddValue(p + "ids", (object)ids); info.AddValue(p + "fa", (object)attributes); });
+            Guid[] idsBack = null;
+            object attributesBack = null;
+            RecurSerializable.DeserializeFlatFromMem(mem, (p, info, c) => { idsBack = info.GetValue<Guid[]>(p + "ids"); attributesBack = info.GetValue(p + "fa", typeof(FileAttributes)); });
+            Assert.Equal(ids, idsBack);
+            Assert.Equal(attributes, attributesBack);
+        }
+
+        [Fact]
         public void ArrayAnyDimension_Rank3_RestoredFromSerializedData_ReadsTheSameCells()
         {
             // Lengths {2,5,3} pair dimensions 1 and 2 into the outer array.
