@@ -31,6 +31,7 @@ namespace Basics
 			ChangeAutoInvoke = true;
 
 			this.TimerCallback = TimerCallback;
+			Owner = State;
 			DueTime_ = Math.Max(0, DueTime);
 			Period_ = Math.Max(PeriodMinMin_ms, Period);
 			WaitHandle = new AutoResetEvent(false);
@@ -121,6 +122,7 @@ namespace Basics
 					}
 					catch (ThreadAbortException) { /* minimize traffic */ }
 					catch (Exception e) { ExceptionRequest(GetType().Name + ".Worker: Exception invoking event, owner = '" + Owner?.ToString() + "'.", e); }
+					finally { WorkerActive = false; }
 				}
 				// calculate wait time
 				if (PeriodStartsWithCallBack) ms = ((Period_ms - DateTime.Now.Subtract(DT).TotalMilliseconds.ToInt()).Max(PeriodMinMin_ms));
