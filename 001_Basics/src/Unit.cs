@@ -418,7 +418,7 @@ namespace Basics
          u.Append(ScaleCast(u["P"] as IUnitLinearCast, "centi"));
          u.Append(ScaleCast(u["P"] as IUnitLinearCast, "micro"));
          u.Append("Pound per foot and second", "lb/(ft s)",
-            100.0 * (Mass["lb"] as IUnitLinearCast).Multiplier / (Length["ft"] as IUnitLinearCast).Multiplier);
+            1000.0 * (Mass["lb"] as IUnitLinearCast).Multiplier / (Length["ft"] as IUnitLinearCast).Multiplier);
 
          double inch = (Length["in"] as IUnitLinearCast).Multiplier;
          double foot = (Length["ft"] as IUnitLinearCast).Multiplier;
@@ -442,14 +442,14 @@ namespace Basics
          double wh = (Energy["Wh"] as IUnitLinearCast).Multiplier;
 
          SurfaceEnergyDensity = u = new Unit(UnitId.SurfaceEnergyDensity);
-         u.Append("Joule per square centimeter", "J/cm²", 0.01);
+         u.Append("Joule per square centimeter", "J/cm²", 0.0001);
          u.Append("Newton per meter", "N/m", 1.0);
          u.Append("Newton per centimeter", "N/cm", 0.01);
          u.Append("dyne per meter", "dyn/m", 100000.0);
          u.Append("erg per square meter", "erg/m²", 1e+07);
-         u.Append("erg per square centimeter", "erg/cm²", 100000.0);
+         u.Append("erg per square centimeter", "erg/cm²", 1000.0);
          u.Append("Calories per square meter", "cal/m²", cal);
-         u.Append("Calories per square centimeter", "cal/cm²", 0.01, "cal/m²");
+         u.Append("Calories per square centimeter", "cal/cm²", 0.0001, "cal/m²");
          u.Append("Watt hours per square meter", "Wh/m²", wh);
          u.Append("British thermal units per square meter", "Btu/m²", btu);
 
@@ -592,7 +592,7 @@ namespace Basics
          u.Append("milli Sievert", "mSv", 1000.0);
          u.Append("micro Sievert", "µSv", 1e+06);
          u.Append("nano Sievert", "nSv", 1e+09);
-         u.Append("Rem", "rem", 0.01);
+         u.Append("Rem", "rem", 100.0);
          u.Append("milli Rem", "mrem", 1000.0, "Rem");
          u.Append("micro Rem", "µrem", 1e+06, "Rem");
          u.Append("kilo Rem", "krem", 0.001, "Rem");
@@ -1069,8 +1069,9 @@ namespace Basics
       /// <returns>SI value as string in unit base.</returns>
       static public string UnitStringFromSI(double SI, IUnitCast uc, bool TryDifferential)
       {
-         // Linear casts are formatted through FromSI_diff; all other casts go through FromSI.
-         if (uc is IUnitLinearCast)
+         // Linear casts are formatted through FromSI_diff when TryDifferential is set; all other
+         // cases go through FromSI.
+         if (TryDifferential && uc is IUnitLinearCast)
             return (uc as IUnitLinearCast).FromSI_diff(SI).ToString(uc.Format) + " " + uc.ShortName;
          else
             return uc.FromSI(SI).ToString(uc.Format) + " " + uc.ShortName;
@@ -2206,6 +2207,15 @@ namespace Basics
          ArrayList al = new ArrayList(Casts_);
          al.RemoveAt(idx);
          Casts_ = al.ToArray(typeof(IUnitCast)) as IUnitCast[];
+         if (idx < idx_std)
+            idx_std--;
+         else if (idx == idx_std)
+         {
+            uc.FormatChange -= eh_Standard_FormatChange;
+            idx_std = -1;
+            if (Casts_.Length > 0)
+               StandardIndex = 0;
+         }
          if (UnitRemoved_ != null) UnitRemoved_(this, uc, idx);
       }
 
