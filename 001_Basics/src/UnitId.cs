@@ -466,10 +466,10 @@ namespace Basics
         public static IUnitId UnitIdSquare(Guid Guid, IUnitId Id)
         {
             // Short symbols of up to 3 characters are suffixed directly, such as "Pa²". Longer
-            // ones are bracketed so the power covers the whole unit, such as "(J/K)²". The check
-            // is on length, not on content, so "m/s" becomes "m/s²".
+            // ones are bracketed so the power covers the whole unit, such as "(J/K)²". Symbols
+            // with a '/' or an inner space are always bracketed, so "m/s" becomes "(m/s)²".
             return new UnitId(Guid, Id.ShortName + " square", Id.Name + " square", "Square " + Id.SI.Name,
-                (Id.SI.ShortName.Length <= 3 ? Id.SI.ShortName : '(' + Id.SI.ShortName + ')') + "²");
+                (Id.SI.ShortName.Length <= 3 && Id.SI.ShortName.Trim().IndexOfAny(new[] { '/', ' ' }) < 0 ? Id.SI.ShortName : '(' + Id.SI.ShortName + ')') + "²");
         }
         // UnitIdCubic
         public static IUnitId UnitIdCubic(IUnitId Id)
@@ -482,7 +482,7 @@ namespace Basics
             // The bracketing rule is the same as for squares. For example, "mol" becomes "mol³"
             // and "J/mol" becomes "(J/mol)³".
             return new UnitId(Guid, Id.ShortName + " cubic", Id.Name + " cubic", "Cubic " + Id.SI.Name,
-                (Id.SI.ShortName.Length <= 3 ? Id.SI.ShortName : '(' + Id.SI.ShortName + ')') + "³");
+                (Id.SI.ShortName.Length <= 3 && Id.SI.ShortName.Trim().IndexOfAny(new[] { '/', ' ' }) < 0 ? Id.SI.ShortName : '(' + Id.SI.ShortName + ')') + "³");
         }
         // UniqueUnitIds
         public static IUnitId[] UniqueUnitIds(IUnitId[] UnitIds)
