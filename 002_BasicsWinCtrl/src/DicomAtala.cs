@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Text;
 using System.Drawing;
+using System.Globalization;
 
 using Atalasoft.Imaging;
 using Atalasoft.Imaging.Codec;
@@ -84,7 +85,7 @@ namespace BasicsWinCtrl
                                 DateTime DateTime;
                                 // A date or time that does not parse leaves Data unset while
                                 // strData still holds the text.
-                                if (DateTime.TryParse(dtItem.strData, out DateTime)) dtItem.Data = DateTime; break;
+                                if (DateTime.TryParseExact(dtItem.strData, new string[] { "yyyyMMdd", "yyyyMMddHHmmss", "yyyyMMddHHmmss.FFFFFF", "yyyyMMddHHmm", "HHmmss", "HHmmss.FFFFFF", "HHmm" }, CultureInfo.InvariantCulture, DateTimeStyles.AllowWhiteSpaces, out DateTime) || DateTime.TryParse(dtItem.strData, out DateTime)) dtItem.Data = DateTime; break;
                             case "FL":
                             case "FD":
                             case "DS":
