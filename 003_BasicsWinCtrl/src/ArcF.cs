@@ -648,7 +648,7 @@ namespace BasicsWinCtrl
             {
                 get
                 {
-                    return Math.Sqrt(A20 + A02 - 2 * (A10 * x + A01 * y) + A00 * (x * x + y * y));
+                    return Math.Sqrt((A20 + A02 - 2 * (A10 * x + A01 * y) + A00 * (x * x + y * y)) / A00);
                 }
             }
 
@@ -1509,8 +1509,9 @@ namespace BasicsWinCtrl
                 arcf1 = arcf1.Flip();
 
             ///reduce angle representative values modulo 360°
-            if (arcf1.StartAngleDeg > 360)
-                arcf1.StartAngleDeg %= 360f;
+            arcf1.StartAngleDeg %= 360f;
+            if (arcf1.StartAngleDeg < 0)
+                arcf1.StartAngleDeg += 360f;
             
             // Start angles of 270° or more are moved down by 360°, which keeps the start angle in
             // [−90°, 270°).

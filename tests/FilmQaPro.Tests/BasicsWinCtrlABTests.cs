@@ -76,6 +76,20 @@ namespace FilmQaPro.Tests
         }
 
         [Fact]
+        public void ArcF_LeastSquareFitOfPointsOnACircle_GivesItsRadius()
+        {
+            // Eight points on the circle of radius 5 around (10, 20).
+            PointF[] pt = new PointF[8];
+            for (int i = 0; i < 8; i++)
+                pt[i] = new PointF(10f + 5f * (float)Math.Cos(i * Math.PI / 4), 20f + 5f * (float)Math.Sin(i * Math.PI / 4));
+            ArcF arc = new ArcF();
+            arc.AssignLeastSquare(pt);
+            Assert.Equal(10f, arc.MiddleCenter.X, 3);
+            Assert.Equal(20f, arc.MiddleCenter.Y, 3);
+            Assert.Equal(5f, arc.Radius, 3);
+        }
+
+        [Fact]
         public void ColorRange_OfTheImage_IsThePerChannelMinMaxAsFractions()
         {
             ColorRange cr = Image48().ColorRange;
