@@ -84,6 +84,7 @@ namespace BasicsWinCtrl
             tb_Length.ContextMenuStrip = BaseControl.ContextMenuStripNew(this_Length_ContextMenuStrip_Opening);
             bcl_Length.Label.ContextMenuStrip = BaseControl.ContextMenuStripNew(this_Length_ContextMenuStrip_Opening);
 
+            UpdateLabel();
             UpdateData();
         }
         UnitNumberWinCtrl un_Average, un_AbsAverage, un_StdDev, un_Min, un_Max, un_Span;
