@@ -79,7 +79,7 @@ namespace BasicsWinCtrl
 			// controls.
 			un_Max.Location = new Point(ClientRectangle.Right - un_Max.Width, ClientRectangle.Top);
 			if (HeightAutoAdapt)
-				Height = SizeFromClientSize(new Size(ClientRectangle.Width, ccs_ColorChannel.Height)).Height;
+				Height = SizeFromClientSize(new Size(ClientRectangle.Width, M.Max(hMaxUN, ccs_ColorChannel.Height))).Height;
 		}
 
 		void UpdateControl (object ss, EventArgs ee)
