@@ -232,8 +232,9 @@ namespace BasicsWinCtrl
             };
 
             // This is a static event, so the static list keeps every subscribed button reachable
-            // and updates each one when the known types change.
+            // and updates each one when the known types change, until the button is disposed.
             BitmapComparerMapping_TypesKnown_Changed += BitmapComparerMappingButtonWinCtrl_BitmapComparerMapping_TypesKnown_Changed;
+            Disposed += (ss, ee) => BitmapComparerMapping_TypesKnown_Changed -= BitmapComparerMappingButtonWinCtrl_BitmapComparerMapping_TypesKnown_Changed;
             ContextMenuStrip = BaseControl.ContextMenuStripNew(this_ContextMenuStrip_Opening);
 
             // The list must be filled before BitmapComparerMapping is assigned, because that
