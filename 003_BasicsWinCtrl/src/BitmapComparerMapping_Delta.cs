@@ -256,14 +256,14 @@ namespace BasicsWinCtrl
 					float VG= ReferenceMinG + FV.G * ReferenceRangeG;
 					float VB= ReferenceMinB + FV.B * ReferenceRangeB;
 					// Compute maps
-					float dr= (VR != 0) ? Map_(Ratio ? CVR / VR - 1 : (CVR - VR) / trr) : 0;
+					float dr= (!Ratio || VR != 0) ? Map_(Ratio ? CVR / VR - 1 : (CVR - VR) / trr) : 0;
 					// The G and B lines repeat this formula. In ratio mode the map value is the
 					// relative deviation CV / V - 1. In the other modes it is (CV - V) divided by
 					// the channel's reference tolerance. Example: V = 15, CV = 18 gives 0.2 as a
-					// ratio, or 0.6 with trr = 5. A zero reference value always gives 0 instead of
-					// dividing by it.
-					float dg= (VG != 0) ? Map_(Ratio ? CVG / VG - 1 : (CVG - VG) / trg) : 0;
-					float db= (VB != 0) ? Map_(Ratio ? CVB / VB - 1 : (CVB - VB) / trb) : 0;
+					// ratio, or 0.6 with trr = 5. In ratio mode a zero reference value gives 0
+					// instead of dividing by it.
+					float dg= (!Ratio || VG != 0) ? Map_(Ratio ? CVG / VG - 1 : (CVG - VG) / trg) : 0;
+					float db= (!Ratio || VB != 0) ? Map_(Ratio ? CVB / VB - 1 : (CVB - VB) / trb) : 0;
 					// Pixels whose client alpha is zero still get a map value, but they are left
 					// out of every statistic. They are counted only in AlphaNulls.
 					if (SV.A > 0)

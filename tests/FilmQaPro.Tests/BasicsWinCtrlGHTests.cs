@@ -44,6 +44,20 @@ namespace FilmQaPro.Tests
         }
 
         [Fact]
+        public void Difference_AgainstAZeroReference_FailsTheDeviatingPixels()
+        {
+            // Reference 0 everywhere, client 0.5 in one row: 0.5 / 1 > 3 % fails 5 of 25 pixels.
+            IBitmapF client = Uniform(5, 5, 0f);
+            for (int x = 0; x < 5; x++) Set(client, 0.5f, new Point(x, 4));
+            var m = new BitmapComparerMapping_Delta();
+            var p = (BitmapComparerParameterAbsolute)m.Parameter;
+            p.Tolerance = 0.03; p.ToleranceMode = BitmapComparerToleranceModes.RelativeToUserDefined; p.ToleranceReference = 1.0;
+            BitmapComparerData d = m.Map(Uniform(5, 5, 0f), null, client, null, null, null);
+            Assert.Equal(0.8, d.PassingRateR, 6);
+            Assert.Equal(0.2, d.FailingRateNegR, 6);
+        }
+
+        [Fact]
         public void Profiler_SamplesARampLinearly()
         {
             // Ramp value x / 10 along x; the profile from (0,1) to (4,1) is 0, 0.1, ..., 0.4.
