@@ -272,18 +272,17 @@ namespace BasicsWinCtrl
                   {
                     ColorF ClientRC = ClientRegistered[I, J];
                     float ClientR = ClientRmin + ClientRC.R * ClientRval, ClientG = ClientGmin + ClientRC.G * ClientGval, ClientB = ClientBmin + ClientRC.B * ClientBval;
-                    if (ClientR >= RefRR && ClientR <= RefRG)
+                    if (float.IsNaN(Delta) && ClientR >= RefRR && ClientR <= RefRG)
                     {
                       Delta = DistancesToClientGridPoints[Index];
-                      // The search stops only once all three channels have matched. Until then, a
-                      // later offset that matches a channel overwrites that channel's earlier
-                      // distance, which came from a closer offset.
+                      // The search stops only once all three channels have matched. Until then,
+                      // each channel keeps the distance of its first, closest matching offset.
                       if (!float.IsNaN(DeltaRow) && !float.IsNaN(DeltaCol))
                       {
                         break;
                       }
                     }
-                    if (ClientG >= RefGR && ClientG <= RefGG)
+                    if (float.IsNaN(DeltaRow) && ClientG >= RefGR && ClientG <= RefGG)
                     {
                       DeltaRow = DistancesToClientGridPoints[Index];
                       if (!float.IsNaN(Delta) && !float.IsNaN(DeltaCol))
@@ -291,7 +290,7 @@ namespace BasicsWinCtrl
                         break;
                       }
                     }
-                    if (ClientB >= RefBR && ClientB <= RefBG)
+                    if (float.IsNaN(DeltaCol) && ClientB >= RefBR && ClientB <= RefBG)
                     {
                       DeltaCol = DistancesToClientGridPoints[Index];
                       if (!float.IsNaN(Delta) && !float.IsNaN(DeltaRow))
@@ -399,7 +398,7 @@ namespace BasicsWinCtrl
                   {
                     ColorF ClientRC = ClientRegistered[I, J];
                     float ClientR = ClientRmin + ClientRC.R * ClientRval, ClientG = ClientGmin + ClientRC.G * ClientGval, ClientB = ClientBmin + ClientRC.B * ClientBval;
-                    if (ClientR >= RefRR && ClientR <= RefRG)
+                    if (float.IsNaN(Delta) && ClientR >= RefRR && ClientR <= RefRG)
                     {
                       Delta = DistancesToClientGridPoints[Index];
                       if (!float.IsNaN(DeltaRow) && !float.IsNaN(DeltaCol))
@@ -407,7 +406,7 @@ namespace BasicsWinCtrl
                         break;
                       }
                     }
-                    if (ClientG >= RefGR && ClientG <= RefGG)
+                    if (float.IsNaN(DeltaRow) && ClientG >= RefGR && ClientG <= RefGG)
                     {
                       DeltaRow = DistancesToClientGridPoints[Index];
                       if (!float.IsNaN(Delta) && !float.IsNaN(DeltaCol))
@@ -415,7 +414,7 @@ namespace BasicsWinCtrl
                         break;
                       }
                     }
-                    if (ClientB >= RefBR && ClientB <= RefBG)
+                    if (float.IsNaN(DeltaCol) && ClientB >= RefBR && ClientB <= RefBG)
                     {
                       DeltaCol = DistancesToClientGridPoints[Index];
                       if (!float.IsNaN(Delta) && !float.IsNaN(DeltaRow))
