@@ -436,6 +436,7 @@ namespace BasicsWinCtrl
                 }
 
                 // Assign
+                UpdateDataFromToParameterActive = false;
                 Parameter = NewParameter;
             }
             finally
@@ -622,11 +623,11 @@ namespace BasicsWinCtrl
         private void bt_Absolute_StateChanged(Object sender, EventArgs e) { UpdateDataToParameter(); bt_Absolute_Update(); }
         private void bt_ReferenceMappingRangeIsAbsolute_StateChanged(Object sender, EventArgs e)
         {
-            // The flag is set on the current parameter before cloning. The clone then already has
-            // the new mode, so the conversion branch is skipped and the fields are written into
-            // the newly selected range.
-            Parameter.ReferenceMappingRangeIsAbsolute = bt_ReferenceMappingRangeIsAbsolute.State;
+            // The new mode is first written through the clone, so the conversion branch keeps the
+            // old-mode field values out of the newly selected range. The flag is then set on the
+            // current parameter as well.
             UpdateDataToParameter();
+            Parameter.ReferenceMappingRangeIsAbsolute = bt_ReferenceMappingRangeIsAbsolute.State;
         }
         private void bt_ReferenceMappingRangeCutoffValue_StateChanged(Object sender, EventArgs e)
         {
