@@ -582,10 +582,11 @@ namespace BasicsWinCtrl
 
         private void bt_ReferenceMappingRangeIsAbsolute_StateChanged(object sender, EventArgs e)
         {
-            // The mode flag is written directly, before the write-back. UpdateDataToParameter then
-            // sees no mode change and saves the threshold fields in that mode's range.
-            Parameter.ReferenceMappingRangeIsAbsolute = bt_ReferenceMappingRangeIsAbsolute.State;
+            // The write-back runs while the stored flag still differs, so the threshold fields are
+            // not written into the other range kind; the flag is set afterwards.
             UpdateDataToParameter();
+            Parameter.ReferenceMappingRangeIsAbsolute = bt_ReferenceMappingRangeIsAbsolute.State;
+            UpdateDataFromParameter();
         }
 
         private void bt_ReferenceMappingRangeCutoffValue_StateChanged(object sender, EventArgs e)

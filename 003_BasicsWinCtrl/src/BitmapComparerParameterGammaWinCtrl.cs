@@ -820,10 +820,11 @@ namespace BasicsWinCtrl
 
         void bt_ReferenceMappingRangeIsAbsolute_StateChanged(object sender, EventArgs e)
         {
-            // The flag is set on the current parameter first, so the copy made in
-            // UpdateDataToParameter takes over the new setting.
-            Parameter.ReferenceMappingRangeIsAbsolute= bt_ReferenceMappingRangeIsAbsolute.State;
+            // The write-back runs while the stored flag still differs, so the min/max fields are
+            // not written into the other range kind; the flag is set afterwards.
             UpdateDataToParameter();
+            Parameter.ReferenceMappingRangeIsAbsolute= bt_ReferenceMappingRangeIsAbsolute.State;
+            UpdateDataFromParameter();
         }
 
         void bt_ReferenceMappingRangeCutoffValue_StateChanged(object sender, EventArgs e)
