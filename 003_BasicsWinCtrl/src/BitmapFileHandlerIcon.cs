@@ -96,7 +96,45 @@ namespace BasicsWinCtrl
             } // if
 
             // Pictures that are square and within the limit are saved unchanged.
-            Bitmap.Save(FileName, ImageFormat.Icon);
+            // One 32-bit image: the pixels bottom-up as BGRA at doubled height, then an all-zero
+            // AND mask whose rows are padded to 4 bytes; transparency comes from the alpha.
+            int MaskRowSize = (Bitmap.Width + 31) / 32 * 4;
+            int ImageSize = 40 + 4 * Bitmap.Width * Bitmap.Height + MaskRowSize * Bitmap.Height;
+
+            using (BinaryWriter IconWriter = new BinaryWriter(File.Create(FileName)))
+            {
+                // Icon header: reserved, type (1 = icon), image count.
+                IconWriter.Write((short)0);
+                IconWriter.Write((short)1);
+                IconWriter.Write((short)1);
+
+                // Directory entry: width and height (0 means 256), colour count, reserved,
+                // planes, bits per pixel, data size and data offset.
+                IconWriter.Write((byte)(Bitmap.Width >= 256 ? 0 : Bitmap.Width));
+                IconWriter.Write((byte)(Bitmap.Height >= 256 ? 0 : Bitmap.Height));
+                IconWriter.Write((byte)0);
+                IconWriter.Write((byte)0);
+                IconWriter.Write((short)1);
+                IconWriter.Write((short)32);
+                IconWriter.Write(ImageSize);
+                IconWriter.Write((int)22);
+
+                // Bitmap header: size, width, doubled height, planes, bits per pixel, no
+                // compression, pixel and mask size, then four unused fields.
+                IconWriter.Write((int)40);
+                IconWriter.Write(Bitmap.Width);
+                IconWriter.Write(2 * Bitmap.Height);
+                IconWriter.Write((short)1);
+                IconWriter.Write((short)32);
+                IconWriter.Write((int)0);
+                IconWriter.Write(ImageSize - 40);
+                IconWriter.Write(new byte[16]);
+
+                for (int y = Bitmap.Height - 1; y >= 0; y--)
+                    for (int x = 0; x < Bitmap.Width; x++)
+                        IconWriter.Write(Bitmap.GetPixel(x, y).ToArgb());
+                IconWriter.Write(new byte[MaskRowSize * Bitmap.Height]);
+            }
 
         } // Write
 

@@ -56,6 +56,26 @@ namespace FilmQaPro.Tests
         }
 
         [Fact]
+        public void IconFileHandler_WritesAnIconFile_ThatReadsBackAsAnIcon()
+        {
+            string f = Path.Combine(Path.GetTempPath(), "ABTests_" + Guid.NewGuid().ToString("N") + ".ico");
+            try
+            {
+                Bitmap b = new Bitmap(16, 16);
+                for (int y = 0; y < 16; y++)
+                    for (int x = 0; x < 16; x++)
+                        b.SetPixel(x, y, Color.FromArgb(255, 16 * x, 16 * y, 100));
+                new BitmapFileHandlerIcon().Write(b, f);
+
+                using (Icon icon = new Icon(f))
+                    Assert.Equal(new Size(16, 16), icon.Size);
+                Bitmap back = new BitmapFileHandlerIcon().Read(f);
+                Assert.Equal(Color.FromArgb(255, 80, 112, 100).ToArgb(), back.GetPixel(5, 7).ToArgb());
+            }
+            finally { File.Delete(f); }
+        }
+
+        [Fact]
         public void BitmapChannel_PutsTheChannelIntoRGB_WithItsRangeAndName()
         {
             BitmapManaged bm = Image48();
