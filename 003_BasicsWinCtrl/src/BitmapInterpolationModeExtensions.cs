@@ -146,6 +146,7 @@ namespace BasicsWinCtrl
 
             return ColorF.FromArgb
             (
+                (SmallSmall.A * SmallW + LargSmall.A * (1 - SmallW)) * SmallH + (SmallLarg.A * SmallW + LargLarg.A * (1 - SmallW)) * (1 - SmallH),
                 (SmallSmall.R * SmallW + LargSmall.R * (1 - SmallW)) * SmallH + (SmallLarg.R * SmallW + LargLarg.R * (1 - SmallW)) * (1 - SmallH),
                 (SmallSmall.G * SmallW + LargSmall.G * (1 - SmallW)) * SmallH + (SmallLarg.G * SmallW + LargLarg.G * (1 - SmallW)) * (1 - SmallH),
                 (SmallSmall.B * SmallW + LargSmall.B * (1 - SmallW)) * SmallH + (SmallLarg.B * SmallW + LargLarg.B * (1 - SmallW)) * (1 - SmallH)
@@ -332,9 +333,10 @@ namespace BasicsWinCtrl
             }
 
             // The results are not clamped, so a cubic overshoot can give values outside the range
-            // of the input pixels.
+            // of the input pixels. Alpha is interpolated bi-linearly.
             return ColorF.FromArgb
             (
+                ToPointInterpolationF_BiLinear(BitmapF, ptF, PixelRegion).A,
                 InterInterInterInterRed.ToFloat(),
                 InterInterInterInterGrn.ToFloat(),
                 InterInterInterInterBlu.ToFloat()

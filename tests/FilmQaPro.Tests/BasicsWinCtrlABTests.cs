@@ -125,6 +125,19 @@ namespace FilmQaPro.Tests
         }
 
         [Fact]
+        public void Interpolation_BiLinearAndBiCubic_InterpolateTheAlpha()
+        {
+            // 6 x 6, opaque in columns 0 to 2 and transparent from column 3 on.
+            IBitmapF b = new BitmapFloatARGB(new Size(6, 6), new PointF(72, 72));
+            for (int y = 0; y < 6; y++)
+                for (int x = 0; x < 6; x++)
+                    b[x, y] = ColorF.FromArgb(x < 3 ? 1f : 0f, 0.5f, 0.5f, 0.5f);
+            PointF half = new PointF(2.5f, 2f);
+            Assert.Equal(0.5f, BitmapInterpolationMode.BiLinear.ToMethodF()(b, half, null).A, 4);
+            Assert.Equal(0.5f, BitmapInterpolationMode.BiCubic.ToMethodF()(b, half, null).A, 4);
+        }
+
+        [Fact]
         public void BitmapF_ToAndFrom16Bit_TruncatesOutOfRangeValues()
         {
             BitmapManaged bm = BitmapManaged.New(new Size(2, 1), new PointF(72, 72));
