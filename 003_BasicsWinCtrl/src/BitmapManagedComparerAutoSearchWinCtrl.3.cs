@@ -31,9 +31,8 @@ namespace BasicsWinCtrl
                 var txt_AutoSearch = "Auto optimize " + targetValueName + "\n" +  (AutoSearch ? "Click to stop" : "Click to start") + " " + targetValueName + " passing rate optimization\n" + (Optimizer != null ? "using " + Optimizer.GetType().DisplayName(): "Optimizer not assigned!") + "\n\nStatus: " + (AutoSearch ? "Running" : "Idle" + (AutoSearchKeepDataAlways ? " (keep data at start)" : string.Empty));
 
                 var img_ChartOptions = Resources.Icons.PreDef.MinimizeFunction.ToBitmap(BaseControl.ComboBoxItemIconSize, RotateFlipType.Rotate180FlipX).Overlay(Resources.Icons.PreDef.Settings2.ToBitmap(BaseControl.ComboBoxItemIconSize), 0.5f, ContentAlignment.BottomLeft);
-                // Unlike the line above, the mapping is dereferenced without a null check, so a
-                // null BitmapComparerMapping throws here and lands in the catch below.
-                var txt_ChartOptions = "Chart parameters\nClick to change chart parameters.\n\nSelected: \n  Chart argument = " + ChartArgument.DisplayName() + "\n  Chart value = " + ChartFunction.DisplayName(this.BitmapComparerMapping.GetType());
+                // As above, a null mapping gives a null type, which is passed on to DisplayName.
+                var txt_ChartOptions = "Chart parameters\nClick to change chart parameters.\n\nSelected: \n  Chart argument = " + ChartArgument.DisplayName() + "\n  Chart value = " + ChartFunction.DisplayName(typeRef);
 
                 // A null type is passed on, so the icon falls back to the Empty icon when no
                 // optimizer is assigned.
