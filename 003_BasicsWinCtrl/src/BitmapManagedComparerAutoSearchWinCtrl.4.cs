@@ -115,9 +115,9 @@ namespace BasicsWinCtrl
                   }
                   if (AutoSearchInitialPositionSet_Worker.Contains(AutoSearchInitialPositions.MatchIsocenters))
                   {
-                    // First throws when no fiducial is an isocenter, so the null test below never
-                    // catches that case; the exception ends the whole run through the outer catch.
-                    var IsoCenterClient = ClientUnregistered.Fiducials.First(bpsx => bpsx.PointType == BitmapPointSelector.PointTypes.IsoCenter);
+                    // Yields null when no fiducial is an isocenter, so the null test below skips
+                    // this candidate.
+                    var IsoCenterClient = ClientUnregistered.Fiducials.FirstOrDefault(bpsx => bpsx.PointType == BitmapPointSelector.PointTypes.IsoCenter);
                     if (IsoCenterClient != null)
                     {
                       AutoSearchInitialPosition_TestPosition(CoordinateSystemRegistrationToMatchPoints(BitmapManagedRegistrationWinCtrl.IsoCenterReference, IsoCenterClient.Point), AutoSearchInitialPositions.MatchIsocenters);
