@@ -25,10 +25,14 @@ namespace BasicsWinCtrl
       true;
 
       bool PlotDataSourcePresent = false;
+      SearchDataBlock sdbPlot = null;
+      SearchData[] sdPlotOrig = null;
 
       try
         {
         SearchDataBlock sdb = SearchDataBlock_;
+        sdbPlot = sdb;
+        sdPlotOrig = sdb?.SearchData;
         // Reads through a local copy of the block; the SearchData length can still change on the
         // worker thread, so the check is a snapshot only.
         if(sdb?.SearchData.LengthSafe() > 0) // not worried about worker thread changes
@@ -69,8 +73,8 @@ namespace BasicsWinCtrl
               sdTmpL.Add(sdx);
               ObjectiveFctValLast = sdx.ObjectiveFctValueUsed;
               }
-            // This replaces SearchData on the shared block itself, not on a copy, so later readers
-            // such as the statistics see only the filtered points.
+            // This replaces SearchData on the shared block itself only while the chart is built;
+            // the full points are put back in the finally block.
             sdb.SearchData = sdTmpL.ToArray();
             }
 
@@ -114,6 +118,8 @@ namespace BasicsWinCtrl
         }
       finally
         {
+        if(sdbPlot != null && sdbPlot.SearchData != sdPlotOrig)
+          sdbPlot.SearchData = sdPlotOrig;
         // The guard is released before the statistics update runs, so a failed plot still leaves
         // the control able to chart again.
         UpdateAutoSearch_Plot_Active =
