@@ -132,9 +132,9 @@ namespace BasicsWinCtrl
 			{
 				case AutoSearchRotationPoleModes.InitialPole:
 				case AutoSearchRotationPoleModes.CurrentPole:
-					return BitmapManagedRegistrationWinCtrl.ImageAreaWithAxisWinCtrl_Registrant.CoordinateSystemRotationPoleOverlay;
+					return BitmapManagedRegistrationWinCtrl?.ImageAreaWithAxisWinCtrl_Registrant.CoordinateSystemRotationPoleOverlay ?? PointF.Empty;
 				case AutoSearchRotationPoleModes.ReferenceIsoCenter:
-					return BitmapManagedRegistrationWinCtrl.ImageAreaWithAxisWinCtrl_Registrant.CenterCrossLocationOverlay;
+					return BitmapManagedRegistrationWinCtrl?.ImageAreaWithAxisWinCtrl_Registrant.CenterCrossLocationOverlay ?? PointF.Empty;
 				case AutoSearchRotationPoleModes.ReferenceFrameCenter:
 					return csr_Frame.MiddleCenter();
 				case AutoSearchRotationPoleModes.ReferenceValueCenter:

@@ -123,15 +123,14 @@ namespace BasicsWinCtrl {
                 ((AutoSearchRotationPoleModes[])Enum.GetValues(typeof(AutoSearchRotationPoleModes))).Remove(new AutoSearchRotationPoleModes[] { AutoSearchRotationPoleModes.CurrentPole })
                 .Convert(rpmx => ToolStripMenuItemNew(rpmx.ToIconBitmap(BaseControl.ToolStripMenuItemIconSize), rpmx.DisplayName(),
                     (ss, ee) => {
-                        // bmrwc is dereferenced without a check, so picking a pole requires a
-                        // registration control to be attached.
+                        // The overlay pole is updated only when a registration control is attached.
                         BitmapManagedRegistrationWinCtrl bmrwc = BitmapManagedRegistrationWinCtrl; // local variable captured in lambda expression
                         AutoSearchRotationPoleMode = rpmx;
                         ColorChannel[] SelectedChannels = ColorChannelSelectorWinCtrl.ColorChannels.ToArray();
                         // The new mode is assigned first so the pole is computed from the updated
                         // mode, using the target mode and the channels selected at click time.
                         PointF RotationPole = CoordinateSystemRotationPoleOverlayFromAutoSearchRotationPoleMode(AutoSearchRotationPoleMode, AutoSearchTargetMode, SelectedChannels);
-                        bmrwc.ImageAreaWithAxisWinCtrl_Registrant.CoordinateSystemRotationPoleOverlay = RotationPole;
+                        if (bmrwc != null) bmrwc.ImageAreaWithAxisWinCtrl_Registrant.CoordinateSystemRotationPoleOverlay = RotationPole;
                         ProgressStatusRequest("Rotation pole moved to " + ToStringConverter_Point(RotationPole.ToAxisUnit(AxisUnitMode, Reference.Resolution, Reference.RectangleF), UnitSystem[AxisUnitMode.ToUnitId()].Standard) + ".");
                     },
                     AutoSearchRotationPoleMode == rpmx, true, rpmx.Description()))
