@@ -256,7 +256,7 @@ namespace BasicsWinCtrl {
       FailingRateNeg,
       FailingRatePos,
       PassedPixels,
-      FailedPixels = PassedPixels,
+      FailedPixels,
       /// <summary>
       /// Fixed at 101, apart from the sequential values above.
       /// </summary>

@@ -244,6 +244,7 @@ namespace BasicsWinCtrl
                 case AS.ChartFunctions.FailingRateNeg: return FT.FailingRateNeg;
                 case AS.ChartFunctions.FailingRatePos: return FT.FailingRatePos;
                 case AS.ChartFunctions.PassedPixels: return FT.PassedPixels;
+                case AS.ChartFunctions.FailedPixels: return FT.FailedPixels;
                 default: return FT.PassingRate;
             }
         }

@@ -110,6 +110,13 @@ namespace FilmQaPro.Tests
         }
 
         [Fact]
+        public void AutoSearchChart_FailedPixels_ChartsTheFailedPixels()
+        {
+            Assert.Equal(BitmapManagedComparerPassingRateVsParameterWinCtrl.FunctionTypes.FailedPixels,
+                BitmapManagedComparerAutoSearchWinCtrl.ChartFunctions.FailedPixels.ToFunctionType(BitmapManagedComparerAutoSearchWinCtrl.AutoSearchTargetValues.PassingRate));
+        }
+
+        [Fact]
         public void ColorRange_OfTheImage_IsThePerChannelMinMaxAsFractions()
         {
             ColorRange cr = Image48().ColorRange;
