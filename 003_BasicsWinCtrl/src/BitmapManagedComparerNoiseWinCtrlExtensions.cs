@@ -39,9 +39,9 @@ namespace BasicsWinCtrl
         case BitmapManagedComparerNoiseWinCtrl.FunctionTypes.FailedPixels:
           return BitmapManagedComparerPassingRateVsParameterWinCtrl.FunctionTypes.FailedPixels;
         default:
-          // Values without a named match come out as the negated absolute value: 12 and -12 both
-          // become -12, and 0 stays 0. The result is not checked against the target enum.
-          return (BitmapManagedComparerPassingRateVsParameterWinCtrl.FunctionTypes)(-Math.Abs((int)Type));
+          // Values without a named match keep their integer value, matching the by-number test
+          // in IsBitmapManagedComparerPassingRateVsParameterWinCtrlFunctionTypes.
+          return (BitmapManagedComparerPassingRateVsParameterWinCtrl.FunctionTypes)(int)Type;
       }
     }
 
