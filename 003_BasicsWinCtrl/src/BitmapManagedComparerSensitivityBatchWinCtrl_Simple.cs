@@ -259,7 +259,7 @@ public class BitmapManagedComparerSensitivityBatchWinCtrl_Simple:BaseControl
                      // Uses the generator of the first data block whose generator has this type;
                      // First throws if none matches, which the catch below reports.
                      DataGenerator_i = BitmapManagedComparerSensitivityDataBlock.First (dbx => dbx.DataGenerator.GetType () == DataGeneratorType_i).DataGenerator;
-                     ParameterObjectsCount = DataGenerator_i.SensitivityParameterObjects (Scale, SensitivityDataCount).LengthSafe ();
+                     ParameterObjectsCount = DataGenerator_i.SensitivityParameterObjects (Scale, SamplesPerParameter).LengthSafe ();
                      break;
 
                   case BitmapManagedComparerSensitivityBatchModes.BitmapComparerMappingType:
@@ -395,6 +395,7 @@ public class BitmapManagedComparerSensitivityBatchWinCtrl_Simple:BaseControl
          BitmapManagedComparerSensitivityDataBlock_ = value;
 
          UpdateBatchMode ();
+         cbi_BatchMode_Initialize ();
          UpdateStatistics ();
 
          if (BatchNameAutoUpdate)
