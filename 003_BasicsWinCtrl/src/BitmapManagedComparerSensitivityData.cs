@@ -181,9 +181,9 @@ namespace BasicsWinCtrl
 			prefix								+= "_";
 
 			info.AddValue(prefix + 0.ToString(),	ClassVersion);
-			// Writes only Parameters; the base-class fields are written only when the base
-			// GetObjectData is called separately.
+			// Writes Parameters; the base-class fields are written under the extended prefix.
 			info.AddValue(prefix + 12.ToString(),	Parameters);
+			base.GetObjectData(prefix, info, context);
 		}
 		public override void		SetObjectData(string prefix, ISerializationInfo info, IStreamingContext context)
 		{
@@ -191,6 +191,7 @@ namespace BasicsWinCtrl
 
 			int									ClassVersion = info.GetInt32				(prefix + 0.ToString());
 			Parameters							= info.GetValue<TParameter[]>				(prefix + 12.ToString());
+			base.SetObjectData(prefix, info, context);
 		}
 		public override object Clone()
 		{
