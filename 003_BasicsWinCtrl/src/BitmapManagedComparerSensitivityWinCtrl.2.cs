@@ -179,7 +179,7 @@ namespace BasicsWinCtrl
             var parameterText = SensitivityDependencyType.DisplayName(bmcssdgp,BitmapComparerMapping);
             aun_ParameterMin.LabelText = "min " + parameterText;
             aun_ParameterMax.LabelText = "max " + parameterText;
-            aun_SensitivityParameterValue.LabelText = bmcssdgp.Name;
+            aun_SensitivityParameterValue.LabelText = bmcssdgp != null ? bmcssdgp.Name : "sensitivity parameter";
 
             // The plain numeric controls copy their labels from the axis controls, so both sets
             // always show the same text.
