@@ -201,6 +201,7 @@ namespace BasicsWinCtrl
                                 BitmapConvolutionFilter_Copy.Convolve(Client_BitmapF_0, Client_BitmapF_Convoluted, null, ProgressReport: ProgressEventHandler);
                                 ProgressStatusRequest("'" + ((IName)BitmapConvolutionFilter_Copy).Name + "' applied to smooth registered client image " + Client_BitmapF_Convoluted.Size.ToString() + ".");
                             }
+                            Client_BitmapF = Client_BitmapF_Convoluted;
                             break;
                         case BitmapManagedComparerPassingRateVsParameterWinCtrl.ParameterTypes.ClientResolution:
                             // The same resolution is used on both axes. Example: a physical size
@@ -525,7 +526,7 @@ namespace BasicsWinCtrl
 
                                 // Names that occur more than once get the 1-based block number
                                 // added, so the chart keys stay unique.
-                                if (FctNames.Count((sx) => sx == FctName) > 1)
+                                if (FctNames.Count((sx) => sx == SensitivityDataBlock.DisplayName) > 1)
                                     FctName = FctName + " " + (FunctionIndex + 1).ToString();
 
                                 unc_Chart.DataSource_Value(FctName, SensitivityDependency, SensitivityValue);
