@@ -233,7 +233,7 @@ namespace BasicsWinCtrl {
 				// top level.
 				switch (tmi_RecMI_Parameter.DropDownItems.Count) {
 					case 0:		break;
-					case 1:		if (tmi_RecMI_Parameter.DropDownItems[0] is ToolStripMenuItem)	tmc_CMSender.AddRange((tmi_RecMI_Parameter.DropDownItems[0] as ToolStripMenuItem).DropDownItems.RemoveAll()); else tmc_CMSender.Add(tmi_RecMI_Parameter.DropDownItems[0]);
+					case 1:		if (tmi_RecMI_Parameter.DropDownItems[0] is ToolStripMenuItem && (tmi_RecMI_Parameter.DropDownItems[0] as ToolStripMenuItem).HasDropDownItems)	tmc_CMSender.AddRange((tmi_RecMI_Parameter.DropDownItems[0] as ToolStripMenuItem).DropDownItems.RemoveAll()); else tmc_CMSender.Add(tmi_RecMI_Parameter.DropDownItems[0]);
 																break;
 					default:	tmc_CMSender.AddRange(tmi_RecMI_Parameter.DropDownItems.											RemoveAll());
 																break;
