@@ -144,15 +144,15 @@ namespace BasicsWinCtrl {
       case BitmapManagedComparerSensitivityBatchModes.BitmapComparerMappingType: {
         // Blocks are treated as duplicates when their mappings share a type, so this counts
         // distinct mapping types.
-        var Count = BitmapManagedComparerSensitivityDataBlock.RemoveDoublets((dbx1, dbx2) => dbx1.BitmapComparerMapping.GetType() == dbx2.BitmapComparerMapping.GetType()).LengthSafe();
+        var Count = BitmapManagedComparerSensitivityDataBlock.Filter(dbx => dbx != null && dbx.BitmapComparerMapping != null).RemoveDoublets((dbx1, dbx2) => dbx1.BitmapComparerMapping.GetType() == dbx2.BitmapComparerMapping.GetType()).LengthSafe();
         return ("Type of comparison map" + (Count > 1 ? " (" + Count.ToString() + ")" : string.Empty));
       }
       case BitmapManagedComparerSensitivityBatchModes.BitmapComparerMappingParameter: {
         var BitmapComparerMapping = (DataBlockIndex >= 0 ? BitmapManagedComparerSensitivityDataBlock[DataBlockIndex].BitmapComparerMapping : null);
-        var Count = BitmapManagedComparerSensitivityDataBlock.Filter(dbx => dbx.BitmapComparerMapping.GetType() == BitmapComparerMapping.GetType()).RemoveDoublets((dbx1, dbx2) => dbx1.BitmapComparerMapping.SameAs(dbx2.BitmapComparerMapping)).LengthSafe();
-        // With a reference block, the label quotes that mapping's display name, otherwise it uses
+        var Count = (BitmapComparerMapping != null ? BitmapManagedComparerSensitivityDataBlock.Filter(dbx => dbx != null && dbx.BitmapComparerMapping != null && dbx.BitmapComparerMapping.GetType() == BitmapComparerMapping.GetType()).RemoveDoublets((dbx1, dbx2) => dbx1.BitmapComparerMapping.SameAs(dbx2.BitmapComparerMapping)).LengthSafe() : 0);
+        // With a reference mapping, the label quotes that mapping's display name, otherwise it uses
         // the generic "comparison map".
-        return (((DataBlockIndex >= 0) ? "'" + BitmapComparerMapping.DisplayName + "'" : "comparison map").CapitalizeFirst() + " parameters" + (Count > 1 ? " (" + Count.ToString() + ")" : string.Empty));
+        return (((BitmapComparerMapping != null) ? "'" + BitmapComparerMapping.DisplayName + "'" : "comparison map").CapitalizeFirst() + " parameters" + (Count > 1 ? " (" + Count.ToString() + ")" : string.Empty));
       }
       case BitmapManagedComparerSensitivityBatchModes.BitmapConvolutionFilterType: {
         var Count = BitmapManagedComparerSensitivityDataBlock.Filter(dbx => dbx != null && dbx.BitmapConvolutionFilter != null).RemoveDoublets((dbx1, dbx2) => dbx1.BitmapConvolutionFilter.GetType() == dbx2.BitmapConvolutionFilter.GetType()).LengthSafe();
@@ -161,7 +161,7 @@ namespace BasicsWinCtrl {
       case BitmapManagedComparerSensitivityBatchModes.BitmapConvolutionFilterParameter: {
         var BitmapConvolutionFilter = (DataBlockIndex >= 0 ? BitmapManagedComparerSensitivityDataBlock[DataBlockIndex].BitmapConvolutionFilter : null);
         // Counts only blocks whose filter has the reference filter's type, merged by SameAs.
-        var Count = BitmapManagedComparerSensitivityDataBlock.Filter(dbx => dbx != null && dbx.BitmapConvolutionFilter != null && dbx.BitmapConvolutionFilter.GetType() == BitmapConvolutionFilter.GetType()).RemoveDoublets((dbx1, dbx2) => dbx1.BitmapConvolutionFilter.SameAs(dbx2.BitmapConvolutionFilter)).LengthSafe();
+        var Count = (BitmapConvolutionFilter != null ? BitmapManagedComparerSensitivityDataBlock.Filter(dbx => dbx != null && dbx.BitmapConvolutionFilter != null && dbx.BitmapConvolutionFilter.GetType() == BitmapConvolutionFilter.GetType()).RemoveDoublets((dbx1, dbx2) => dbx1.BitmapConvolutionFilter.SameAs(dbx2.BitmapConvolutionFilter)).LengthSafe() : 0);
         return (((BitmapConvolutionFilter != null) ? "'" + BitmapConvolutionFilter.Name + "'" : "convolution filter").CapitalizeFirst() + " parameters" + (Count > 1 ? " (" + Count.ToString() + ")" : string.Empty));
       }
       case BitmapManagedComparerSensitivityBatchModes.DataGeneratorType: {

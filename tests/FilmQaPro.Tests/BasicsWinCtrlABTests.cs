@@ -76,6 +76,13 @@ namespace FilmQaPro.Tests
         }
 
         [Fact]
+        public void SensitivityBatchMode_DisplayName_OfABlockWithoutComparisonMap_IsTheGenericLabel()
+        {
+            var blocks = new[] { new BitmapManagedComparerSensitivityDataBlock() };
+            Assert.Equal("Comparison map parameters", BitmapManagedComparerSensitivityBatchModes.BitmapComparerMappingParameter.DisplayName(blocks));
+        }
+
+        [Fact]
         public void BitmapChannel_PutsTheChannelIntoRGB_WithItsRangeAndName()
         {
             BitmapManaged bm = Image48();
