@@ -432,6 +432,7 @@ namespace BasicsWinCtrl
 					this.BitmapManaged_.FramesLengthMaxChanged += this.BitmapManaged_FramesLengthMaxChanged;
 				}
 				AxisOffsetMode                              = AxisOffsetModeApplicable(this.AxisOffsetMode ,true);
+				UpdateAxisOffsetMode();
 				UpdateBitmapManagedImage();
 				UpdateImageText();
 				ToolDataUpdateBitmapManaged(this.StandardTools, sender);
