@@ -1,6 +1,7 @@
 using Basics;
 using System;
 using System.ComponentModel;
+using System.Drawing.Imaging;
 using System.IO;
 
 // Generic: Bitmap
@@ -52,9 +53,8 @@ namespace BasicsWinCtrl
         {
             if (Path.GetExtension(FileName).ToLower() != Ext) FileName += Ext;
 
-            // Save with only a file name keeps the bitmap's own raw format, whatever the appended
-            // extension says.
-            BitmapManaged.Bitmap.Save(FileName);
+            // Save explicitly in BMP format, whatever the bitmap's own raw format is.
+            BitmapManaged.Bitmap.Save(FileName, ImageFormat.Bmp);
         }
 
     }

@@ -76,6 +76,20 @@ namespace FilmQaPro.Tests
         }
 
         [Fact]
+        public void BmpHandler_WritesAnImageMadeInMemory_AsBmp()
+        {
+            string f = Path.Combine(Path.GetTempPath(), "ABTests_" + Guid.NewGuid().ToString("N") + ".bmp");
+            try
+            {
+                new BitmapManagedFileHandlerBmp().Write(Image48(), f);
+                byte[] head = File.ReadAllBytes(f);
+                Assert.Equal((byte)'B', head[0]);
+                Assert.Equal((byte)'M', head[1]);
+            }
+            finally { File.Delete(f); }
+        }
+
+        [Fact]
         public void SensitivityBatchMode_DisplayName_OfABlockWithoutComparisonMap_IsTheGenericLabel()
         {
             var blocks = new[] { new BitmapManagedComparerSensitivityDataBlock() };
