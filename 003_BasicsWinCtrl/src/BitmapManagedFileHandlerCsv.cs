@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -122,7 +123,7 @@ namespace BasicsWinCtrl
             float value;
             for (int sx = 0; sx < s.Length; sx++)
             {
-                if (!Single.TryParse(s[sx], out value))
+                if (!Single.TryParse(s[sx], NumberStyles.Float, CultureInfo.InvariantCulture, out value))
                 {
                     // A non-numeric field is tolerated only in last position, which allows a
                     // trailing delimiter or text; anywhere else the line is treated as
@@ -156,6 +157,8 @@ namespace BasicsWinCtrl
             int line_Cur = 0;
 
             StreamReader FileStream = new StreamReader(FileName, true);
+            try
+            {
             while ((line = FileStream.ReadLine()) != null)
             {
                 line_Cur++;
@@ -209,16 +212,15 @@ namespace BasicsWinCtrl
                         if (line_a.Length < 3) throw new Exception(GetType().DisplayName() + ".Read: Resolution definition incomplete, missing data for key '" +
                                                                                                                                         Key_Resolution + "'.");
                         float X, Y;
-                        if (!Single.TryParse(line_a[1], out X)  ||  !Single.TryParse(line_a[2], out Y)) throw new Exception(GetType().DisplayName() +
+                        if (!Single.TryParse(line_a[1], NumberStyles.Float, CultureInfo.InvariantCulture, out X)  ||  !Single.TryParse(line_a[2], NumberStyles.Float, CultureInfo.InvariantCulture, out Y)) throw new Exception(GetType().DisplayName() +
                                                                                                                                                  ".Read: Resolution definition corrupted, resolution X = '" + line_a[1] + "',  Y = '" + line_a[2] + "'  not valid.");
 
-                        // Needs a fourth field; a line with only X and Y throws an index error
-                        // here rather than the message above.
-                        IUnitCast Unit = Basics.Unit.Resolution[line_a[3].Trim()];
+                        // The unit field is optional; without it the values are taken as SI.
+                        IUnitCast Unit = line_a.Length > 3  ?  Basics.Unit.Resolution[line_a[3].Trim()] : null;
 
                         // Resolution is stored in SI, so a value given per inch is converted
                         // before use.
-                        KeyData.Resolution = new PointF(Unit.ToSI(X).ToFloat(), Unit.ToSI(Y).ToFloat());
+                        KeyData.Resolution = Unit != null  ?  new PointF(Unit.ToSI(X).ToFloat(), Unit.ToSI(Y).ToFloat()) : new PointF(X, Y);
                         break;
 
                     default: // Image data
@@ -240,7 +242,11 @@ namespace BasicsWinCtrl
 
                 if (FileStream.EndOfStream) break;
             }
-            FileStream.Close();
+            }
+            finally
+            {
+                FileStream.Close();
+            }
 
 
             if (ImageData_List.Count == 0) throw new Exception(GetType().DisplayName() + ".Read: No image values found.");
