@@ -80,7 +80,17 @@ namespace BasicsWinCtrl
             if (Path.GetExtension(FileName).ToLower() != Ext) FileName += Ext;
 
             Fits fits = new Fits(FileName);
-            ImageHDU hdu = (ImageHDU)fits.ReadHDU();
+            ImageHDU hdu;
+            object objImageData;
+            try
+            {
+                hdu = (ImageHDU)fits.ReadHDU();
+                objImageData = hdu.Kernel;
+            }
+            finally
+            {
+                fits.Close();
+            }
 
             Header header = hdu.Header;
             string BUnit   = header.GetStringValue(Key_BUnit);
@@ -106,15 +116,12 @@ namespace BasicsWinCtrl
             double x = CRVal1 + (1 - CRPix1) * CDelt1;
             double y = CRVal2 + (1 - CRPix2) * CDelt2;
 
-            IUnitCast Unit1 = Unit.Length.Casts.First(ucx => ucx.ShortName == CType1);
-            IUnitCast Unit2 = Unit.Length.Casts.First(ucx => ucx.ShortName == CType2);
+            IUnitCast Unit1 = Unit.Length.Casts.FirstOrDefault(ucx => ucx.ShortName == CType1);
+            IUnitCast Unit2 = Unit.Length.Casts.FirstOrDefault(ucx => ucx.ShortName == CType2);
             // Converts the pitch to inches and inverts it to dots per inch, e.g. 0.000254 m gives
             // 100; an unknown axis unit yields NaN.
             PointF Resolution_RF = new PointF((Unit1 != null  ?  1d / Unit.Length["in"].FromSI(Unit1.ToSI(x)) : double.NaN).ToFloat(),
                                               (Unit2 != null  ?  1d / Unit.Length["in"].FromSI(Unit2.ToSI(y)) : double.NaN).ToFloat());
-
-
-            object objImageData = hdu.Kernel;
 
 
             // Image
@@ -132,7 +139,7 @@ namespace BasicsWinCtrl
                 foreach (IUnit u in Basics.UnitSystem.Default.Units)
                 {
                     // The first unit system entry holding a cast with this short name wins.
-                    if ((uc = u.Casts.First(ucx => ucx.ShortName == unit_ShortName)) != null) break;
+                    if ((uc = u.Casts.FirstOrDefault(ucx => ucx.ShortName == unit_ShortName)) != null) break;
                 }
 
                 if (uc == null) throw new Exception(GetType().DisplayName() + ": Image unit '" + unit_ShortName + "' unknown.");
