@@ -1,5 +1,6 @@
 using System.Windows.Forms;
 using System.IO;
+using System.Drawing.Imaging;
 using System.ComponentModel;
 using Basics;
 
@@ -55,7 +56,7 @@ namespace BasicsWinCtrl
             if (Path.GetExtension(FileName).ToLower() != Ext) FileName = FileName + Ext;
             // The same extension rule as Read applies, so a name without ".gif" is saved under
             // that name plus ".gif".
-            BitmapManaged.Bitmap.Save(FileName);
+            BitmapManaged.Bitmap.Save(FileName, ImageFormat.Gif);
         }
     }
 }
