@@ -54,7 +54,7 @@ namespace BasicsWinCtrl
         {
             if (Path.GetExtension(FileName).ToLower() != Ext) FileName = FileName + Ext;
             // The same extension rule as Read applies, so "shot" is saved as "shot.jpg".
-            BitmapManaged.Bitmap.Save(FileName);
+            BitmapManaged.Bitmap.Save(FileName, System.Drawing.Imaging.ImageFormat.Jpeg);
         }
     }
 }
