@@ -661,6 +661,7 @@ namespace BasicsWinCtrl
             // object is being restored.
             if (SetObjectDataActive) return;
             SetObjectDataActive = true;
+            DefaultIniLoaded = true;
             try
             {
                 // The registration coordinate system is saved here and restored after all children
@@ -750,7 +751,7 @@ namespace BasicsWinCtrl
             get { return !eds_UpdateFrameData.Enabled; }
             set
             {
-                if (Pause)
+                if (Pause != value)
                 {
                     _bmrRegistrar.Pause = value;
                     if (_bmcpProfile != null) _bmcpProfile.Pause = value;
