@@ -120,10 +120,10 @@ namespace BasicsWinCtrl
                             RegistrationTemplate BitmapOf1RegistrationTemplate = BitmapOf1.RegistrationTemplate;
                             if (BitmapOf1RegistrationTemplate != null)
                             {
-                                // First throws when no isocentre fiducial exists; that exception
-                                // reaches the catch below rather than the null check that follows.
-                                BitmapPointSelector bpsOf2IsoCenter = BitmapManagedReference.Fiducials.First(bpsx => bpsx.PointType == BitmapPointSelector.PointTypes.IsoCenter);
-                                BitmapPointSelector bpsOf1IsoCenter = BitmapOf1.Fiducials.First(bpsx => bpsx.PointType == BitmapPointSelector.PointTypes.IsoCenter);
+                                // A missing isocentre fiducial gives null, which the check that
+                                // follows turns into a NaN offset.
+                                BitmapPointSelector bpsOf2IsoCenter = BitmapManagedReference.Fiducials.FirstOrDefault(bpsx => bpsx.PointType == BitmapPointSelector.PointTypes.IsoCenter);
+                                BitmapPointSelector bpsOf1IsoCenter = BitmapOf1.Fiducials.FirstOrDefault(bpsx => bpsx.PointType == BitmapPointSelector.PointTypes.IsoCenter);
 
                                 bool NotNull = !(bpsOf1IsoCenter == null || bpsOf2IsoCenter == null);
                                 if (NotNull)
@@ -207,27 +207,29 @@ namespace BasicsWinCtrl
 
                             if (BitmapOf1.IsNullOrEmpty()) return;
                             RegistrationTemplate rt = BitmapOf1.RegistrationTemplate;
-                            // With a template but no isocentre on it, the branch sets no value and
-                            // the previous offset stays shown.
+                            // With a template but no isocentre, the offset is shown as NaN.
                             if (rt != null)
                             {
-                                BitmapPointSelector bpsRefIsoCenter = BitmapManagedReference.Fiducials.First(bpsx => bpsx.PointType == BitmapPointSelector.PointTypes.IsoCenter);
+                                BitmapPointSelector bpsRefIsoCenter = BitmapManagedReference.Fiducials.FirstOrDefault(bpsx => bpsx.PointType == BitmapPointSelector.PointTypes.IsoCenter);
+                                BitmapPointSelector bpsOf1IsoCenter = BitmapOf1.Fiducials.FirstOrDefault(bpsx => bpsx.PointType == BitmapPointSelector.PointTypes.IsoCenter);
 
-                                // Only the template isocentre is checked for null, yet the point
-                                // used below comes from the registrant's fiducials.
-                                bool NotNull = !(rt.IsoCenter == null || bpsRefIsoCenter == null);
+                                // The template isocentre and both isocentre fiducials are checked
+                                // for null.
+                                bool NotNull = !(rt.IsoCenter == null || bpsRefIsoCenter == null || bpsOf1IsoCenter == null);
                                 if (NotNull)
                                 {
                                     CoordinateSystemF CoordinateSystemStretch = new CoordinateSystemF();
                                     CoordinateSystemStretch.StretchOrigin(ResolutionRegistrantVsReferenceApprox);            // Scale by approximate resolution
                                     CoordinateSystemF CoordinateRegistrant = CoordinateSystemStretch.Inverse.Composite(ir_Registrator.CoordinateSystemRegistration);
 
-                                    var bpsOf1IsoCenterReflectedPoint = BitmapOf1.Fiducials.First(bpsx => bpsx.PointType == BitmapPointSelector.PointTypes.IsoCenter).Point;
+                                    var bpsOf1IsoCenterReflectedPoint = bpsOf1IsoCenter.Point;
                                     PointF FiducialsAverage = bpsRefIsoCenter.Point;
                                     PointF dAlignmentApprox = FiducialsAverage.Subtract(CoordinateRegistrant.ToOrg(bpsOf1IsoCenterReflectedPoint));
                                     dAlignmentApprox = dAlignmentApprox.Multiply(ValueStretchRegistrantVsReference);
                                     pt_FiducialOffset.Value = dAlignmentApprox;
                                 }
+                                else
+                                    pt_FiducialOffset.Value = new PointF(float.NaN, float.NaN);
                             }
                             else
                                 pt_FiducialOffset.Value = new PointF(float.NaN, float.NaN);
@@ -247,8 +249,8 @@ namespace BasicsWinCtrl
             }
             catch (Exception exc)
             {
-                // Any failure, including a missing isocentre, is reported instead of being passed
-                // up to the UI event that called this.
+                // Any failure is reported instead of being passed up to the UI event that called
+                // this.
                 ExceptionRequest("BitmapRegistrationWinCtrl.UpdateFiducialOffset: Exception assigning fiducial offset.", exc);
             }
         }
