@@ -213,7 +213,7 @@ namespace BasicsWinCtrl
                     d.Text = (s as ToolStripMenuItem).Text;
                     d.CopyFrom(this);
                     // Stores nothing unless the dialog returns OK.
-                    if (d.ShowDialog() == System.Windows.Forms.DialogResult.OK) BitmapPathSelectorHistory.Add(new BitmapPathSelectorField { Name = d.StringInput, Path = BitmapPathSelector });
+                    if (d.ShowDialog() == System.Windows.Forms.DialogResult.OK) BitmapPathSelectorHistory.Add(new BitmapPathSelectorField { Name = d.StringInput, Path = BitmapPathSelector.SerializeToMem().DeserializeFromMem() as BitmapPathSelector });
                 },
                 false, BitmapPathSelector.Path.Length > 1));
             //
@@ -273,7 +273,7 @@ namespace BasicsWinCtrl
             pos = pos.Max(0).Min(size0);
             if (ClassExtensions.IsNotNullOrEmpty(BitmapManagedReference) && ClassExtensions.IsNotNullOrEmpty(BitmapManagedRegistrant))
             {
-                BitmapPointSelector registrant_isocenter = BitmapManagedReference.Fiducials.First(bpsx => bpsx.PointType == BitmapPointSelector.PointTypes.IsoCenter);
+                BitmapPointSelector registrant_isocenter = BitmapManagedReference.Fiducials.FirstOrDefault(bpsx => bpsx.PointType == BitmapPointSelector.PointTypes.IsoCenter);
                 tsic.Insert(pos++, ToolStripMenuItemNew(BitmapPointSelector.PointTypes.IsoCenter.ToPointerStyle().ToIcon().ToBitmap(ToolStripMenuItemIconSize), "Assign isocenter fiducial to registrant", (ss, ee) => BitmapManagedRegistrant.Fiducials = ClassExtensions.Remove(~BitmapManagedRegistrant.Fiducials, BitmapPointSelector.PointTypes.IsoCenter), false, registrant_isocenter != null, "Assigns isocenter fiducial to registrant using current registration position."));
             }
             return tsic.Count - size0;
