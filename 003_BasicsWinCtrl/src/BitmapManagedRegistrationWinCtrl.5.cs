@@ -67,8 +67,8 @@ namespace BasicsWinCtrl
                 int idx = bmfids.IndexOfFirst(bpsx => bpsx.PointDraggingAllowed);
                 var bmfid = (idx < 0) ? null : bmfids[idx];
 
-                // LengthSafe is used because the fiducial array may be null here; later uses of
-                // bmfids.Length assume it is not.
+                // LengthSafe is used because the fiducial array may be null here, and likewise in
+                // the copy and delete entries below.
                 if (bmfids.LengthSafe() > 0)
                 {
                     // The position-based entry is inserted at index 0, so it appears above the
@@ -88,10 +88,10 @@ namespace BasicsWinCtrl
 
                 var item2 = ToolStripMenuItemNew(Resources.Icons.PreDef.New1.ToBitmap(ToolStripMenuItemIconSize), "Assign");
                 tsic.Add(item2);
-                // The handler iterates over the existing fiducials and assigns the same four
-                // corners once per fiducial, so with no fiducials present clicking does nothing.
+                // The handler assigns the four image corners as fiducials once, whether or not
+                // fiducials already exist.
                 item2.DropDownItems.Add(ToolStripMenuItemNew(Resources.Icons.PreDef.FiducialFitFourCorners.ToBitmap(ToolStripMenuItemIconSize), "Image corner fiducials",
-                    (sss, eee) => bmfids.Iterate(bpsx =>
+                    (sss, eee) =>
                     {
                         var result = (RectangleF)BitmapManagedRegistrant.Size.ToRectangle();
                         var fids = new BitmapPointSelector[]
@@ -102,11 +102,11 @@ namespace BasicsWinCtrl
                             new BitmapPointSelector() {Point = result.BottomRight(), PointType = BitmapPointSelector.PointTypes.FiducialGeneral }
                         };
                         AssignFiducials(fids);
-                    }), visible: BitmapManagedRegistrant.IsNotNullOrEmpty()));
+                    }, visible: BitmapManagedRegistrant.IsNotNullOrEmpty()));
                 // Same pattern as the corner entry: top and bottom centre become vertical
                 // fiducials, middle left and right become horizontal ones.
                 item2.DropDownItems.Add(ToolStripMenuItemNew(Resources.Icons.PreDef.FiducialFitMiddleCenter.ToBitmap(ToolStripMenuItemIconSize), "Image middle and center fiducials",
-                    (sss, eee) => bmfids.Iterate(bpsx =>
+                    (sss, eee) =>
                     {
                         var result = (RectangleF)BitmapManagedRegistrant.Size.ToRectangle();
                         var fids = new BitmapPointSelector[]
@@ -117,7 +117,7 @@ namespace BasicsWinCtrl
                             new BitmapPointSelector() {Point = result.MiddleRight(), PointType = BitmapPointSelector.PointTypes.FiducialHorizontal }
                         };
                         AssignFiducials(fids);
-                    }), visible: BitmapManagedRegistrant.IsNotNullOrEmpty()));
+                    }, visible: BitmapManagedRegistrant.IsNotNullOrEmpty()));
 
                 tsic.SeparatorAdd();
 
@@ -138,12 +138,12 @@ namespace BasicsWinCtrl
                 // The count is left out of the label when there are no fiducials; the "s" is added
                 // for any count other than one.
                 item3.DropDownItems.Add(ToolStripMenuItemNew(Resources.Icons.PreDef.Fiducials.ToBitmap(ToolStripMenuItemIconSize),
-                    "All " + (bmfids.Length == 0 ? string.Empty : "(" + ToLongString(bmfids.Length) + ") ") +
-                        "image fiducial" + If("s", bmfids.Length != 1), (sss, eee) =>
+                    "All " + (bmfids.LengthSafe() == 0 ? string.Empty : "(" + ToLongString(bmfids.LengthSafe()) + ") ") +
+                        "image fiducial" + If("s", bmfids.LengthSafe() != 1), (sss, eee) =>
                         {
                             Clipboard.SetData(typeof(BitmapPointSelector[]).FullName, bmfids.SerializeToMem());
                             ProgressStatusRequest("Clipboard copy: " + ToLongString(bmfids.Length).CapitalizeFirst() + " image fiducial" + If("s", bmfids.Length != 1) + ".");
-                        }, visible: bmfids.Length > 0));
+                        }, visible: bmfids.LengthSafe() > 0));
 
                 tsic.Add(ToolStripMenuItemNew(Resources.Icons.PreDef.Paste.ToBitmap(ToolStripMenuItemIconSize), "Paste fiducial data",
                     (sss, eee) =>
@@ -186,7 +186,7 @@ namespace BasicsWinCtrl
                     "Selected fiducial",
                     (sss, eee) => AssignFiducials(bmfids.RemoveAt(idx)), visible:idx >= 0));
                 item4.DropDownItems.Add(ToolStripMenuItemNew(Resources.Icons.PreDef.Fiducials.ToBitmap(ToolStripMenuItemIconSize),
-                    "All " + (bmfids.Length == 0 ? string.Empty : "(" + ToLongString(bmfids.Length) + ") ") +
+                    "All " + (bmfids.LengthSafe() == 0 ? string.Empty : "(" + ToLongString(bmfids.LengthSafe()) + ") ") +
                         "fiducials", (sss, eee) => AssignFiducials(Array.Empty<BitmapPointSelector>()), visible:bmfids.LengthSafe() > 0));
             }
 
