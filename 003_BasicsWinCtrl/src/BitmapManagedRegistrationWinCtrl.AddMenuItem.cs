@@ -170,11 +170,9 @@ namespace BasicsWinCtrl
                 // The template is read only for a non-empty registrant, but the isocenter lookups
                 // below only need the bitmaps to be non-null.
                 RegistrationTemplate rt_Registrant = BitmapManagedRegistrant.IsNotNullOrEmpty() ? BitmapManagedRegistrant.RegistrationTemplate : null;
-                // First with a predicate throws when no IsoCenter point exists, so a non-null
-                // bitmap without an isocenter fiducial makes building the menu fail instead of
-                // yielding null.
-                BitmapPointSelector bps_Reference = BitmapManagedReference.IsNotNull() ? BitmapManagedReference.Fiducials.First(bpsx => bpsx.PointType == BitmapPointSelector.PointTypes.IsoCenter) : null;
-                BitmapPointSelector bps_Registrant = BitmapManagedRegistrant.IsNotNull() ? BitmapManagedRegistrant.Fiducials.First(bpsx => bpsx.PointType == BitmapPointSelector.PointTypes.IsoCenter) : null;
+                // A non-null bitmap without an isocenter fiducial yields null here.
+                BitmapPointSelector bps_Reference = BitmapManagedReference.IsNotNull() ? BitmapManagedReference.Fiducials.FirstOrDefault(bpsx => bpsx.PointType == BitmapPointSelector.PointTypes.IsoCenter) : null;
+                BitmapPointSelector bps_Registrant = BitmapManagedRegistrant.IsNotNull() ? BitmapManagedRegistrant.Fiducials.FirstOrDefault(bpsx => bpsx.PointType == BitmapPointSelector.PointTypes.IsoCenter) : null;
                 // An isocenter-pattern fit needs the registrant template to define an isocenter
                 // and the reference to have one. A plain isocenter fit needs an isocenter point on
                 // both bitmaps.
@@ -231,7 +229,7 @@ namespace BasicsWinCtrl
                     tsmiFiducialFitOthers.DropDownItems.RemoveAt(pos);
                     // The lifted item carries its own per-mode enabled state; it is also disabled
                     // when the coordinate system cannot be changed, as its submenu parent is.
-                    tsiFiducialFit.Enabled = flagCoordinateSystemChangeable;
+                    tsiFiducialFit.Enabled = tsiFiducialFit.Enabled && flagCoordinateSystemChangeable;
                     tsic.Add(tsiFiducialFit);
                     
                     tsic.Add(tsmiFiducialFitOthers);
