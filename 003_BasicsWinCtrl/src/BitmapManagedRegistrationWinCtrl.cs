@@ -114,7 +114,7 @@ namespace BasicsWinCtrl
 
         CoordinateSystemF csRegistrationFromMode = null;
 
-        if (BitmapManagedRegistrationWinCtrlExtensions.IsApplicable(Mode, fiducialsVertical.Length, fiducialsHorizontal.Length, fiducialsGeneral.Length))
+        if (BitmapManagedRegistrationWinCtrlExtensions.IsApplicable(Mode, fiducialsHorizontal.Length, fiducialsVertical.Length, fiducialsGeneral.Length))
         {
           switch (Mode)
           {
@@ -154,7 +154,7 @@ namespace BasicsWinCtrl
           }
         }
         else
-          ExceptionRequest("'" + Mode.DisplayName() + "' not applicable having " + fiducialsVertical.Length.ToString() + " horizontal and " + fiducialsHorizontal.Length.ToString() + " vertical fiducials.");
+          ExceptionRequest("'" + Mode.DisplayName() + "' not applicable having " + fiducialsHorizontal.Length.ToString() + " horizontal and " + fiducialsVertical.Length.ToString() + " vertical fiducials.");
 
         return csRegistrationFromMode;
       }

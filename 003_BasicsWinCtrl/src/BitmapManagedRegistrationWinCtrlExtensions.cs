@@ -97,8 +97,7 @@ namespace BasicsWinCtrl {
                 case FiducialFitModes.None:
                     return string.Empty;
                 case FiducialFitModes.dX:
-                    // The "Minimum" lines here should match the checks in IsApplicable, which
-                    // count orientation groups differently from what the text says.
+                    // The "Minimum" lines here match the checks in IsApplicable.
                     return "Horizontal alignment is fitted to match x component of the isocross.\nMinimum: One horizontal fiducial.";
                 case FiducialFitModes.dY:
                     return "Vertical alignment is fitted to match y component of the isocross.\nMinimum: One vertical fiducial.";
@@ -120,14 +119,12 @@ namespace BasicsWinCtrl {
         /// </summary>
         public static bool IsApplicable(this FiducialFitModes Mode, int HorizontalCount, int VerticalCount, int GeneralCount) {
             switch (Mode) {
-                // dX is gated on VerticalCount, not HorizontalCount. So a horizontal fit needs at
-                // least one vertical fiducial, and dY below needs at least one horizontal. Keep
-                // this pairing in step with the fit code before swapping it to match the
-                // description texts.
+                // The dX fit averages the horizontal fiducials and the dY fit the vertical ones
+                // (CoordinateSystemRegistrationFromMode), as the description texts say.
                 case FiducialFitModes.dX:
-                    return VerticalCount > 0;
-                case FiducialFitModes.dY:
                     return HorizontalCount > 0;
+                case FiducialFitModes.dY:
+                    return VerticalCount > 0;
                 case FiducialFitModes.dXdYAlpha0:
                 case FiducialFitModes.dXdYAlphaConst:
                     return HorizontalCount > 0 && VerticalCount > 0;
