@@ -133,7 +133,9 @@ namespace BasicsWinCtrl
             set
             {
                 // Any value outside the range, such as -1, unmarks every thumbnail.
-                for (int i = 0; i < mrk_Bitmap.Length; i++) mrk_Bitmap[i].IsMarked = (i == value);
+                MarkingByCode = true;
+                try { for (int i = 0; i < mrk_Bitmap.Length; i++) mrk_Bitmap[i].IsMarked = (i == value); }
+                finally { MarkingByCode = false; }
             }
         }
         public event EventHandler BitmapManagedSelectedIndexChanged;
@@ -179,7 +181,9 @@ namespace BasicsWinCtrl
                 var Idx = ~value;
                 var fltr = new bool[mrk_Bitmap.Length];
                 for (int i = 0; i < Idx.Length; i++) fltr[Idx[i]] = true;
-                for (int i = 0; i < mrk_Bitmap.Length; i++) mrk_Bitmap[i].IsMarked = fltr[i];
+                MarkingByCode = true;
+                try { for (int i = 0; i < mrk_Bitmap.Length; i++) mrk_Bitmap[i].IsMarked = fltr[i]; }
+                finally { MarkingByCode = false; }
             }
         }
         public bool BitmapManagedMultiSelection
@@ -325,7 +329,9 @@ namespace BasicsWinCtrl
                 var allowed = ((MarkOnlyNonEmpty_) ? BitmapManagedArray[i].IsNotNullOrEmpty() : true) && !BitmapManagedSuppressSelection;
                 mrk_Bitmap[i].MarkOnClick = allowed;
                 mrk_Bitmap[i].UnmarkOnClick = allowed;
-                if (!allowed) mrk_Bitmap[i].IsMarked = false;
+                MarkingByCode = true;
+                try { if (!allowed) mrk_Bitmap[i].IsMarked = false; }
+                finally { MarkingByCode = false; }
             }
         }
 
@@ -686,6 +692,10 @@ namespace BasicsWinCtrl
         /// again.
         /// </summary>
         private bool BitmapManagedSelectorWinCtrl_IsMarkedChanged_Active = false;
+        /// <summary>
+        /// Set while this control changes markers itself, so those unmarks are kept.
+        /// </summary>
+        private bool MarkingByCode = false;
         private void BitmapManagedSelectorWinCtrl_IsMarkedChanged(object sender, EventArgs e)
         {
             if (BitmapManagedSelectorWinCtrl_IsMarkedChanged_Active) return;
@@ -697,7 +707,7 @@ namespace BasicsWinCtrl
                     // In single selection a click on the marked thumbnail is undone, so one
                     // thumbnail always stays selected; the event is then not raised, because the
                     // return skips it.
-                    if (!(sender as MarkerWinCtrl).IsMarked)
+                    if (!(sender as MarkerWinCtrl).IsMarked && !MarkingByCode)
                     {
                         (sender as MarkerWinCtrl).IsMarked = true;
                         return;
