@@ -625,11 +625,11 @@ namespace BasicsWinCtrl
 
                                 DataObject dob = new DataObject();
                                 // All three channels as columns in colour units. The range
-                                // metadata attached here is the per-channel unit range.
+                                // metadata attached here is the colour-unit range.
                                 dob.SetData(DataFormats.Text, this.BitmapManaged.ToCSV(true, '\t', UnitSystem));
 
                                 RecurSerializableDrawing.SetRecurSerializable(dob, DataFormats_ImageInfo, this.BitmapManaged.ImageContext.ImageInfo);
-                                RecurSerializableDrawing.SetRecurSerializableArray(dob, DataFormats_ColorChannel_IRangeScalar, this.BitmapManaged_UnitRange);
+                                RecurSerializableDrawing.SetRecurSerializableArray(dob, DataFormats_ColorChannel_IRangeScalar, this.BitmapManaged_ColorRange);
 
                                 Clipboard.SetDataObject(dob, true);
                                 ProgressStatusRequest("Image '" + this.BitmapManaged.Name + "' RGB color channel values copied as CSV columns.");
@@ -693,7 +693,7 @@ namespace BasicsWinCtrl
                                     dob.SetData(DataFormats.Text, this.BitmapManaged.ToCSV(Frame_Rectangle, true, '\t', UnitSystem));
 
                                     RecurSerializableDrawing.SetRecurSerializable(dob, DataFormats_ImageInfo, this.BitmapManaged.ImageContext.ImageInfo);
-                                    RecurSerializableDrawing.SetRecurSerializableArray(dob, DataFormats_ColorChannel_IRangeScalar, this.BitmapManaged_UnitRange);
+                                    RecurSerializableDrawing.SetRecurSerializableArray(dob, DataFormats_ColorChannel_IRangeScalar, this.BitmapManaged_ColorRange);
 
                                     Clipboard.SetDataObject(dob, true);
                                     ProgressStatusRequest("Image '" + this.BitmapManaged.Name + "' RGB channel values values copied as CSV columns using frame = " + Frame_Rectangle.ToString() + ".");
