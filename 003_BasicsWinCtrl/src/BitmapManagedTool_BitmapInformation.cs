@@ -552,7 +552,7 @@ namespace BasicsWinCtrl
           {
             RegistrationFiducialPattern fp = rt.RegistrationFiducialPattern;
             txt += "\r\nRegistration template: '" + rt.Name + "'";
-            txt += "\r\nDefinition area: " + ImageToolBase.ToStringConverter_Rectangle(rt.RegionTemplateReference_pix, pix.Format) + " " + pix.Standard.ShortName + " = " + ImageToolBase.ToStringConverter_Rectangle(rt.RegionTemplateReference_m, length.Format) + " " + length.Standard.ShortName;
+            txt += "\r\nDefinition area: " + ImageToolBase.ToStringConverter_Rectangle(rt.RegionTemplateReference_pix, pix.Format) + " " + pix.Standard.ShortName + " = " + ToStringConverter_RectangleF(rt.RegionTemplateReference_m, length.Standard) + " " + length.Standard.ShortName;
             txt += "\r\nResolution: (X=" + Unit.UnitStringFromSI(rt.RegionTemplateReferenceResolution_dpi.X, dpi) + ", Y=" + Unit.UnitStringFromSI(rt.RegionTemplateReferenceResolution_dpi.Y, dpi) + ")";
             txt += "\r\nTemplates/Markers: " + rt.Templates.Length.ToString() + "/" + rt.Markers.Length.ToString();
             txt += "\r\nDetector: " + rt.BlobDetector.Name.CapitalizeFirst();
