@@ -192,7 +192,12 @@ namespace BasicsWinCtrl
                      }
                   }
                   ClientControlConnectEvents();
+                  bool hadsel = PathSelected != null;
                   PathSelectedIndex = PathSelectedIndex_None;
+                  if (hadsel) {
+                     PathSelected = null;
+                     PathSelectedIndexChanged?.Invoke(this, System.EventArgs.Empty);
+                  }
                   PathsChanged?.Invoke(this, System.EventArgs.Empty);
                } //lock
             } catch (System.Exception e) {
