@@ -303,14 +303,14 @@ using static ClassExtensions;
 							(sss,eee) => {
 								try {
 									// The matrix in use is burned into a copy of the pixels. The
-									// view range is cleared before the copy goes back, so the
+									// view settings are reset before the copy goes back, so the
 									// scaling is not applied twice on screen.
 									var ColorMap = new BitmapColorMapFromColorMatrix (new BitmapColorMatrix { ColorMatrix = ClientControl_.ColorMatrixUsed });
 									var ImgNew = BitmapManaged.CloneSmart ();
 									ColorMap.Map (ImgNew, true);
 									// Read before it is cleared, for the status message.
 									var colRng = ClientControl_.ColorRange;
-									ClientControl_.ColorRange = null;
+									AssignColorRangeFull ();
 									BitmapManaged.CopyFrom (ImgNew);
 									ProgressStatusRequest ("Image color range = " + colRng.ToString (ClientControl_.UnitSystem) + " spread to full range.");
 								} catch (Exception exc) {
@@ -596,8 +596,9 @@ using static ClassExtensions;
 		// selected frame, from the single non-empty frame, or from the whole image.
 		mi_ColorRange.Click += (s,e) => {
 			if (ClientControl_ != null) {
+				var HadColorRange = ClientControl_.ColorRange != null;
 				AutoSelectedFrame = false;
-				if (ClientControl_.ColorRange != null) {
+				if (HadColorRange) {
 					ClientControl_.ColorRange = null;
 					return;
 				}
