@@ -230,6 +230,10 @@ namespace BasicsWinCtrl
                 es_Update = null;
             }
 
+            BitmapManagedDisconnectEvents();
+            FramesDisconnectEvents();
+            ClientControlDisconnectEvents();
+
             GC.SuppressFinalize(this);
         }
 
@@ -568,7 +572,7 @@ namespace BasicsWinCtrl
 
         private void BitmapManaged_BitmapChanged(object sender, EventArgs args)
         {
-            es_Update.Invalidate();
+            es_Update?.Invalidate();
         }
 
         private bool disposed = false;
