@@ -292,6 +292,11 @@ namespace BasicsWinCtrl
                 return;
             this.disposed = true;
 
+            this.BitmapManagedDisconnectEvents();
+            this.FramesDisconnectEvents();
+            this.ClientControlDisconnectEvents();
+            this.DisconnectSynchronCursor();
+
             if (this.es_Update != null)
             {
                 this.es_Update.Enabled = false;
@@ -878,10 +883,10 @@ namespace BasicsWinCtrl
                     break;
                 case DataSource.SelectedFirstOrFullFrame:
                     // Frames are taken from the bitmap here, not from this tool's Frames property.
-                    var brss = ~this.BitmapManaged.Frames;
+                    var brss = this.BitmapManaged != null ? ~this.BitmapManaged.Frames : null;
                     if (brss.IsNullOrEmpty())
                         goto case DataSource.FullFrame;
-                    var brs = brss.First(brsx => brsx.IsSelected());
+                    var brs = brss.FirstOrDefault(brsx => brsx.IsSelected());
                     if(brs == null)
                         brs = brss[0];
                     // The image position is shifted by the region's top-left corner, so the cursor
