@@ -69,8 +69,8 @@ namespace BasicsWinCtrl {
 			// fields. Cancel leaves them alone, so the next dialog opens with the last applied
 			// values. The stretching mode is not kept.
 			EventHandler eh; InputWinCtrl.ButtonApply_Click += eh = ( ss, ee ) => { AngleLastKnown = AngleDeg; StretchFactorRelativeLastKnown = StretchFactorRelative; BitmapInterpolationModeLastKnown = BitmapInterpolationMode; }; InputWinCtrl.ButtonOK_Click += eh;
-			// This overrides the size computed above with the panel size.
-			Size = SizeFromClientSize( ca_Panel.Size );
+			// This recomputes the height from the panel plus the button row, keeping the width computed above.
+			Size = SizeFromClientSize( new Size( ClientSize.Width, ca_Panel.Height + sz.Height + 2 * InputWinCtrl.dY ) );
 		}
 		#endregion
 		#region methods, properties
