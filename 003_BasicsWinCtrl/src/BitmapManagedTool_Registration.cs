@@ -162,11 +162,11 @@ namespace BasicsWinCtrl
                                         // Quasi background fiducial frame and points in image coordinates
                                         RectangleF rtBkg = ImageRectangle;
                                         // The frame is square, with a side of 1.8 times the
-                                        // returned border distance, and centred on the template
+                                        // returned border distance, and centred on the mapped
                                         // isocenter point. Example: a distance of 400 gives a 720
                                         // x 720 frame.
                                         float NormDist = rtBkg.NormDistanceToBorder(FiducialIsoCenter.Point);
-                                        var FiducialFrameSys = rt.IsoCenter.Point.ToRectangle(new SizeF(1.8f * NormDist, 1.8f * NormDist), ContentAlignment.MiddleCenter);
+                                        var FiducialFrameSys = FiducialIsoCenter.Point.ToRectangle(new SizeF(1.8f * NormDist, 1.8f * NormDist), ContentAlignment.MiddleCenter);
 
                                         // Background: Available image fiducials and isocenter
                                         switch (rt.PatternAssignmentMode)
