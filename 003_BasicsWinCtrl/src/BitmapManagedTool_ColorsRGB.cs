@@ -431,6 +431,7 @@ using static ClassExtensions;
 	void IDisposable.Dispose () {
 		if (disposed) return;
 		disposed = true;
+		Frames_Disconnect ();
 		if (es_AssignColorRangeSelectedFrame != null) {
 			es_AssignColorRangeSelectedFrame.Enabled = false;
 			es_AssignColorRangeSelectedFrame.Dispose ();

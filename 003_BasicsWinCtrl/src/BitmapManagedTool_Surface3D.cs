@@ -294,6 +294,8 @@ namespace BasicsWinCtrl
       if (disposed)
         return;
       disposed = true;
+      BitmapManagedDisconnectEvents();
+      FramesDisconnectEvents();
       if (es_Update != null)
         {
         // Disabled before disposal so no pending validation calls UpdateChart during teardown;
