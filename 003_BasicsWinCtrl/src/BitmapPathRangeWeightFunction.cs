@@ -28,7 +28,9 @@ namespace BasicsWinCtrl {
 		/// <summary>
 		/// Clones Const function
 		/// </summary>
-		public BitmapPathRangeWeightFunction(BitmapPathRangeWeightFunction From) : base(From) { }
+		public BitmapPathRangeWeightFunction(BitmapPathRangeWeightFunction From) : base(From) {
+			DistanceToPathMax_ = From.DistanceToPathMax_;
+		}
 
 		/// <summary>
 		/// Creates const Weight Function

@@ -47,9 +47,9 @@ namespace BasicsWinCtrl
         /// <returns>New object</returns>
         public override object Clone()
         {
-            // This builds a default instance. Only what the constructor sets is present in the
-            // copy, and nothing inherited is copied here.
-            return new BitmapPathRangeWeightFunction_Linear();
+            // This builds a default instance with the same maximal distance; nothing else
+            // inherited is copied here.
+            return new BitmapPathRangeWeightFunction_Linear() { DistanceToPathMax = DistanceToPathMax };
         }
     }
 
@@ -143,7 +143,7 @@ namespace BasicsWinCtrl
         {
             // The already clamped Sigma is passed on, so the clone rebuilds the same Name and Icon
             // through the constructor.
-            return new BitmapPathRangeWeightFunction_Gauss( Sigma );
+            return new BitmapPathRangeWeightFunction_Gauss( Sigma ) { DistanceToPathMax = DistanceToPathMax };
         }
     }
 
