@@ -67,9 +67,9 @@ namespace BasicsWinCtrl
         /// </summary>
         ~BitmapRow()
         {
-            // The finalizer runs Dispose too, so a subclass's Dispose logic, such as a write-back,
-            // also runs when a row is only collected and never disposed.
-            if (!Disposed_) Dispose();
+            // The finalizer does not run Dispose, so a subclass's Dispose logic, such as a write-back,
+            // runs only when the row is disposed, never when it is only collected.
+            Disposed_ = true;
         }
 
         /// <summary>
