@@ -66,9 +66,9 @@ namespace  BasicsWinCtrl
             }
             else
             {
-              // First throws when no fiducial is an isocentre marker; the catch below reports that
-              // instead of clearing the cross.
-              var fp = value.IsNotNullOrEmpty() ? value.Fiducials.First(bpsx => bpsx.PointType == BitmapPointSelector.PointTypes.IsoCenter) : null;
+              // When no fiducial is an isocentre marker the lookup yields null and the cross is
+              // cleared.
+              var fp = value.IsNotNullOrEmpty() ? value.Fiducials.FirstOrDefault(bpsx => bpsx.PointType == BitmapPointSelector.PointTypes.IsoCenter) : null;
 
               if (fp is not null)
               {
