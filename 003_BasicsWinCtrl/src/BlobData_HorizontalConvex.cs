@@ -305,7 +305,7 @@ namespace BasicsWinCtrl
                 int Height = this.Height;
                 Path.AddLine (new Point (Xmin [0], Ymin), new Point (Xmax [0], Ymin));
                 // Top: c' = (Xmin [0], Ymin) -> (Xmax [0], Ymin)
-                for (int r = 1; r < Height - 1; r++)
+                for (int r = 1; r < Height; r++)
                     Path.AddLine (new Point (Xmax [r - 1], Ymin + r), new Point (Xmax [r], Ymin + r));
                 // Right side: d' = (Xmax [0], Ymin) -> (Xmax [Height-1], Ymax)
                 Path.AddLine (new Point (Xmax [Height - 1], Ymax), new Point (Xmin [Height - 1], Ymax));

@@ -59,6 +59,14 @@ namespace FilmQaPro.Tests
         }
 
         [Fact]
+        public void BlobOutline_StepsDownToTheLastRowAtTheEndOfTheRowAbove()
+        {
+            // Row 0 spans columns 0..2, row 1 spans 0..5: the right side steps at x = 2 into row 1.
+            var blob = new BlobData_HorizontalConvex(2) { Xmin = new[] { 0, 0 }, Xmax = new[] { 2, 5 } };
+            Assert.Contains(new PointF(2, 1), blob.GraphicsPath.PathPoints);
+        }
+
+        [Fact]
         public void Registration_OfAShiftedCopy_FindsTheShift()
         {
             var sz = new Size(80, 60);
