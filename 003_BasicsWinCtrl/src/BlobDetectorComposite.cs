@@ -294,8 +294,8 @@ namespace BasicsWinCtrl
 			return (Object is BlobDetectorComposite) 
                 && AspectRatioRange_.SameAs((Object as BlobDetectorComposite).AspectRatioRange_) 
                 && SizeRange_.SameAs((Object as BlobDetectorComposite).SizeRange_) 
-                && (BitmapFilter_ as IUserInterfaceItem).SameAs((Object as BlobDetectorComposite).BitmapFilter_ as IUserInterfaceItem) 
-                && (Color64ToFloat_ as IUserInterfaceItem).SameAs((Object as BlobDetectorComposite).Color64ToFloat_ as IUserInterfaceItem)
+                && (BitmapFilter_ == null ? (Object as BlobDetectorComposite).BitmapFilter_ == null : (BitmapFilter_ as IUserInterfaceItem).SameAs((Object as BlobDetectorComposite).BitmapFilter_ as IUserInterfaceItem)) 
+                && (Color64ToFloat_ == null ? (Object as BlobDetectorComposite).Color64ToFloat_ == null : (Color64ToFloat_ as IUserInterfaceItem).SameAs((Object as BlobDetectorComposite).Color64ToFloat_ as IUserInterfaceItem))
                 && (BlobDetectorGray_ == null) == ((Object as BlobDetectorComposite).BlobDetectorGray_ == null)
                 && (BlobDetectorGray_ == null || BlobDetectorGray_.SameAs((Object as BlobDetectorComposite).BlobDetectorGray_));
 			}
