@@ -131,7 +131,7 @@ namespace BasicsWinCtrl
                                   gp.AddArc(X_0+CutFullPointerBase,Y_0-2*PointerLength,2*CutFullPointerBase,2*PointerLength,180,-90);
                                   break;
                               case AlignmentDirection.Bottom: 
-                                  gp.AddLine(X_0+WidthFull, Y_0, X_0, Y_0);
+                                  gp.AddLine(X_0, Y_0, X_0+WidthFull, Y_0);
                                   gp.AddArc(X_0+CutFullPointerBase,Y_0+HeightFull,2*CutFullPointerBase,2*PointerLength,270,-90);
                                   gp.AddArc(X_0-CutFullPointerBase,Y_0+HeightFull,2*CutFullPointerBase,2*PointerLength,0,-90);
                                   break;
@@ -813,12 +813,12 @@ namespace BasicsWinCtrl
                 if (Focused && Enabled)
                     {
                     if (MouseButtonDown)
-                        br_Button= new LinearGradientBrush(ClientRectangle,ButtonColorLight.Lighten(ButtonColorLightenOnFocus),ButtonColorDark.Darken(ButtonColorDarkenOnMouseDown),LinearGradientMode.ForwardDiagonal);
+                        br_Button= new LinearGradientBrush(rectGrad,ButtonColorLight.Lighten(ButtonColorLightenOnFocus),ButtonColorDark.Darken(ButtonColorDarkenOnMouseDown),LinearGradientMode.ForwardDiagonal);
                     else
-                        br_Button= new LinearGradientBrush(ClientRectangle,ButtonColorLight.Lighten(ButtonColorLightenOnFocus),ButtonColorDark.Lighten(ButtonColorLightenOnFocus),LinearGradientMode.ForwardDiagonal);
+                        br_Button= new LinearGradientBrush(rectGrad,ButtonColorLight.Lighten(ButtonColorLightenOnFocus),ButtonColorDark.Lighten(ButtonColorLightenOnFocus),LinearGradientMode.ForwardDiagonal);
                     }
                 else
-                    br_Button= new LinearGradientBrush(ClientRectangle,ButtonColorLight,ButtonColorDark,LinearGradientMode.ForwardDiagonal);
+                    br_Button= new LinearGradientBrush(rectGrad,ButtonColorLight,ButtonColorDark,LinearGradientMode.ForwardDiagonal);
                 Invalidate();
                 }
             catch(Exception exc)
