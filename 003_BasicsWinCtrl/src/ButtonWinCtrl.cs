@@ -94,6 +94,10 @@ namespace BasicsWinCtrl
 
         protected override void OnKeyDown(KeyEventArgs e)
             {
+            base.OnKeyDown(e);
+            if (Locked)
+                return;
+
             if (e.KeyCode is Keys.Space or Keys.Left || e.KeyCode == Keys.Right)
                 {
                 State = !State;

@@ -1085,6 +1085,7 @@ namespace BasicsWinCtrl
         }
         protected override void OnKeyDown(KeyEventArgs e)
         {
+            base.OnKeyDown(e);
             try
             {
                 if (HoveredSliderIndexLastKnown >= 0)
