@@ -338,9 +338,9 @@ namespace BasicsWinCtrl
                 // Splits the new horizontal padding in the same left/right ratio as before.
                 // Example: padding left 10, right 30 (total 40), new total 80 gives left 10*80/40
                 // = 20 and right 60. Integer division rounds left down and gives the remainder to
-                // the right, so the sum always equals the target. A current total of zero divides
-                // by zero here.
-                int Left = BitmapCanvasPadding.Left * Horizontal / BitmapCanvasPadding.Horizontal;
+                // the right, so the sum always equals the target. A current total of zero splits
+                // the new padding evenly.
+                int Left = BitmapCanvasPadding.Horizontal == 0 ? Horizontal / 2 : BitmapCanvasPadding.Left * Horizontal / BitmapCanvasPadding.Horizontal;
                 BitmapCanvasPadding = new Padding(Left, BitmapCanvasPadding.Top, Horizontal - Left, BitmapCanvasPadding.Bottom);
             }
 
@@ -348,7 +348,7 @@ namespace BasicsWinCtrl
             {
                 // Same proportional split for top/bottom. Example: top 5, bottom 15 (total 20),
                 // new total 10 gives top 5*10/20 = 2 and bottom 8.
-                int Top = BitmapCanvasPadding.Top * Vertical / BitmapCanvasPadding.Vertical;
+                int Top = BitmapCanvasPadding.Vertical == 0 ? Vertical / 2 : BitmapCanvasPadding.Top * Vertical / BitmapCanvasPadding.Vertical;
                 BitmapCanvasPadding = new Padding(BitmapCanvasPadding.Left, Top, BitmapCanvasPadding.Right, Vertical - Top);
             }
 
