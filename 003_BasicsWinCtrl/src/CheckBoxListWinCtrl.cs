@@ -246,6 +246,8 @@ namespace BasicsWinCtrl
             Tmp[xi] = Flags_[xi];
           Flags = Tmp;
         }
+        else
+          Flags2Data();
 
         LabelsChanged?.Invoke(this, EventArgs.Empty);
       }
@@ -464,7 +466,11 @@ namespace BasicsWinCtrl
       SizeChanged += (s, a) => UpdateControl();
 
       BackColorChanged += (s, a) => UpdateColor();
-      FontChanged += (s, a) => UpdateLabels();
+      FontChanged += (s, a) =>
+      {
+        UpdateLabels();
+        Flags2Data();
+      };
 
       #endregion
 
