@@ -615,7 +615,10 @@ public static	bool		Apply(
 								{
 									bitmapMod[j,i] =
 										bitmapOrg[sizeOrg.Width - 1 - i, j];
-						} } } }
+								}
+								else
+									bitmapMod[j,i] = bitmapOrg[j,i];
+						} } }
 
 					bitmapOrg = bitmapMod;
 				}
@@ -662,7 +665,10 @@ public static	bool		Apply(
 								{
 									bitmapMod[i,j] =
 										bitmapOrg[j, sizeOrg.Height - 1 - i];
-						} } } }
+								}
+								else
+									bitmapMod[i,j] = bitmapOrg[i,j];
+						} } }
 
 					bitmapOrg = bitmapMod;
 				}
@@ -710,7 +716,10 @@ public static	bool		Apply(
 									bitmapOrg[
 										sizeOrg.Width - 1 - j,
 											sizeOrg.Height - 1 - i];
-					} } } }
+							}
+							else
+								bitmapMod[j,i] = bitmapOrg[j,i];
+					} } }
 
 				bitmapOrg = bitmapMod;
 

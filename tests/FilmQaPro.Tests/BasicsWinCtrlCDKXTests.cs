@@ -64,6 +64,20 @@ namespace FilmQaPro.Tests
         }
 
         [Fact]
+        public void Rotate180_OfAnEllipseSelection_TurnsItsPixelsAndKeepsTheCorners()
+        {
+            BitmapManaged bm = Ramp();
+            var sel = new BitmapRegionSelector { Frame = new RectangleF(1, 1, 5, 5), Shape = BitmapRegionSelector.Shapes.Ellipse };
+            Assert.True(RotateFlipModifications.Rotate180.Apply(bm, sel));
+            // (2, 3) lies in the ellipse and takes the pixel mirrored through the centre, (4, 3);
+            // the corner (1, 1) lies outside it and keeps its own.
+            Assert.Equal(4000, bm.Bitmap64[2, 3].R);
+            Assert.Equal(3000, bm.Bitmap64[2, 3].G);
+            Assert.Equal(1000, bm.Bitmap64[1, 1].R);
+            Assert.Equal(1000, bm.Bitmap64[1, 1].G);
+        }
+
+        [Fact]
         public void PathSelector_ProfileAlongKnownLine_FollowsTheRamp()
         {
             var ps = new BitmapPathSelector { Shape = BitmapPathSelector.Shapes.Line };
