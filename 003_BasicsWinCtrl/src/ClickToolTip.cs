@@ -47,6 +47,9 @@ namespace BasicsWinCtrl
 					ToText = ToText,
 					ToToolTip = ToToolTip,
 					Assign = Assign,
+					PropObjSelected = PropObjSelected,
+					CheckSelected = CheckSelected,
+					CheckItem = CheckItem,
 				};
 			}
 
