@@ -235,10 +235,11 @@ namespace BasicsWinCtrl
             uns_MaxG.SetObjectData(prefix + 5.ToString(), info, context);
             uns_MinB.SetObjectData(prefix + 6.ToString(), info, context);
             uns_MaxB.SetObjectData(prefix + 7.ToString(), info, context);
-            // The backing field is set directly, so UpdateColorChannelsLock does not run here and
-            // the button state is not updated. Enabled states keep whatever they were until the
-            // next lock change.
+            // The backing field is set directly, so the restored channel ranges are not
+            // overwritten by RangeAll. The button state and enabled states are refreshed here.
             ColorChannelsLocked_ = info.GetBoolean(prefix + 10.ToString());
+            bt_AllColorChannels.State = ColorChannelsLocked_;
+            UpdateColorChannelsLock();
         }
         //-----------------------------------------------------------
         /// <summary>Gets or sets the range of values for the 3 color channels.</summary>
