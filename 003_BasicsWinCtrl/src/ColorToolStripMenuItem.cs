@@ -61,9 +61,9 @@ namespace BasicsWinCtrl
         private void PaintColor(object sender, PaintEventArgs args)
         {
             Graphics G = args.Graphics;
-            // Both paddings are removed from the clip rectangle, so the bar is sized from the area
-            // being repainted.
-            Rectangle Rect = args.ClipRectangle.Shrink(Padding).Shrink(ColorBarPadding);
+            // Both paddings are removed from the item's full area, so the bar keeps its place and
+            // size whatever part is being repainted.
+            Rectangle Rect = new Rectangle(Point.Empty, Size).Shrink(Padding).Shrink(ColorBarPadding);
             G.FillRectangle(new SolidBrush(Color), Rect);
         }
     }
