@@ -577,6 +577,7 @@ namespace BasicsWinCtrl
             // Vals {0,10,20} gives 5 -> 1, 10 -> 1, 15 -> 2, 25 -> 3.
             if (Vals.Length == 0 || Value < Vals[0]) return -1; l = 0; u = Vals.Length - 1;
             if (Value > Vals[u]) return u + 1;
+            if (Value == Vals[0]) return 0;
             for (; ; )
             {
                 m = (l + u) / 2;
