@@ -252,7 +252,7 @@ namespace BasicsWinCtrl
                                 {
                                     // Height minus gaps, divided evenly: height 330, dY 10, 4
                                     // visible gives (330 - 30) / 4 = 75 each.
-                                    HeightVisible = (Size.Height - dY * (ClientControlsVisibleMax - 1)) / ClientControlsVisibleMax;
+                                    HeightVisible = (Size.Height - dY * (ClientControlsVisibleMax - 1)) / ClientControlsVisibleMax.Max(1);
                                     // Sums 1/ratio (height per unit width) over the visible
                                     // clients; explicit ratios are reused cyclically by index
                                     // within the window when fewer than clients are given.
@@ -302,8 +302,9 @@ namespace BasicsWinCtrl
                                 }
                                 else
                                 {
-                                    // The trailing gap added after the last client is subtracted.
-                                    int Height = RightFirstVisibleControl - dY;
+                                    // The container extends to the bottom of the last visible
+                                    // client, so clients after the window may fall outside it.
+                                    int Height = ClientControlsVisibleMax > 0 ? ClientControls_[ClientControlsVisibleLastPlusOne - 1].Bottom : 0;
                                     if (SizeAutoAdapt) Size = new Size(Width, Height);
                                     else if (HeightAutoAdapt) this.Height = Height;
                                     else if (WidthAutoAdapt) this.Width = Width;
@@ -323,7 +324,7 @@ namespace BasicsWinCtrl
                                 {
                                     // Same split as the vertical case along the width, using dX as
                                     // gap.
-                                    WidthVisible = (Size.Width - dX * (ClientControlsVisibleMax - 1)) / ClientControlsVisibleMax;
+                                    WidthVisible = (Size.Width - dX * (ClientControlsVisibleMax - 1)) / ClientControlsVisibleMax.Max(1);
                                     // Horizontally the width per unit height is the ratio itself,
                                     // so ratios are summed directly.
                                     float RatioSpanSum = ClientControls_.Section(ClientControlFirstVisible, ClientControlsVisibleMax).Convert(
@@ -364,8 +365,9 @@ namespace BasicsWinCtrl
                                 {
                                     // The container extends to the right edge of the last visible
                                     // client, so clients after the window may fall outside it.
-                                    if (SizeAutoAdapt) ClientSize = new Size(ClientControls_[ClientControlsVisibleLastPlusOne - 1].Right, Height_);
-                                    else if (WidthAutoAdapt) this.Width = ClientControls_[ClientControlsVisibleLastPlusOne - 1].Right;
+                                    int RightLastVisible = ClientControlsVisibleMax > 0 ? ClientControls_[ClientControlsVisibleLastPlusOne - 1].Right : 0;
+                                    if (SizeAutoAdapt) ClientSize = new Size(RightLastVisible, Height_);
+                                    else if (WidthAutoAdapt) this.Width = RightLastVisible;
                                     else if (HeightAutoAdapt) this.Height = Height_;
                                 }
                                 break;
