@@ -101,7 +101,7 @@ namespace BasicsWinCtrl
                 rowItem = rowCollection[i].ItemArray;
 
                 for (int j = 0; j < DataColumnIndices.Length; j++)
-                    values[j][i] = (double)rowItem[DataColumnIndices[j]];
+                    values[j][i] = rowItem[DataColumnIndices[j]] == DBNull.Value ? double.NaN : (double)rowItem[DataColumnIndices[j]];
             }
 
             return values;
@@ -414,6 +414,8 @@ namespace BasicsWinCtrl
                     bc_InputPanel_UpdateControl();
                     sc_InputAndChart.LockPanel1 = true;                    
                     UpdateControl();
+                    UpdateData_Y_Component();
+                    UpdateChart();
                 }
                 else if (WasAlwaysAll)
                 {
