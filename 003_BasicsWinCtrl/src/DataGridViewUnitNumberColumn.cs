@@ -22,8 +22,8 @@ namespace BasicsWinCtrl
         private static string[] DataGridViewAutoSizeColumnMode_Names_ = null;
         private static readonly string nl = Environment.NewLine;
         /// <summary>
-        /// Every constructed column is added here and never removed, so instances stay referenced
-        /// for the life of the process.
+        /// Every constructed column adds a weak reference here, so the count rises per instance
+        /// without keeping instances alive.
         /// </summary>
         private static ArrayList al_New = new ArrayList();
         private static long l_Disposed = 0;
@@ -187,7 +187,7 @@ namespace BasicsWinCtrl
         /// </summary>
         public DataGridViewUnitNumberColumn() : base()
         {
-            al_New.Add(this);
+            al_New.Add(new WeakReference(this));
 
             this.CellTemplate = new DataGridViewUnitNumberCell();
             this.CellTemplate.Style.Alignment
