@@ -238,9 +238,9 @@ namespace BasicsWinCtrl
       // The loaded pages replace any that were recorded before, rather than being added to them.
       memDoc.AddRange(info.GetValue(prefix + 1.ToString(), typeof(PageSet[])) as PageSet[]);
 
-      // This is decoded as its own object, so after loading it is a separate instance from the
-      // last entry in memDoc.
-      memPage = info.GetValue(prefix + 2.ToString(), typeof(PageSet)) as PageSet;
+      // The current page is the last entry in memDoc, so drawing continues on a page that is
+      // replayed and saved with the others.
+      memPage = memDoc.Count > 0 ? memDoc[memDoc.Count - 1] : null;
     }
     #endregion //Methods
 
@@ -540,8 +540,7 @@ namespace BasicsWinCtrl
         for (int j = 0; j < ps.Count; j++)
         {
           o = ps[j];
-          // Only image, line, string and fill commands are replayed; table column entries are not
-          // sent to dw.
+          // Image, line, string, fill and table column commands are replayed.
           if (o is DrawImageSet)
             dw.DrawImage(((DrawImageSet)o).Image, ((DrawImageSet)o).Rectangle);
           else
@@ -554,6 +553,10 @@ namespace BasicsWinCtrl
           else
           if (o is FillRectangleSet)
             dw.FillRectangle(((FillRectangleSet)o).Rectangle, ((FillRectangleSet)o).Color);
+          else
+          if (o is DrawTableColumnSet)
+            (dw as DocumentWriter)?.DrawTableColumn(((DrawTableColumnSet)o).Location, ((DrawTableColumnSet)o).RowSize,
+               ((DrawTableColumnSet)o).Format, ((DrawTableColumnSet)o).Text);
         }
       }
     }
