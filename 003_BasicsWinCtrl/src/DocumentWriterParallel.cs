@@ -211,8 +211,7 @@ namespace BasicsWinCtrl
     /// </summary>
     public DocumentWriter DocumentWriterMaster
     {
-      // May be null for the draw calls, but the DrawTableColumn overloads call it without
-      // checking.
+      // May be null; every draw call checks it before use.
       get; set;
     }
     #endregion //Properties
@@ -230,7 +229,7 @@ namespace BasicsWinCtrl
     {
       // The master's rectangle is returned; the rectangles returned by the secondary writers are
       // ignored.
-      Rectangle rc = DocumentWriterMaster.
+      Rectangle rc = DocumentWriterMaster == null ? Rectangle.Empty : DocumentWriterMaster.
         DrawTableColumn(Location, RowSize, Format, Text);
 
       for (int i = 0; i < DocumentWriters_.Count; i++)
@@ -249,7 +248,7 @@ namespace BasicsWinCtrl
     public override Rectangle DrawTableColumn(
          Point Location, Size RowSize, FormatTableColumn Format, params Image[] Image)
     {
-      Rectangle rc =DocumentWriterMaster.
+      Rectangle rc = DocumentWriterMaster == null ? Rectangle.Empty : DocumentWriterMaster.
         DrawTableColumn(Location, RowSize, Format, Image);
 
       for (int i = 0; i < DocumentWriters_.Count; i++)
