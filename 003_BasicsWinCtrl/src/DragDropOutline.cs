@@ -191,7 +191,7 @@ namespace BasicsWinCtrl
       Control ctl = Outline_Control;
       if (ctl != null)
       {
-        Outline_DragDropEventArgs.DistanceMoved = ctl.PointToScreen(Control.MousePosition.Subtract(pt_Start));
+        Outline_DragDropEventArgs.DistanceMoved = Control.MousePosition.Subtract(pt_Start);
         Outline_DragDropEventArgs.RectangleDragFrom = ctl.RectangleScreen();
         Outline_DragDropEventArgs.RectangleDropAt = Outline_Rectangle;
 
@@ -235,7 +235,7 @@ namespace BasicsWinCtrl
           // land.
           Outline_DragDropEventArgs.RectangleDropAt = Outline_Rectangle;
           Outline_DragDropEventArgs.RectangleDragFrom = Outline_Control.RectangleScreen();
-          Outline_DragDropEventArgs.DistanceMoved = pt_move;
+          Outline_DragDropEventArgs.DistanceMoved = pt_now.Subtract(pt_Start);
 
           Outline_DragEventHandler(Outline_Control, Outline_DragDropEventArgs);
           //So drag event handle sees the rectangle, rather than the move, then update here
