@@ -409,6 +409,7 @@ namespace BasicsWinCtrl
                 // The box is drawn relative to the translated origin, so it rotates about the
                 // reference point in the same way as DrawString's text.
                 DrawingFormsExtensions.DrawRectangle(graphics, Pen, new RectangleF(TopLeft(rec).Add(-RefPoint.X,-RefPoint.Y), rec.Size));
+                graphics.ResetTransform();
             }
             return rec;
         }

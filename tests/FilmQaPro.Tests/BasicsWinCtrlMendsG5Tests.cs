@@ -22,5 +22,18 @@ namespace FilmQaPro.Tests
             Rectangle rc = par.DrawTableColumn(new Point(10, 10), new Size(50, 10), DocumentWriter.FormatTableColumnDefault, "a", "b");
             Assert.Equal(Rectangle.Empty, rc);
         }
+
+        [Fact]
+        public void DrawStringRectangle_WithAPen_LeavesTheGraphicsUntransformed()
+        {
+            using (var bmp = new Bitmap(60, 60))
+            using (var g = Graphics.FromImage(bmp))
+            using (var pen = new Pen(Color.Black))
+            using (var font = new Font(FontFamily.GenericSansSerif, 8f))
+            {
+                g.DrawStringRectangle("ab", font, pen, new PointF(30f, 30f), 30f, ContentAlignment.MiddleCenter);
+                Assert.True(g.Transform.IsIdentity);
+            }
+        }
     }
 }
