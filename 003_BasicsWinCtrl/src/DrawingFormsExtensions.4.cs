@@ -214,7 +214,7 @@ namespace BasicsWinCtrl
                     sumA += System.Math.Abs (pa);
                     sumR += pa * pR;
                     sumRabs += pa * System.Math.Abs (pR);
-                    sumSqR += pa * pa * pR * pR;
+                    sumSqR += pa * pR * pR;
                     // Min and max are taken over all pixels regardless of alpha, so a zero-alpha
                     // pixel still affects them.
                     if (pR < minR)
@@ -223,14 +223,14 @@ namespace BasicsWinCtrl
                         maxR = pR;
                     sumG += pa * pG;
                     sumGabs += pa * System.Math.Abs (pG);
-                    sumSqG += pa * pa * pG * pG;
+                    sumSqG += pa * pG * pG;
                     if (pG < minG)
                         minG = pG;
                     if (pG > maxG)
                         maxG = pG;
                     sumB += pa * pB;
                     sumBabs += pa * System.Math.Abs (pB);
-                    sumSqB += pa * pa * pB * pB;
+                    sumSqB += pa * pB * pB;
                     if (pB < minB)
                         minB = pB;
                     if (pB > maxB)
@@ -261,7 +261,7 @@ namespace BasicsWinCtrl
         /// </summary>
         public static void CopyFromBitmap (this IBitmapF BitmapFTo, IBitmapF BitmapFFrom, Point TopLeftTo, Rectangle FrameFrom)
             {
-            Rectangle RectTo = ToRectangle (TopLeftTo, FrameFrom.Size);
+            Rectangle RectTo = ToRectangle (TopLeftTo, new Size (System.Math.Abs (FrameFrom.Width), System.Math.Abs (FrameFrom.Height)));
             // The target rectangle is checked before any pixel is written, so an out-of-range
             // target throws and leaves BitmapFTo unchanged. The source frame is not range-checked
             // here.
@@ -269,7 +269,7 @@ namespace BasicsWinCtrl
                 throw new Exception ("DrawingFormsExtensions.CopyFromBitmap: Target rectangle = " + RectTo.ToString () + " is outside the target bitmap region = " + ToRectangle (BitmapFTo.Size).ToString () + ".");
 
             // A negative frame width or height makes the source walk left or up from
-            // FrameFrom.Left / FrameFrom.Top. The target walks in the same direction from
+            // FrameFrom.Left / FrameFrom.Top. The target always walks right and down from
             // TopLeftTo, which produces the mirrored copies the summary describes.
             Int32 signWidthFrom = System.Math.Sign (FrameFrom.Width);
             Int32 signHeightFrom = System.Math.Sign (FrameFrom.Height);
@@ -289,10 +289,10 @@ namespace BasicsWinCtrl
                     {
                     BitmapFTo[xTo, yTo] = BitmapFFrom[xFrom, yFrom];
                     xFrom += signWidthFrom;
-                    xTo += signWidthFrom;
+                    xTo++;
                     }
                 yFrom += signHeightFrom;
-                yTo += signHeightFrom;
+                yTo++;
                 }
             }
 

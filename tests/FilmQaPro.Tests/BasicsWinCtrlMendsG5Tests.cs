@@ -35,5 +35,24 @@ namespace FilmQaPro.Tests
                 Assert.True(g.Transform.IsIdentity);
             }
         }
+
+        [Fact]
+        public void Statistics_MaskedByHalfAlpha_IsThePlainDeviation()
+        {
+            // Two pixels of alpha 0.5 with red 0 and 1: mean 0.5, deviation 0.5.
+            var bmp = new BitmapFloatARGB(new float[][] { new float[] { 0.5f, 0f, 0f, 0f, 0.5f, 1f, 1f, 1f } }, new PointF(72f, 72f));
+            var stat = bmp.ToStatistics(true)[ColorChannel.R];
+            Assert.Equal(0.5, stat.Ave, 6);
+            Assert.Equal(0.5, stat.StdDev, 6);
+        }
+
+        [Fact]
+        public void CopyFromBitmap_NegativeWidth_GivesAMirroredCopy()
+        {
+            var from = new BitmapFloatARGB(new float[][] { new float[] { 1f, 1f, 0f, 0f, 1f, 2f, 0f, 0f, 1f, 3f, 0f, 0f } }, new PointF(72f, 72f));
+            var to = new BitmapFloatARGB(new Size(3, 1), new PointF(72f, 72f));
+            to.CopyFromBitmap(from, Point.Empty, new Rectangle(2, 0, -3, 1));
+            Assert.Equal(new float[] { 3f, 2f, 1f }, new float[] { to[0, 0].R, to[1, 0].R, to[2, 0].R });
+        }
     }
 }
