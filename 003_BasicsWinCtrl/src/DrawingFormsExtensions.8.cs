@@ -188,7 +188,7 @@ namespace BasicsWinCtrl
         }
 
         /// <summary>
-        /// Only six inputs have a named counterpart. Rotate180FlipX and Rotate270FlipX, and
+        /// Only six inputs have a named counterpart. Rotate90FlipX and Rotate270FlipX, and
         /// anything undefined, fall through to the default branch and return -1.
         /// </summary>
         public static RotateFlipModifications ToRotateFlipModification(this RotateFlipType RotateFlipType)
@@ -204,8 +204,8 @@ namespace BasicsWinCtrl
                     return RotateFlipModifications.FlipHorizontal;
                 case RotateFlipType.Rotate90FlipNone:
                     return RotateFlipModifications.RotateRight90;
-                case RotateFlipType.Rotate90FlipX:
-                    // Rotate90FlipX is the same operation as Rotate270FlipY. That is why it is
+                case RotateFlipType.Rotate180FlipX:
+                    // Rotate180FlipX is the same operation as RotateNoneFlipY. That is why it is
                     // reported as a vertical flip.
                     return RotateFlipModifications.FlipVertical;
                 case RotateFlipType.Rotate180FlipNone:

@@ -54,5 +54,11 @@ namespace FilmQaPro.Tests
             to.CopyFromBitmap(from, Point.Empty, new Rectangle(2, 0, -3, 1));
             Assert.Equal(new float[] { 3f, 2f, 1f }, new float[] { to[0, 0].R, to[1, 0].R, to[2, 0].R });
         }
+
+        [Fact]
+        public void ToRotateFlipModification_OfAVerticalFlip_IsFlipVertical()
+        {
+            Assert.Equal(RotateFlipModifications.FlipVertical, RotateFlipType.RotateNoneFlipY.ToRotateFlipModification());
+        }
     }
 }
