@@ -34,7 +34,7 @@ namespace BasicsWinCtrl
                         double fR = c.RToD() / System.Convert.ToDouble(System.Byte.MaxValue);
                         double fG = c.GToD() / System.Convert.ToDouble(System.Byte.MaxValue);
                         double fB = c.BToD() / System.Convert.ToDouble(System.Byte.MaxValue);
-                        return fR;
+                        return 1.0 - Math.Max(fR, Math.Max(fG, fB));
                     };
                 case ColorChannel.Brightness: return delegate(System.Drawing.Color c) { return c.GetBrightness(); };
                 // The weights sum to 1, so pure white gives 1.0 and black gives 0.0.
@@ -243,7 +243,7 @@ namespace BasicsWinCtrl
                                                             new float[] {  0.0f, -1.0f,  0.0f,  0.0f,  0.0f},
                                                             new float[] {  0.0f,  0.0f, -1.0f,  0.0f,  0.0f},
                                                             new float[] {  0.0f,  0.0f,  0.0f,  1.0f,  0.0f},
-                                                            new float[] {  1.0f,  1.0f,  1.0f,  0.0f,  0.0f}});
+                                                            new float[] {  1.0f,  1.0f,  1.0f,  0.0f,  1.0f}});
             return Multiply(newColMat, ColMat);
         }
         /// <summary>
@@ -289,14 +289,14 @@ namespace BasicsWinCtrl
             return new ColorMatrix(matrixRaw);
         }
         /// <summary>
-        /// Mirrors the absolute variant: it clears the alpha diagonal and writes Opacity into
-        /// [3][4] instead.
+        /// Unlike the absolute variant, it multiplies the existing alpha scale by Opacity, and
+        /// clears entry [3][4].
         /// </summary>
         public static ColorMatrix ColorsOpacityRelative(this ColorMatrix ColMat, float Opacity)
         {
             float[][] matrixRaw = ColMat.ToArray();
-            matrixRaw[3][3] = 0.0f;
-            matrixRaw[3][4] = Opacity;
+            matrixRaw[3][3] *= Opacity;
+            matrixRaw[3][4] = 0.0f;
             return new ColorMatrix(matrixRaw);
         }
         /// <summary>
@@ -313,7 +313,7 @@ namespace BasicsWinCtrl
             float rf = matrix[0].Accumulate((fx1, fx2) => Math.Abs(fx1) + Math.Abs(fx2));
             float gf = matrix[1].Accumulate((fx1, fx2) => Math.Abs(fx1) + Math.Abs(fx2));
             float bf = matrix[2].Accumulate((fx1, fx2) => Math.Abs(fx1) + Math.Abs(fx2));
-            float af = matrix[0].Accumulate((fx1, fx2) => Math.Abs(fx1) + Math.Abs(fx2));
+            float af = matrix[3].Accumulate((fx1, fx2) => Math.Abs(fx1) + Math.Abs(fx2));
             if (rf != 0.0)
                 rf = 1.0f / rf;
             else
@@ -347,7 +347,7 @@ namespace BasicsWinCtrl
             float rf = matrix[0].Accumulate((fx1, fx2) => Math.Abs(fx1) + Math.Abs(fx2));
             float gf = matrix[1].Accumulate((fx1, fx2) => Math.Abs(fx1) + Math.Abs(fx2));
             float bf = matrix[2].Accumulate((fx1, fx2) => Math.Abs(fx1) + Math.Abs(fx2));
-            float af = matrix[0].Accumulate((fx1, fx2) => Math.Abs(fx1) + Math.Abs(fx2));
+            float af = matrix[3].Accumulate((fx1, fx2) => Math.Abs(fx1) + Math.Abs(fx2));
             if (rf != 0.0f && ColCha == ColorChannel.R)
                 rf = 1.0f / rf;
             else

@@ -60,5 +60,15 @@ namespace FilmQaPro.Tests
         {
             Assert.Equal(RotateFlipModifications.FlipVertical, RotateFlipType.RotateNoneFlipY.ToRotateFlipModification());
         }
+
+        [Fact]
+        public void ColorsInverted_KeepsTheTranslationOfTheGivenMatrix()
+        {
+            // The given matrix adds 0.1 to red, so red after inversion is 1 - r + 0.1.
+            var shift = new ColorMatrix { Matrix40 = 0.1f };
+            ColorMatrix m = shift.ColorsInverted();
+            Assert.Equal(-1f, m.Matrix00, 5);
+            Assert.Equal(1.1f, m.Matrix40, 5);
+        }
     }
 }
