@@ -111,6 +111,8 @@ namespace BasicsWinCtrl
             // foci start coincident, so FociDistance lays them along x first. a = 5 and b = 3 give
             // a focal distance of 8.
             FociAngleDeg = alphaDeg.ToFloat();
+            SweepAngleDeg = 360f;
+            Shift(MiddleCenter);
         }
         public EllipticalArcF(RectangleF EnvelopeRectangleCartesian, float FociAngleDeg)
         {
@@ -208,7 +210,7 @@ namespace BasicsWinCtrl
                 y = b * cosalpha;
                 // The step is the reciprocal of an estimate of how fast the point moves, aiming at
                 // about one unit between successive points.
-                alpha += 1d / Math.Max(Math.Abs(x * cosc + y * sinc), Math.Abs(y * cosc + x * sinc));
+                alpha += 1d / Math.Max(Math.Abs(x * cosc + y * sinc), Math.Abs(y * cosc - x * sinc));
             }
             return clockwise ? list.ToArray().Reverse() : list.ToArray();
         }
@@ -233,7 +235,7 @@ namespace BasicsWinCtrl
                 list.Add(new LineF(P, P.Add(N)));
                 x = a * sinalpha;
                 y = b * cosalpha;
-                alpha += 1d / Math.Max(Math.Abs(x * cosc + y * sinc), Math.Abs(y * cosc + x * sinc));
+                alpha += 1d / Math.Max(Math.Abs(x * cosc + y * sinc), Math.Abs(y * cosc - x * sinc));
             }
             return clockwise ? list.ToArray().Reverse() : list.ToArray();
         }
@@ -361,10 +363,10 @@ namespace BasicsWinCtrl
                 }
                 var x = Focus2.Subtract(Focus1);
                 if (x.IsNearEmpty()) x = new PointF(1f, 0f);
-                x = x.NormMaxTo(0.5f * value);
+                x = x.NormSqrTo(0.5f * value);
                 var middle = MiddleCenter;
-                Focus1 = middle.Add(x);
-                Focus2 = middle.Subtract(x);
+                Focus1 = middle.Subtract(x);
+                Focus2 = middle.Add(x);
             }
         }
         public PointF MiddleCenter
@@ -395,10 +397,11 @@ namespace BasicsWinCtrl
         {
             get
             {
-                double alpha0 = StartAngleDeg * Pi_180, alpha1 = (StartAngleDeg + SweepAngleDeg) * Pi_180;
+                double alpha0 = (StartAngleDeg + 90f) * Pi_180, alpha1 = (StartAngleDeg + SweepAngleDeg + 90f) * Pi_180;
                 double x = Eccentricity;
                 // Arc length is the difference of the incomplete integrals at the end and start
-                // parameter angles, scaled by RadiusMajor.
+                // parameter angles, both moved by 90° as the integral counts from the minor axis,
+                // scaled by RadiusMajor.
                 return (RadiusMajor * (Functions.EllipticIntegral(alpha1, x * x) - Functions.EllipticIntegral(alpha0, x * x))).ToFloat();
             }
         }
@@ -475,8 +478,8 @@ namespace BasicsWinCtrl
                 double dqr = Math.Sqrt(dq);
                 return new PointF[]
                 {
-                    new PointF(X, (Middle.Y + 0.5 * (ell.Bxy * dx + dqr) / ell.Cy2).ToFloat()),
-                    new PointF(X, (Middle.Y + 0.5 * (ell.Bxy * dx - dqr) / ell.Cy2).ToFloat()),
+                    new PointF(X, (Middle.Y + 0.5 * (-ell.Bxy * dx + dqr) / ell.Cy2).ToFloat()),
+                    new PointF(X, (Middle.Y + 0.5 * (-ell.Bxy * dx - dqr) / ell.Cy2).ToFloat()),
                 };
             }
         }
@@ -494,8 +497,8 @@ namespace BasicsWinCtrl
                 double dqr = Math.Sqrt(dq);
                 return new PointF[]
                 {
-                    new PointF((Middle.X + 0.5 * (ell.Bxy * dy + dqr) / ell.Ax2).ToFloat(), Y),
-                    new PointF((Middle.X + 0.5 * (ell.Bxy * dy - dqr) / ell.Ax2).ToFloat(), Y),
+                    new PointF((Middle.X + 0.5 * (-ell.Bxy * dy + dqr) / ell.Ax2).ToFloat(), Y),
+                    new PointF((Middle.X + 0.5 * (-ell.Bxy * dy - dqr) / ell.Ax2).ToFloat(), Y),
                 };
             }
         }

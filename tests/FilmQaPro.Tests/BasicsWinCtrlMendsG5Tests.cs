@@ -70,5 +70,63 @@ namespace FilmQaPro.Tests
             Assert.Equal(-1f, m.Matrix00, 5);
             Assert.Equal(1.1f, m.Matrix40, 5);
         }
+
+        [Fact]
+        public void EllipseFromConicCoefficients_SitsAtTheCentreGiven_AndIsWhole()
+        {
+            var e = new EllipticalArcF(0.25, 0d, 1d, new PointF(10f, 5f));
+            Assert.Equal(10f, e.MiddleCenter.X, 4);
+            Assert.Equal(5f, e.MiddleCenter.Y, 4);
+            Assert.Equal(2f, e.RadiusMajor, 4);
+            Assert.Equal(360f, e.SweepAngleDeg);
+        }
+
+        [Fact]
+        public void FociDistance_SetAgain_KeepsTheFociWhereTheyAre()
+        {
+            var e = new EllipticalArcF(new PointF(3f, 4f), 2f, 1f, 45f);
+            PointF f1 = e.Focus1, f2 = e.Focus2;
+            float d = e.FociDistance;
+            e.FociDistance = d;
+            Assert.Equal(d, e.FociDistance, 4);
+            Assert.Equal(f1.X, e.Focus1.X, 4);
+            Assert.Equal(f1.Y, e.Focus1.Y, 4);
+            Assert.Equal(f2.X, e.Focus2.X, 4);
+            Assert.Equal(f2.Y, e.Focus2.Y, 4);
+        }
+
+        [Fact]
+        public void Pixels_OfARotatedEllipse_StepAboutOneUnit()
+        {
+            var e = new EllipticalArcF(PointF.Empty, 20f, 10f, 45f);
+            PointF[] p = e.Pixels();
+            for (int i = 1; i < p.Length; i++)
+                Assert.True(p[i].Subtract(p[i - 1]).NormSqr() < 2f, "step " + i);
+        }
+
+        [Fact]
+        public void PointsAtXAndY_OfARotatedEllipse_LieOnIt()
+        {
+            var e = new EllipticalArcF(new PointF(1f, 2f), 2f, 1f, 30f);
+            var conic = e.EllipseRotatedShifted;
+            PointF[] pts = e.PointsAtX(1.5f);
+            Assert.Equal(2, pts.Length);
+            foreach (PointF pt in pts)
+                Assert.Equal(0d, conic.Offset(pt), 4);
+            pts = e.PointsAtY(2.5f);
+            Assert.Equal(2, pts.Length);
+            foreach (PointF pt in pts)
+                Assert.Equal(0d, conic.Offset(pt), 4);
+        }
+
+        [Fact]
+        public void Circumference_OfAPartialArc_IsItsLength()
+        {
+            var e = new EllipticalArcF(PointF.Empty, 2f, 1f, 0f) { StartAngleDeg = 0f, SweepAngleDeg = 30f };
+            double len = 0d;
+            for (int i = 0; i < 3000; i++)
+                len += e.PointAtAngle(i * 0.01f).Subtract(e.PointAtAngle((i + 1) * 0.01f)).NormSqr();
+            Assert.Equal(len, e.Circumference, 3);
+        }
     }
 }
