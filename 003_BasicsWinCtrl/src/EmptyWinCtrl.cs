@@ -42,6 +42,11 @@ namespace BasicsWinCtrl
             // touch controls, so call from the UI thread.
             CalculationStarted += ShowLoading;
             CalculationCompleted += HideLoading;
+            Disposed += (s, e) =>
+            {
+                CalculationStarted -= ShowLoading;
+                CalculationCompleted -= HideLoading;
+            };
         }
 
         public static void CalculationInProgress()
