@@ -270,9 +270,9 @@ namespace BasicsWinCtrl
             // since the dialog loaded.
             InputWinCtrl.ButtonCancel_Click += (object s, EventArgs e) => { CopyFrom_(); DialogResult = DialogResult.Cancel; Close(); };
             InputWinCtrl.ButtonOK_Click += (object s, EventArgs e) => { DialogResult = DialogResult.OK; Close(); };
-            // Apply also writes the load-time snapshot back to the defaults, the same as Cancel
-            // does, and it does not take a new snapshot.
-            InputWinCtrl.ButtonApply_Click += (object s, EventArgs e) => { CopyFrom_(); };
+            // Apply keeps the edits and takes a new snapshot, so a later Cancel undoes only the
+            // edits made after Apply.
+            InputWinCtrl.ButtonApply_Click += (object s, EventArgs e) => { CopyTo_(); };
             InputWinCtrl.ButtonApply_Visisble = true;
 
             ContextMenuStrip = null;
@@ -659,9 +659,9 @@ namespace BasicsWinCtrl
             try
             {
 
-                // This throws if FontEdited.Size lies outside 1..150, the range set on nud_Size.
-                // That includes a font returned by the font dialog.
-                nud_Size.Value = (decimal)FontEdited.Size;
+                // The size shown is kept within the range set on nud_Size, since a font returned
+                // by the font dialog may lie outside it.
+                nud_Size.Value = Math.Max(nud_Size.Minimum, Math.Min(nud_Size.Maximum, (decimal)FontEdited.Size));
                 cb_FontName.ForeColor = ForeColor;
                 string s = FontEdited.Name;
                 cb_FontName.Text = FontEdited.Name;
