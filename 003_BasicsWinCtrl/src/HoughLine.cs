@@ -357,7 +357,7 @@ namespace BasicsWinCtrl
         public IRangeScalar RangeRadiusRelPix
             {   get { return RangeRadiusRelPix_; }
                 set
-                    {   if (value == null) value = new RangeScalar(0, 5000);
+                    {   if (value == null) value = RangeRadiusRel_Default.CloneSmart();
                         if ((RangeRadiusRelPix_ != null) && RangeRadiusRelPix_.SameAs(value)) return;
                         RangeRadiusRelPix_ = value;
                         DataChanged = true;
