@@ -108,7 +108,7 @@ namespace BasicsWinCtrl {
     /// </summary>
     public CoordinateSystemF CoordinateSystemWithOutStretchImageRelative(CoordinateSystemF CoordinateSystemWithStretchImageRelative) {
       return  StretchFactorImageRelative.IsRegularAndNonEmpty() && !StretchFactorImageRelative.Subtract(StretchFactorNeutral).IsNearEmpty()
-        ? CoordinateSystemFromStretchImageRelativeComposite(CoordinateSystemWithStretchImageRelative)  // stretch back to nonstretched system
+        ? CoordinateSystemFromStretchImageRelativeDecomposite(CoordinateSystemWithStretchImageRelative)  // stretch back to nonstretched system
         : CoordinateSystemWithStretchImageRelative;
     }
 
