@@ -300,8 +300,10 @@ namespace BasicsWinCtrl
 			// setter writes into them.
 			ImageInfo = null;
 			// ShowResetButton_ starts as false, so this assigns true. That runs the setter, which
-			// installs the reset buttons as label counter controls of the name and unit rows.
+			// installs the reset buttons as label counter controls of the name and unit rows. The
+			// next line then installs the placeholders while no reset target is assigned.
 			ShowResetButton = !ShowResetButton;
+			ShowResetButton = ImageInfoReset_ != null;
 			this.ShowRangeButton = ShowRangeButton;
 			this.ClientControl = ClientControl;
 
@@ -383,7 +385,7 @@ namespace BasicsWinCtrl
 				// Unsubscribes from the old instance before replacing it, so edits to an image
 				// info that is no longer shown do not raise events here.
 				if (ImageInfo_ != null)
-					ImageInfo_.DataModified -= ImageInfoDataModified;
+					ImageInfo_.DataModified -= ImageInfo_DataModified;
 				ImageInfo_ = value;
 				// Keeps a copy of the value as assigned. Its unit ids are the fallback entries
 				// that UpdateUnitIdAvailable inserts into the unit combo boxes.
@@ -392,7 +394,7 @@ namespace BasicsWinCtrl
 				// turns the reset buttons off until a caller assigns a new one.
 				ImageInfoReset = null;
 				if (ImageInfo_ != null)
-					ImageInfo_.DataModified += ImageInfoDataModified;
+					ImageInfo_.DataModified += ImageInfo_DataModified;
 				UpdateData();
 				if (ImageInfoDataModified != null)
 					ImageInfoDataModified(this, EventArgs.Empty);
@@ -401,6 +403,12 @@ namespace BasicsWinCtrl
 			}
 		}
 		private ImageInfo ImageInfo_;
+
+		private void ImageInfo_DataModified(object sender, EventArgs e)
+		{
+			if (ImageInfoDataModified != null)
+				ImageInfoDataModified(this, e);
+		}
 
 		/// <summary>
 		/// Signals changes of <see cref="BasicsWinCtrl.ImageInfoWinCtrl.ImageInfo"/>.
@@ -556,7 +564,7 @@ namespace BasicsWinCtrl
 					// G and B.
 					if (SameRangeAllColorChannels_)
 					{
-						rs_Range_ValueEntered(rs_RangeR, EventArgs.Empty);
+						rs_Range_ValueEntered(rs_RangeR.UnitNumberArrayWinCtrl, EventArgs.Empty);
 						cb_UnitId_SelectedIndexChanged(cb_UnitIdR, EventArgs.Empty);
 					}
 					UpdateControl();
