@@ -85,6 +85,7 @@ namespace BasicsWinCtrl
 				CorrectionInfoBundle coefficientData = parseCoefficientData(pathOfCorrectionData);
 				coefficientData.widthOfImageTobeCorrected= imageToCorrect.Width;
 				coefficientData.heightOfImageTobeCorrected= imageToCorrect.Height;
+				coefficientData.imageDPI = imageToCorrect.Resolution.X.ToInt();
 				CorrectionCoefficients[,] correctionCoefficients = calculateCorrectionCoefficientsForEntireImage(coefficientData);
 				BitmapManaged correctedBitmapManaged = applyCorrectionMatrixToImage(imageToCorrect, correctionCoefficients);
 
