@@ -59,6 +59,7 @@ namespace BasicsWinCtrl
 				if (e.KeyChar == (char) 27) 
 					{
 					tb_Filter.Text = FilterText;
+					UpdateData();
 					lc_List.Focus();
 					}
 				};
