@@ -146,6 +146,8 @@ namespace NumericsWinCtrl
 			tb_Length.ContextMenuStrip = ContextMenuStripNew(this_Length_ContextMenuStrip_Opening);
 			bcl_Length.Label.ContextMenuStrip = ContextMenuStripNew(this_Length_ContextMenuStrip_Opening);
 
+			UpdateLabel();
+
 			// Fills the fields from the empty default statistics so they do not keep the NaN set
 			// above.
 			UpdateData();
