@@ -340,10 +340,10 @@ namespace NumericsWinCtrl
                 {
                     // Entries are drawn from the last colour and limit down to the first, so the
                     // highest level comes out at the top left.
-                    brl = new SolidBrush(Colors[nl-(i+1)]);//color[nl...1]
+                    brl = new SolidBrush(Colors[LimitValues.Length-(i+1)]);//color[Length...1]
                     gfx.FillRectangle(brl, pt.Add(ptColorStart).ToRectangle(LC.SizeColorRectangle));
                     brl.Dispose();
-                    gfx.DrawString(Unit.UnitStringFromSI(LimitValues[nl-(i+1)], UnitLevelValues).Trim(), fntL, Brushes.Black, pt.Add(ptTextDisplacement).ToRectangle(LC.SizeTagText));
+                    gfx.DrawString(Unit.UnitStringFromSI(LimitValues[LimitValues.Length-(i+1)], UnitLevelValues).Trim(), fntL, Brushes.Black, pt.Add(ptTextDisplacement).ToRectangle(LC.SizeTagText));
                     // The grid fills column by column: after NumOfRows entries the pen goes back
                     // to the top row and moves one tag width plus dX to the right.
                     if ((i + 1) % LC.NumOfRows != 0)
