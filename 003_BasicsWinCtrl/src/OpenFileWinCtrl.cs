@@ -549,8 +549,7 @@ namespace BasicsWinCtrl
                 // e.g. 3 folders and 5 files give 9 entries.
                 int LengthNew = Dirs.Length + Files.Length + (ShowDirectories ? 1 : 0);
                 // When the count is unchanged, the existing EntryData objects are reused and only
-                // overwritten, so the list box keeps the same item objects and they are not added
-                // again.
+                // overwritten, and they are loaded into the list box again below.
                 bool UpdateEntryData = ed_Entries == null || !(ed_Entries.Length == LengthNew);
                 //
                 if(UpdateEntryData) 
@@ -598,9 +597,10 @@ namespace BasicsWinCtrl
                     ix_Entry++;
                 }
 
-                // Reused entries were updated in place, so only a new array has to be loaded into
-                // the list box.
-                if(UpdateEntryData) EntryData_Assign();
+                // Reused entries were updated in place, so the list box items are reloaded to
+                // refresh their displayed text and the column width.
+                if(!UpdateEntryData) EntryData_Remove();
+                EntryData_Assign();
             }
             // List drives
             else
@@ -782,7 +782,7 @@ namespace BasicsWinCtrl
                 {
                     string FullPath = e.FullPath;
                     //
-                    InvokeSmart((ss, ee) => ec_EntryRenamed.EntryString = FullPath); 
+                    InvokeSmart((ss, ee) => { ec_EntryRenamed.EntryString = FullPath; int ix = lb_Panel.Items.IndexOf(ec_EntryRenamed); if(ix >= 0) lb_Panel.Items[ix] = ec_EntryRenamed; }); 
                 }
             }
             catch(Exception ex)
@@ -833,6 +833,8 @@ namespace BasicsWinCtrl
                 System.IO.FileAttributes ea = System.IO.File.GetAttributes(e.FullPath);
                     
                 ec_EntryNew.EntryType = (ea & System.IO.FileAttributes.Directory) == System.IO.FileAttributes.Directory ? EntryTypes.Directory : EntryTypes.File;
+                // Entries hidden by ShowDirectories or FileSearchPattern are not added.
+                if(ec_EntryNew.EntryType == EntryTypes.Directory ? !ShowDirectories : FileSearchPattern != null && !Array.Exists(System.IO.Directory.GetFiles(GetDirectoryName(e.FullPath),FileSearchPattern),fx => string.Compare(fx,e.FullPath,true) == 0)) return;
                 ec_EntryNew.EntryString = e.FullPath;
                     
                 ed_Entries = ed_Entries.Append(ec_EntryNew);
