@@ -125,6 +125,7 @@ namespace BasicsWinCtrl
             {
                 // Tabs separate cells within a row; empty cells are dropped, so "\t\t5" still
                 // yields 5.
+                dbl = double.NaN;
                 strs = rows[i].Trim().Split(new string[] { "\t" }, StringSplitOptions.RemoveEmptyEntries); // should be only one element
                 for (int j = 0; j < strs.Length; j++)
                 {
@@ -1573,7 +1574,7 @@ namespace BasicsWinCtrl
                     DataGridView.HitTestInfo hti = dgv_Data.HitTest(clientPosMouse.X, clientPosMouse.Y);
                     // Column 0 is the activation column, so unit menus appear only for the record
                     // and setting columns of double rows.
-                    if (hti.ColumnIndex > 0 && (hti.RowIndex >= idx0_double && hti.RowIndex < idx0_double + Data_.DoubleLength))
+                    if (hti.ColumnIndex > 0 && idx0_double >= 0 && (hti.RowIndex >= idx0_double && hti.RowIndex < idx0_double + Data_.DoubleLength))
                     {
                         IUnit unit = Units[hti.RowIndex - idx0_double];
                         // Units that exist only in SI offer no choice, so no menu is added for
@@ -1696,7 +1697,7 @@ namespace BasicsWinCtrl
             {
                 tsic.Insert(pos++
                     , ToolStripMenuItemNew(Resources.Icons.PreDef.Undo.ToBitmap(ToolStripMenuItemIconSize), "Reset to default"
-                        , (s, e) => Data.DataDefault(), false, true, "Resets all data to its default values."));
+                        , (s, e) => { Data.DataDefault(); UpdateData(false); if (DataContentChanged != null) DataContentChanged(this, EventArgs.Empty); }, false, true, "Resets all data to its default values."));
             }
             return tsic.Count - InitItemCount;
         }
@@ -1767,6 +1768,15 @@ namespace BasicsWinCtrl
 
         public virtual event CancelEventHandler ContextMenuStrip_Opening;
 
+        /// <summary>
+        /// Returns the double parameter index of the given row, or -1 if the row is no double row.
+        /// </summary>
+        private int DoubleIndexOfRow(int row, int length)
+        {
+            int i = row - idx0_double;
+            return (idx0_double >= 0 && i >= 0 && i < length) ? i : -1;
+        }
+
         private void dgv_Data_Columns_ContextMenuStrip_Opening(object sender, CancelEventArgs args)
         {
             ToolStripItemCollection tsic = (sender as ContextMenuStrip).Items;
@@ -1808,9 +1818,9 @@ namespace BasicsWinCtrl
                         {
                             DataGridViewSelectedCellCollection rc = dgv_Data.SelectedCells;
                             int numOfDeactivated = 0;
-                            // Selected cells' row indices are used directly as parameter indices,
-                            // which matches the rows while double rows start at row 0.
-                            foreach (DataGridViewCell cell in rc) if (!active[cell.RowIndex]) numOfDeactivated++;
+                            // Selected cells' rows are mapped to double parameter indices; other
+                            // rows are skipped.
+                            foreach (DataGridViewCell cell in rc) { int k = DoubleIndexOfRow(cell.RowIndex, active.Length); if (k >= 0 && !active[k]) numOfDeactivated++; }
                             if (numOfDeactivated > 0)
                             {
                                 DataGridViewRowCollection r = dgv_Data.Rows;
@@ -1819,7 +1829,8 @@ namespace BasicsWinCtrl
                                         {
                                             foreach (DataGridViewCell cell in rc)
                                             {
-                                                active[cell.RowIndex] = true;
+                                                int k = DoubleIndexOfRow(cell.RowIndex, active.Length);
+                                                if (k >= 0) active[k] = true;
                                             }
                                             Data.DoubleActive = active;
                                             UpdateData(false);
@@ -1835,7 +1846,7 @@ namespace BasicsWinCtrl
                         {
                             DataGridViewSelectedCellCollection rc = dgv_Data.SelectedCells;
                             int numOfActivated = 0;
-                            foreach (DataGridViewCell cell in rc) if (active[cell.RowIndex]) numOfActivated++;
+                            foreach (DataGridViewCell cell in rc) { int k = DoubleIndexOfRow(cell.RowIndex, active.Length); if (k >= 0 && active[k]) numOfActivated++; }
                             if (numOfActivated > 0)
                             {
                                 DataGridViewRowCollection r = dgv_Data.Rows;
@@ -1844,7 +1855,8 @@ namespace BasicsWinCtrl
                                     {
                                         foreach (DataGridViewCell cell in rc)
                                         {
-                                            active[cell.RowIndex] = false;
+                                            int k = DoubleIndexOfRow(cell.RowIndex, active.Length);
+                                            if (k >= 0) active[k] = false;
                                         }
                                         Data.DoubleActive = active;
                                         UpdateData(false);
@@ -1925,7 +1937,7 @@ namespace BasicsWinCtrl
                 if (UpdateDataActive || Data_ == null) return;
                 if (e.ColumnIndex == idx_Column_Setting)
                 {
-                    if (e.RowIndex >= idx0_double && e.RowIndex < idx0_double + Data_.DoubleLength)
+                    if (idx0_double >= 0 && e.RowIndex >= idx0_double && e.RowIndex < idx0_double + Data_.DoubleLength)
                     {
                         double val;
                         // Input is read in the current unit of the row (or in a unit typed with it
@@ -1976,7 +1988,7 @@ namespace BasicsWinCtrl
                 // Double rows: the grid holds SI values. A value outside DoubleRange is kept in
                 // the cell with an error text but is not written to Data, so DataValid stays false
                 // until it is corrected.
-                if (e.RowIndex >= idx0_double && e.RowIndex < idx0_double + Data_.DoubleLength)
+                if (idx0_double >= 0 && e.RowIndex >= idx0_double && e.RowIndex < idx0_double + Data_.DoubleLength)
                 {
                     int i = e.RowIndex - idx0_double;
                     if (e.ColumnIndex == idx_Column_Setting)

@@ -128,5 +128,13 @@ namespace FilmQaPro.Tests
                 len += e.PointAtAngle(i * 0.01f).Subtract(e.PointAtAngle((i + 1) * 0.01f)).NormSqr();
             Assert.Equal(len, e.Circumference, 3);
         }
+
+        [Fact]
+        public void CsvToDouble_BlankLineBetweenNumbers_KeepsItsPlace()
+        {
+            string nl = Environment.NewLine;
+            double[] d = ParameterizedObjectGridWinCtrl.CsvToDouble("1" + nl + nl + "2", false);
+            Assert.Equal(new double[] { 1d, double.NaN, 2d }, d);
+        }
     }
 }
