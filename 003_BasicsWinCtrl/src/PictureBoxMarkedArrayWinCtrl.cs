@@ -469,11 +469,12 @@ namespace BasicsWinCtrl
                 IteratePictureBoxes(
                     delegate (PictureBoxMarkedWinCtrl pb, int i)
                     {
-                        // Each box gets the flag and is reset to PictureBoxMarkedPreferredSize_.
-                        // UpdateControl then recomputes its layout.
+                        // Each box gets the flag and, unless it is empty, is reset to
+                        // PictureBoxMarkedPreferredSize_. UpdateControl then recomputes its layout.
                         pb.SizeAutoAdapt = ImageAspectRatioEnforcement_;
                         pb.PictureBoxWinCtrl.ImageAspectRatioEnforcement = ImageAspectRatioEnforcement_;
-                        pb.Size = PictureBoxMarkedPreferredSize_;
+                        if (!PictureBoxMarkedPreferredSize_.IsEmpty)
+                            pb.Size = PictureBoxMarkedPreferredSize_;
 
                         pb.UpdateControl();
                     });
@@ -746,7 +747,7 @@ namespace BasicsWinCtrl
                             pb.IsMarked = false;
                         });
                 }
-                else if (value.Length == 1)
+                else if (value.Length == 1 && SelectionMode != System.Windows.Forms.SelectionMode.MultiSimple)
                 {
                     // A single index goes through SelectedIndex. So it is accepted in One, and a
                     // negative index clears all marks.
