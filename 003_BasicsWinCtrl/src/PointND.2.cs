@@ -48,9 +48,9 @@ namespace BasicsWinCtrl
 
         public override object Clone()
         {
-            // The clone keeps Value and passes the same Coordinates reference to the base
+            // The clone keeps Value and passes a CloneSmart copy of the Coordinates to the base
             // constructor.
-            return new PointND<T>(Value, Coordinates);
+            return new PointND<T>(Value, Coordinates.CloneSmart());
         }
 
         /// <summary>

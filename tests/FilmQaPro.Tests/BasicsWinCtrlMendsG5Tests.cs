@@ -136,5 +136,14 @@ namespace FilmQaPro.Tests
             double[] d = ParameterizedObjectGridWinCtrl.CsvToDouble("1" + nl + nl + "2", false);
             Assert.Equal(new double[] { 1d, double.NaN, 2d }, d);
         }
+
+        [Fact]
+        public void PointNDOfT_Clone_HasItsOwnCoordinates()
+        {
+            var p = new PointND<int>(5, 1, 2);
+            var c = (PointND<int>)p.Clone();
+            c.Coordinates[0] = 9;
+            Assert.Equal(1, p.Coordinates[0]);
+        }
     }
 }
