@@ -71,7 +71,7 @@ namespace BasicsWinCtrl
         public object Clone()
         {
             // Tag is not copied to the clone, and PointND must be set before calling this.
-            return new PointNDWithFloat(Value, PointND.Coordinates);
+            return new PointNDWithFloat(Value, (int[])PointND.Coordinates.Clone());
         }
     }
 
