@@ -332,7 +332,7 @@ namespace BasicsWinCtrl
         {
         if (value == null)
           value = new PropertyFormatterFromString(
-            ClassExtensions.FormatterToString);
+            ClassExtensions.FormatterBaseTypes);
 
         PropertyFormatterFromString_ = value;
 
