@@ -420,7 +420,7 @@ namespace BasicsWinCtrl
              DataGridView.HitTestInfo HitTestInfo = HitTestMouse();
 
              string[] PropertyNames = ~this.PropertyNames;
-             if(PropertyNames.Length > 0)
+             if(PropertyNames.Length > 0 && HitTestInfo.RowIndex >= 0)
                 {
                 Type PropertyObjType = this.PropertyObjType;
                 // The row under the mouse is used directly as an index into the names. This relies
