@@ -7,7 +7,7 @@ namespace BasicsWinCtrl
 	{
 	/// <summary>
 	/// Dialog hosting a range slider and an "auto assign range" checkbox; OnAssign fires on every
-	/// entered value, and also on Apply and OK.
+	/// entered value while auto assign is on, and also on Apply and OK.
 	/// </summary>
 	public class RangeScalarAxisUnitSliderDialog: InputDialog, IAxisUnitMode
 		{
@@ -177,7 +177,8 @@ namespace BasicsWinCtrl
 
 		private void RangeScalarAxisUnitSliderWinCtrl_ValueEntered(object sender,EventArgs e)
 			{
-			OnAssign?.Invoke(this,EventArgs.Empty);
+			if (AutoAssign)
+				OnAssign?.Invoke(this,EventArgs.Empty);
 			}
 
 		private void cb_AutoAssign_CheckedChanged(object sender,EventArgs e)
