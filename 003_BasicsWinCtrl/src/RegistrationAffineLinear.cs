@@ -285,6 +285,13 @@ namespace BasicsWinCtrl
             Idx2ToIdx1 = From.Idx2ToIdx1;
             CoordinateSystem2To1 = From.CoordinateSystem2To1;
             IsValid = From.IsValid;
+            Offset = From.Offset;
+            ImageSize = From.ImageSize;
+            CanFlipHorizontally = From.CanFlipHorizontally;
+            FlipTypeHorizontally = From.FlipTypeHorizontally;
+            CanFlipVertically = From.CanFlipVertically;
+            FlipTypeVertically = From.FlipTypeVertically;
+            IsRotated180 = From.IsRotated180;
         }
 
         public void Assign(PointF[] PointSet1, PointF[] PointSet2, bool PerformIndexing)
@@ -437,6 +444,7 @@ namespace BasicsWinCtrl
             Offset = offset_NoFlip;
             FlipTypeHorizontally = FlipTypes.None;
             FlipTypeVertically = FlipTypes.None;
+            IsValid = true;
         }
 
         public void Assign(PointF[] PointSet1, PointF[] PointSet2, SizeF ImageSize, bool CanFlipHorizontally, bool CanFlipVertically, bool PerformIndexing)

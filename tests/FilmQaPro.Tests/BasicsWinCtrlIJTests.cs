@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.Linq;
+using Basics;
 using BasicsWinCtrl;
 using Xunit;
 
@@ -64,6 +65,19 @@ namespace FilmQaPro.Tests
             // Row 0 spans columns 0..2, row 1 spans 0..5: the right side steps at x = 2 into row 1.
             var blob = new BlobData_HorizontalConvex(2) { Xmin = new[] { 0, 0 }, Xmax = new[] { 2, 5 } };
             Assert.Contains(new PointF(2, 1), blob.GraphicsPath.PathPoints);
+        }
+
+        [Fact]
+        public void Registration_OfAShiftedCopy_IsValid_AndItsCloneKeepsTheOffset()
+        {
+            PointF[] reference = Centers.Select(p => (PointF)p).ToArray();
+            PointF[] registrant = Centers.Select(p => (PointF)(p + Shift)).ToArray();
+            var ral = new RegistrationAffineLinear(reference, registrant, new SizeF(80, 60), true, true);
+            Assert.True(ral.IsValid);
+            var clone = (RegistrationAffineLinear)ral.Clone();
+            Assert.True(clone.IsValid);
+            Assert.NotNull(clone.Offset);
+            Assert.Equal(ral.ImageSize, clone.ImageSize);
         }
 
         [Fact]
