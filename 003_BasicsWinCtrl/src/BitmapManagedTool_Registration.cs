@@ -104,7 +104,7 @@ namespace BasicsWinCtrl
                                             true, true, true);  // Ignore marker
 
                                         // Orientation marker mapping
-                                        var ptfsOriMarker1To2 = rds.FiducialsAndMarkers.Remove(BitmapPointSelector.PointTypes.IsoCenter).SortFromIndexRevers(rals.Idx2ToIdx1).Remove(BitmapPointSelector.PointTypes.FiducialOrientation).Convert(bps => bps.Point);   // Sort by To-Indexing
+                                        var ptfsOriMarker1To2 = rds.FiducialsAndMarkers.Remove(BitmapPointSelector.PointTypes.IsoCenter).SortFromIndex(rals.Idx2ToIdx1).Remove(BitmapPointSelector.PointTypes.FiducialOrientation).Convert(bps => bps.Point);   // Sort by To-Indexing
                                         var ptfsOriMarker2 = (~rt.TemplatesAndMarkers).Remove(BitmapPointSelector.PointTypes.IsoCenter, BitmapPointSelector.PointTypes.FiducialOrientation).Convert(bps => bps.Point);  // Use converted marker point for comparison
 
                                         // Set up coordinate system mapping...

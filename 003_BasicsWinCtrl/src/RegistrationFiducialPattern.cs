@@ -214,6 +214,7 @@ namespace BasicsWinCtrl
     public void Clear ()
        {
        Fiducials = new ArrayReadOnlyScalar<BitmapPointSelector> ();
+       UpdateData ();
        IsValid = false;
        }
 
@@ -325,7 +326,7 @@ namespace BasicsWinCtrl
        switch (UnitMode)
          {
          case AxisUnitModes.Length: f = BitmapResolution_dpi.Divide (Pattern.BitmapResolution_dpi); break;
-         case AxisUnitModes.Relative: f = new PointF (BitmapSize.Width / Pattern.BitmapSize.Width, BitmapSize.Height / Pattern.BitmapSize.Height); break;
+         case AxisUnitModes.Relative: f = new PointF ((float)BitmapSize.Width / Pattern.BitmapSize.Width, (float)BitmapSize.Height / Pattern.BitmapSize.Height); break;
          default: f = new PointF (1.0F, 1.0F); break;
          }
 
@@ -358,8 +359,8 @@ namespace BasicsWinCtrl
          // orientation points, entries 4 and 5 become 0 and 1.
          rd.Idx2ToIdx1Orientation = ral.Idx2ToIdx1.Section (Pattern_FiducialPointsActive.Length, Pattern_FiducialPointsOrientation.Length).Convert (ix => ix - Pattern_FiducialPointsActive.Length);
 
-         PointF [] ptw = (~FiducialsActive).Remove (BitmapPointSelector.PointTypes.None)
-                                           .SortFromIndexRevers (ral.Idx2ToIdx1)
+         PointF [] ptw = (~FiducialsActive).Append (~FiducialsOrientation).Remove (BitmapPointSelector.PointTypes.None)
+                                           .SortFromIndex (ral.Idx2ToIdx1)
                                            .Remove (BitmapPointSelector.PointTypes.FiducialOrientation)
                                            .Convert (bpsx => bpsx.Point);
          PointF [] ptx = Pattern_FiducialPointsActive;

@@ -81,6 +81,43 @@ namespace FilmQaPro.Tests
         }
 
         [Fact]
+        public void FiducialPattern_RegisteredInRelativeUnitsOntoALargerPattern_MapsItsPointsOntoThese()
+        {
+            PointF[] pts = { new PointF(10, 10), new PointF(80, 20), new PointF(30, 70) };
+            BitmapPointSelector[] Fiducials(float f) => pts.Select(p => new BitmapPointSelector { PointType = BitmapPointSelector.PointTypes.FiducialGeneral, Point = new PointF(p.X * f, p.Y * f) }).ToArray();
+            var small = new RegistrationFiducialPattern(Fiducials(1), new Size(100, 100), new PointF(72, 72));
+            var large = new RegistrationFiducialPattern(Fiducials(2), new Size(200, 200), new PointF(72, 72));
+            // Relative units: the scale is 100 / 200 = 0.5 per axis.
+            var rd = small.Registration(large, AxisUnitModes.Relative);
+            PointF[] back = (~large.FiducialPointsActive).Convert(p => rd.CoordinateSystem2To1.ToOrg(p)).SortFromIndexRevers(rd.Idx2ToIdx1Active);
+            for (int i = 0; i < pts.Length; i++)
+            {
+                Assert.Equal(pts[i].X, back[i].X, 2);
+                Assert.Equal(pts[i].Y, back[i].Y, 2);
+            }
+        }
+
+        [Fact]
+        public void FiducialPattern_WithOrientationPoints_RegisteredOntoAShiftedReorderedCopy_MapsItsPointsOntoThese()
+        {
+            PointF[] pts = { new PointF(10, 10), new PointF(80, 20), new PointF(30, 70) };
+            PointF orientation = new PointF(60, 60);
+            int[] order = { 1, 2, 0 };
+            BitmapPointSelector Point(PointF p, BitmapPointSelector.PointTypes t) => new BitmapPointSelector { PointType = t, Point = p };
+            var general = BitmapPointSelector.PointTypes.FiducialGeneral;
+            var orient = BitmapPointSelector.PointTypes.FiducialOrientation;
+            var reference = new RegistrationFiducialPattern(pts.Select(p => Point(p, general)).Append(Point(orientation, orient)).ToArray(), new Size(100, 100), new PointF(72, 72));
+            var shifted = new RegistrationFiducialPattern(order.Select(i => Point(new PointF(pts[i].X + 5, pts[i].Y + 3), general)).Append(Point(new PointF(orientation.X + 5, orientation.Y + 3), orient)).ToArray(), new Size(100, 100), new PointF(72, 72));
+            var rd = reference.Registration(shifted, AxisUnitModes.Pixel);
+            for (int i = 0; i < order.Length; i++)
+            {
+                PointF back = rd.CoordinateSystem2To1.ToOrg((~shifted.FiducialPointsActive)[i]);
+                Assert.Equal(pts[order[i]].X, back.X, 2);
+                Assert.Equal(pts[order[i]].Y, back.Y, 2);
+            }
+        }
+
+        [Fact]
         public void Registration_OfAShiftedCopy_FindsTheShift()
         {
             var sz = new Size(80, 60);
