@@ -38,6 +38,7 @@ namespace BasicsWinCtrl
         #region Construction
         public RegistrationTemplateWinCtrl(bool LoadDefaultIni)
         {
+            this.LoadDefaultIni = LoadDefaultIni;
             // Every instance is registered in the shared Instances collection before any child
             // control exists, so it is listed even while the rest of the constructor is still
             // running.
@@ -316,6 +317,7 @@ namespace BasicsWinCtrl
                 BorderStyle = BorderStyle.None
             };
             //===============================
+            bcl_RegionTemplateBitmapType.LabelCounterControl = ca_RegistrationTemplateButtons;
             bc_Parameters = new BaseControl();
             bc_Parameters.Controls_AddRange(new Control[] { bcl_RegistrationDetectionSetComparerType, bcl_RotateFlip, uii_Description, bcl_RegionTemplateAxisUnitMode, bcl_RegionTemplateContentAlignment, rss_Threshold, cb_Threshold, awc_SizeMin, awc_SizeMax, dwc_DistanceMin, un_AspectRatioMin, un_AspectRatioMax, cp_ColorBackground, cp_ColorBlob });
             // The image area takes 65% of the width and the parameters take 35%. For example, 1000
