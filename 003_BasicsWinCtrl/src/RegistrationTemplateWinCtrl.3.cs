@@ -186,7 +186,7 @@ namespace BasicsWinCtrl
 				bcl_RotateFlip.Location = new Point(bounds.Left, boundsTop);
 				bcl_RegistrationDetectionSetComparerType.Size = bcl_RotateFlip.Size;
 				bcl_RegistrationDetectionSetComparerType.Location = new Point(!isNarrowCell ? bounds.Right - bcl_RegistrationDetectionSetComparerType.Width : bounds.Left, !isNarrowCell ? bcl_RotateFlip.Top : bcl_RotateFlip.Bottom + bc_Parameters.dY);
-				boundsTop = bcl_RotateFlip.Bottom + dY;
+				boundsTop = Math.Max(bcl_RotateFlip.Bottom, bcl_RegistrationDetectionSetComparerType.Bottom) + dY;
 
 				uii_Description.Width = bounds.Width;
 				// The description is shown only if it fits completely; otherwise it is placed off
