@@ -218,7 +218,7 @@ namespace BasicsWinCtrl
                 ShowIdealLine_ = value;
                 // The redraw is skipped during SetObjectData, which redraws everything once when
                 // it is done.
-                if (!SetObjectDataActive) InvokeSmart(UpdateChart);
+                if (!SetObjectDataActive) InvokeSmart((ss, ee) => UpdateChartAll());
                 if (ShowIdealLineChanged != null) ShowIdealLineChanged(this, EventArgs.Empty);
             }
         }
