@@ -1144,7 +1144,7 @@ namespace BasicsWinCtrl
                     rc_BitmapRegionCompensatable.Value          = cr;
                     brs_BitmapRegionCompensatable.Frame         = cr;
 
-                    nud_X_Length.Value                          = cx.Length;
+                    nud_X_Length.Value                          = Math.Max(nud_X_Length.Minimum, Math.Min(nud_X_Length.Maximum, cx.Length));
                     // The row count is clamped into the field's range of 1 to 101 before it is
                     // assigned.
                     nud_Y_Length.Value                          = Math.Max(nud_Y_Length.Minimum, Math.Min(nud_Y_Length.Maximum, cy.Length));
@@ -1603,6 +1603,7 @@ namespace BasicsWinCtrl
                             ContentAlignment.MiddleCenter)
                         .RestrictLocation(rr);
                     brs_BitmapRegionCompensatable.Frame = nr;
+                    rc_BitmapRegionCompensatable.Value  = brs_BitmapRegionCompensatable.Frame;
                     // The distance is recomputed from the frame actually applied, so the field
                     // shows the capped value. The active flag keeps this assignment from
                     // re-entering this handler.
