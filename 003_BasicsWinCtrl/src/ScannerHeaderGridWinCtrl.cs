@@ -630,6 +630,7 @@ namespace BasicsWinCtrl
       ProgressStatusRequest (PrArgs);
 
       InputMultiButtonDialog dlg = null;
+      EventArgsWithObjReplacement<ScannerHeader> CurArgs = null;
 
       bool SkipAll = false;
       bool OverrideAll = false;
@@ -652,9 +653,8 @@ namespace BasicsWinCtrl
               else
               {
 
-                // The dialog is built once. Its ButtonClick handler captures e from the first
-                // clash, so the Replace values set for later clashes land on that first args
-                // object and not on the current one.
+                // The dialog is built once. Its ButtonClick handler writes to the args of the
+                // clash currently being shown.
                 if (dlg == null)
                 {
                   dlg = new InputMultiButtonDialog
@@ -689,28 +689,28 @@ namespace BasicsWinCtrl
                       {
                         case "Cancel":
                           Cancelled = true;
-                          e.Replace = false;
+                          CurArgs.Replace = false;
                           break;
 
                         case "Override":
-                          e.Replace = true;
+                          CurArgs.Replace = true;
                           Ovveriden++;
                           break;
 
                         case "Override all":
-                          e.Replace = true;
+                          CurArgs.Replace = true;
                           Ovveriden++;
                           OverrideAll = true;
                           SkipAll = false;
                           break;
 
                         case "Skip":
-                          e.Replace = false;
+                          CurArgs.Replace = false;
                           Skipped++;
                           break;
 
                         case "Skip all":
-                          e.Replace = false;
+                          CurArgs.Replace = false;
                           Skipped++;
                           OverrideAll = false;
                           SkipAll = true;
@@ -751,6 +751,7 @@ namespace BasicsWinCtrl
                   "Cancels data merging process.");
 
                 dlg.CenterToForm (FindForm ());
+                CurArgs = e;
                 dlg.ShowDialog ();
               }
             }
