@@ -12,6 +12,7 @@ namespace BasicsWinCtrl
     public class SplashDialog : Form
     {
         private static SplashDialog SplashForm;
+        private static ManualResetEvent SplashReady;
         /// <summary>
         /// When set, closing the dialog also disposes the image passed to StartDialog.
         /// </summary>
@@ -28,6 +29,8 @@ namespace BasicsWinCtrl
         {
             if (SplashDialog.SplashForm != null)
                 throw new Exception("SplashDialog.StartDialog: Only one splash form allowed.");
+            ManualResetEvent Ready = new ManualResetEvent(false);
+            SplashDialog.SplashReady = Ready;
 
             Thread Worker = new Thread(() =>
             {
@@ -35,6 +38,7 @@ namespace BasicsWinCtrl
                 SplashDialog.SplashForm.Icon =
                     BaseControl.IconDefault.CloneSmart();
                 SplashDialog.SplashForm.TopMost = true;
+                SplashDialog.SplashForm.Shown += (sender, e) => Ready.Set();
                 // Re-activates itself whenever focus leaves, so the splash stays in front until
                 // closed.
                 SplashDialog.SplashForm.Deactivate += (sender, e) =>
@@ -53,6 +57,7 @@ namespace BasicsWinCtrl
                 // ShowDialog supplies the message loop for this thread and blocks it until the
                 // form closes.
                 SplashDialog.SplashForm.ShowDialog();
+                Ready.Set();
             }
             );
             Worker.Start();
@@ -62,6 +67,11 @@ namespace BasicsWinCtrl
         /// </summary>
         public static void CloseDialog()
         {
+            ManualResetEvent Ready = SplashDialog.SplashReady;
+            if (Ready == null)
+                return;
+            // Waits until the splash thread has shown the form, so its handle exists.
+            Ready.WaitOne();
             if (SplashDialog.SplashForm == null)
                 return;
             // Invoke throws if the window handle is already gone; that case is ignored.
