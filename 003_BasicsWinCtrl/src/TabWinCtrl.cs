@@ -299,9 +299,9 @@ namespace BasicsWinCtrl {
         public int AddMenuItem_TabContentAlignment(System.Windows.Forms.ToolStripItemCollection tsic,int pos,bool ExpandList) {
             int n=tsic.Count;
             pos=System.Math.Max(0,System.Math.Min(n,pos));
-            // This is gated by TabModeUserChangeable, not TabContentAlignmentUserChangeable. The
-            // opening handler checks the latter before calling.
-            if (TabModeUserChangeable) {
+            // This is gated by TabContentAlignmentUserChangeable. The opening handler also checks
+            // it before calling.
+            if (TabContentAlignmentUserChangeable) {
                 System.Drawing.Bitmap bm=TabContentAlignment.ToIconBitmap(ToolStripMenuItemIconSize);
                 string name="Tab content alignment";
                 System.Windows.Forms.ToolStripMenuItem tsmic=ToolStripMenuItemNew(bm,name,((TabContentAlignments[])System.Enum.GetValues(typeof(TabContentAlignments))).Convert(tcax => {
@@ -317,9 +317,9 @@ namespace BasicsWinCtrl {
         public int AddMenuItem_TabAlignment(System.Windows.Forms.ToolStripItemCollection tsic,int pos,bool ExpandList) {
             int n=tsic.Count;
             pos=System.Math.Max(0,System.Math.Min(n,pos));
-            // This is gated by TabModeUserChangeable, not TabAlignmentUserChangeable. The opening
-            // handler checks the latter before calling.
-            if (TabModeUserChangeable) {
+            // This is gated by TabAlignmentUserChangeable. The opening handler also checks it
+            // before calling.
+            if (TabAlignmentUserChangeable) {
                 System.Windows.Forms.TabAlignment[] tabas=new System.Windows.Forms.TabAlignment[] {
                     System.Windows.Forms.TabAlignment.Top,System.Windows.Forms.TabAlignment.Left,System.Windows.Forms.TabAlignment.Bottom,System.Windows.Forms.TabAlignment.Right };
                 System.Drawing.Bitmap bm=TabAlignment.ToIconBitmap(ToolStripMenuItemIconSize);
