@@ -1070,7 +1070,7 @@ namespace BasicsWinCtrl
         /// </summary>
         protected override bool IsInputKey(Keys keyData)
         {
-            switch (keyData)
+            switch (keyData & ~(Keys.Shift | Keys.Control))
             {
                 case Keys.Tab:
                 case Keys.Up:
