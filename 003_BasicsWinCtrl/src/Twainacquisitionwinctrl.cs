@@ -381,6 +381,7 @@ namespace BasicsWinCtrl
             catch (Exception e)
             {
                 ExceptionRequest("Exception attempting to acquire twain data", e);
+                return false;
             }
             //  Invoke events if established ...............................
             if (TwainAcquisitionStarted != null) TwainAcquisitionStarted(this, EventArgs.Empty);
@@ -510,6 +511,8 @@ namespace BasicsWinCtrl
         private void Twain_AcquiredImage(object sender, ImageTransferEventArgs e)
         {
             TwainImages_Add(e.BitmapManaged);
+            if (TwainImagedReceived != null)
+                TwainImagedReceived(this, EventArgs.Empty);
         }
         private void Twain_AcquireStarting(object sender, CancelTransferEventArgs e)
         {}
