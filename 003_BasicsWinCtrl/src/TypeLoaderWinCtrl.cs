@@ -964,7 +964,7 @@ namespace BasicsWinCtrl
                     UpdateTypesAvailableList(); 
                     UpdateTypesAssignedList(); 
                     UpdateButtonEnabled(); 
-                    lb_TypesAvailable.SelectedIndex = 0; 
+                    if (lb_TypesAvailable.Items.Count > 0) lb_TypesAvailable.SelectedIndex = 0; 
                     ProgressStatusRequest("All types removed.");
                 }));
             }
