@@ -108,6 +108,7 @@ namespace BasicsWinCtrl
 			ValueLines_ = From.ValueLines_;
 			RecentlyUsed_ = From.RecentlyUsed_;
 			RecentlyUsed_LengthMax = From.RecentlyUsed_LengthMax;
+			InvokeSmart(UpdateData);
 			base.CopyFrom(From);
 		}
 
@@ -119,6 +120,7 @@ namespace BasicsWinCtrl
 			Value_ = new double[] { From.Value } ;
 			ValueRange_ = From.ValueRange;
 			RecentlyUsed_ = (From.RecentlyUsed.Clone() as double[]);
+			InvokeSmart(UpdateData);
 			base.CopyFrom(From);
 		}
 
@@ -299,7 +301,7 @@ namespace BasicsWinCtrl
 					return dgvscc.Count > 0 ? dgvscc[0].RowIndex : -1; }
 				// Clears the selection first; an index out of range leaves no row selected.
 				set { int length = Value_.LengthSafe();
-					ung_Value.SelectedCells.Clear();
+					ung_Value.DataGridView.ClearSelection();
 					if (value >= 0 && value < length) ung_Value.DataGridView.Rows[value].Selected = true; }
 			}
 
