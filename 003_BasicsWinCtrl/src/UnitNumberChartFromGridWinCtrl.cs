@@ -257,6 +257,8 @@ namespace BasicsWinCtrl
           bc_InputPanel_UpdateControl();
           sc_InputAndChart.LockPanel1 = true;
           UpdateControl();
+          UpdateData_Y_Component();
+          UpdateChart();
         }
         else if (always_swap)
         {
