@@ -84,6 +84,13 @@ namespace BasicsWinCtrl
             return sb.ToString();
         }
 
+        private static string
+        Unquote(string s)
+        {
+            s = s.TrimEnd('\r');
+            return s.Length >= 2 && s[0] == '"' && s[s.Length - 1] == '"' ? s.Substring(1, s.Length - 2) : s;
+        }
+
         public static UnitNumberProfile
         FromCSV(string ProfileString)
         {
@@ -102,8 +109,8 @@ namespace BasicsWinCtrl
             {
                 string[] line;
                 line = LinesProfile[0].Split(new string[] { Hyphen }, StringSplitOptions.RemoveEmptyEntries);
-                unp.Name = line[0];
-                if (line.Length > 1 && ObjectBase.IsOriginString(line[1])) unp.Origin = line[1];
+                unp.Name = Unquote(line[0]);
+                if (line.Length > 1 && ObjectBase.IsOriginString(Unquote(line[1]))) unp.Origin = Unquote(line[1]);
                 line = LinesProfile[1].Split(new string[] { Hyphen }, StringSplitOptions.RemoveEmptyEntries);
 
 
