@@ -258,7 +258,7 @@ namespace BasicsWinCtrl
 
     /// <summary>Access</summary>
     public IPathManager PathManager
-      { get { return FileDialogs.PathManagerBitmap; } }
+      { get { return FileDialogs.PathManagerUnitNumberProfile; } }
 
     /// <summary>Provides the method for reading</summary>
     public FileReader<IUnitNumberProfile> Reader
@@ -336,7 +336,7 @@ namespace BasicsWinCtrl
 
     /// <summary>Access</summary>
     public IPathManager PathManager
-      { get { return FileDialogs.PathManagerBitmap; } }
+      { get { return FileDialogs.PathManagerUnitNumberProfile; } }
 
     /// <summary>Provides the method for reading</summary>
     public FileReader<IUnitNumberProfile> Reader
@@ -456,7 +456,7 @@ namespace BasicsWinCtrl
 
     /// <summary>Access</summary>
     public IPathManager PathManager
-      { get { return FileDialogs.PathManagerBitmap; } }
+      { get { return FileDialogs.PathManagerUnitNumberProfile; } }
 
     /// <summary>Provides the method for reading</summary>
     public FileReader<IUnitNumberProfile> Reader

@@ -19,7 +19,7 @@ namespace BasicsWinCtrl
         /// </summary>
         private const string Ext = ".bmp";
 
-        public IPathManager PathManager { get { return FileDialogs.PathManagerBitmap; } }
+        public IPathManager PathManager { get { return FileDialogs.PathManagerUnitNumberProfile; } }
 
         public FileReader<IUnitNumberProfile> Reader
         {
