@@ -17,7 +17,7 @@ namespace BasicsWinCtrl
         /// Appended to any file name whose extension differs from this one, compared
         /// case-insensitively, so a name without it is completed before reading or writing.
         /// </summary>
-        private const string Ext = ".bmp";
+        private const string Ext = ".prfbin";
 
         public IPathManager PathManager { get { return FileDialogs.PathManagerUnitNumberProfile; } }
 
@@ -33,7 +33,7 @@ namespace BasicsWinCtrl
 
         public IUnitNumberProfile Read(string FileName)
         {
-            // The name is extended rather than replaced, so "a.txt" becomes "a.txt.bmp" and the
+            // The name is extended rather than replaced, so "a.txt" becomes "a.txt.prfbin" and the
             // file read is not the one named.
             if (Path.GetExtension(FileName).ToLower() != Ext)
                 FileName += Ext;
