@@ -356,6 +356,8 @@ namespace Numerics
 					else
 						break;
 				}
+				if(idx == idx0)
+					break;
 				if(Math.Abs(mmd.y - y[idx]) <= dy)
 				{
 					xMin = Math.Min(x[idx], xMin); xMax = Math.Max(x[idx], xMax); Failed = 0;
@@ -378,6 +380,8 @@ namespace Numerics
 					else
 						break;
 				}
+				if(idx == idx0)
+					break;
 				if(Math.Abs(mmd.y - y[idx]) <= dy)
 				{
 					xMin = Math.Min(x[idx], xMin); xMax = Math.Max(x[idx], xMax); Failed = 0;
@@ -516,6 +520,8 @@ namespace Numerics
 					else
 						break;
 				}
+				if(idx == idx0)
+					break;
 				if(Math.Abs(mmd.x - x[idx]) <= dx)
 				{
 					yMin = Math.Min(y[idx], yMin); yMax = Math.Max(y[idx], yMax); Failed = 0;
@@ -538,6 +544,8 @@ namespace Numerics
 					else
 						break;
 				}
+				if(idx == idx0)
+					break;
 
 				if(Math.Abs(mmd.x - x[idx]) <= dx)
 				{
@@ -587,14 +595,14 @@ namespace Numerics
 				MinX_i_prev = MinMaxData.x[i0];
 				MinX_i = MinData[ix].x;
 				MaxMax_idx = MinMaxData.x.IndexOfFirst(dx => dx >= MinX_i);
-				// Between consecutive chosen minima, takes the largest detected maximum. A y of -1
-				// is the out-of-interval marker, which assumes data above -1. If none is found,
-				// the sample index of the largest y is used to index MaxData directly.
-				var max = MinMaxData.MaxData.Maximum(mmdx => mmdx.x >= MinX_i_prev && mmdx.x < MinX_i ? mmdx.y : -1.0);
+				// Between consecutive chosen minima, takes the largest detected maximum. If none
+				// is found, the raw sample with the largest y in that interval is used.
+				var inInterval = MinMaxData.MaxData.Filter(mmdx => mmdx.x >= MinX_i_prev && mmdx.x < MinX_i);
+				var max = inInterval.LengthSafe() > 0 ? inInterval.Maximum(mmdx => mmdx.y) : null;
 				if(max == null)
 				{
 					var mmdi = MinMaxData.y.IndexOfMax(i0, MaxMax_idx);
-					max = MinMaxData.MaxData[mmdi];
+					max = new MinMaxData { x = MinMaxData.x[mmdi], y = MinMaxData.y[mmdi], };
 				}
 				MaxData.Add(new MinMaxData { x = max.x, y = max.y, });
 			}

@@ -81,6 +81,21 @@ namespace FilmQaPro.Tests
         }
 
         [Fact]
+        public void LocalMinRangeOfFlatPeriodicDataEndsAfterOnePeriod()
+        {
+            // Every sample lies within dy of the minimum, so the walk goes once around the period.
+            double[] x = new double[36], y = new double[36];
+            for (int i = 0; i < 36; i++) { x[i] = 10 * i; y[i] = Math.Cos(x[i] * Math.PI / 90); }
+            var m = new ArrayLocalMinMax(x, y, 3, 3, ArrayLocalMinMax.ConsolidationModes.AverageAll, new Basics.RangeScalar(0, 360));
+
+            var walk = System.Threading.Tasks.Task.Run(() => m.MinRangeX(0, 5, 2));
+
+            Assert.True(walk.Wait(10000));
+            Assert.Equal(0, walk.Result.Min);
+            Assert.Equal(350, walk.Result.Max);
+        }
+
+        [Fact]
         public void NelderMeadFindsMinimum()
         {
             var opt = new OptimizerVector_NelderMead(v => (v[0] - 1) * (v[0] - 1) + 2 * (v[1] + 0.5) * (v[1] + 0.5), 1e-10);
