@@ -133,7 +133,7 @@ namespace Numerics
         return new ArrayStatistics(
           L2, ave,
           sumabs2 / L2,
-          Math.Sqrt((summ22 / L2) - ave * ave),
+          Math.Sqrt(Math.Max(0, (summ22 / L2) - ave * ave)),
           min2, max2);
       }
     }
@@ -215,8 +215,8 @@ namespace Numerics
         AbsAve = sumabs / count;
         // Population variance as mean of squares minus squared mean. For {1,3}: 10/2 - 4 = 1, so
         // StdDev = 1. Rounding can make the difference slightly negative for near-constant data,
-        // giving NaN.
-        StdDev = Math.Sqrt(summ2 / count - Ave * Ave);
+        // so it is clamped at zero.
+        StdDev = Math.Sqrt(Math.Max(0, summ2 / count - Ave * Ave));
       }
     }
 
@@ -228,8 +228,8 @@ namespace Numerics
       if(x.Length != 0)
       {
         double sum = 0; double sumabs = 0, summ2 = 0;
-        // Min and max start from x[0] even if it is NaN; comparisons with NaN are false, so a
-        // leading NaN stays as both bounds.
+        // Min and max start from x[0] even if it is NaN; Math_Min and Math_Max replace a NaN
+        // bound with the first numeric value.
         double min = x[0]; double max = x[0];
         int count = 0;
         for(int i = 0; i < x.Length; i++)
@@ -237,16 +237,16 @@ namespace Numerics
           if(!double.IsNaN(x[i]))
           {
             sum += x[i]; sumabs += Math.Abs(x[i]); summ2 += x[i] * x[i];
-            // The else-if is sound only because both bounds start at an actual element, so one
-            // value cannot be a new minimum and a new maximum at once.
-            if(x[i] < min) min = x[i]; else if(x[i] > max) max = x[i];
+            // Each bound is updated independently, so a NaN start is replaced by the first
+            // numeric value.
+            min = Math_Min(min, x[i]); max = Math_Max(max, x[i]);
             count++;
           }
         }
         Length = count; Min = min; Max = max;
         Ave = sum / count;
         AbsAve = sumabs / count;
-        StdDev = Math.Sqrt(summ2 / count - Ave * Ave);
+        StdDev = Math.Sqrt(Math.Max(0, summ2 / count - Ave * Ave));
       }
     }
     /// <summary>Computes the average and standard error (standard deviation) from an array of w (weight)
@@ -273,9 +273,8 @@ namespace Numerics
           // A null filter means every non-NaN entry is included.
           if(Include == null) Include = new Func<int, bool>((ix) => true);
           double sum = 0; double sumabs = 0, summ2 = 0; double sumw = 0;
-          // Bounds start at x[0] whether or not index 0 passes Include, so an excluded first value
-          // can still appear as Min or Max.
-          double min = x[0]; double max = x[0];
+          // Bounds start unset (NaN) and take only values that pass Include.
+          double min = double.NaN; double max = double.NaN;
           int count = 0;
           for(int i = 0; i < x.Length; i++)
           {
@@ -287,7 +286,7 @@ namespace Numerics
               sumw += w[i];
               sum += w[i] * x[i];
               sumabs += w[i] * Math.Abs(x[i]); summ2 += w[i] * x[i] * x[i];
-              if(x[i] < min) min = x[i]; else if(x[i] > max) max = x[i];
+              min = Math_Min(min, x[i]); max = Math_Max(max, x[i]);
               count++;
             }
           }
@@ -296,7 +295,7 @@ namespace Numerics
           Length = count; Min = min; Max = max;
           Ave = sum / sumw;
           AbsAve = sumabs / sumw;
-          StdDev = Math.Sqrt(summ2 / sumw - Ave * Ave);
+          StdDev = Math.Sqrt(Math.Max(0, summ2 / sumw - Ave * Ave));
         }
       }
     }

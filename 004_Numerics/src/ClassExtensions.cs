@@ -73,7 +73,7 @@ namespace Numerics {
 				if (astat.Max > max) max = astat.Max;
 			}
 			ave /= length;
-			return new ArrayStatistics(length, ave , aveAbs / length, Math.Sqrt(aveSquared / length - ave * ave), min, max);
+			return new ArrayStatistics(length, ave , aveAbs / length, Math.Sqrt(Math.Max(0, aveSquared / length - ave * ave)), min, max);
 		}
 
 		#endregion
@@ -1696,7 +1696,7 @@ namespace Numerics {
 			Stat.Length = Count;
 			Stat.Ave = Ave;
 			Stat.AbsAve = SumAbs / Count;
-			Stat.StdDev = Math.Sqrt((SumSqrd / Count) - (Ave * Ave));
+			Stat.StdDev = Math.Sqrt(Math.Max(0, (SumSqrd / Count) - (Ave * Ave)));
 			Stat.Min = Min;
 			Stat.Max = Max;
 			return Stat;

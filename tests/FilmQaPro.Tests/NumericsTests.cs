@@ -152,6 +152,23 @@ namespace FilmQaPro.Tests
         }
 
         [Fact]
+        public void ArrayStatisticsOfConstantDecimalsHasZeroDeviation()
+        {
+            var s = new ArrayStatistics(new[] { 0.1, 0.1, 0.1 }, i => true);
+
+            Assert.Equal(0, s.StdDev);
+        }
+
+        [Fact]
+        public void ArrayStatisticsBoundsSkipLeadingNaN()
+        {
+            var s = new ArrayStatistics(double.NaN, 3, 1, 2);
+
+            Assert.Equal(1, s.Min);
+            Assert.Equal(3, s.Max);
+        }
+
+        [Fact]
         public void ArrayStatisticsGivesMeanAndDeviation()
         {
             var s = new ArrayStatistics(2, 4, 4, 4, 5, 5, 7, 9, double.NaN);
