@@ -68,7 +68,7 @@ namespace Numerics {
 				length += astat.Length;
 				aveAbs += astat.AbsAve * astat.Length;
 				ave += astat.Ave * astat.Length;
-				aveSquared += ((astat.StdDev * astat.StdDev) + (astat.AbsAve * astat.AbsAve)) * astat.Length;
+				aveSquared += ((astat.StdDev * astat.StdDev) + (astat.Ave * astat.Ave)) * astat.Length;
 				if (astat.Min < min) min = astat.Min;
 				if (astat.Max > max) max = astat.Max;
 			}
@@ -1091,7 +1091,7 @@ namespace Numerics {
 			int index = Vec1.Length;
 			long d = 0;
 			for (int ix = 0; ix < index; ix++)
-				d += Vec1[ix] * Vec2[ix];
+				d += (long)Vec1[ix] * Vec2[ix];
 			return d;
 		}
 

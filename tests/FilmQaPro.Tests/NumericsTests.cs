@@ -181,6 +181,16 @@ namespace FilmQaPro.Tests
         }
 
         [Fact]
+        public void MergedStatisticsOfMixedSignsKeepDeviation()
+        {
+            // {-1, 3} and {1} merged are {-1, 3, 1}: mean 1, deviation sqrt(8/3).
+            var merged = new[] { new ArrayStatistics(-1, 3), new ArrayStatistics(1.0) }.Merge();
+
+            Assert.Equal(1, merged.Ave, 12);
+            Assert.Equal(Math.Sqrt(8.0 / 3), merged.StdDev, 12);
+        }
+
+        [Fact]
         public void HistogramCountsValuesPerBin()
         {
             // Sorted values, bins [0,1) [1,2) [2,3) [3,4); 4.0 is at the last edge and not counted.
