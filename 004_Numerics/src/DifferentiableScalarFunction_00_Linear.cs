@@ -73,8 +73,8 @@ namespace Numerics
 					double dx = x[k];
 					double dxdFx = dx * dFx;
 					double dxx = dx * dx;
-					Fx += dxdFx * dx;
-					xx += dxx * dx;
+					Fx += dxdFx * dxx;
+					xx += dxx * dxx;
 				} // for k
 				A = Fx / xx;
 			} // if

@@ -73,6 +73,14 @@ namespace FilmQaPro.Tests
         }
 
         [Fact]
+        public void ZeroLinearFitOfPointsAroundZeroFindsSlope()
+        {
+            var f = new DifferentiableScalarFunction_00_Linear(new double[] { -2, -1, 1, 2 }, new double[] { -4, -2, 2, 4 });
+
+            Assert.Equal(2, f.A, 12);
+        }
+
+        [Fact]
         public void ChebyshevApproximationNeedsLicence()
         {
             // The approximation builds its coefficients, then the Tchebyshev constructor asks the
