@@ -238,9 +238,8 @@ namespace Numerics
 		{
 			get
 			{
-				// The bisection inverse is always searched on 0 to 1, whatever this function's own
-				// Range is.
-				return new DifferentiableScalarFunction_InverseBisection(this, new RangeScalar(0, 1));
+				// The bisection inverse is searched on this function's own Range.
+				return new DifferentiableScalarFunction_InverseBisection(this, Range);
 			} // get Inverse
 		} // Inverse
 

@@ -33,6 +33,15 @@ namespace FilmQaPro.Tests
         }
 
         [Fact]
+        public void RationalQuadraticInverseFindsArgumentAboveOne()
+        {
+            // F(x) = (1 + x) x / (1 + x): F(3) = 3
+            var f = new DifferentiableScalarFunction_00_RationalQuadratic { A = 1, B = 1, C = 1 };
+
+            Assert.Equal(3, f.Inverse.Fct(3), 6);
+        }
+
+        [Fact]
         public void RationalLinearWeightedArrayFitRunsThroughVectorContinuation()
         {
             // Two samples per data point; the fit is solved by ContinuationVector.
