@@ -34,12 +34,12 @@ namespace Numerics
         public static double[] Atan( double x, int jMax )
         {
             // Derivatives use the closed form d^n/dx^n atan(x) = (-1)^(n-1) (n-1)! sin(n·θ) /
-            // (1+x²)^(n/2), with θ = asin(1/√(1+x²)). For example, at x = 0: θ = π/2 and F1 = 1.
+            // (1+x²)^(n/2), with θ = arccot(x) in (0, π). For example, at x = 0: θ = π/2 and F1 = 1.
             // For j = 2, Factor = -1 and sin(π) = 0, giving F2 = 0. For j = 3, Factor = 2 and
             // sin(3π/2) = -1, giving F3 = -2.
             double Arg = x * x + 1.0;
             double Root = Math.Sqrt( Arg );
-            double Angle = Math.Asin( 1.0 / Root );
+            double Angle = Math.Atan2( 1.0, x );
             double[] F = new double[ jMax + 1 ];
             double Factor = 1.0 / Root;
             F[ 0 ] = Math.Atan( x );
@@ -62,8 +62,8 @@ namespace Numerics
         /// </summary>
         public DifferentiableScalarFunction_Atan()
         {
-            A_ = 1.0;
-            B = 0.0;
+            A_ = 0.0;
+            B = 1.0;
             C = 1.0;
         }
 
@@ -74,8 +74,9 @@ namespace Numerics
         public DifferentiableScalarFunction_Atan( DifferentiableScalarFunction_Atan From )
             : base( From )
         {
-            // Range is copied through CloneSmart, but the active flags are not copied here.
+            // Range is copied through CloneSmart, and the active flags are copied as a new array.
             Range = From.Range.CloneSmart();
+            Active_ = ( bool[] )From.Active_.Clone();
             A_ = From.A_;
             B_ = From.B_;
             C_ = From.C_;
@@ -210,7 +211,7 @@ namespace Numerics
             ArrayStatistics Stat = new ArrayStatistics( RelErr );
             // After every fit, the valid range is replaced by one derived from the sample
             // positions.
-            Range = x.ToRange().WidenRelative( 0.5 ).Restrict( 0.0001, 0.9999 );
+            Range = x.ToRange().WidenRelative( 0.5 );
             // The estimate is the mean absolute relative error plus two standard deviations.
             return Stat.AbsAve + 2.0 * Stat.StdDev;
         }
@@ -270,8 +271,8 @@ namespace Numerics
             double Deriv = -Factor;
             for( int n = 2; n <= j; n++ )
                 Deriv *= Factor * ( n - 1 );
-            // With j = 1, sin(asin(1/Root)) = 1/Root, so the result is B·C/(1+C²x²).
-            return B * Deriv * Math.Sin( j * Math.Asin( 1.0 / Root ) );
+            // With j = 1, sin(arccot(C·x)) = 1/Root, so the result is B·C/(1+C²x²).
+            return B * Deriv * Math.Sin( j * Math.Atan2( 1.0, C * x ) );
         }
 
         /// <summary>
@@ -500,8 +501,8 @@ namespace Numerics
                     double xi = x[ i ];
                     double Fi = F[ i ];
                     double AtanCx = Math.Atan( C * xi );
-                    // This is 1/(1+C²x²), the derivative of atan at C·x divided by C.
-                    double Cx = 1.0 / ( 1.0 + C * C * xi * xi );
+                    // This is x/(1+C²x²), the derivative of atan(C·x) with respect to C.
+                    double Cx = xi / ( 1.0 + C * C * xi * xi );
                     sum_1++;
                     sum_F += Fi;
                     sum_F_atan += Fi * AtanCx;

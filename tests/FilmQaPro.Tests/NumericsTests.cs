@@ -70,6 +70,15 @@ namespace FilmQaPro.Tests
         }
 
         [Fact]
+        public void AtanSecondDerivativeAtNegativeArgument()
+        {
+            // d2/dx2 atan(x) = -2x / (1 + x^2)^2, which is 0.5 at x = -1.
+            var f = new DifferentiableScalarFunction_Atan { A = 0, B = 1, C = 1 };
+
+            Assert.Equal(0.5, f.Fct(-1, 2), 12);
+        }
+
+        [Fact]
         public void PolynomialFitReproducesQuadratic()
         {
             double[] x = { -1, 0, 1, 2, 3, 4 };
