@@ -233,10 +233,10 @@ namespace Numerics
                 // outer range are not picked up unless Range is set to null first.
                 if( this.Range_.IsNull() )
                 {
-                    IRangeScalar RangeCombinded = this.FctOuter.Range;
-                    // The inner range is mapped through the outer function. It narrows the outer
-                    // range only when the mapped range is finite.
-                    IRangeScalar RangeInner = this.FctInner.Range.Map( this.FctOuter.Fct );
+                    IRangeScalar RangeCombinded = this.FctInner.Range;
+                    // The valid arguments x are those of the inner function. The outer range lies
+                    // in the space of G(x), so it is not compared with ranges of x here.
+                    IRangeScalar RangeInner = this.FctInner.Range;
                     if( RangeInner.IsFinite() )
                         RangeCombinded = RangeCombinded.Min( RangeInner );
 
