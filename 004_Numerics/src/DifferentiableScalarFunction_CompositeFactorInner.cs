@@ -48,9 +48,9 @@ public class DifferentiableScalarFunction_CompositeFactorInner : DifferentiableS
 	public DifferentiableScalarFunction_CompositeFactorInner( DifferentiableScalarFunction_CompositeFactorInner From )
 		: base( From )
 	{
-		// This reference points to the source instance's factor object rather than to the one held
-		// by the freshly copied base, so the two may not refer to the same object.
-		FctInner_Factor = From.FctInner_Factor;
+		// This reference points to the factor object held by the copied base, so A is read and
+		// written on the factor this instance evaluates.
+		FctInner_Factor = FctInner as DifferentiableScalarFunction_Factor;
 		Active_ = From.Active_.CloneSmart();
 	}
 
