@@ -52,10 +52,10 @@ public class DifferentiableScalarFunction_CompositeFactorInnerLinearOuter : Diff
 	public DifferentiableScalarFunction_CompositeFactorInnerLinearOuter( DifferentiableScalarFunction_CompositeFactorInnerLinearOuter From )
 		: base( From )
 	{
-		// Unlike the two-parameter class, this copy takes the inner composite from the copied base
-		// rather than from the source object.
+		// This copy takes the inner composite and f from the copied base rather than from the
+		// source object.
 		Fct_CompositeFactorInner = FctInner as DifferentiableScalarFunction_CompositeFactorInner;
-		FctMiddle = From.FctMiddle;
+		FctMiddle = Fct_CompositeFactorInner.FctOuter as IInvertibleScalarFunction;
 		Active_ = From.Active_.CloneSmart();
 	}
 
