@@ -46,10 +46,10 @@ public class DifferentiableScalarFunction_CompositeFactorInnerOuter : Differenti
 	public DifferentiableScalarFunction_CompositeFactorInnerOuter( DifferentiableScalarFunction_CompositeFactorInnerOuter From )
 		: base( From )
 	{
-		// Unlike the base, this copies the inner composite, so B may no longer refer to the same
+		// The inner composite and f are taken from the copied base, so B and f refer to the same
 		// object as the copied base's inner function.
-		Fct_CompositeFactorInner = From.Fct_CompositeFactorInner.CloneSmart();
-		FctMiddle = From.FctMiddle;
+		Fct_CompositeFactorInner = FctInner as DifferentiableScalarFunction_CompositeFactorInner;
+		FctMiddle = Fct_CompositeFactorInner.FctOuter as IInvertibleScalarFunction;
 		Active_ = From.Active_.CloneSmart();
 	}
 
@@ -206,10 +206,11 @@ public class DifferentiableScalarFunction_CompositeFactorInnerOuter : Differenti
 				ExceptionRequest( GetType().Name + ".set_DoubleData: Size mismatch, value.Length = " + value.Length + ", expected Lenth = " + DoubleLength + "." );
 			else
 			{
-				// Only A and B are written. The parameters of f that come after them in the value
-				// array are not applied.
+				// A and B are written first. The parameters of f that come after them in the value
+				// array are passed on to f.
 				A = value[ Symbol.Zero ];	
 				B = value[ Symbol.One ];	
+				( FctMiddle as IParameterizedObject ).DoubleData = value.Section( Symbol.Two, ( FctMiddle as IParameterizedObject ).DoubleLength );
 			}
 		}
 	}
