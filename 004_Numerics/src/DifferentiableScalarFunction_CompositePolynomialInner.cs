@@ -28,6 +28,7 @@ using Basics;
 		public DifferentiableScalarFunction_CompositePolynomialInner(DifferentiableScalarFunction_CompositePolynomialInner From)
 			: base(From) {
 			Finner_Polynomial = From.Finner_Polynomial;
+			Inverse_ = From.Inverse_;
 
 			return;
 		}
