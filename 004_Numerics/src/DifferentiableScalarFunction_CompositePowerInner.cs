@@ -274,7 +274,7 @@ using Basics;
 			}
 			set {
 				if (value == null) ExceptionRequest(GetType().Name + ".set_DoubleData: Value cannot be null.");
-				else if (value.Length != 3) ExceptionRequest(GetType().Name + ".set_DoubleData: Size mismatch, value.Length = " + value.Length.ToString() + ", expected Lenth = " + DoubleLength_.ToString() + ".");
+				else if (value.Length < DoubleLength_) ExceptionRequest(GetType().Name + ".set_DoubleData: Size mismatch, value.Length = " + value.Length.ToString() + ", expected Lenth = " + DoubleLength_.ToString() + ".");
 				else {
 					A = value[0];
 					B = value[1];
