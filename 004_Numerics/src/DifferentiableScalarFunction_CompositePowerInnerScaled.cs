@@ -155,15 +155,10 @@ public virtual IDifferentiableScalarFunction Inverse
     if (B == 0 || C == 0) return null;
     else
     {
-        // Solving y = f(A + B x^C) gives x = ((f^-1(y) - A) / B)^(1/C) = (-A/B + f^-1(y)/B)^(1/C).
-        // For example A = 2, B = 4, C = 2 gives inner parameters -0.5, 0.25 and 0.5.
-        var f = new DifferentiableScalarFunction_Composite(FctOuter_f.Inverse,
-        new DifferentiableScalarFunction_PowerScaledInner()
-        {
-            A = - A / B,
-            B = 1 / B,
-            C = 1 / C
-        } );
+        // The inner function is (A + B x)^C, so solving y = f((A + B x)^C) gives
+        // x = -A/B + f^-1(y)^(1/C)/B: the inverse of f followed by the inverse of the inner power.
+        // For example A = 2, B = 4, C = 2 gives f^-1 followed by -0.5 + 0.25 z^0.5.
+        var f = new DifferentiableScalarFunction_Composite(FctInner_Power.Inverse, FctOuter_f.Inverse);
         // The domain of the inverse is the image of this function's range under Fct.
         f.Range = Range.Map(Fct);
         return f;

@@ -56,6 +56,15 @@ namespace FilmQaPro.Tests
         }
 
         [Fact]
+        public void PowerInnerScaledInverseReturnsArgument()
+        {
+            // F(x) = f((2 + 4x)^2) with f(z) = 1 + 2z: F(1.5) = 129
+            var f = new DifferentiableScalarFunction_CompositePowerInnerScaled(new DifferentiableScalarFunction_Linear { A = 1, B = 2 }, 2, 4, 2);
+
+            Assert.Equal(1.5, f.Inverse.Fct(f.Fct(1.5)), 9);
+        }
+
+        [Fact]
         public void PiecewiseInverseMapsBoundariesThroughThePieces()
         {
             // f = 2x on [0,1), x + 1 on [1,3]: the inverse has its boundaries at y = 0, 2, 4.
