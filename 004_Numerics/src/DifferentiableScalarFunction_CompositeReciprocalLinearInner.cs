@@ -76,9 +76,9 @@ namespace Numerics
     DifferentiableScalarFunction_CompositeReciprocalLinearInner From
 ) : base(From)
     {
-        // This takes From's reference, not the copy made by base(From), so both objects share the
-        // inner function unless FctInner is the same instance.
-        FctInner_ReciprocalLinear = From.FctInner_ReciprocalLinear;
+        // This takes the inner function held by base(From), so A, B and C reach the function
+        // this instance evaluates.
+        FctInner_ReciprocalLinear = FctInner as DifferentiableScalarFunction_ReciprocalLinear;
         Active_ = From.Active_.CloneSmart();
     }   // Copy constructor.
 
@@ -223,12 +223,12 @@ namespace Numerics
                       ", expected Lenth = " + DoubleLength + ".");
                 else
                 {
-                    // The values are written here and then written again through the inner
-                    // function's own data from index 3.
+                    // The inner function's own data from index 3 is written first, and then
+                    // A, B and C are written from the first three values.
+                    ((IParameterizedObject)FctInner).DoubleData = value.Section(3, ((IParameterizedObject)FctInner).DoubleLength);
                     A = value[0];
                     B = value[1];
                     C = value[2];
-                    ((IParameterizedObject)FctInner).DoubleData = value.Section(3, ((IParameterizedObject)FctInner).DoubleLength);
                 }
             }
         } //< abstract property>
@@ -318,9 +318,8 @@ namespace Numerics
         {
             get
             {
-                // Only one range entry is added before the inner function's ranges, so this array
-                // is two entries shorter than DoubleLength.
-                return new IRangeScalar[1]{RangeScalar.NegInf2PosInf}.Append(((IParameterizedObject)FctInner).DoubleRange);
+                // One range entry each for A, B and C is added before the inner function's ranges.
+                return new IRangeScalar[3]{RangeScalar.NegInf2PosInf, RangeScalar.NegInf2PosInf, RangeScalar.NegInf2PosInf}.Append(((IParameterizedObject)FctInner).DoubleRange);
             }
         } //< property>
 
