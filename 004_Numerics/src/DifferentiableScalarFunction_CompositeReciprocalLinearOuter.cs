@@ -32,9 +32,9 @@ namespace Numerics
     }
     public DifferentiableScalarFunction_CompositeReciprocalLinearOuter(DifferentiableScalarFunction_CompositeReciprocalLinearOuter From) : base(From)
     {
-      // The outer function is shared with the source, not copied, so setting A, B or C on the copy
-      // also changes the source.
-      this.FctOuter_ReciprocalLinear = From.FctOuter_ReciprocalLinear;
+      // The typed reference points to the outer function held by the copied base, so A, B and C
+      // reach the function this instance evaluates.
+      this.FctOuter_ReciprocalLinear = this.FctOuter as DifferentiableScalarFunction_ReciprocalLinear;
       // Only the active flags are copied, so switching a parameter on or off in the copy leaves
       // the source as it was.
       this.Active_ = From.Active_.CloneSmart();
@@ -71,14 +71,14 @@ namespace Numerics
       }
     }
     /// <summary>
-    /// Maps each x through the inverse of the inner function and then fits the outer
+    /// Maps each x through the inner function and then fits the outer
     /// reciprocal-linear function against F; the error of that fit is returned.
     /// </summary>
     public virtual double AssignLeastSquareCoeff(double[] x, double[] F)
     {
-      Func<double, double> FctInnerInverse_Fct = (this.FctInner as IInvertibleScalarFunction).Inverse.Fct;
+      Func<double, double> FctInner_Fct = this.FctInner.Fct;
       
-      return FctOuter_ReciprocalLinear.AssignLeastSquareCoeff(x.Convert(dx => FctInnerInverse_Fct(dx)), F);
+      return FctOuter_ReciprocalLinear.AssignLeastSquareCoeff(x.Convert(dx => FctInner_Fct(dx)), F);
     }
     public virtual int NumberOfLeastSquarePointsMin
     {
@@ -150,7 +150,7 @@ namespace Numerics
           A = value[0];
           B = value[1];
           C = value[2];
-          (this.FctInner as IParameterizedObject).DoubleData = value.Section(DoubleLength, (this.FctInner as IParameterizedObject).DoubleLength);
+          (this.FctInner as IParameterizedObject).DoubleData = value.Section(DoubleLength_, (this.FctInner as IParameterizedObject).DoubleLength);
         }
       }
     }
@@ -174,9 +174,9 @@ namespace Numerics
           ExceptionRequest(GetType().Name + ".set_DoubleActive: Parameter array size mismatch, value.Length = " + value.Length.ToString() + ", expected length = " + DoubleLength.ToString() + ".");
         else
         {
-          // Keeps the whole array as active flags, not just the first three entries.
-          Active_ = value.Section(0, DoubleLength);
-          (this.FctInner as IParameterizedObject).DoubleActive = value.Section(DoubleLength, (this.FctInner as IParameterizedObject).DoubleLength);
+          // Keeps the first three entries as own active flags.
+          Active_ = value.Section(0, DoubleLength_);
+          (this.FctInner as IParameterizedObject).DoubleActive = value.Section(DoubleLength_, (this.FctInner as IParameterizedObject).DoubleLength);
         }
       }
     }

@@ -158,6 +158,17 @@ namespace FilmQaPro.Tests
         }
 
         [Fact]
+        public void ReciprocalLinearOuterTakesFullParameterData()
+        {
+            // F(x) = A + B / (f(x) - C) with f(x) = a + b x; the data are A, B, C, a, b.
+            var f = new DifferentiableScalarFunction_CompositeReciprocalLinearOuter(new DifferentiableScalarFunction_Linear { A = 1, B = 2 }, 1, 2, 3);
+
+            ((IParameterizedObject)f).DoubleData = new double[] { 4, 5, 6, 7, 8 };
+
+            Assert.Equal(4 + 5.0 / 9, f.Fct(1), 12);
+        }
+
+        [Fact]
         public void LinearEquSystemSolvesSmallSystem()
         {
             // 2x + y - z = 8, -3x - y + 2z = -11, -2x + y + 2z = -3  ->  (2, 3, -1)
