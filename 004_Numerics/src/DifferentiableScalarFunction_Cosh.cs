@@ -115,6 +115,8 @@ namespace Numerics
       // defined.
       a0 = 1.001 / FaRatio;
       amax = 25 * F_max;
+      if (amax <= a0)
+        amax = 25 * a0;
       A = b.solve_FromMax(a0, amax, 50);
       cd.Assign(A);
       B = (cd.Sa * cd.Sx2 - cd.Sax * cd.Sx1) / (cd.Sx0 * cd.Sx2 - cd.Sx1 * cd.Sx1);
