@@ -15,11 +15,11 @@ namespace Numerics
 
 		public DifferentiableScalarFunction_00_RationalLinear(DifferentiableScalarFunction_00_RationalLinear From) : base(From)
 		{
-			// Copies the range and coefficients; the Active_ flags are not copied and start out
-			// fresh.
+			// Copies the range, the coefficients and the Active_ flags.
 			Range = From.Range.CloneSmart();
 			this.A_ = From.A_;
 			this.B_ = From.B_;
+			this.Active_ = (bool[])From.Active_.Clone();
 		}
 
 		public DifferentiableScalarFunction_00_RationalLinear(double[] x, double[] F_x) : this()

@@ -19,6 +19,7 @@ namespace Numerics
 			this.A_ = From.A_;
 			this.B_ = From.B_;
 			this.C_ = From.C_;
+			this.Active_ = (bool[])From.Active_.Clone();
 		}
 
 		public DifferentiableScalarFunction_00_RationalQuadratic(double[] x, double[] F_x) : this()

@@ -49,7 +49,7 @@ namespace Numerics
         /// outer and inner function.</param>
         public DifferentiableScalarFunction_CompositeLinear( DifferentiableScalarFunction_CompositeLinear From )
             : base( From )
-        { } // DifferentiableScalarFunction_CompositeLinear
+        { Active_ = ( bool[ ] )From.Active_.Clone( ); } // DifferentiableScalarFunction_CompositeLinear
 
         /// <summary>
         /// Initializing constructor.

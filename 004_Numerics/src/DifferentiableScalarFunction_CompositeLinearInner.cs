@@ -47,7 +47,7 @@ namespace Numerics
         /// <param name="From">Member objects are cloned.</param>
         public DifferentiableScalarFunction_CompositeLinearInner( DifferentiableScalarFunction_CompositeLinearInner From )
             : base( From )
-        { } // DifferentiableScalarFunction_CompositeLinearInner
+        { Active_ = ( bool[ ] )From.Active_.Clone( ); } // DifferentiableScalarFunction_CompositeLinearInner
 
         /// <summary>
         /// Initializing constructor.

@@ -38,6 +38,7 @@ using Basics;
 			// Takes From's offset reference, so the clone sees the same inner offset object only
 			// if the base copy shares FctInner rather than cloning it.
 			FctInner_Offset = From.FctInner_Offset;
+			Active_ = (bool[])From.Active_.Clone();
 
 			return;
 		}

@@ -34,6 +34,7 @@ using Basics;
 		public DifferentiableScalarFunction_CompositeOffsetOuter(DifferentiableScalarFunction_CompositeOffsetOuter From)
 			: base(From) {
 			FctOuter_Offset = From.FctOuter_Offset;
+			Active_ = (bool[])From.Active_.Clone();
 
 			return;
 		}

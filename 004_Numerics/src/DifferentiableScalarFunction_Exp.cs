@@ -32,6 +32,7 @@ namespace Numerics
       this.A_ = From.A_;
       this.B_ = From.B_;
       this.C_ = From.C_;
+      this.Active_ = (bool[])From.Active_.Clone();
     }
     public DifferentiableScalarFunction_Exp(double[] x, double[] F_x) : this()
     {

@@ -33,6 +33,7 @@ namespace Numerics
 		Range		= From.Range.Clone() as IRangeScalar;
 			A_			=	From.A_;
 			B_			=	From.B_;
+			Active_		=	( bool[] )From.Active_.Clone();
 		}
 
 		/// <summary>

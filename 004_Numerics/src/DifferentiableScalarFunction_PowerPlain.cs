@@ -31,6 +31,7 @@ namespace Numerics
             // The range is cloned so that the copy and the source never share one range object.
             Range = (IRangeScalar)From.Range.CloneSmart();
             A_ = From.A_;
+            Active_ = (bool[])From.Active_.Clone();
         }
 
         /// <summary>

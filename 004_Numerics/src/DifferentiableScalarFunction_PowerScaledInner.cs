@@ -45,6 +45,7 @@ namespace Numerics
             FctOuter_PowerPlain = FctOuter as DifferentiableScalarFunction_PowerPlain;
             FctInner_Polynomial = FctInner as Polynomial;
             Range = (IRangeScalar)From.Range.CloneSmart();
+            Active_ = (bool[])From.Active_.Clone();
         }
 
 

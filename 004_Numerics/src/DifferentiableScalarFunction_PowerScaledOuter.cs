@@ -98,6 +98,7 @@ namespace Numerics
             FctOuter_Polynomial = FctOuter as Polynomial;
             // The range is cloned so that the copy can be restricted independently of From.
             Range = From.Range.CloneSmart() as IRangeScalar;
+            Active_ = (bool[])From.Active_.Clone();
         }
         
         public DifferentiableScalarFunction_PowerScaledOuter(double[] x, double[] F_x, IRangeScalar Range_C)

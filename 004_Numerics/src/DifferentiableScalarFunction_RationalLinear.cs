@@ -42,6 +42,7 @@ namespace Numerics
             A_ = From.A_;
             B_ = From.B_;
             C_ = From.C_;
+            Active_ = (bool[])From.Active_.Clone();
         }
 
         #endregion

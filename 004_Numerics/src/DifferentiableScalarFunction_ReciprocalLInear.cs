@@ -558,6 +558,7 @@ namespace Numerics
             A_ = From.A_;
             B_ = From.B_;
             C_ = From.C_;
+            Active_ = (bool[])From.Active_.Clone();
         }
 
 

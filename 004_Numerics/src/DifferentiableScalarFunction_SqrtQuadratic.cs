@@ -48,6 +48,7 @@ namespace Numerics
             C = From.C;
             D = From.D;
             E = From.E;
+            Active_ = (bool[])From.Active_.Clone();
         }
 
         public override void GetObjectData(string prefix, ISerializationInfo info, IStreamingContext context)

@@ -86,6 +86,7 @@ namespace Numerics
             B_ = From.B_;
             C_ = From.C_;
             D_ = From.D_;
+            Active_ = (bool[])From.Active_.Clone();
         }
         public override void GetObjectData(string prefix, ISerializationInfo info, IStreamingContext context)
         {

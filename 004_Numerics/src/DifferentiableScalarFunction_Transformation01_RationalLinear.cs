@@ -30,6 +30,7 @@ namespace Numerics
     {
       Range = From.Range.CloneSmart<IRangeScalar>(); // Do not forget: Pointer back to values...
       A_ = From.A_;
+      Active_ = (bool[])From.Active_.Clone();
     }
     public DifferentiableScalarFunction_Transformation01_RationalLinear(double[] x, double[] F_x)
       : this()

@@ -38,6 +38,7 @@ namespace Numerics
             // a range object with From.
             Range = From.Range.CloneSmart();
             A_ = From.A_;
+            Active_ = (bool[])From.Active_.Clone();
         }
 
         ///<summary>Constructor, takes least square parameters from parameters x, F_x</summary>

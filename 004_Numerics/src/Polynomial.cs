@@ -60,6 +60,7 @@ public class Polynomial : ObjectParameterized , IDifferentiableScalarFunction , 
         {
         Range = ( ( ICloneable ) From.Range ).Clone() as IRangeScalar;
         this.Coeff = From.Coeff.Clone() as Double[ ];
+        Active_ = From.Active_.Clone() as bool[ ];
         }
 
     /// <summary> Constructor for least square polynomial creation from argument vector </summary>

@@ -644,6 +644,7 @@ namespace Numerics
             Range = From.Range.Clone() as IRangeScalar; // use 'RangeScalar.Zero2One' for reasonability
             A_ = From.A_;
             B_ = From.B_;
+            Active_ = (bool[])From.Active_.Clone();
         }
 
         /// <summary>
