@@ -53,8 +53,8 @@ namespace Numerics
 		#region Recursive ISerializable
 
 		/// <summary>
-		/// Only the base function is written. SetObjectData leaves dsf_Init, Range_ and
-		/// RangeMaximum_ unassigned.
+		/// Only the base function is written. SetObjectData sets dsf_Init to the identity and
+		/// leaves Range_ and RangeMaximum_ unassigned.
 		/// </summary>
 		public override void GetObjectData( string prefix, ISerializationInfo info, IStreamingContext context )
 			{ 
@@ -70,6 +70,7 @@ namespace Numerics
 	
 			base.SetObjectData( prefix + 0, info, context );
 			dsf_Base = info.GetValue( prefix + 1, typeof( IDifferentiableScalarFunction ) ) as IDifferentiableScalarFunction;
+			dsf_Init = new DifferentiableScalarFunction.Identity();
 			}
 	
 			#endregion
@@ -191,15 +192,15 @@ namespace Numerics
 			get	
 				{ 
 				// Computed once and cached, so later changes to the base function's range are not
-				// reflected. Infinite ends stay infinite, and finite ends are passed through Fct.
+				// reflected. Infinite ends stay infinite, and finite ends are passed through the base function.
 				if( RangeMaximum_ == null )
 					{
 					IRangeScalar	Range = dsf_Base.Range;
 	
 					RangeMaximum_ = new RangeScalar
 						( 
-						double.IsNegativeInfinity( Range.Min ) ? double.NegativeInfinity : Fct( Range.Min ),
-						double.IsPositiveInfinity( Range.Max ) ? double.PositiveInfinity : Fct( Range.Max )
+						double.IsNegativeInfinity( Range.Min ) ? double.NegativeInfinity : dsf_Base.Fct( Range.Min ),
+						double.IsPositiveInfinity( Range.Max ) ? double.PositiveInfinity : dsf_Base.Fct( Range.Max )
 						);
 					}
 				

@@ -48,7 +48,7 @@ namespace Numerics
 
 		/// <summary>
 		/// Only the base function is written. Range_, which bisection needs as its interval, is not
-		/// serialized.
+		/// serialized; SetObjectData takes it from the base function's range.
 		/// </summary>
 		public override void GetObjectData( string prefix, ISerializationInfo info, IStreamingContext context )
 			{ 
@@ -64,6 +64,7 @@ namespace Numerics
 	
 			base.SetObjectData( prefix + 0, info, context );
 			dsf_Base = info.GetValue( prefix + 1, typeof( IDifferentiableScalarFunction ) ) as IDifferentiableScalarFunction;
+			Range_ = dsf_Base?.Range.CloneSmart();
 			}
 	
 			#endregion

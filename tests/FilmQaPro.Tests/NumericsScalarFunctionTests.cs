@@ -1,0 +1,23 @@
+using System;
+using Basics;
+using Numerics;
+using Xunit;
+
+namespace FilmQaPro.Tests
+{
+    public class NumericsScalarFunctionTests
+    {
+        [Fact]
+        public void InverseRangeIsTheBaseFunctionsValueRange()
+        {
+            // f(y) = 1 + 2 y on [0, 1] takes the values 1 to 3.
+            var f = new DifferentiableScalarFunction_Linear { A = 1, B = 2 };
+            f.Range = new RangeScalar(0, 1);
+
+            var g = new DifferentiableScalarFunction_Inverse(f);
+
+            Assert.Equal(1, g.Range.Min, 12);
+            Assert.Equal(3, g.Range.Max, 12);
+        }
+    }
+}
