@@ -167,8 +167,8 @@ namespace Numerics
 					// Cached on first use, so later changes to the base range are not reflected.
 					RangeMaximum_ = new RangeScalar
 						( 
-						double.IsNegativeInfinity( Range.Min ) ? double.NegativeInfinity : Fct( Range.Min ),
-						double.IsPositiveInfinity( Range.Max ) ? double.PositiveInfinity : Fct( Range.Max )
+						double.IsNegativeInfinity( Range.Min ) ? double.NegativeInfinity : dsf_Base.Fct( Range.Min, 0 ),
+						double.IsPositiveInfinity( Range.Max ) ? double.PositiveInfinity : dsf_Base.Fct( Range.Max, 0 )
 						);
 					}
 				
