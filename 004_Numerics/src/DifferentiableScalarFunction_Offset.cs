@@ -178,8 +178,6 @@ namespace Numerics
 			{
 			get	
 				{
-				if( A_ == 0 )	return null;
-
 				// The inverse of x + A is x - A.
 				return	new DifferentiableScalarFunction_Offset()
 					{

@@ -19,5 +19,13 @@ namespace FilmQaPro.Tests
             Assert.Equal(1, g.Range.Min, 12);
             Assert.Equal(3, g.Range.Max, 12);
         }
+
+        [Fact]
+        public void OffsetZeroHasTheIdentityAsInverse()
+        {
+            var f = new DifferentiableScalarFunction_Offset { A = 0 };
+
+            Assert.Equal(2.5, f.Inverse.Fct(2.5), 12);
+        }
     }
 }
