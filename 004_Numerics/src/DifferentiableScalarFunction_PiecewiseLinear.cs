@@ -203,8 +203,11 @@ namespace Numerics
         {
             get
             {
-                // Swapping X and Y yields the inverse; the ctor accepts it only if Y rises
-                // strictly, so a descending or flat Y throws here.
+                // Swapping X and Y yields the inverse; a descending Y is reversed first so the
+                // new X rises strictly, while a flat Y still throws here.
+                if (FctY_.Length > 1 && FctY_[0] > FctY_[FctY_.Length - 1])
+                    return new DifferentiableScalarFunction_PiecewiseLinear(
+                        Enumerable.Reverse(FctY_).ToArray(), Enumerable.Reverse(FctX_).ToArray());
                 return new DifferentiableScalarFunction_PiecewiseLinear(FctY_, FctX_);
             }
         }

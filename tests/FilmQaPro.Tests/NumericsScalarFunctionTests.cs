@@ -27,5 +27,14 @@ namespace FilmQaPro.Tests
 
             Assert.Equal(2.5, f.Inverse.Fct(2.5), 12);
         }
+
+        [Fact]
+        public void PiecewiseLinearDescendingTableInverts()
+        {
+            // f falls from 4 to 0 on [0, 2]: f(0.5) = 3.
+            var f = new DifferentiableScalarFunction_PiecewiseLinear(new double[] { 0, 1, 2 }, new double[] { 4, 2, 0 });
+
+            Assert.Equal(0.5, f.Inverse.Fct(3), 12);
+        }
     }
 }
