@@ -254,15 +254,17 @@ namespace Numerics
         {
             if (j < 0)
                 return double.NaN;
-            // A=0 returns B for every j, including the derivatives.
+            // A=0 returns B for j=0 and zero for every derivative.
             if (A == 0.0)
-                return B;
-            else if (x == 0.0)
+                return j == 0 ? B : 0.0;
+            else if (x == 0.0 && A > j)
                 return 0.0;
             // The j-th derivative is B*A*(A-1)*...*(A-j+1)*x^(A-j); e.g. A=3, j=2 gives 6*B*x.
-            double ret = B * Math.Pow(x, A - j);
+            double ret = B;
             for (int k = 0; k < j; k++)
                 ret *= (A - k);
+            if (ret != 0.0)
+                ret *= Math.Pow(x, A - j);
             return ret;
         }
         /// <summary>
@@ -288,11 +290,20 @@ namespace Numerics
         {
             if (jMax < 0)
                 return new double[0];
-            // Same special cases as Fct(x, j): A=0 gives constant B and x=0 gives zeros.
+            // Same special cases as Fct(x, j): A=0 gives B followed by zeros, and x=0 takes each value from Fct.
             if (A == 0.0)
-                return new double[jMax + 1].AssignConst(B);
+            {
+                double[] c = new double[jMax + 1];
+                c[0] = B;
+                return c;
+            }
             else if (x == 0.0)
-                return new double[jMax + 1].AssignConst(0.0);
+            {
+                double[] z = new double[jMax + 1];
+                for (int k = 0; k <= jMax; k++)
+                    z[k] = Fct(x, k);
+                return z;
+            }
             double[] ret = new double[jMax + 1];
             ret[0] = B * Math.Pow(x, A);
             for (int k = 1; k < ret.Length; k++)
@@ -328,9 +339,9 @@ namespace Numerics
             get
             {
                 // The upper bound is taken so that B*x^A stays finite; for A<=1 only the division
-                // by B limits it.
+                // by |B| limits it.
                 return new RangeScalar(0.0,
-                    (A > 1.0 ? Math.Exp(Math.Log(1.7797162035136925e+308) / A) : 1.7797162035136925e+308) / B);
+                    A > 1.0 ? Math.Exp(Math.Log(1.7797162035136925e+308 / Math.Abs(B)) / A) : 1.7797162035136925e+308 / Math.Abs(B));
             }
         }
 

@@ -218,7 +218,7 @@ namespace Numerics
         /// maximal range according to parameters.
         /// </summary>
         public IRangeScalar RangeMax
-        { get { return new RangeScalar(0, (C > 1 ? Math.Exp(Math.Log(1.7797162035136925e+308)/C): 1.7797162035136925e+308) / B); } }
+        { get { return new RangeScalar(0, C > 1 ? Math.Exp(Math.Log(1.7797162035136925e+308 / Math.Abs(B))/C): 1.7797162035136925e+308 / Math.Abs(B)); } }
 
         /// <summary>
         /// The inverse of A + B x^C is ((y − A)/B)^(1/C), built in inner form with A = −A/B, B =

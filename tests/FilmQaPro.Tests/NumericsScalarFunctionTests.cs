@@ -36,5 +36,13 @@ namespace FilmQaPro.Tests
 
             Assert.Equal(0.5, f.Inverse.Fct(3), 12);
         }
+
+        [Fact]
+        public void PowerDerivativesOfConstantAndAtOrigin()
+        {
+            // 3 x^0 is constant; 2 x^1 has the slope 2 at x = 0.
+            Assert.Equal(0, new DifferentiableScalarFunction_Power { A = 0, B = 3 }.Fct(2, 1), 12);
+            Assert.Equal(new[] { 0.0, 2.0 }, new DifferentiableScalarFunction_Power { A = 1, B = 2 }.Fcts(0, 1));
+        }
     }
 }
