@@ -196,10 +196,10 @@ namespace Numerics
         public double Fct(double x, int j)
         {
             if(j < 0) return double.NaN;
-            // With A = 0 the value 1 is returned for every j, derivatives included.
-            if(A == 0) return 1;
-            // At x = 0 every order returns 0, including the value for A = 0 already handled above.
-            if(x == 0) return 0;
+            // With A = 0 the value 1 is returned for j = 0 and 0 for every derivative.
+            if(A == 0) return (j == 0) ? 1 : 0;
+            // At x = 0 every order returns 0, except the order equal to the exponent.
+            if(x == 0 && A != j) return 0;
             double dx =  Math.Pow( Math.Max( x, 0), A - j);
             for(int j1 = 0; j1 < j; j1++)
                 dx*=(A-j1);
@@ -225,8 +225,8 @@ namespace Numerics
         public double[] Fcts(double x, int jMax)
         {
            if(jMax < 0) return new double[0];
-           if(A == 0) return Basics.ClassExtensions.AssignConst(new double[jMax+1], 1d); 
-           if(x == 0) return Basics.ClassExtensions.AssignConst(new double[jMax+1], 0d);
+           if(A == 0) { double[] D0 = new double[jMax+1]; D0[0] = 1; return D0; }
+           if(x == 0) return Basics.ClassExtensions.Assign(new double[jMax+1], j1 => Fct(x, j1));
  
            double[] DX = new double[jMax+1];
            DX[0] = Math.Pow(Math.Max( x, 0), A);

@@ -44,5 +44,11 @@ namespace FilmQaPro.Tests
             Assert.Equal(0, new DifferentiableScalarFunction_Power { A = 0, B = 3 }.Fct(2, 1), 12);
             Assert.Equal(new[] { 0.0, 2.0 }, new DifferentiableScalarFunction_Power { A = 1, B = 2 }.Fcts(0, 1));
         }
+
+        [Fact]
+        public void PowerPlainIdentityHasSlopeOneAtOrigin()
+        {
+            Assert.Equal(new[] { 0.0, 1.0 }, new DifferentiableScalarFunction_PowerPlain { A = 1 }.Fcts(0, 1));
+        }
     }
 }
