@@ -159,9 +159,9 @@ namespace Numerics
             m.Eps = 1e-6;
             m.StepNum_max = 6000;
             IRangeScalar C_range = DoubleRange[2];
-            // The search runs over DoubleRange[2] as a range of reciprocal exponents; the default
-            // 1/15 to 15 is symmetric under inversion.
-            C = m.solve_FromMax( C_range.Min, C_range.Max, 25);
+            // The search runs over the reciprocals of DoubleRange[2], since c = 1/C is the
+            // reciprocal exponent.
+            C = m.solve_FromMax( 1/C_range.Max, 1/C_range.Min, 25);
 
             //////////////
             cd.Assign(C);

@@ -50,5 +50,17 @@ namespace FilmQaPro.Tests
         {
             Assert.Equal(new[] { 0.0, 1.0 }, new DifferentiableScalarFunction_PowerPlain { A = 1 }.Fcts(0, 1));
         }
+
+        [Fact]
+        public void PowerScaledInnerFitKeepsExponentInItsRange()
+        {
+            // F = (1 + x)^3, fitted with the exponent range [2, 5].
+            double[] x = { 1, 2, 3, 4, 5, 6 };
+            double[] F = Array.ConvertAll(x, dx => Math.Pow(1 + dx, 3));
+
+            var f = new DifferentiableScalarFunction_PowerScaledInner(x, F, new RangeScalar(2, 5));
+
+            Assert.Equal(3, f.C, 3);
+        }
     }
 }
