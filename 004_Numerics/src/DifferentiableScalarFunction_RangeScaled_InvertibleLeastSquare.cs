@@ -14,7 +14,11 @@ namespace Numerics
      
         public DifferentiableScalarFunction_RangeScaled_InvertibleLeastSquare(DifferentiableScalarFunction_RangeScaled From)
             : base(From)
-        { }
+        {
+            DifferentiableScalarFunction_RangeScaled_InvertibleLeastSquare FromInv = From as DifferentiableScalarFunction_RangeScaled_InvertibleLeastSquare;
+            if (FromInv != null)
+                Inverse_ = FromInv.Inverse_.CloneSmart();
+        }
 
         public override void GetObjectData(string prefix, ISerializationInfo info, IStreamingContext context)
         {
