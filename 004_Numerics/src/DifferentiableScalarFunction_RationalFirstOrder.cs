@@ -28,9 +28,9 @@ namespace Numerics
         public DifferentiableScalarFunction_RationalFirstOrder() : base() { }
 
         /// <summary>
-        /// The polynomial instance is shared with the source rather than deep-copied.
+        /// The polynomial is copied, so the new instance does not share it with the source.
         /// </summary>
-        public DifferentiableScalarFunction_RationalFirstOrder(DifferentiableScalarFunction_RationalFirstOrder From) : base(From) { P_ = From.P_;  C_ = From.C_; }
+        public DifferentiableScalarFunction_RationalFirstOrder(DifferentiableScalarFunction_RationalFirstOrder From) : base(From) { P_.Coeff = (double[])From.P_.Coeff.Clone(); P_.DoubleActive = From.P_.DoubleActive; P_.Range = From.P_.Range; C_ = From.C_; Active_C = From.Active_C; }
 
         /// <summary>
         /// stellt eine Funktion exakt dar
@@ -158,9 +158,9 @@ namespace Numerics
                 dF_a_nd[i] = dF_a[i] * d2[numConditions + i] / F_max;
 
 
-            // Power sums up to x^(2 order + 1) are needed for all the rows of the normal
+            // Power sums up to x^(2 order + 2) are needed for all the rows of the normal
             // equations.
-            int nAll = 2 * (order + 1);
+            int nAll = 2 * (order + 1) + 1;
             var g = new double[nAll];
             var h = new double[nAll];
             var d4 = 0.0;

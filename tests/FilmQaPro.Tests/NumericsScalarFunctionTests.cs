@@ -62,5 +62,18 @@ namespace FilmQaPro.Tests
 
             Assert.Equal(3, f.C, 3);
         }
+
+        [Fact]
+        public void RationalFirstOrderFitsOrderZero()
+        {
+            // F = 6 / (x + 2)
+            double[] x = { 0, 1, 2, 4 };
+            double[] F = { 3, 2, 1.5, 1 };
+
+            var f = new DifferentiableScalarFunction_RationalFirstOrder(x, F, 0);
+
+            Assert.Equal(6, f.P_Coeff[0], 9);
+            Assert.Equal(2, f.C, 9);
+        }
     }
 }
