@@ -9,7 +9,7 @@ namespace Numerics
     public DifferentiableScalarFunction_RationalFirstOrderQuadratic() => P_Coeff = null; // Initializes to off-set 0, slope 0.
 
     public DifferentiableScalarFunction_RationalFirstOrderQuadratic(DifferentiableScalarFunction_RationalFirstOrderQuadratic From)
-                                                 : base(From) { }
+                                                 : base(From) { w = (double[])From?.w?.Clone(); x = (double[])From?.x?.Clone(); F_x = (double[])From?.F_x?.Clone(); }
 
     /// <summary>
     /// The fit uses order 2. The same arrays are then kept as test data for choosing the inverse
@@ -154,8 +154,8 @@ namespace Numerics
     }
 
     /// <summary>
-    /// Cloning goes through the copy constructor, so it copies only what that constructor passes to
-    /// the base.
+    /// Cloning goes through the copy constructor, so it copies what that constructor copies,
+    /// including the inverse test data.
     /// </summary>
     public override object Clone() => new DifferentiableScalarFunction_RationalFirstOrderQuadratic(this);
 
