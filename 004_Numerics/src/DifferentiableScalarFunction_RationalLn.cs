@@ -355,13 +355,13 @@ namespace Numerics
             if (j == 0)
                 return A + sign * v;
 
-            // Odd in x: for negative x the value is A - B|x|^C/ln|x|, so every derivative of the
-            // B-term is multiplied by the sign of x. Derivatives are taken on v(|x|) = B |x|^C /
-            // ln|x|; here dv = v (C - 1/ln x) / x.
+            // Odd in x: for negative x the value is A - B|x|^C/ln|x|, so even-order derivatives of
+            // the B-term are multiplied by the sign of x, odd-order ones are not. Derivatives are
+            // taken on v(|x|) = B |x|^C / ln|x|; here dv = v (C - 1/ln x) / x.
             Double dv = -(-C + 1.0 / ln_x) * v / abs; 
 
             if (j == 1)
-                return sign * dv;
+                return dv;
 
             // Second derivative follows from differentiating dv again. Near x = 1, ln x tends to 0
             // and the 1/ln x powers blow up; at x = 1 exactly, v is infinite or NaN.
@@ -376,7 +376,7 @@ namespace Numerics
                 - (-2.0 * C + 2.0 / ln_x + 3.0 / (ln_x * ln_x) + 2.0 / (ln_x * ln_x * ln_x)) * v / (abs * abs * abs);
 
             if (j == 3)
-                return sign * dv3;
+                return dv3;
 
             // Orders above NumDiffMax (3) and negative orders return 0 instead of an error.
             return 0.0;

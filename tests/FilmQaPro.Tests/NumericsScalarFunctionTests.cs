@@ -75,5 +75,15 @@ namespace FilmQaPro.Tests
             Assert.Equal(6, f.P_Coeff[0], 9);
             Assert.Equal(2, f.C, 9);
         }
+
+        [Fact]
+        public void RationalLnOddDerivativesAtNegativeArgument()
+        {
+            // The function is odd about A, so its first and third derivatives are even.
+            var f = new DifferentiableScalarFunction_RationalLn { A = 0, B = 1, C = 0.5 };
+
+            Assert.Equal(f.Fct(2, 1), f.Fct(-2, 1), 12);
+            Assert.Equal(f.Fct(2, 3), f.Fct(-2, 3), 12);
+        }
     }
 }
