@@ -51,6 +51,7 @@ namespace Numerics
             A_ = From.A_;
             B_ = From.B_;
             C_ = From.C_;
+            Active_ = From.Active_.Clone() as bool[];
         }
 
 
