@@ -25,6 +25,7 @@ namespace Numerics
             A_ = From.A_;
             B_ = From.B_;
             C_ = From.C_;
+            Active_ = (bool[])From.Active_.Clone();
         }
 
         public override void GetObjectData(string prefix, ISerializationInfo info, IStreamingContext context)
