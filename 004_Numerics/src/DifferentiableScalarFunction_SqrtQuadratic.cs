@@ -143,19 +143,20 @@ namespace Numerics
             var F = new double[jMax+1];
             double[] Y = new double[jMax+1];
             // Y[k] is the k-th derivative of sqrt(|q|) with q = x^2 + D x + E; each order follows
-            // from differentiating Y0 * Y1 = x + D/2.
+            // from differentiating Y0 * Y1 = s (x + D/2), where s is the sign of q.
             double y = (x + D) * x + E;
+            double s = y < 0 ? -1 : 1;
             Y[0] = Math.Sqrt(Math.Abs(y));
             F[0] = A + B * x + C * Y[0];
             if (jMax == 0)
                 return F;
-            // Y1 = q'/(2 sqrt q); where q is zero Y[0] is zero and all higher orders divide by it.
-            Y[1] = (x + 0.5 * D) / Y[0];
+            // Y1 = s q'/(2 sqrt|q|); where q is zero Y[0] is zero and all higher orders divide by it.
+            Y[1] = s * (x + 0.5 * D) / Y[0];
             F[1] = B + C * Y[1];
             if(jMax == 1)
                 return F;
-            // From Y0 Y1 = x + D/2 differentiated once: Y1^2 + Y0 Y2 = 1.
-            Y[2] = (1 - Y[1] * Y[1]) / Y[0];
+            // From Y0 Y1 = s (x + D/2) differentiated once: Y1^2 + Y0 Y2 = s.
+            Y[2] = (s - Y[1] * Y[1]) / Y[0];
             F[2] = C * Y[2];
             if (jMax == 2)
                 return F;

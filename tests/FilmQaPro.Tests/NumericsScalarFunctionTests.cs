@@ -85,5 +85,17 @@ namespace FilmQaPro.Tests
             Assert.Equal(f.Fct(2, 1), f.Fct(-2, 1), 12);
             Assert.Equal(f.Fct(2, 3), f.Fct(-2, 3), 12);
         }
+
+        [Fact]
+        public void SqrtQuadraticDerivativesWhereQuadraticIsNegative()
+        {
+            // sqrt(|x^2 - 4|) = sqrt(4 - x^2) at x = 1: slope -1/sqrt(3), curvature -4/3^1.5.
+            var f = new DifferentiableScalarFunction_SqrtQuadratic { C = 1, E = -4 };
+
+            double[] F = f.Fcts(1, 2);
+
+            Assert.Equal(-1 / Math.Sqrt(3), F[1], 12);
+            Assert.Equal(-4 / Math.Pow(3, 1.5), F[2], 12);
+        }
     }
 }
