@@ -100,6 +100,8 @@ namespace Numerics
                 for(int i=0; i<dsf.Length; i++)
                 {
                     r = dsf[i].Range;
+                    if (r == null)
+                        continue;
                     min = Math.Max(min, r.Min);
                     max = Math.Min(max, r.Max);
                 }

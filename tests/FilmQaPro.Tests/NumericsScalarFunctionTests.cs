@@ -97,5 +97,17 @@ namespace FilmQaPro.Tests
             Assert.Equal(-1 / Math.Sqrt(3), F[1], 12);
             Assert.Equal(-4 / Math.Pow(3, 1.5), F[2], 12);
         }
+
+        [Fact]
+        public void SumRangeSkipsSummandWithoutRange()
+        {
+            var lin = new DifferentiableScalarFunction_Linear { A = 0, B = 1 };
+            lin.Range = new RangeScalar(0, 1);
+
+            var s = new DifferentiableScalarFunction_Sum(new DifferentiableScalarFunction_Tan(), lin);
+
+            Assert.Equal(0, s.Range.Min);
+            Assert.Equal(1, s.Range.Max);
+        }
     }
 }
