@@ -46,10 +46,9 @@ namespace Numerics
         /// <param name="From">the instance which the contents are taken from</param>
         public DifferentiableScalarFunction_Composite( DifferentiableScalarFunction_Composite From )
         {
-            // Only the references are copied. The copy shares its outer and inner function objects
-            // with From, but has its own cached Range_.
-            this.FctOuter = From.FctOuter;
-            this.FctInner = From.FctInner;
+            // The outer and inner functions are copied, so the copy does not share them with From.
+            this.FctOuter = From.FctOuter.CloneSmart();
+            this.FctInner = From.FctInner.CloneSmart();
             this.Range_ = From.Range_;
         }
 
@@ -565,8 +564,7 @@ namespace Numerics
         /// <returns>deep copy of the instance</returns>
         public virtual object Clone()
         {
-            // Delegates to the copy constructor, which shares the outer and inner function
-            // objects.
+            // Delegates to the copy constructor, which copies the outer and inner functions.
             return new DifferentiableScalarFunction_Composite( this );
         }
         #endregion

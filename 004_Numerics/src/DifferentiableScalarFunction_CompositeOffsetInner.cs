@@ -35,9 +35,8 @@ using Basics;
 		}
 		public DifferentiableScalarFunction_CompositeOffsetInner(DifferentiableScalarFunction_CompositeOffsetInner From)
 			: base(From) {
-			// Takes From's offset reference, so the clone sees the same inner offset object only
-			// if the base copy shares FctInner rather than cloning it.
-			FctInner_Offset = From.FctInner_Offset;
+			// The base has copied the inner function; this is its offset view.
+			FctInner_Offset = FctInner as DifferentiableScalarFunction_Offset;
 			Active_ = (bool[])From.Active_.Clone();
 
 			return;

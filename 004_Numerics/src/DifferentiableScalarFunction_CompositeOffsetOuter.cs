@@ -33,7 +33,7 @@ using Basics;
 		}
 		public DifferentiableScalarFunction_CompositeOffsetOuter(DifferentiableScalarFunction_CompositeOffsetOuter From)
 			: base(From) {
-			FctOuter_Offset = From.FctOuter_Offset;
+			FctOuter_Offset = FctOuter as DifferentiableScalarFunction_Offset;
 			Active_ = (bool[])From.Active_.Clone();
 
 			return;

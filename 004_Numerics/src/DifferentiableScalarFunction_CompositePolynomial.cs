@@ -27,7 +27,7 @@ using Basics;
 		}
 		public DifferentiableScalarFunction_CompositePolynomial(DifferentiableScalarFunction_CompositePolynomial From)
 			: base(From) {
-			Fouter_Polynomial = From.Fouter_Polynomial;
+			Fouter_Polynomial = FctOuter as Polynomial;
 
 			return;
 		}

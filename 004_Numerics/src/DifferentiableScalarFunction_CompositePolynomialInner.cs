@@ -27,7 +27,7 @@ using Basics;
 		}
 		public DifferentiableScalarFunction_CompositePolynomialInner(DifferentiableScalarFunction_CompositePolynomialInner From)
 			: base(From) {
-			Finner_Polynomial = From.Finner_Polynomial;
+			Finner_Polynomial = FctInner as Polynomial;
 			Inverse_ = From.Inverse_;
 
 			return;

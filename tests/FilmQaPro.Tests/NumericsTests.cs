@@ -65,6 +65,20 @@ namespace FilmQaPro.Tests
         }
 
         [Fact]
+        public void FactorInnerCloneHasItsOwnFactor()
+        {
+            // F(x) = f(A x) with f(z) = 1 + 2z and A = 3
+            var f = new DifferentiableScalarFunction_CompositeFactorInner(new DifferentiableScalarFunction_Linear { A = 1, B = 2 }, 3);
+            var clone = (DifferentiableScalarFunction_CompositeFactorInner)f.Clone();
+
+            clone.A = 5;
+
+            Assert.Equal(3, f.A);
+            Assert.Equal(7, f.Fct(1), 12);
+            Assert.Equal(11, clone.Fct(1), 12);
+        }
+
+        [Fact]
         public void PiecewiseInverseMapsBoundariesThroughThePieces()
         {
             // f = 2x on [0,1), x + 1 on [1,3]: the inverse has its boundaries at y = 0, 2, 4.
