@@ -7,10 +7,9 @@ using Xunit;
 namespace FilmQaPro.Tests
 {
     /// <summary>
-    /// Drawing helpers, geometry and parsing of 003 that run without the licence: the results the
-    /// mends of issue 28 (group 5) put right.
+    /// Drawing helpers, geometry and parsing of 003 (D, E, P) that run without the licence.
     /// </summary>
-    public class BasicsWinCtrlMendsG5Tests
+    public class BasicsWinCtrlDEPTests
     {
         [Fact]
         public void DocumentWriterParallel_TableColumnWithoutMaster_IsPassedOn()
