@@ -120,10 +120,6 @@ namespace Basics
         /// </summary>
         public static T First<T>(this ArrayReadOnlyScalar<T> Array, Func<T, bool> Predicate) { return Array == null ? default(T) : (~Array).First(Predicate); }
         /// <summary>
-        /// The same as First: the first element for which the predicate is true, default if there is none.
-        /// </summary>
-        public static T FirstOrDefault<T>(this ArrayReadOnlyScalar<T> Array, Func<T, bool> Predicate) { return Array.First(Predicate); }
-        /// <summary>
         /// Index of the first element equal to the value, -1 if there is none.
         /// </summary>
         public static int IndexOf<T>(this T[] Array, T Value) { return Array == null ? -1 : System.Array.IndexOf(Array, Value); }

@@ -117,7 +117,7 @@ namespace BasicsWinCtrl
                   {
                     // Yields null when no fiducial is an isocenter, so the null test below skips
                     // this candidate.
-                    var IsoCenterClient = ClientUnregistered.Fiducials.FirstOrDefault(bpsx => bpsx.PointType == BitmapPointSelector.PointTypes.IsoCenter);
+                    var IsoCenterClient = ClientUnregistered.Fiducials.First(bpsx => bpsx.PointType == BitmapPointSelector.PointTypes.IsoCenter);
                     if (IsoCenterClient != null)
                     {
                       AutoSearchInitialPosition_TestPosition(CoordinateSystemRegistrationToMatchPoints(BitmapManagedRegistrationWinCtrl.IsoCenterReference, IsoCenterClient.Point), AutoSearchInitialPositions.MatchIsocenters);

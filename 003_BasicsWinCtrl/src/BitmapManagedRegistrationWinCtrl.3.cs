@@ -122,8 +122,8 @@ namespace BasicsWinCtrl
                             {
                                 // A missing isocentre fiducial gives null, which the check that
                                 // follows turns into a NaN offset.
-                                BitmapPointSelector bpsOf2IsoCenter = BitmapManagedReference.Fiducials.FirstOrDefault(bpsx => bpsx.PointType == BitmapPointSelector.PointTypes.IsoCenter);
-                                BitmapPointSelector bpsOf1IsoCenter = BitmapOf1.Fiducials.FirstOrDefault(bpsx => bpsx.PointType == BitmapPointSelector.PointTypes.IsoCenter);
+                                BitmapPointSelector bpsOf2IsoCenter = BitmapManagedReference.Fiducials.First(bpsx => bpsx.PointType == BitmapPointSelector.PointTypes.IsoCenter);
+                                BitmapPointSelector bpsOf1IsoCenter = BitmapOf1.Fiducials.First(bpsx => bpsx.PointType == BitmapPointSelector.PointTypes.IsoCenter);
 
                                 bool NotNull = !(bpsOf1IsoCenter == null || bpsOf2IsoCenter == null);
                                 if (NotNull)
@@ -210,8 +210,8 @@ namespace BasicsWinCtrl
                             // With a template but no isocentre, the offset is shown as NaN.
                             if (rt != null)
                             {
-                                BitmapPointSelector bpsRefIsoCenter = BitmapManagedReference.Fiducials.FirstOrDefault(bpsx => bpsx.PointType == BitmapPointSelector.PointTypes.IsoCenter);
-                                BitmapPointSelector bpsOf1IsoCenter = BitmapOf1.Fiducials.FirstOrDefault(bpsx => bpsx.PointType == BitmapPointSelector.PointTypes.IsoCenter);
+                                BitmapPointSelector bpsRefIsoCenter = BitmapManagedReference.Fiducials.First(bpsx => bpsx.PointType == BitmapPointSelector.PointTypes.IsoCenter);
+                                BitmapPointSelector bpsOf1IsoCenter = BitmapOf1.Fiducials.First(bpsx => bpsx.PointType == BitmapPointSelector.PointTypes.IsoCenter);
 
                                 // The template isocentre and both isocentre fiducials are checked
                                 // for null.

@@ -273,7 +273,7 @@ namespace BasicsWinCtrl
             pos = pos.Max(0).Min(size0);
             if (ClassExtensions.IsNotNullOrEmpty(BitmapManagedReference) && ClassExtensions.IsNotNullOrEmpty(BitmapManagedRegistrant))
             {
-                BitmapPointSelector registrant_isocenter = BitmapManagedReference.Fiducials.FirstOrDefault(bpsx => bpsx.PointType == BitmapPointSelector.PointTypes.IsoCenter);
+                BitmapPointSelector registrant_isocenter = BitmapManagedReference.Fiducials.First(bpsx => bpsx.PointType == BitmapPointSelector.PointTypes.IsoCenter);
                 tsic.Insert(pos++, ToolStripMenuItemNew(BitmapPointSelector.PointTypes.IsoCenter.ToPointerStyle().ToIcon().ToBitmap(ToolStripMenuItemIconSize), "Assign isocenter fiducial to registrant", (ss, ee) => BitmapManagedRegistrant.Fiducials = ClassExtensions.Remove(~BitmapManagedRegistrant.Fiducials, BitmapPointSelector.PointTypes.IsoCenter), false, registrant_isocenter != null, "Assigns isocenter fiducial to registrant using current registration position."));
             }
             return tsic.Count - size0;

@@ -171,8 +171,8 @@ namespace BasicsWinCtrl
                 // below only need the bitmaps to be non-null.
                 RegistrationTemplate rt_Registrant = BitmapManagedRegistrant.IsNotNullOrEmpty() ? BitmapManagedRegistrant.RegistrationTemplate : null;
                 // A non-null bitmap without an isocenter fiducial yields null here.
-                BitmapPointSelector bps_Reference = BitmapManagedReference.IsNotNull() ? BitmapManagedReference.Fiducials.FirstOrDefault(bpsx => bpsx.PointType == BitmapPointSelector.PointTypes.IsoCenter) : null;
-                BitmapPointSelector bps_Registrant = BitmapManagedRegistrant.IsNotNull() ? BitmapManagedRegistrant.Fiducials.FirstOrDefault(bpsx => bpsx.PointType == BitmapPointSelector.PointTypes.IsoCenter) : null;
+                BitmapPointSelector bps_Reference = BitmapManagedReference.IsNotNull() ? BitmapManagedReference.Fiducials.First(bpsx => bpsx.PointType == BitmapPointSelector.PointTypes.IsoCenter) : null;
+                BitmapPointSelector bps_Registrant = BitmapManagedRegistrant.IsNotNull() ? BitmapManagedRegistrant.Fiducials.First(bpsx => bpsx.PointType == BitmapPointSelector.PointTypes.IsoCenter) : null;
                 // An isocenter-pattern fit needs the registrant template to define an isocenter
                 // and the reference to have one. A plain isocenter fit needs an isocenter point on
                 // both bitmaps.

@@ -68,7 +68,7 @@ namespace  BasicsWinCtrl
             {
               // When no fiducial is an isocentre marker the lookup yields null and the cross is
               // cleared.
-              var fp = value.IsNotNullOrEmpty() ? value.Fiducials.FirstOrDefault(bpsx => bpsx.PointType == BitmapPointSelector.PointTypes.IsoCenter) : null;
+              var fp = value.IsNotNullOrEmpty() ? value.Fiducials.First(bpsx => bpsx.PointType == BitmapPointSelector.PointTypes.IsoCenter) : null;
 
               if (fp is not null)
               {

@@ -232,14 +232,9 @@ namespace Numerics
                 // outer range are not picked up unless Range is set to null first.
                 if( this.Range_.IsNull() )
                 {
-                    IRangeScalar RangeCombinded = this.FctInner.Range;
                     // The valid arguments x are those of the inner function. The outer range lies
                     // in the space of G(x), so it is not compared with ranges of x here.
-                    IRangeScalar RangeInner = this.FctInner.Range;
-                    if( RangeInner.IsFinite() )
-                        RangeCombinded = RangeCombinded.Min( RangeInner );
-
-                    this.Range_ = RangeCombinded;
+                    this.Range_ = this.FctInner.Range;
                 }
                 return this.Range_;
             }

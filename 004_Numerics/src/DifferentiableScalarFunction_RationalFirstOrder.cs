@@ -30,7 +30,7 @@ namespace Numerics
         /// <summary>
         /// The polynomial is copied, so the new instance does not share it with the source.
         /// </summary>
-        public DifferentiableScalarFunction_RationalFirstOrder(DifferentiableScalarFunction_RationalFirstOrder From) : base(From) { P_.Coeff = (double[])From.P_.Coeff.Clone(); P_.DoubleActive = From.P_.DoubleActive; P_.Range = From.P_.Range; C_ = From.C_; Active_C = From.Active_C; }
+        public DifferentiableScalarFunction_RationalFirstOrder(DifferentiableScalarFunction_RationalFirstOrder From) : base(From) { P_ = new Polynomial(From.P_); C_ = From.C_; Active_C = From.Active_C; }
 
         /// <summary>
         /// stellt eine Funktion exakt dar
