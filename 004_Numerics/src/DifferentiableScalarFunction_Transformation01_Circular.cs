@@ -13,7 +13,7 @@ namespace Numerics
   public class DifferentiableScalarFunction_Transformation01_Circular : ObjectParameterized, IDifferentiableScalarFunction, ICloneable, IDifferentiableScalarFunctionLeastSquare, IInvertibleScalarFunction, IRecurSerializable
   {
     /// <summary>
-    /// A_ is written directly here and in the other constructors, so the cached A_abs and A_max0
+    /// A_ is written directly here, so the cached A_abs and A_max0
     /// keep their field defaults of 0 until the A setter runs; with A = 0 those defaults already
     /// match.
     /// </summary>
@@ -26,9 +26,8 @@ namespace Numerics
       : base(From)
     {
       Range = From.Range.CloneSmart<IRangeScalar>(); // Do not forget: Pointer back to values...
-      // Copies the field, not the property, so A_abs and A_max0 stay 0 in the clone even when
-      // From.A is nonzero; Fct then evaluates as the identity until A is set again.
-      A_ = From.A_;
+      // Goes through the property so the cached A_abs and A_max0 match From.
+      A = From.A_;
     }
     public DifferentiableScalarFunction_Transformation01_Circular(double[] x, double[] F_x)
       : this()
@@ -154,14 +153,15 @@ namespace Numerics
     {
       if (jMax < 0) return new double[] { };
       var Res = new double[jMax + 1];
-      // Uses only t = 1 - x^2, the lower-branch arc, for either sign of A.
-      double t = 1 - x * x;
+      // Uses t = 1 - (1 - x)^2 (upper arc) when A > 0, else t = 1 - x^2 (lower arc), as Fct does.
+      double u = A_ > 0 ? 1 - x : x;
+      double t = 1 - u * u;
       double sqrt_t = Math.Sqrt(t);
-      Res[0] = (1 - A_abs) * x - A * sqrt_t - A_max0;
+      Res[0] = (1 - A_abs) * x + (A_ > 0 ? A_abs * sqrt_t : A_max0 - A_abs * sqrt_t);
       if (jMax < 1) return Res;
-      Res[1] = 1 - A_abs + A * x / sqrt_t - A_max0;
+      Res[1] = 1 - A_abs + A_abs * u / sqrt_t;
       if (jMax < 2) return Res;
-      Res[2] = A / (sqrt_t * t);
+      Res[2] = (A_ > 0 ? -A_abs : A_abs) / (sqrt_t * t);
       if (jMax < 3) return Res;
       return Res;
     }
