@@ -19,7 +19,7 @@ namespace Numerics
       : base(From)
     {
       Range = From.Range.CloneSmart<IRangeScalar>(); // Do not forget: Pointer back to values...
-      A_ = From.A_;
+      A = From.A_;
     }
     public DifferentiableScalarFunction_Transformation01_Cos(double[] x, double[] F_x)
       : this()
