@@ -7,7 +7,7 @@ namespace Numerics
 
   /// <summary>The Numerics.DifferentiableScalarFunction_Transformation01_DoublePowerLinear represents a differentiable class.: 
   /// <para>F(x) = x + A * x * (1 - x)^B; j = 0</para>
-  /// <para>F'(x) = 1 + A ( 1 - x ) ^(B - 1) * ( 1 + (B - 1) x); j = 1</para>
+  /// <para>F'(x) = 1 + A ( 1 - x ) ^(B - 1) * ( 1 - (B + 1) x); j = 1</para>
   /// </summary>
   public class DifferentiableScalarFunction_Transformation01_DoublePowerLinear : ObjectParameterized , IDifferentiableScalarFunction, ICloneable, 
     IDifferentiableScalarFunctionLeastSquare, IInvertibleScalarFunction, IRecurSerializable
@@ -124,15 +124,15 @@ namespace Numerics
       switch (j)
       {
         case 0: return x + A_ * x * Math.Pow((1 - x), B_);
-        case 1: return 1 + A_ * Math.Pow((1 - x), B_ - 1) * (1 + (B_ - 1) * x);
+        case 1: return 1 + A_ * Math.Pow((1 - x), B_ - 1) * (1 - (B_ + 1) * x);
         // Uses B - 2 in the exponent; with B < 2 this term is infinite at x = 1.
-        case 2: return A_ * B_ * Math.Pow(1 - x, B_ - 2) * (2 * (1 - x) + (B_ - 1) * x);
+        case 2: return -A_ * B_ * Math.Pow(1 - x, B_ - 2) * (2 - (B_ + 1) * x);
         default:
           double Product = B_;
-          // Product is B (B - 1) ... (B - (j - 3)), so for j = 3 it is just B.
-          for (int i = 1; i < j - 2; i++)
+          // Product is B (B - 1) ... (B - (j - 2)), so for j = 3 it is B (B - 1).
+          for (int i = 1; i < j - 1; i++)
             Product *= B_ - i;
-          return A_ * Product * Math.Pow(1 - x, B_ - j) * (j * (1 - x) + (B_ - (j - 1)) * x);
+          return (j % 2 == 0 ? -A_ : A_) * Product * Math.Pow(1 - x, B_ - j) * (j - (B_ + 1) * x);
       }
     }
     public double Fct(double x)
@@ -174,6 +174,7 @@ namespace Numerics
         for (int j = 0; j < x.Length; j++)
         {
           double xj = x[j], fx = F[j], n, d, one_m_x = 1 - xj;
+          if (one_m_x == 0) continue;
           // n = (1 - x)^(B - 1) and d = (1 - x)^B, so SfB0 / SxB0 is the least-squares A for
           // exponent B.
           n = Math.Pow(1 - xj, B - 1); d = n * one_m_x;
