@@ -196,8 +196,8 @@ namespace Numerics
     {
       // Solving y = (A + 1) x / (1 + A x) for x gives the same form with parameter -A / (A + 1).
       // For example A = 1 gives -0.5, and F^-1(F(0.5)) = 0.5. At A = -1 this divides by zero, and
-      // the setter turns the infinity into 0.
-      get { return new DifferentiableScalarFunction_Transformation01_RationalLinear { A = -A_ / (A_ + 1), Range = new RangeScalar(0, 1) }; }
+      // the infinity is turned into 0.
+      get { var a = -A_ / (A_ + 1); return new DifferentiableScalarFunction_Transformation01_RationalLinear { A_ = double.IsNaN(a) || double.IsInfinity(a) ? 0 : a, Range = new RangeScalar(0, 1) }; }
     }
     #endregion
     #region ICloneable Members
