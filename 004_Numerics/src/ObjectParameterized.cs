@@ -27,6 +27,7 @@ namespace Numerics
         public ObjectParameterized(ObjectParameterized From)
             : base(From)
         {
+            DataRef_ = From.DataRef_;
         }
 
         #region IRecurSerializable Members
