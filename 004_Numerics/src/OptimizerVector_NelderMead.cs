@@ -810,6 +810,7 @@ namespace Numerics
                 // cost is re-evaluated. Index 0 is kept as is and must be the best point.
                 result[i] = new Point(F, Combine(Simplex[i].x, x0, w_Shrink, 1 - w_Shrink));
             }
+            Array.Sort(result, (a, b) => a.F_x.CompareTo(b.F_x));
             return result;
         }
 
