@@ -468,6 +468,7 @@ namespace Numerics
             // solveIterated cannot start a nested run on the same instance.
             if (IsRunning) return null;
             IsRunning = true;
+            CancellationPending = false;
             try
             {
                 if (x0 == null)
@@ -506,8 +507,8 @@ namespace Numerics
                     bool solutionFound = false;
                     int iterateAtStepLevel = 0;
                     // Each pass of this loop is one cycle over all coordinates. It ends on the
-                    // second convergence, on cancellation, on a restart, or after too many cycles
-                    // without improvement.
+                    // second convergence, on cancellation, on a restart, when Iteration_max is
+                    // reached, or after too many cycles without improvement.
                     for (; ; )
                     {
                         var improveAtStepLevel = false;
@@ -575,7 +576,7 @@ namespace Numerics
                         // those already below their minimum.
                         if (Rate_ > StepSizeContractionFactorRateLimit || !improveAtStepLevel) StepSize = StepSize.Convert((dx) => StepSizeContractionFactor * dx);
 
-                        if (CancellationPending || solutionFound) break;
+                        if (CancellationPending || solutionFound || Iteration_ >= Iteration_max_) break;
                     }
                 } while (restart);
                 solveFinished?.Invoke(this, EventArgs.Empty);
