@@ -200,7 +200,7 @@ public class Polynomial : ObjectParameterized , IDifferentiableScalarFunction , 
             return Double.NaN;
             }
         // Evalutaion
-        order_max = Math.Max( 3 , Math.Min( order_max , x.Length - 1 ) );
+        order_max = Math.Max( 0 , Math.Min( order_max , x.Length - 1 ) );
         order_min = Math.Min( order_min , order_max - 1 );
         Double min = Double.MaxValue;
         Double[ ] Coeff_best = null;
@@ -275,7 +275,7 @@ public class Polynomial : ObjectParameterized , IDifferentiableScalarFunction , 
             }
         Double[ , ] A = new Double[ order + 1 , order + 1 ];
         for ( int s = 0 ; s < consts ; s++ )
-            for ( int t = s ; t <= order ; t++ ) A[ s , t ] = facctors[ t - s ] * Faculty[ t ] / Faculty[ t - s ];
+            for ( int t = s + dP_i0 ; t <= order ; t++ ) A[ s , t ] = facctors[ t - s - dP_i0 ] * Faculty[ t ] / Faculty[ t - s - dP_i0 ];
         for ( int s = consts ; s <= order ; s++ )
             for ( int t = 0 ; t <= order ; t++ ) A[ s , t ] = S[ s + t - consts ];
         LinearEquSystem les = new LinearEquSystem();
@@ -365,12 +365,12 @@ public class Polynomial : ObjectParameterized , IDifferentiableScalarFunction , 
         }
 
     /// <summary> Evaluates the 'j'-fold indefinite integral of the polynomial with all integration constants zero.
-    /// <para/> Returns 0.0 for 'j' greater than the number of coefficients.
+    /// <para/> Returns 0.0 if there are no coefficients.
     /// <para/> Returns NaN if 'j' &lt; 1.
     /// </summary> 
     public double Int_Fct( double x , int j )
         {
-        if ( j > Coeff_.Length ) return 0.0;
+        if ( j > 0 && Coeff_.Length == 0 ) return 0.0;
         if ( j < 1 )
             {
             ExceptionRequest( "Polynomial.Int_Fct: Polynomial not defined for non-positive integration order = " + j.ToString() + "." );
@@ -386,7 +386,12 @@ public class Polynomial : ObjectParameterized , IDifferentiableScalarFunction , 
             for ( int i = Coeff_.Length - 1 ; i >= 0 ; i-- ) sum = sum * x + Coeff_[ i ] / ( ( i + 1.0 ) * ( i + 2.0 ) );
             return sum * x*x;
             default:
-            for ( int i = Coeff_.Length - 1 ; i > j-1 ; i-- ) sum = sum * x + Coeff_[ i ] * Faculty[ i + 1 - j ] / Faculty[ i + 1 ];
+            for ( int i = Coeff_.Length - 1 ; i >= 0 ; i-- )
+                {
+                Double f = 1.0;
+                for ( int m = 1 ; m <= j ; m++ ) f *= i + m;
+                sum = sum * x + Coeff_[ i ] / f;
+                }
             for ( int s = 0 ; s < j ; s++ ) sum *= x;
             return sum;
             }
