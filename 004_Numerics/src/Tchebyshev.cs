@@ -452,7 +452,7 @@ namespace Numerics
            // changes the array that Fct returned.
            double[] Rey = Fct_(Re);
            double maxAbsRe = Math.Abs(Rey[0]);
-           for (int j=1;j<Coeff_Length;j++)
+           for (int j=0;j<Coeff_Length;j++)
            { zre = Rey[j]; 
              // The wrapping delegates stop at the first NaN and leave later entries at 0. The NaN
              // is therefore found at its own index, and an empty array reports the failure.
