@@ -104,20 +104,20 @@ namespace Numerics
                     denominator = 0.0;
                 double xi, Fi;
 
-                // The sums use the single basis term (1 - x) and the shifted target (F - 1), since
+                // The sums use the single basis term (x - 1) and the shifted target (F - 1), since
                 // F(x) - 1 depends only on A times (x - 1). Every curve of this family passes
                 // through (1, 1).
                 for (int i = 0; i < iLen; i++)
                 {
                     Fi = F[i];
                     xi = x[i];
-                    nominator += (Fi - 1.0) * (1.0 - xi);
+                    nominator += (Fi - 1.0) * (xi - 1.0);
                     // Points at x = 1 add nothing to the denominator. If every x is 1, the
                     // division is 0/0 and gives NaN rather than throwing.
                     denominator += (1.0 - xi) * (1.0 - xi);
                 }
-                // Example with one point x = 0, F = 0.5: the numerator is (0.5 - 1)(1 - 0) = -0.5,
-                // the denominator is 1, so A = -0.5.
+                // Example with one point x = 0, F = 0.5: the numerator is (0.5 - 1)(0 - 1) = 0.5,
+                // the denominator is 1, so A = 0.5.
                 A = nominator / denominator;
             }
             else
@@ -1391,7 +1391,7 @@ namespace Numerics
             get
             {
                 double radius = Math.Log(1.7797162035136925E+308);
-                return new RangeScalar(-radius, -radius);
+                return new RangeScalar(-radius, radius);
             }
         }
 
