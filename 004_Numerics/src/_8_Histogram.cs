@@ -38,9 +38,10 @@ namespace Numerics
         public Histogram(Histogram From)
             : base(From)
         {
-            // Copies the sorted values. Cached median and statistics are not copied and are
-            // recomputed on demand.
+            // Copies the sorted values and the cluster count. Cached median and statistics are not
+            // copied and are recomputed on demand.
             Value_ = From.Value_.Clone() as double[];
+            NumberOfClusters_ = From.NumberOfClusters_;
         }
 
         #endregion
@@ -61,14 +62,16 @@ namespace Numerics
         //Functions:
         public static double Median(double[] Value)
         {
-            // Returns the arithmetic mean of Value. An empty array gives 0 / 0 = NaN, and any NaN
+            // Returns the median of Value. An empty array gives NaN, and any NaN
             // element makes the result NaN.
-            double tRetVal = 0.0;
+            double[] s = Value.Clone() as double[];
+            Array.Sort(s);
 
-            for (int i = 0; i < Value.Length; i++)
-                tRetVal += Value[i];
+            if (s.Length == 0 || double.IsNaN(s[0]))
+                return double.NaN;
 
-            tRetVal /= Value.Length;
+            int m = s.Length / 2;
+            double tRetVal = (s.Length % 2 == 1) ? s[m] : 0.5 * (s[m - 1] + s[m]);
 
 
             return tRetVal;
@@ -76,7 +79,8 @@ namespace Numerics
 
         /// <summary>
         /// Requires Value sorted ascending, as Value_set ensures, and x as ascending bin edges with
-        /// at least 2 entries. A value v falls in bin j when x[j] ≤ v &lt; x[j+1].
+        /// at least 2 entries. A value v falls in bin j when x[j] ≤ v &lt; x[j+1], and the last bin
+        /// also takes v equal to x[x.Length - 1].
         /// </summary>
         public static HistogramData DataFromX(double[] Value, double[] x)
         {
@@ -109,12 +113,16 @@ namespace Numerics
                     // is O(Value.Length + x.Length).
                     while (Value[k] >= x[j + 1])
                     {
-                        ++j;
-                        // A value at or above the last edge ends the scan. Because of the sort,
+                        // A value above the last edge ends the scan. Because of the sort,
                         // all later values are out of range too. A value equal to x[x.Length - 1]
-                        // is not counted.
-                        if (j + 1 >= x.Length) // value beyond x[x.Length - 1]
-                            return new HistogramData(x, y, Median(Value), true);
+                        // is counted in the last bin.
+                        if (j + 2 >= x.Length) // value at or beyond x[x.Length - 1]
+                        {
+                            if (Value[k] > x[j + 1])
+                                return new HistogramData(x, y, Median(Value), true);
+                            break;
+                        }
+                        ++j;
                     }
 
                     y[j]++;
@@ -457,9 +465,9 @@ namespace Numerics
         {
             if (DataStatistics_ != null)
             {
-                // Reuses the cached full statistics only when their min-max span includes the
-                // requested range. Otherwise the statistics are computed fresh for that range.
-                if (new RangeScalar(DataStatistics_.Min, DataStatistics_.Max).Includes(ValueRange))
+                // Reuses the cached full statistics only when the requested range includes their
+                // min-max span. Otherwise the statistics are computed fresh for that range.
+                if (new RangeScalar(ValueRange.Min, ValueRange.Max).Includes(new RangeScalar(DataStatistics_.Min, DataStatistics_.Max)))
                     return DataStatistics_;
             }
 
@@ -482,7 +490,8 @@ namespace Numerics
     /// <summary>
     /// Array containing the bins (`boxes`) of a histogram.
     /// There are always Length = yBins.Length, cBins.Length = Length + 1 bin boxes.
-    /// A value is assigned to bin i, if cBins[ i ] &lt;= value &lt; cBins[ i + 1], i = 0, ..., Length - 1.
+    /// A value is assigned to bin i, if cBins[ i ] &lt;= value &lt; cBins[ i + 1], i = 0, ..., Length - 1,
+    /// and to the last bin also if value = cBins[ Length ].
     /// Histogram bins delimit are cBins[ i ], cBins[ i + 1 ], i = 0, ..., cBins.Length - 2.
     /// Histogram values assigned to the bins are found in yBins[ i ], i = 0, ..., yBins.Length - 1.
     /// Medin is retirieved from Median and MerdianClusterIndex.
@@ -593,14 +602,14 @@ namespace Numerics
             }
             else
             {
-                // Default when the median is at or above every edge. Otherwise it is the index of
-                // the bin containing the median, or -1 below x[0]. For example, x = {0, 1, 2} with
-                // median 1.5 gives 1.
+                // Default when the median is above every edge. Otherwise it is the index of the
+                // bin containing the median (the last bin for a median at the last edge), or -1
+                // below x[0]. For example, x = {0, 1, 2} with median 1.5 gives 1.
                 MedianClusterIndex_ = x.Length;
 
                 for (int k = 0; k < x.Length; k++)
                 {
-                    if (Median < x[k])
+                    if (Median < x[k] || (k == x.Length - 1 && Median == x[k]))
                     {
                         MedianClusterIndex_ = k - 1;
                         break;
@@ -762,6 +771,11 @@ namespace Numerics
                 {
                     Data_ = null;
                 };
+            ValuesChanged += (sender, e) =>
+                {
+                    Data_ = null;
+                    DataRange_ = null;
+                };
         }
 
         #region Serialization
@@ -844,7 +858,7 @@ namespace Numerics
             if (ValueClusters.IsNullOrEmpty())
                 return Data();
 
-            if (Data_ == null || !ValueClusters.SameAs(this.ValueClusters)) // != on arrays is wrong here
+            if (Data_ == null || !ValueClusters.SameAs(Data_.x)) // != on arrays is wrong here
             {
                 // Sorts the caller's array in place, because DataFromX needs ascending edges.
                 ValueClusters.Sort(true);
