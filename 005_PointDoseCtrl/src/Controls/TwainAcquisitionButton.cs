@@ -314,6 +314,8 @@ namespace PointDoseCtrl.Controls
                 AcquiredImage?.Invoke(this, new ImageTransferEventArgs { BitmapManaged = median });
             }
             catch (Exception ex) {
+                if (IsAcquisitionActive)
+                    StopAcquisition (false);
                 var exceptionMessage = ex.Message;
                 if (null != ex.InnerException) {
                     exceptionMessage += "\nInner Exception:\n" + ex.InnerException.Message;
