@@ -465,6 +465,7 @@ namespace Numerics
             PredOrder_ = 1;
             PredOrder_max_used = PredOrder_;
             StepNum_ = 0;
+            ContinuationStepEventArgs.Cancel = false;
 
             // The Newton tolerance is half of Eps, so the corrector is stricter than the requested
             // residual.
@@ -561,7 +562,10 @@ namespace Numerics
                     }
 
                     // The saved entry holds the order in effect at this point, which is the local
-                    // shadow just chosen.
+                    // shadow just chosen. The tangent dx/dz at the new point is stored with it and
+                    // feeds the next predictor; if it is singular or NaN, the solve stops with NaN.
+                    dxdz0 = dxdz(x_, x0, z_);
+                    if (double.IsNaN(dxdz0)) return double.NaN;
                     lst_StepData.Insert(0, new StepData(x_, dxdz0, z_, PredOrder_));
 
                   // The history is kept to at most StepData_Length_max entries by dropping the
@@ -615,10 +619,6 @@ namespace Numerics
 
                     z0 = z_;
                     x00 = x_;
-                    // The tangent dx/dz at the new base point feeds the next predictor entry; if
-                    // it is singular or NaN, the solve stops with NaN.
-                    dxdz0 = dxdz(x00, x0, z0);
-                    if (double.IsNaN(dxdz0)) return double.NaN;
                 }
                 else {
                     // After a failed Newton run the step is cut to at most StepRatio_repetition_

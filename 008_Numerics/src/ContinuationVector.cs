@@ -314,6 +314,9 @@ namespace Numerics
                     }
                     PredOrder_ = PredOrder;
 
+                    // The tangent at the new point is stored with it and feeds the next predictor.
+                    dxdz0 = dxdz(x_, x0_, z_);
+                    if (dxdz0 == null) return null;
                     lst_StepData.Insert(0, new StepData(x_, dxdz0, z_, PredOrder_));
                     if (lst_StepData.Count > StepData_Length_max) lst_StepData.RemoveAt(lst_StepData.Count - 1);
 
@@ -334,8 +337,6 @@ namespace Numerics
                     }
 
                     z0 = z_;
-                    dxdz0 = dxdz(x_, x0_, z0);
-                    if (dxdz0 == null) return null;
                 }
                 else {
                     // After a failed Newton run the step is cut, more so if Newton diverged
