@@ -21,7 +21,7 @@ namespace Numerics
         int ErrCount_ = 0;
         int ErrCount_NaN_ = 0;
         int[] ErrLog_ = new int[ErrLog_Length];
-        double ErrAve_sum_ = 0, ErrAve_prd_ = 1, ErrAve_offset = 1e-20;
+        double ErrAve_sum_ = 0, ErrAve_prd_ = 0, ErrAve_offset = 1e-20;
         double ErrBias_ = 0;
         double ErrMax_ = 0;
 
@@ -65,7 +65,7 @@ namespace Numerics
         {
             get
             {
-                return Math.Pow(10, ErrAve_prd_ / ErrCount_);
+                return Math.Exp(ErrAve_prd_ / ErrCount_);
             }
         }
 
