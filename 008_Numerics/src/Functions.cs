@@ -471,7 +471,7 @@ namespace Numerics
 				t = t / big;
 				tern = tern / big;
 			}
-			while (result >= double.Epsilon);
+			while (result >= DoubleEps);
 
 			ans = ans * Math.Exp(-x);
 			return ans;
