@@ -59,7 +59,7 @@ namespace Numerics
 		{
 			this.Fct = Fct;
 			this.Eps = Eps;
-			this.Delta_ = Delta;
+			this.Delta = Delta;
 		}
 
 		#endregion
