@@ -249,6 +249,7 @@ namespace Numerics
                         if (j > 0) x[j - 1] = 0;
                         x[j] = 1;
                         double[] xx = solve(x);
+                        if (xx == null) { Inverse_ = null; return null; }
                         for (int i = 0; i < N; i++)
                             Inverse_[i, j] = xx[i];
                     }
