@@ -223,8 +223,9 @@ namespace BasicsWinCtrl {
                                 ThresholdPointsWithFloat_cc = ThresholdPointsWithFloat_cc.Section(0, ThresholdPointsLengthMax);
                             }
                         } else {
-                            // Since the values are outside the range, select the ones in the range centre
-                            ThresholdPointsWithFloat_cc.Sort(-ThresholdPointsLengthMax, (pwfx1, pwfx2) => Math.Abs(pwfx1.Value - Center).CompareTo(Math.Abs(pwfx2.Value - Center)));
+                            // Since the values are outside the range, select the ones in the range centre:
+                            // descending by the reversed distance puts the nearest first.
+                            ThresholdPointsWithFloat_cc.Sort(-ThresholdPointsLengthMax, (pwfx1, pwfx2) => Math.Abs(pwfx2.Value - Center).CompareTo(Math.Abs(pwfx1.Value - Center)));
                             ThresholdPointsWithFloat_cc = ThresholdPointsWithFloat_cc.Section(0, ThresholdPointsLengthMax);
                         }
                     }

@@ -41,7 +41,7 @@ namespace Numerics
    // checking if the type is IComparable
    // in that case use default comparer
    if (typeof(IComparable).IsAssignableFrom(typeof(T)))
-    Sort(Arr, NumOfElementsToSort, (t1, t2) => (t1 as IComparable).CompareTo(t2));
+    Sort(Arr, NumOfElementsToSort, (t1, t2) => Comparer<T>.Default.Compare(t1, t2));
    else
     Sort(Arr, NumOfElementsToSort, Comparer<T>.Default.Compare);
 
@@ -127,11 +127,10 @@ namespace Numerics
    bool MakeReversByTheEnd = false;
    Func<int, int, int> Comp = Compare;
 
-   // A negative count means descending order. The comparer is negated, the count made positive,
-   // and the range is reversed at the end.
+   // A negative count means descending order. The count is made positive, the range is sorted
+   // ascending, and the range is reversed at the end.
    if (NumOfElementsToSort < 0)
    {
-    Comp = (i1, i2) => -Compare(i1, i2);
     NumOfElementsToSort = -NumOfElementsToSort;
     MakeReversByTheEnd = true;
    }
@@ -196,9 +195,9 @@ namespace Numerics
     CreateHeap(0);
    }
 
-   // With a negated comparer the sort runs ascending in reversed order, so mirroring the whole
-   // range turns it into descending order and moves the sorted block to the front. With a partial
-   // sort the smallest values therefore end up first, in descending order.
+   // Mirroring the whole range turns the ascending order into descending order and moves the
+   // sorted block to the front. With a partial sort the largest values therefore end up first,
+   // in descending order.
    if (MakeReversByTheEnd)
    for (int i = 0; i < NumOfElements/2; i++)
     Swap(i + StartIndex, NumOfElements - i - 1 + StartIndex);
@@ -236,7 +235,6 @@ namespace Numerics
 
    if (NumOfElementsToSort < 0)
    {
-    Comp = (d1, d2) => -d1.CompareTo(d2);
     NumOfElementsToSort = -NumOfElementsToSort;
     MakeReversByTheEnd = true;
    }
