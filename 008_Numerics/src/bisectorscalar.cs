@@ -268,7 +268,7 @@ namespace Numerics
 
 
                 // If F hits zero exactly neither sign matches and x_ is returned at once as an
-                // exact root.
+                // exact root; so is an end point whose F is zero, whatever the sign of F(x_).
                 if (Math.Sign(Fx) == Math.Sign(Fx_min))
                 {
                     x_min = x_;
@@ -281,7 +281,7 @@ namespace Numerics
                 }
                 else
                 {
-                    return x_;
+                    return Fx_min == 0.0 ? x_min : (Fx_max == 0.0 ? x_max : x_);
                 }
             }
         }
