@@ -262,8 +262,9 @@ namespace Basics
                 // The array is rebuilt with each change, so the same object added twice is stored
                 // twice and subscribed twice.
                 ExceptionInvokers = al.ToArray(typeof(ObjectBase)) as ObjectBase[];
-                // Added and Removed events of the invoker are followed, so invokers attached to it
-                // further down are forwarded here too.
+                // Added and Removed events of the invoker are followed, so this object is attached to
+                // invokers that join it later; their exceptions are taken only as the invoker
+                // forwards them.
                 obj.ExceptionInvoker_Added += new ExceptionInvokerChangeEventHandler(OnExceptionInvokerAdded);
                 obj.ExceptionInvoker_Removed += new ExceptionInvokerChangeEventHandler(OnExceptionInvoker_Removed);
                 obj.ExceptionOccurred += new ExceptionOccurredEventHandler(OnExceptionInvoker_ExceptionOccurred);
@@ -301,6 +302,8 @@ namespace Basics
                 obj.ExceptionInvoker_Added -= new ExceptionInvokerChangeEventHandler(OnExceptionInvokerAdded);
                 obj.ExceptionInvoker_Removed -= new ExceptionInvokerChangeEventHandler(OnExceptionInvoker_Removed);
                 obj.ExceptionOccurred -= new ExceptionOccurredEventHandler(OnExceptionInvoker_ExceptionOccurred);
+                ObjectBase[] inner = obj.ExceptionInvokers;
+                if (inner != null) foreach (ObjectBase sub in inner) if (Array.IndexOf(ExceptionInvokers, sub) < 0) sub.ExceptionOccurred -= new ExceptionOccurredEventHandler(OnExceptionInvoker_ExceptionOccurred);
                 if (ExceptionInvoker_Removed != null) ExceptionInvoker_Removed(this, obj);
             }
         }
@@ -358,8 +361,8 @@ namespace Basics
         /// <param name="obj">Reported by this object.</param>
         private void OnExceptionInvokerAdded(object sender, ObjectBase obj)
         {
-            // Exceptions from an invoker added further down are forwarded to this instance as
-            // well.
+            // Fires for invokers added further down; their exceptions are ignored here because
+            // the invoker they joined forwards them itself.
             obj.ExceptionOccurred += new ExceptionOccurredEventHandler(OnExceptionInvoker_ExceptionOccurred);
         }
         /// <summary>
@@ -378,6 +381,9 @@ namespace Basics
         /// <param name="ex">The reported exception.</param>
         private void OnExceptionInvoker_ExceptionOccurred(object sender, Exception ex)
         {
+            // Exceptions of an invoker's own invokers already arrive through that invoker.
+            ObjectBase[] invokers = ExceptionInvokers;
+            if (invokers == null || Array.IndexOf(invokers, sender) < 0) return;
             // The forwarded exception goes through this instance's own handlers or throw rule, so
             // it travels up the chain.
             ExceptionRequest(ex);

@@ -142,8 +142,9 @@ namespace Numerics
                 list.Add(obj);
                 ExceptionInvokers = list.ToArray(typeof(ObjectNumerics)) as ObjectNumerics[];
 
-                // Listening to the child's Added and Removed events makes grandchildren that join
-                // or leave the child forward their exceptions to this object as well.
+                // Listening to the child's Added and Removed events attaches this object to
+                // grandchildren that join the child later; their exceptions are taken only as the
+                // child forwards them.
                 obj.ExceptionInvoker_Added += new Action<object,ObjectNumerics>(OnExceptionInvokerAdded);
                 obj.ExceptionInvoker_Removed += new Action<object,ObjectNumerics>(OnExceptionInvoker_Removed);
                 obj.ExceptionOccurred += new Action<object, Exception>(OnExceptionInvoker_ExceptionOccurred);
@@ -184,6 +185,8 @@ namespace Numerics
                 obj.ExceptionInvoker_Added -= new Action<object, ObjectNumerics>(OnExceptionInvokerAdded);
                 obj.ExceptionInvoker_Removed -= new Action<object, ObjectNumerics>(OnExceptionInvoker_Removed);
                 obj.ExceptionOccurred -= new Action<object, Exception>(OnExceptionInvoker_ExceptionOccurred);
+                ObjectNumerics[] inner = obj.ExceptionInvokers;
+                if (inner != null) foreach (ObjectNumerics sub in inner) if (Array.IndexOf(ExceptionInvokers, sub) < 0) sub.ExceptionOccurred -= new Action<object, Exception>(OnExceptionInvoker_ExceptionOccurred);
 
                 if (ExceptionInvoker_Removed != null) ExceptionInvoker_Removed(this, obj);
             }
@@ -265,8 +268,8 @@ namespace Numerics
         /// <param name="obj">The invoker object.</param>
         private void OnExceptionInvokerAdded(object sender, ObjectNumerics obj)
         {
-            // Fires for invokers added to a child, so this object also hears exceptions from that
-            // child's invokers.
+            // Fires for invokers added to a child; their exceptions are ignored here because the
+            // child forwards them itself.
             obj.ExceptionOccurred += new Action<object,Exception>(OnExceptionInvoker_ExceptionOccurred);
         }
         /// <summary>
@@ -286,6 +289,9 @@ namespace Numerics
         /// <param name="ex">The exception.</param>
         private void OnExceptionInvoker_ExceptionOccurred(object sender, System.Exception ex)
         {             
+            // Exceptions of a child's invokers already arrive through the child's own forwarding.
+            ObjectNumerics[] invokers = ExceptionInvokers;
+            if (invokers == null || Array.IndexOf(invokers, sender) < 0) return;
             // The forwarded exception then follows this object's own rules: passed to its
             // listeners or rethrown into the original raiser's call.
             ExceptionRequest(ex);
