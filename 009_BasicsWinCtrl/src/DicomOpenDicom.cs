@@ -273,10 +273,12 @@ namespace BasicsWinCtrl
                         float ValueDelta1;
                         for (int ImgIndex = 0; ImgIndex < NumberOfImages; ImgIndex++)
                         {
+                            ValueMin1 = (float)(1 << 16) - 1.0f;
+                            ValueMax1 = 0.0f;
                             for (int j = 0; j < sz_Img.Height; j++)
                                 for (int i = 0; i < sz_Img.Width; i++)
                                 {
-                                    ValueFloat1 = UnsignedPixelValue ? (float)Convert.ToByte(Bytes[pix]) : (float)Convert.ToSByte(Bytes[pix]);
+                                    ValueFloat1 = UnsignedPixelValue ? (float)Convert.ToByte(Bytes[pix]) : (float)unchecked((sbyte)Bytes[pix]);
                                     pix++;
                                     OutBitmap1[i, j] = ValueFloat1;
                                     ValueMin1 = Math.Min(ValueFloat1, ValueMin1);
@@ -308,6 +310,8 @@ namespace BasicsWinCtrl
                         float ValueDelta2;
                         for (int ImgIndex = 0; ImgIndex < NumberOfImages; ImgIndex++)
                         {
+                            ValueMin2 = (float)(1 << 16) - 1.0f;
+                            ValueMax2 = 0.0f;
                             for (int j = 0; j < sz_Img.Height; j++)
                                 for (int i = 0; i < sz_Img.Width; i++)
                                 {
@@ -350,6 +354,8 @@ namespace BasicsWinCtrl
                         int ValueUInt32;
                         for (int ImgIndex = 0; ImgIndex < NumberOfImages; ImgIndex++)
                         {
+                            ValueMin4 = (float)(1 << 16) - 1.0f;
+                            ValueMax4 = 0.0f;
                             for (int j = 0; j < sz_Img.Height; j++)
                                 for (int i = 0; i < sz_Img.Width; i++)
                                 {
@@ -496,10 +502,12 @@ namespace BasicsWinCtrl
                         float ValueDelta1;
                         for (int ImgIndex = 0; ImgIndex < NumberOfImages; ImgIndex++)
                         {
+                            ValueMin1 = (float)(1 << 16) - 1.0f;
+                            ValueMax1 = 0.0f;
                             for (int j = 0; j < sz_Img.Height; j++)
                                 for (int i = 0; i < sz_Img.Width; i++)
                                 {
-                                    ValueFloat1 = UnsignedPixelValue ? (float)Convert.ToByte(Bytes[pix]) : (float)Convert.ToSByte(Bytes[pix]);
+                                    ValueFloat1 = UnsignedPixelValue ? (float)Convert.ToByte(Bytes[pix]) : (float)unchecked((sbyte)Bytes[pix]);
                                     pix++;
                                     OutBitmap1[i, j] = ValueFloat1;
                                     ValueMin1 = Math.Min(ValueFloat1, ValueMin1);
@@ -535,6 +543,8 @@ namespace BasicsWinCtrl
                         float ValueDelta2;
                         for (int ImgIndex = 0; ImgIndex < NumberOfImages; ImgIndex++)
                         {
+                            ValueMin2 = (float)(1 << 16) - 1.0f;
+                            ValueMax2 = 0.0f;
                             for (int j = 0; j < sz_Img.Height; j++)
                                 for (int i = 0; i < sz_Img.Width; i++)
                                 {
@@ -580,6 +590,8 @@ namespace BasicsWinCtrl
                         int ValueUInt32;
                         for (int ImgIndex = 0; ImgIndex < NumberOfImages; ImgIndex++)
                         {
+                            ValueMin4 = (float)(1 << 16) - 1.0f;
+                            ValueMax4 = 0.0f;
                             for (int j = 0; j < sz_Img.Height; j++)
                                 for (int i = 0; i < sz_Img.Width; i++)
                                 {
