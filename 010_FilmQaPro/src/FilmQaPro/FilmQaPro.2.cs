@@ -134,7 +134,7 @@ namespace FilmQaPro
             AutoUpdater.ReportErrors = true;
             AutoUpdater.ShowSkipButton = false;
             AutoUpdater.CheckForUpdateEvent += AutoUpdaterOnCheckForUpdateEvent;
-            AutoUpdater.Start("http://updates.example/version.xml");
+            AutoUpdater.Start("https://updates.example/version.xml");
 
             TreatmentObjectContainerWinCtrl cont = null;
             try
