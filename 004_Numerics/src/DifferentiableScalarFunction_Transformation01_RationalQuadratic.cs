@@ -38,6 +38,7 @@ namespace Numerics
             // a range object with From.
             Range = From.Range.CloneSmart();
             A_ = From.A_;
+            B_ = From.B_;
             Active_ = (bool[])From.Active_.Clone();
         }
 
