@@ -140,6 +140,27 @@ namespace FilmQaPro.Tests
         }
 
         [Fact]
+        public void ObjectBase_GrandchildException_ReachesTheParentOnceUntilTheChildIsRemoved()
+        {
+            var parent = new ObjectBaseExceptionRequester();
+            var child = new ObjectBaseExceptionRequester();
+            var grandchild = new ObjectBaseExceptionRequester();
+            int count = 0;
+            parent.ExceptionOccurred += (s, ex) => count++;
+            // A listener of its own keeps the child from throwing once the parent is gone.
+            child.ExceptionOccurred += (s, ex) => { };
+            parent.ExceptionInvoker_Add(child);
+            child.ExceptionInvoker_Add(grandchild);
+
+            grandchild.ExceptionRequest("fault");
+            Assert.Equal(1, count);
+
+            parent.ExceptionInvoker_Remove(child);
+            grandchild.ExceptionRequest("fault");
+            Assert.Equal(1, count);
+        }
+
+        [Fact]
         public void BufferSorted_AddingItemsEqualToTheFirstOrLast_StoresNoDuplicate()
         {
             var buffer = new BufferSorted<int>();

@@ -29,6 +29,15 @@ namespace FilmQaPro.Tests
         }
 
         [Fact]
+        public void OneLinearFitFindsCoefficientOfPointsBelowOne()
+        {
+            // F(x) = 1 - A + A x with A = 0.5 passes through (0, 0.5) and (0.5, 0.75).
+            var f = new DifferentiableScalarFunction_1_Linear(new double[] { 0, 0.5 }, new double[] { 0.5, 0.75 });
+
+            Assert.Equal(0.5, f.A, 12);
+        }
+
+        [Fact]
         public void PiecewiseLinearDescendingTableInverts()
         {
             // f falls from 4 to 0 on [0, 2]: f(0.5) = 3.
@@ -77,6 +86,15 @@ namespace FilmQaPro.Tests
         }
 
         [Fact]
+        public void RationalLinearInverseInvertsBelowMinusOneHalf()
+        {
+            // A = -0.75 has the inverse parameter 0.75 / 0.25 = 3, outside the range [-1, 1] of A.
+            var f = new DifferentiableScalarFunction_Transformation01_RationalLinear { A = -0.75 };
+
+            Assert.Equal(0.5, f.Inverse.Fct(f.Fct(0.5)), 12);
+        }
+
+        [Fact]
         public void RationalLnOddDerivativesAtNegativeArgument()
         {
             // The function is odd about A, so its first and third derivatives are even.
@@ -108,6 +126,55 @@ namespace FilmQaPro.Tests
 
             Assert.Equal(0, s.Range.Min);
             Assert.Equal(1, s.Range.Max);
+        }
+
+        [Fact]
+        public void TransformationCircularFctsAgreesWithFctOnBothArcs()
+        {
+            // A > 0 takes the upper arc, A < 0 the lower one.
+            foreach (double A in new[] { 0.3, -0.4 })
+            {
+                var f = new DifferentiableScalarFunction_Transformation01_Circular { A = A };
+
+                double[] F = f.Fcts(0.2, 2);
+
+                for (int j = 0; j <= 2; j++) Assert.Equal(f.Fct(0.2, j), F[j], 12);
+            }
+        }
+
+        [Fact]
+        public void TransformationDoublePowerLinearDerivativesAndFitWithPointAtOne()
+        {
+            // x + x (1 - x)^3 = 2 x - 3 x^2 + 3 x^3 - x^4: at x = 0.25 slope 1, curvature -2.25, third derivative 12.
+            var f = new DifferentiableScalarFunction_Transformation01_DoublePowerLinear { A = 1, B = 3 };
+
+            double[] F = f.Fcts(0.25, 3);
+
+            Assert.Equal(1, F[1], 12);
+            Assert.Equal(-2.25, F[2], 12);
+            Assert.Equal(12, F[3], 12);
+
+            // Fitting F(x) = x + 0.3 x (1 - x)^0.5 on 0, 0.1, ..., 1, with a point at x = 1.
+            double[] x = { 0, 0.1, 0.2, 0.3, 0.4, 0.5, 0.6, 0.7, 0.8, 0.9, 1 };
+            double[] G = Array.ConvertAll(x, dx => dx + 0.3 * dx * Math.Sqrt(1 - dx));
+
+            var g = new DifferentiableScalarFunction_Transformation01_DoublePowerLinear(x, G);
+
+            Assert.Equal(0.3, g.A, 4);
+            Assert.Equal(0.5, g.B, 4);
+        }
+
+        [Fact]
+        public void Transformation01ClonesComputeTheOriginalsFunction()
+        {
+            // Each clone must keep every parameter and the values cached from them.
+            var c = new DifferentiableScalarFunction_Transformation01_Cos { A = 0.5 };
+            var q = new DifferentiableScalarFunction_Transformation01_RationalQuadratic { A = 2, B = 3 };
+            var r = new DifferentiableScalarFunction_Transformation01_Circular { A = 0.3 };
+
+            Assert.Equal(c.Fct(0.3), ((IDifferentiableScalarFunction)c.Clone()).Fct(0.3), 12);
+            Assert.Equal(r.Fct(0.3), ((IDifferentiableScalarFunction)r.Clone()).Fct(0.3), 12);
+            Assert.Equal(q.Fct(0.3), ((IDifferentiableScalarFunction)q.Clone()).Fct(0.3), 12);
         }
     }
 }

@@ -114,6 +114,17 @@ namespace FilmQaPro.Tests
         }
 
         [Fact]
+        public void PolynomialOrderSelectionStaysWithinMaximumOrder()
+        {
+            double[] x = { 0, 1, 2, 3, 4, 5 };
+            double[] P = Array.ConvertAll(x, dx => 1 + dx * dx * dx);
+
+            var p = new Polynomial(x, P, 0, 1, 0.0);
+
+            Assert.Equal(2, p.Coeff.Length);
+        }
+
+        [Fact]
         public void ZeroLinearFitOfPointsAroundZeroFindsSlope()
         {
             var f = new DifferentiableScalarFunction_00_Linear(new double[] { -2, -1, 1, 2 }, new double[] { -4, -2, 2, 4 });
@@ -127,6 +138,16 @@ namespace FilmQaPro.Tests
             // The approximation builds its coefficients, then the Tchebyshev constructor asks the
             // licence provider, which grants nothing here.
             Assert.ThrowsAny<LicenseException>(() => Tchebyshev.ApproximateFixRange(0, 1, Math.Exp, 1e-8));
+        }
+
+        [Fact]
+        public void ChebyshevApproximationReportsNaNAtRangeMax()
+        {
+            // The first node is Range.Max; a NaN there is reported and no series is built.
+            var ec = new Basics.ExceptionCollector();
+
+            Assert.Null(Tchebyshev.ApproximateFixRange(new Basics.RangeScalar(0, 1), x => x < 1 ? x : double.NaN, 1e-8, ec));
+            Assert.Equal(1, ec.Exceptions_Length);
         }
 
         [Fact]
@@ -156,11 +177,75 @@ namespace FilmQaPro.Tests
         }
 
         [Fact]
+        public void NelderMeadShrinkKeepsBestPointFirst()
+        {
+            // Shrinking [x=-1 (F=1), x=2 (F=4)] halfway towards x=-1 gives x=0.5 (F=0.25), the new best.
+            var opt = new OptimizerVector_NelderMead(v => v[0] * v[0], 1e-10);
+
+            var shrunk = opt.ShrinkSimplex(new[] { new OptimizerVector_NelderMead.Point(1, -1.0), new OptimizerVector_NelderMead.Point(4, 2.0) }, 0.5);
+
+            Assert.Equal(0.25, shrunk[0].F_x, 12);
+            Assert.Equal(1, shrunk[1].F_x, 12);
+        }
+
+        [Fact]
+        public void SystematicWalkRunsAgainAfterCancelAndStopsAtIterationMax()
+        {
+            var walk = new OptimizerVector_SystematicWalk(v => (v[0] - 1) * (v[0] - 1), 1e-10);
+            CancelEventHandler stop = (s, e) => e.Cancel = true;
+            walk.solveIterated += stop;
+            walk.solve(10.0);
+            walk.solveIterated -= stop;
+
+            Assert.Equal(1, walk.solve(10.0)[0], 3);
+
+            // Iteration counts cost evaluations; one cycle over a single coordinate takes at most 12.
+            walk.Iteration_max = 20;
+            walk.solve(10.0);
+            Assert.InRange(walk.Iteration, 20, 32);
+        }
+
+        [Fact]
+        public void ContinuationRunsToTheEndAfterCancelledRun()
+        {
+            // H(x, z) = x^2 - (1 + 3z) from x0 = 1 ends at x = 2 for z = 1. The handler stops the
+            // first run at its first step and the second run at z = 1.
+            var c = new ContinuationScalar((x, x0, z) => x * x - (1 + 3 * z), (x, x0, z) => 2 * x, (x, x0, z) => -3);
+            bool cancel = true;
+            c.ContinuationStepRequested += (s, e) => { e.Cancel = cancel || e.z >= 1 - 1e-9; e.Step = Math.Min(e.Step, 1 - e.z); };
+            c.solve(1);
+            cancel = false;
+
+            Assert.Equal(2, c.solve(1), 9);
+        }
+
+        [Fact]
+        public void SortDescendingPutsLargestFirst()
+        {
+            double[] a = { 5, 1, 9, 3, 7 };
+            double[] b = { 0, 5, 1, 9, 3, 0 };
+            string[] s = { null, "b", "a" };
+
+            a.Sort(false);
+            b.Sort(1, 4, -4);
+            SortingExtension.Sort(s, true);
+
+            Assert.Equal(new double[] { 9, 7, 5, 3, 1 }, a);
+            Assert.Equal(new double[] { 0, 9, 5, 3, 1, 0 }, b);
+            Assert.Equal(new[] { null, "a", "b" }, s);
+        }
+
+        [Fact]
         public void BisectionFindsRoot()
         {
             var b = new BisectorScalar(x => x * x - 2, 1e-12);
 
             Assert.Equal(Math.Sqrt(2), b.solve(0, 2), 9);
+
+            // F(1) = 0 at the end point, and F(0.5) has the sign opposite to F(0): the root 1 comes
+            // back, not the midpoint.
+            var e = new BisectorScalar(x => (x - 1) * (x - 0.25), 1e-12);
+            Assert.Equal(1, e.solve(0, 1));
         }
 
         [Fact]
@@ -201,6 +286,25 @@ namespace FilmQaPro.Tests
             double[,] A = { { 1, 2 }, { 2, 4 } };
 
             Assert.ThrowsAny<Exception>(() => new LinearEquSystem().solve(A, 1, 2));
+        }
+
+        [Fact]
+        public void GrandchildExceptionReachesCollectorOnceUntilChildIsRemoved()
+        {
+            // The grandchild joins after the child has joined the collector.
+            var collector = new ExceptionCollectorNumerics();
+            var child = new ExceptionCollectorNumerics();
+            var grandchild = new ExceptionCollectorNumerics();
+            collector.ExceptionInvoker_Add(child);
+            child.ExceptionInvoker_Add(grandchild);
+
+            grandchild.ExceptionRequest("fault");
+            Assert.Equal(1, collector.Exceptions_Length);
+
+            // Once the child is removed, its invokers no longer reach the collector.
+            collector.ExceptionInvoker_Remove(child);
+            grandchild.ExceptionRequest("fault");
+            Assert.Equal(1, collector.Exceptions_Length);
         }
 
         [Fact]
@@ -253,10 +357,16 @@ namespace FilmQaPro.Tests
         [Fact]
         public void HistogramCountsValuesPerBin()
         {
-            // Sorted values, bins [0,1) [1,2) [2,3) [3,4); 4.0 is at the last edge and not counted.
+            // Sorted values, bins [0,1) [1,2) [2,3) [3,4]; 4.0 is at the last edge and counted in the last bin.
             HistogramData hd = Histogram.DataFromX(new[] { 0.5, 1.5, 1.7, 2.2, 3.9, 4.0 }, new double[] { 0, 1, 2, 3, 4 });
 
-            Assert.Equal(new[] { 0.2, 0.4, 0.2, 0.2 }, Array.ConvertAll(hd.y, y => Math.Round(y, 12)));
+            Assert.Equal(Array.ConvertAll(new[] { 1.0, 2, 1, 2 }, c => Math.Round(c / 6, 12)), Array.ConvertAll(hd.y, y => Math.Round(y, 12)));
+        }
+
+        [Fact]
+        public void HistogramMedianOfSkewedValues()
+        {
+            Assert.Equal(2, Histogram.Median(new double[] { 10, 1, 2 }));
         }
     }
 }
