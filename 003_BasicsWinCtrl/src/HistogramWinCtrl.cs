@@ -73,7 +73,7 @@ namespace BasicsWinCtrl
         }
 
         /// <summary>
-        /// Cluster centres and the frequencies shown (after mode and unit conversion).
+        /// Cluster edges, and the frequency shown for each cluster (after mode and unit conversion).
         /// </summary>
         public double[][] ChartData()
         {
@@ -81,10 +81,10 @@ namespace BasicsWinCtrl
             HistogramData hd = Histogram_.Data();
             if (hd == null || hd.Length == 0) return new double[][] { new double[0], new double[0] };
             double sum = 0;
-            for (int i = 0; i < hd.Length; i++) sum += hd.y[i];
-            double[] y = new double[hd.Length];
+            for (int i = 0; i < hd.y.Length; i++) sum += hd.y[i];
+            double[] y = new double[hd.y.Length];
             double acc = 0;
-            for (int i = 0; i < hd.Length; i++)
+            for (int i = 0; i < hd.y.Length; i++)
             {
                 double p = sum > 0 ? hd.y[i] / sum : 0;
                 acc += p;
@@ -124,9 +124,9 @@ namespace BasicsWinCtrl
                 double ymax = 0;
                 foreach (double v in y) ymax = Math.Max(ymax, v);
                 if (ymax <= 0) ymax = 1;
-                float w = (float)plot.Width / x.Length;
+                float w = (float)plot.Width / y.Length;
                 using (Brush bar = new SolidBrush(HistogramColor))
-                    for (int i = 0; i < x.Length; i++)
+                    for (int i = 0; i < y.Length; i++)
                     {
                         float h = (float)(y[i] / ymax * plot.Height);
                         g.FillRectangle(bar, plot.Left + i * w, plot.Bottom - h, Math.Max(1, w - 1), h);
