@@ -38,12 +38,8 @@ namespace Numerics
   public static void Sort<T>(this T[] Arr, int NumOfElementsToSort)
   {
    //**********************************
-   // checking if the type is IComparable
-   // in that case use default comparer
-   if (typeof(IComparable).IsAssignableFrom(typeof(T)))
-    Sort(Arr, NumOfElementsToSort, (t1, t2) => Comparer<T>.Default.Compare(t1, t2));
-   else
-    Sort(Arr, NumOfElementsToSort, Comparer<T>.Default.Compare);
+   // The default comparer uses IComparable where the type has it, and orders null first.
+   Sort(Arr, NumOfElementsToSort, Comparer<T>.Default.Compare);
 
   }
 
