@@ -6,10 +6,10 @@ set -euo pipefail
 [ $# -eq 0 ] || [ ! -e "$1" ] || set -- "$(realpath "$1")" "${@:2}"
 cd "$(dirname "$0")"
 if [ ! -f bin/FilmQaPro.exe ] || [ -n "$(find . -path ./bin -prune -o -newer bin/FilmQaPro.exe \( -name '*.cs' -o -name '*.csproj' \) -print -quit)" ]; then
-  dotnet build 010_FilmQaPro/FilmQaPro.csproj -nologo -v q -clp:ErrorsOnly
+  dotnet build FilmQaPro/FilmQaPro.csproj -nologo -v q -clp:ErrorsOnly
 fi
 if [ ! -f bin/FilmQaPro.exe ]; then
-  echo "bin/FilmQaPro.exe cannot be built yet: the start (010_FilmQaPro) is still left out of the build (README.md)." >&2
+  echo "bin/FilmQaPro.exe cannot be built yet: the start (FilmQaPro) is still left out of the build (README.md)." >&2
   exit 1
 fi
 export MONO_IOMAP=all
