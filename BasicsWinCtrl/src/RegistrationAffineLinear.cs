@@ -879,7 +879,7 @@ namespace BasicsWinCtrl
         {
             get
             {
-                return ((PointF[])_pt1);
+                return _pt1;
             }
         }
 
@@ -887,7 +887,7 @@ namespace BasicsWinCtrl
         {
             get
             {
-                return ((PointF[])_pt2);
+                return _pt2;
             }
         }
 
