@@ -1129,7 +1129,7 @@ namespace BasicsWinCtrl
                     var lpm                                     = csc.ScannerLightPathMode;
                     // The light path list holds only the calibration's current mode, shown at
                     // index 0.
-                    cbi_LightPath.Items_Add(((Icon)lpm.ToIcon()).ToBitmap(ComboBoxIconSize), lpm.DisplayName());
+                    cbi_LightPath.Items_Add(lpm.ToIcon().ToBitmap(ComboBoxIconSize), lpm.DisplayName());
                     }
 
                     // The resolution list holds only the current resolution, in the standard
