@@ -26,7 +26,7 @@ namespace BasicsWinCtrl
             // handled.
             if (NamedTypes == null) return new Type[] {};
             Type[] Types = new Type[NamedTypes.Length];
-            for (int i = 0; i < Types.Length; i++) Types[i] = (Type)NamedTypes[i].Type;
+            for (int i = 0; i < Types.Length; i++) Types[i] = NamedTypes[i].Type;
             return Types;
         }
 
@@ -34,7 +34,7 @@ namespace BasicsWinCtrl
         {
             if (NamedTypes == null) return new string[] {};
             string[] Names = new string[NamedTypes.Length];
-            for (int i = 0; i < Names.Length; i++) Names[i] = (string)NamedTypes[i].DisplayName;
+            for (int i = 0; i < Names.Length; i++) Names[i] = NamedTypes[i].DisplayName;
             return Names;
         }
 
