@@ -481,7 +481,7 @@ namespace BasicsWinCtrl
 						{
 							// Values within DoubleTestEps of the selected value are left out, as
 							// choosing them would change nothing.
-							if (Math.Abs(Value_[SelectedIndex] - (double)RecentlyUsed_[i]) > Math.Abs(Value_[SelectedIndex]) * DoubleTestEps)
+							if (Math.Abs(Value_[SelectedIndex] - RecentlyUsed_[i]) > Math.Abs(Value_[SelectedIndex]) * DoubleTestEps)
 							{
 								tsmi.DropDownItems.Add(ToolStripMenuItemNew((UnitStd as IUnitLinearCast).FromSI_diff(RecentlyUsed_[i]).ToString(UnitStd.Format), eh));
 							}
@@ -491,7 +491,7 @@ namespace BasicsWinCtrl
 					{
 						for (int i = 0; i < RecentlyUsed_.Length; i++)
 						{
-							if (Math.Abs(Value_[SelectedIndex] - (double)RecentlyUsed_[i]) > Math.Abs(Value_[SelectedIndex]) * DoubleTestEps)
+							if (Math.Abs(Value_[SelectedIndex] - RecentlyUsed_[i]) > Math.Abs(Value_[SelectedIndex]) * DoubleTestEps)
 							{
 								tsmi.DropDownItems.Add(ToolStripMenuItemNew((UnitStd as IUnitLinearCast).FromSI(RecentlyUsed_[i]).ToString(UnitStd.Format), eh));
 							}
