@@ -961,7 +961,7 @@ namespace BasicsWinCtrl
           // The row is matched back to the list by product name, which is taken as unique. Query
           // returning no entries throws, and the outer catch reports it.
           ScannerHeader th = ScannerHeaderColl.Query (viewer =>
-            (viewer as ScannerHeader).ProductName == ProductName)[0] as ScannerHeader;
+            (viewer as ScannerHeader).ProductName == ProductName)[0];
 
           tsic.Insert (ii++
             , ToolStripMenuItemNew (Icons.PreDef.DocDouble.ToBitmap (ToolStripMenuItemIconSize)
