@@ -180,16 +180,16 @@ namespace BasicsWinCtrl {
           Items.SeparatorAdd();
           Items.Add(
             ToolStripMenuItemNew(
-              (Resources.Icons.PreDef.Empty.ToBitmap(ToolStripBarIconSize)
+              Resources.Icons.PreDef.Empty.ToBitmap(ToolStripBarIconSize)
                 .Overlay(Resources.Icons.PreDef.New1.ToBitmap(ToolStripBarIconSize), 0.7f, ContentAlignment.TopCenter)
-                .Overlay(Resources.Icons.PreDef.Refresh.ToBitmap(ToolStripBarIconSize), 0.5f, ContentAlignment.BottomLeft) as Bitmap)
+                .Overlay(Resources.Icons.PreDef.Refresh.ToBitmap(ToolStripBarIconSize), 0.5f, ContentAlignment.BottomLeft)
                 .MakeTransparent(0.6f)
                 .Overlay(Resources.Icons.PreDef.All.ToBitmap(ToolStripBarIconSize), 0.5f, ContentAlignment.BottomRight),
               "Reset all input strings", new EventHandler((object ss, EventArgs ee) => TextBox.Iterate((tbx, ix) => tbx.Text = StringOrg[ix])),
               false, true, "Resets all input strings."));
           Items.Add(ToolStripMenuItemNew(
-            (Resources.Icons.PreDef.Empty.ToBitmap(ToolStripBarIconSize)
-              .Overlay(Resources.Icons.PreDef.DeleteRed.ToBitmap(ToolStripBarIconSize), 0.8f, ContentAlignment.TopLeft) as Bitmap)
+            Resources.Icons.PreDef.Empty.ToBitmap(ToolStripBarIconSize)
+              .Overlay(Resources.Icons.PreDef.DeleteRed.ToBitmap(ToolStripBarIconSize), 0.8f, ContentAlignment.TopLeft)
               .MakeTransparent(0.6f)
               .Overlay(Resources.Icons.PreDef.All.ToBitmap(ToolStripBarIconSize), 0.5f, ContentAlignment.BottomRight),
             "Clear all input strings", new EventHandler((object ss, EventArgs ee) => TextBox.Iterate(tbx => tbx.Text = string.Empty)),
