@@ -40,9 +40,8 @@ namespace BasicsWinCtrl
         public virtual void GetObjectData(string prefix, ISerializationInfo info, IStreamingContext context)
         {
             // These index numbers are the keys in stored settings. Changing one makes data saved
-            // earlier unreadable. SlitColorShift stands in for 10, so changing that constant
-            // changes this key too.
-            const int idxSliderCanPassNeighbors = SlitColorShift, idxTickStyle = 11, idxTickLabelStyle = 12, idxAxisTextStyle = 13, idxSliderToolTip = 14, idxSliderShape = 15, idxSliderLockDistance = 16;
+            // earlier unreadable.
+            const int idxSliderCanPassNeighbors = 10, idxTickStyle = 11, idxTickLabelStyle = 12, idxAxisTextStyle = 13, idxSliderToolTip = 14, idxSliderShape = 15, idxSliderLockDistance = 16;
             prefix = prefix + "_";
             info.AddValue(prefix + idxSliderCanPassNeighbors.ToString(), SliderCanPassNeighbors_);
             info.AddValue(prefix + idxTickStyle.ToString(), (int)TickStyle_);
@@ -55,7 +54,7 @@ namespace BasicsWinCtrl
         public virtual void SetObjectData(string prefix, ISerializationInfo info, IStreamingContext context)
         {
             // Must match the keys used in GetObjectData, which keys the same values.
-            const int idxSliderCanPassNeighbors = SlitColorShift, idxTickStyle = 11, idxTickLabelStyle = 12, idxAxisTextStyle = 13, idxSliderToolTip = 14, idxSliderShape = 15, idxSliderLockDistance = 16;
+            const int idxSliderCanPassNeighbors = 10, idxTickStyle = 11, idxTickLabelStyle = 12, idxAxisTextStyle = 13, idxSliderToolTip = 14, idxSliderShape = 15, idxSliderLockDistance = 16;
             prefix = prefix + "_";
             // The assignment order matters: the TickStyle setter trims label and axis-text styles,
             // and the two assignments after it widen TickStyle again.
