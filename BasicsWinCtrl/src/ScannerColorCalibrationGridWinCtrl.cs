@@ -1343,9 +1343,9 @@ namespace BasicsWinCtrl
 
             tsic.Add(UnitWinCtrl.ToolStripMenuItemFromUnit("Unit", UnitSystem[AxisUnitMode_.ToUnitId()]));
 
-            var wdp = new int[] { 5, 11, 21, 31, 51, Y_Length_Max, 201 };
+            var wdp = new int[] { 5, 11, 21, 31, 51, 101, 201 };
             var wdi = new float[] { 0.001f, 0.002f, 0.005f, 0.010f, 0.020f, 0.030f, 0.050f, 0.100f };
-            var wdr = new float[] { 0.050f, 0.100f, 0.150f, 0.200f, 0.250f, 0.300f, CalibratorDistanceRelative_MinX };
+            var wdr = new float[] { 0.050f, 0.100f, 0.150f, 0.200f, 0.250f, 0.300f, 0.350f };
 
             if (!sf.IsEmpty)
             {
