@@ -743,7 +743,7 @@ namespace BasicsWinCtrl
                     // The horizontal distance ranges from 1 to 35 % of the frame width, and the
                     // vertical from 1 to 50 % of the height. For example, a 2000 px wide frame
                     // allows up to 700 px. Without a calibration or bitmap, 100x100 is assumed.
-                    return new RectangleF(1, 1, CalibratorDistanceRelative_MinX * s.Width, 0.50f * s.Height);
+                    return new RectangleF(1, 1, CalibratorDistanceRelative_MinX * s.Width, CalibratorDistanceRelative_MinY * s.Height);
             }
         }
         #endregion
