@@ -149,7 +149,7 @@ namespace BasicsWinCtrl
             }
             Size = new Size(350, 350);
             Padding pad = new Padding(3);
-            Size sizeButton = new Size(HistoryLengthMax + pad.Horizontal, HistoryLengthMax + pad.Vertical);
+            Size sizeButton = new Size(32 + pad.Horizontal, 32 + pad.Vertical);
             cb_Library = new ComboBox();
             cb_Library.DropDownStyle = ComboBoxStyle.DropDownList;
             bcl_cb_Library = new BaseControlLabelled(cb_Library);
