@@ -155,9 +155,9 @@ namespace BasicsWinCtrl
       {
       prefix += "_";
       bool lauto = TypeDialog_ == null;
-      // The version is stored under the key prefix + "_0", since ClassVersion is 0. For the prefix
-      // "Cfg" the keys are "Cfg_0" and "Cfg_1".
-      info.AddValue(prefix + ClassVersion.ToString(), ClassVersion);
+      // The version is stored under the key prefix + "_0". For the prefix "Cfg" the keys are
+      // "Cfg_0" and "Cfg_1".
+      info.AddValue(prefix + 0.ToString(), ClassVersion);
       info.AddValue(prefix + 1.ToString(), HandlerTypes_);
       } // static public void GetObjectDataStatic(string prefix, ISerializationInfo info, IStreamingContext context)
 
@@ -165,7 +165,7 @@ namespace BasicsWinCtrl
     public static void SetObjectDataStatic(string prefix, ISerializationInfo info, IStreamingContext context)
       {
       prefix += "_";
-      // The version is read but has no effect; the key stays "_0" only while ClassVersion is 0.
+      // The version is read but has no effect.
       int lversion = info.GetInt32(prefix + 0.ToString());
       // Assigning through the property filters the restored types, registers them again and raises
       // HandlerTypesChanged. A missing or wrongly typed value becomes null, which the setter turns
