@@ -423,13 +423,13 @@ namespace BasicsWinCtrl
 
        // A count mismatch is reported only when this set has active fiducials.
        if (FiducialsActive.LengthSafe () == 0)
-         Info += "\n" + "Active fiducials not defined.";
+         Info += nl + "Active fiducials not defined.";
        else
        if (FiducialsActive.LengthSafe () != Pattern.FiducialsActive.LengthSafe ())
-         Info += "\n" + "Active fiducials size mismatch - " + Name + " " + FiducialsActive.LengthSafe () + " vs. " + Pattern.Name + " " + Pattern.FiducialsActive.LengthSafe () + ".";
+         Info += nl + "Active fiducials size mismatch - " + Name + " " + FiducialsActive.LengthSafe () + " vs. " + Pattern.Name + " " + Pattern.FiducialsActive.LengthSafe () + ".";
 
        if (FiducialsOrientation.LengthSafe () != Pattern.FiducialsOrientation.LengthSafe ())
-         Info += "\n" + "Orientation fiducials size mismatch - " + Name + " " + FiducialsOrientation.LengthSafe () + " vs. " + Pattern.Name + " " + Pattern.FiducialsOrientation.LengthSafe () + ".";
+         Info += nl + "Orientation fiducials size mismatch - " + Name + " " + FiducialsOrientation.LengthSafe () + " vs. " + Pattern.Name + " " + Pattern.FiducialsOrientation.LengthSafe () + ".";
 
        // Each message starts with a newline, and this removes the first one.
        return Info.Length >= nl.Length ? Info.Substring (nl.Length) : Info;
