@@ -48,7 +48,7 @@ namespace BasicsWinCtrl
         /// <summary>
         /// Re-entrancy guard: UpdateChart returns at once while a previous call is still running.
         /// </summary>
-        private bool UpdateData_XXX_Active = false;             //true in UpdateChart
+        private bool UpdateChartActive = false;             //true in UpdateChart
 
         //-------------------------------------------
 
@@ -285,9 +285,9 @@ namespace BasicsWinCtrl
 
         private void UpdateChart()
         {
-            if (UpdateData_XXX_Active)
+            if (UpdateChartActive)
                 return;
-            UpdateData_XXX_Active = true;
+            UpdateChartActive = true;
 
             try
             {
@@ -354,7 +354,7 @@ namespace BasicsWinCtrl
             finally
             {
                 // The guard is always reset, even after an exception, so later updates still run.
-                UpdateData_XXX_Active = false;
+                UpdateChartActive = false;
             }
         }
         private void UpdateChart(object sender, EventArgs e) { UpdateChart(); }
