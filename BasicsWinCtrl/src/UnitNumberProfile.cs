@@ -56,14 +56,14 @@ namespace BasicsWinCtrl
             string fmtX = UnitX.Format;
             string fmtY = UnitY.Format;
             PointDbl[][] Points = Profile.Points;
-            int nSists = Points.LengthSafe();
+            int nSeries = Points.LengthSafe();
             int Ndata = Points.LengthMax();
             StringBuilder sb = new StringBuilder();
             // Newlines in the name become " - " so the header stays on one line, since FromCSV
             // splits the text on "\n".
             sb.AppendLine("\"" + Profile.Name.Replace(Environment.NewLine," - ") + "\"" + Hyphen + "\"" + ((IOrigin)Profile).Origin + "\"");
             sb.AppendLine(UnitPrefixX + UnitX.ShortName + Hyphen + UnitPrefixY + UnitY.ShortName);
-            for (int i = 0; i < nSists; i++)
+            for (int i = 0; i < nSeries; i++)
             {
                 if (i > 0) sb.Append(Hyphen);
                 sb.Append("x" + (i + 1).ToString() + Hyphen + "y" + (i + 1).ToString());
@@ -71,7 +71,7 @@ namespace BasicsWinCtrl
             sb.AppendLine();
             for (int i = 0; i < Ndata; i++)
             {
-                for (int j = 0; j < nSists; j++)
+                for (int j = 0; j < nSeries; j++)
                 {
                     if (j > 0) sb.Append(Hyphen);
                     // A shorter series gets empty x and y cells so later series stay in their
