@@ -29,8 +29,7 @@ namespace BasicsWinCtrl
             {
                 // Only maker and product are compared, ordinally and so case-sensitively, on the
                 // joined "SciTech-MiniSight II" form. Id and frame size play no part.
-                int o = string.CompareOrdinal(si1.Manufacturer + "-" + si1.ProductName, si2.Manufacturer + "-" + si2.ProductName);
-                return o;
+                return string.CompareOrdinal(si1.Manufacturer + "-" + si1.ProductName, si2.Manufacturer + "-" + si2.ProductName);
             }
         }
 
