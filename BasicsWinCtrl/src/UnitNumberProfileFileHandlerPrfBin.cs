@@ -40,8 +40,7 @@ namespace BasicsWinCtrl
 
             // The "as" cast yields null when the file holds some other type, so callers must
             // handle a null profile.
-            IUnitNumberProfile un = RecurSerializable.DeserializeFromFile(FileName) as IUnitNumberProfile;
-            return un;
+            return RecurSerializable.DeserializeFromFile(FileName) as IUnitNumberProfile;
         }
 
         public void Write(IUnitNumberProfile UnitNumberProfile, string FileName)
