@@ -114,7 +114,7 @@ namespace BasicsWinCtrl
 				dc_DicomViewer.BitmapManagedArray = null;
 				pathFrom = Path_.Combine(of_FileSelector.Path, of_FileSelector.SelectedFile);
 				if (!pathFrom.IsNullOrTrimmedEmpty() && File.Exists(pathFrom))
-				{ string directoryName = Path_.GetFileNameWithoutExtension(pathFrom);
+				{ string fileNameWithoutExtension = Path_.GetFileNameWithoutExtension(pathFrom);
 					stream = File.Open(pathFrom, FileMode.Open, FileAccess.Read, FileShare.Read);
 					// Returning here still runs the finally block, so the stream is disposed and
 					// the guard flag cleared even when no IDicom type is assigned.
@@ -130,7 +130,7 @@ namespace BasicsWinCtrl
 						// Images are named from the file name without extension plus a 1-based
 						// index, e.g. "scan.dcm" with three images gives "scan #1", "scan #2",
 						// "scan #3".
-						bitmapManagedArray[a1].Name = directoryName + " #" + (a1 + 1).ToString();
+						bitmapManagedArray[a1].Name = fileNameWithoutExtension + " #" + (a1 + 1).ToString();
 					}
 					if (FileDialogs.OpenFileDialogRememberLast) FileDialogs.DicomFileSelectionDialog.InitialDirectory = Path_.GetDirectoryName(pathFrom);
 					dc_DicomViewer.BitmapManagedArray = bitmapManagedArray;
