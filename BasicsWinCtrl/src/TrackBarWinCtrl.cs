@@ -958,7 +958,7 @@ namespace BasicsWinCtrl
                                 axr.LineVertical(new PointF(rc_left.Right + 7 - 1, rectf.Bottom - dimAlignedAxis / 2), -(rect.Height - dimAlignedAxis));
                                 axr.DrawAxis(e);
                             }
-                            size = new SizeF(rc_left.Width + dimPrimarySlitSpace, 13);
+                            size = new SizeF(rc_left.Width + dimPrimarySlitSpace, SliderHeight);
 
                             // Setting the other direction to 0 to 1 keeps the unused coordinate a
                             // no-op in the key handler.
