@@ -174,7 +174,7 @@ namespace BasicsWinCtrl
 			{
 				BitmapF= Map,
 				Frame= Frame,
-				Parameter= (BitmapComparerParameter) P.CloneSmart<BitmapComparerParameter>(),
+				Parameter= P.CloneSmart<BitmapComparerParameter>(),
 
 				NumberOfPixelsFrame= N,
 				NumberOfPixelsR= NumberOfPixelsR, NumberOfPixelsG= NumberOfPixelsG, NumberOfPixelsB= NumberOfPixelsB,

@@ -130,7 +130,7 @@ namespace BasicsWinCtrl
             bt_ReferenceMappingRangeIsAbsolute.SizeChanged += bt_UpdateControl;
             bt_ReferenceMappingRangeCutoffValue.SizeChanged += bt_UpdateControl;
             if (Parameter.Owner != null)
-                (Parameter.Owner as IBitmapComparerParameterRef).ParameterChanged += Owner_ParameterChanged;
+                Parameter.Owner.ParameterChanged += Owner_ParameterChanged;
 
             // Tool tips
             un_Tolerance.BaseControlLabelled.ToolTip_Caption = "Relative tolerance to pass test,\ni.e. points with relative deviations below this bound will contribute to the passing rate.";
@@ -280,7 +280,7 @@ namespace BasicsWinCtrl
 
                     // Set reference
                     if (Parameter_.Owner != null)
-                        (Parameter_.Owner as IBitmapComparerParameterRef).Parameter = value;
+                        Parameter_.Owner.Parameter = value;
 
                     // Cast parameter into correct type
                     if (value is BitmapComparerParameterAbsolute)
@@ -609,7 +609,7 @@ namespace BasicsWinCtrl
                 return;
             // The parameter is taken again from the owner, so that this control follows changes
             // made elsewhere.
-            Parameter = ((IBitmapComparerParameterRef)Parameter.Owner).Parameter;
+            Parameter = Parameter.Owner.Parameter;
             InvokeSmart(UpdateDataFromParameter);
         }
         private void Parameter_DataModified(object sender, EventArgs e)

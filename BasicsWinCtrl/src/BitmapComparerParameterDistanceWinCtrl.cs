@@ -98,7 +98,7 @@ namespace BasicsWinCtrl
             bt_ReferenceMappingRangeCutoffValue.SizeChanged += bt_UpdateControl;
 
             if (Parameter.Owner != null)
-                ((IBitmapComparerParameterRef)Parameter.Owner).ParameterChanged += Owner_ParameterChanged;
+                Parameter.Owner.ParameterChanged += Owner_ParameterChanged;
 
             un_Tolerance.BaseControlLabelled.ToolTip_Caption = "Relative tolerance to pass test,\ni.e. points with relative deviations below this bound will contribute to the passing rate.";
             un_ToleranceReference.BaseControlLabelled.ToolTip_Caption = "Reference value to convert relative tolerance into absolute tolerance limit.";
@@ -277,7 +277,7 @@ namespace BasicsWinCtrl
                     // The owner is told about the new value before the local swap. Parameter_ is
                     // dereferenced here without a null check.
                     if (Parameter_.Owner != null)
-                        ((IBitmapComparerParameterRef)Parameter_.Owner).Parameter = value;
+                        Parameter_.Owner.Parameter = value;
 
                     // A base-type parameter is wrapped in a new distance parameter, and null gets
                     // a default one, so Parameter_ is never left null by this setter.
@@ -562,7 +562,7 @@ namespace BasicsWinCtrl
                 return;
             // The owner is the source of truth, so its parameter is pulled in whenever it reports
             // a change.
-            Parameter = ((IBitmapComparerParameterRef)Parameter.Owner).Parameter;
+            Parameter = Parameter.Owner.Parameter;
             InvokeSmart(UpdateDataFromParameter);
         } // Owner_ParameterChanged()
 

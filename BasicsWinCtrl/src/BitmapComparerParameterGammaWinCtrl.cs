@@ -328,7 +328,7 @@ namespace BasicsWinCtrl
                     // Any parameter that is not a gamma parameter is converted, and null is
                     // replaced by a default instance, so Parameter_ is never null after this step.
                     if (value is BitmapComparerParameterGamma) Parameter_ = value as BitmapComparerParameterGamma;
-                    else if (value != null) Parameter_ = new BitmapComparerParameterGamma((BitmapComparerParameter)value);
+                    else if (value != null) Parameter_ = new BitmapComparerParameterGamma(value);
                     else Parameter_ = new BitmapComparerParameterGamma();
 
                     if (Parameter_ != null) Parameter_.DataModified += Parameter_DataModified;
@@ -566,7 +566,7 @@ namespace BasicsWinCtrl
         void bt_ToleranceMode_Update()
         {
             // With no parameter, the enum value 0 is shown.
-            BitmapComparerToleranceModes SelectedToleranceMode = (BitmapComparerToleranceModes)(Parameter_ == null ? 0 : Parameter_.ToleranceMode);
+            BitmapComparerToleranceModes SelectedToleranceMode = Parameter_ == null ? 0 : Parameter_.ToleranceMode;
             Image img = DrawingFormsExtensions.ToBitmap(SelectedToleranceMode.ToIcon(), ComboBoxItemIconSize);
             string ToolTipText = "Tolerance mode\nClick to select mode.\n\nSelected: " + SelectedToleranceMode.DisplayName();
 
