@@ -187,9 +187,8 @@ namespace BasicsWinCtrl
                     return Resources.Icons.PreDef.GammaSearchRadiusMaximum.ToBitmap (Size);
                 case BitmapComparerParameterGamma.GammaSearchModes.FirstPass:
                     // FirstPass gets a half-size overlay in the bottom-left corner on top of its
-                    // base icon. The overlay result is cast with as, so a non-Bitmap result
-                    // becomes null.
-                    return Resources.Icons.PreDef.GammaSearchFirstPass.ToBitmap (Size).Overlay (Resources.Icons.PreDef.New1.ToBitmap (Size), 0.5f, ContentAlignment.BottomLeft) as Bitmap;
+                    // base icon.
+                    return Resources.Icons.PreDef.GammaSearchFirstPass.ToBitmap (Size).Overlay (Resources.Icons.PreDef.New1.ToBitmap (Size), 0.5f, ContentAlignment.BottomLeft);
                 case BitmapComparerParameterGamma.GammaSearchModes.FirstPassIncrease:
                     return Resources.Icons.PreDef.GammaSearchFirstPassIncrease.ToBitmap (Size);
                 case BitmapComparerParameterGamma.GammaSearchModes.PassPercentage:

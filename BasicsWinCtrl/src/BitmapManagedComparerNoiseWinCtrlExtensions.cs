@@ -255,7 +255,7 @@ namespace BasicsWinCtrl
           // The noise icon is faded to 40 % before the blue plus is placed bottom-left. This keeps
           // "added" apart from the plain noise icon used for estimated noise.
           return Icons.PreDef.Noise3.ToBitmapOverlay(Size, 0.8f, ContentAlignment.TopCenter).MakeTransparent(0.4f)
-            .Overlay(Icons.PreDef.PlusBlue.ToBitmap(Size), 0.4f, ContentAlignment.BottomLeft) as Bitmap;
+            .Overlay(Icons.PreDef.PlusBlue.ToBitmap(Size), 0.4f, ContentAlignment.BottomLeft);
         case BitmapManagedComparerNoiseWinCtrl.ParameterTypes.EstimatedNoise:
           return Icons.PreDef.Noise3.ToBitmapOverlay(Size, 0.8f, ContentAlignment.TopCenter);
       }
@@ -313,13 +313,11 @@ namespace BasicsWinCtrl
           return Icons
             .PreDef.DoseMap.ToBitmapOverlay(Size, StandardScale, ContentAlignment.TopCenter).MakeTransparent(0.5f)
             .Overlay(Icons.PreDef.ColorBlocksRGBYW.ToBitmap(Size), StandardOverlayScale,
-              ContentAlignment.BottomLeft) as
-            Bitmap;
+              ContentAlignment.BottomLeft);
         case BitmapManagedComparerNoiseWinCtrl.ImageTypes.Client_NoiseAdded:
           return Icons
             .PreDef.DoseMap.ToBitmapOverlay(Size, StandardScale, ContentAlignment.TopCenter).MakeTransparent(0.5f)
-            .Overlay(Icons.PreDef.Noise3.ToBitmap(Size), StandardOverlayScale, ContentAlignment.BottomLeft) as
-            Bitmap;
+            .Overlay(Icons.PreDef.Noise3.ToBitmap(Size), StandardOverlayScale, ContentAlignment.BottomLeft);
         // Comparison maps use the delta picture, so they read apart from dose images. The smoothed
         // and noise-added versions reuse the badges of the matching client images.
         case BitmapManagedComparerNoiseWinCtrl.ImageTypes.ComparisonMap:
@@ -327,21 +325,18 @@ namespace BasicsWinCtrl
         case BitmapManagedComparerNoiseWinCtrl.ImageTypes.ComparisonMap_Smoothed:
           return Icons
             .PreDef.DeltaBlue.ToBitmapOverlay(Size, StandardScale, ContentAlignment.TopRight).Overlay(
-              Icons.PreDef.ColorBlocksRGBYW.ToBitmap(Size), StandardOverlayScale, ContentAlignment.BottomLeft) as
-            Bitmap;
+              Icons.PreDef.ColorBlocksRGBYW.ToBitmap(Size), StandardOverlayScale, ContentAlignment.BottomLeft);
         case BitmapManagedComparerNoiseWinCtrl.ImageTypes.ComparisonMap_NoiseAdded:
           return Icons.PreDef.DeltaBlue.ToBitmapOverlay(Size, StandardScale, ContentAlignment.TopRight)
             .Overlay(
-              Icons.PreDef.Noise3.ToBitmap(Size), StandardOverlayScale, ContentAlignment.BottomLeft) as
-            Bitmap;
+              Icons.PreDef.Noise3.ToBitmap(Size), StandardOverlayScale, ContentAlignment.BottomLeft);
         // The noise picture is shown top-right at 70 % with a faded dose-map badge. This marks it
         // as derived from the client image rather than being a dose image itself.
         case BitmapManagedComparerNoiseWinCtrl.ImageTypes.Noise_Client:
           return Icons
             .PreDef.Noise3.ToBitmapOverlay(Size, 0.7f, ContentAlignment.TopRight).Overlay(
               Icons.PreDef.DoseMap.ToBitmap(Size).MakeTransparent(0.4f), StandardOverlayScale,
-              ContentAlignment.BottomLeft) as
-            Bitmap;
+              ContentAlignment.BottomLeft);
       }
 
       return Icons.PreDef.Empty.ToBitmap(Size);
@@ -427,7 +422,7 @@ namespace BasicsWinCtrl
           return Icons.PreDef.Empty.ToBitmap(Size)
             .Overlay(Noise, 0.5f, ContentAlignment.TopCenter)
             .Overlay(Icons.PreDef.GaussNone.ToBitmap(Size).TransformHue(Color.Green, Color.Blue), 0.35f,
-              ContentAlignment.BottomLeft) as Bitmap;
+              ContentAlignment.BottomLeft);
         // Local variants add a percent badge bottom-right, because local noise is relative, as the
         // descriptions say. Global variants have no such badge.
         case BitmapManagedComparerNoiseWinCtrl.NoiseTypes.EquiDistributedLocal:
@@ -435,21 +430,21 @@ namespace BasicsWinCtrl
             .Overlay(Noise, 0.5f, ContentAlignment.TopCenter)
             .Overlay(Icons.PreDef.GaussNone.ToBitmap(Size).TransformHue(Color.Green, Color.Blue), 0.35f,
               ContentAlignment.BottomLeft)
-            .Overlay(Icons.PreDef.Percent.ToBitmap(Size), 0.35f, ContentAlignment.BottomRight) as Bitmap;
+            .Overlay(Icons.PreDef.Percent.ToBitmap(Size), 0.35f, ContentAlignment.BottomRight);
         case BitmapManagedComparerNoiseWinCtrl.NoiseTypes.NormalDistributedGlobal:
           // The normal-distribution variants use the high Gauss curve. The equi-distributed
           // variants use the flat one.
           return Icons.PreDef.Empty.ToBitmap(Size)
             .Overlay(Noise, 0.5f, ContentAlignment.TopCenter)
             .Overlay(Icons.PreDef.GaussHigh.ToBitmap(Size).TransformHue(Color.Green, Color.Blue), 0.35f,
-              ContentAlignment.BottomLeft) as Bitmap;
+              ContentAlignment.BottomLeft);
         case BitmapManagedComparerNoiseWinCtrl.NoiseTypes.NormalDistributedLocal:
           return Icons.PreDef.Empty.ToBitmap(Size)
             .Overlay(Noise, 0.5f, ContentAlignment.TopCenter)
             .Overlay(
               Icons.PreDef.GaussHigh.ToBitmap(Size).TransformHue(Color.Green, Color.Blue), 0.35f,
               ContentAlignment.BottomLeft)
-            .Overlay(Icons.PreDef.Percent.ToBitmap(Size), 0.35f, ContentAlignment.BottomRight) as Bitmap;
+            .Overlay(Icons.PreDef.Percent.ToBitmap(Size), 0.35f, ContentAlignment.BottomRight);
       }
 
       return Icons.PreDef.Empty.ToBitmap(Size);

@@ -251,22 +251,20 @@ namespace BasicsWinCtrl {
                 case ColorMatrixModes.MaximumContrast:
                     return PreDef.LevelingGray.ToBitmap(Size: Size);
                 case ColorMatrixModes.MaximumContrastRegistrantInverted:
-                    // Overlay's result is cast with "as Bitmap". If Overlay ever returns a
-                    // non-Bitmap Image, this yields null instead of throwing.
-                    return PreDef.LevelingGray.ToBitmap(Size: Size).Overlay(PreDef.OverlayColorInvertBottomRight.ToBitmap(Size: Size)) as Bitmap;
+                    return PreDef.LevelingGray.ToBitmap(Size: Size).Overlay(PreDef.OverlayColorInvertBottomRight.ToBitmap(Size: Size));
                 case ColorMatrixModes.MaximumContrastFrame:
                     // The frame icon is scaled to 0.6 of the icon size and placed at the top left.
                     // This leaves the bottom-right corner free for the invert marker, so both
                     // markers show in the combined mode below.
-                    return PreDef.LevelingGray.ToBitmap(Size: Size).Overlay(FrameShape.ToIcon().ToBitmap(Size: Size), Size.ToSize().ToSizeF().Stretch(0.6f), ContentAlignment.TopLeft) as Bitmap;
+                    return PreDef.LevelingGray.ToBitmap(Size: Size).Overlay(FrameShape.ToIcon().ToBitmap(Size: Size), Size.ToSize().ToSizeF().Stretch(0.6f), ContentAlignment.TopLeft);
                 case ColorMatrixModes.MaximumContrastFrameRegistrantInverted:
                     // Draws the invert marker first and the frame shape second, so the frame icon
                     // lies on top where the two overlap.
-                    return PreDef.LevelingGray.ToBitmap(Size: Size).Overlay(PreDef.OverlayColorInvertBottomRight.ToBitmap(Size: Size)).Overlay(FrameShape.ToIcon().ToBitmap(Size: Size), Size.ToSize().ToSizeF().Stretch(0.6f), ContentAlignment.TopLeft) as Bitmap;
+                    return PreDef.LevelingGray.ToBitmap(Size: Size).Overlay(PreDef.OverlayColorInvertBottomRight.ToBitmap(Size: Size)).Overlay(FrameShape.ToIcon().ToBitmap(Size: Size), Size.ToSize().ToSizeF().Stretch(0.6f), ContentAlignment.TopLeft);
             }
             // Unknown modes get the neutral icon crossed out, so they are visibly different from
             // Neutral.
-            return PreDef.LevelingOff.ToBitmap(Size: Size).Overlay(PreDef.OverlayDeleteRed.ToBitmap(Size: Size)) as Bitmap;
+            return PreDef.LevelingOff.ToBitmap(Size: Size).Overlay(PreDef.OverlayDeleteRed.ToBitmap(Size: Size));
         }
 
         public static string DisplayName(this FiducialFitTypes Type) {
@@ -298,7 +296,7 @@ namespace BasicsWinCtrl {
                     // Draws two IsoCenter pointer icons at 0.6 size. The top-left one is
                     // hue-shifted from red to blue and the bottom-right one keeps its colours,
                     // showing the offset between the registrant and reference centres.
-                    return BitmapPointSelector.PointTypes.IsoCenter.ToPointerStyle().ToIcon().ToBitmapOverlay(Size, 0.6f, ContentAlignment.TopLeft).TransformHue(Color.Red, Color.Blue).Overlay(BitmapPointSelector.PointTypes.IsoCenter.ToPointerStyle().ToIcon().ToBitmap(Size: Size), 0.6f, ContentAlignment.BottomRight) as Bitmap;
+                    return BitmapPointSelector.PointTypes.IsoCenter.ToPointerStyle().ToIcon().ToBitmapOverlay(Size, 0.6f, ContentAlignment.TopLeft).TransformHue(Color.Red, Color.Blue).Overlay(BitmapPointSelector.PointTypes.IsoCenter.ToPointerStyle().ToIcon().ToBitmap(Size: Size), 0.6f, ContentAlignment.BottomRight);
                 case FiducialFitTypes.Pattern:
                     return PreDef.FiducialPatternFit.ToBitmap(Size: Size);
                 case FiducialFitTypes.PatternIsocenter:

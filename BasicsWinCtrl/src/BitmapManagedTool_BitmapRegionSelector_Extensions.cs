@@ -23,7 +23,7 @@ namespace BasicsWinCtrl
 
                 case FrameAdjustmentDirections.HorizontalVertical:
                     // The combined icon layers the horizontal icon and its rotated copy.
-                    return DrawingFormsExtensions.Overlay( HorizontalContraction.ToBitmap(Size), HorizontalContraction.ToBitmap(Size, RotateFlipType.Rotate90FlipNone)) as Bitmap; 
+                    return DrawingFormsExtensions.Overlay( HorizontalContraction.ToBitmap(Size), HorizontalContraction.ToBitmap(Size, RotateFlipType.Rotate90FlipNone)); 
 
                 default:
                     // Unlisted direction values get the empty icon instead of failing.
