@@ -76,7 +76,7 @@ namespace BasicsWinCtrl
 			this.SensitivityParameterType				= From.SensitivityParameterType;
 			// CloneArray is followed by an "as" cast, so a result of another array type becomes
 			// null rather than throwing.
-			this.BitmapComparerData							= From.BitmapComparerData.CloneArray() as BitmapComparerData[];
+			this.BitmapComparerData							= From.BitmapComparerData.CloneArray();
 		}
 		/// <summary>
 		/// Keys are the prefix plus "_" plus a number. The derived class writes under the same
@@ -172,8 +172,8 @@ namespace BasicsWinCtrl
 		{
 			// Repeats the base copy of BitmapComparerData, so the comparison results are cloned
 			// twice.
-			this.BitmapComparerData						= From.BitmapComparerData.CloneArray() as BitmapComparerData[];
-			this.Parameters								= From.Parameters.CloneArray() as TParameter[];
+			this.BitmapComparerData						= From.BitmapComparerData.CloneArray();
+			this.Parameters								= From.Parameters.CloneArray();
 
 		}
 		public override void		GetObjectData(string prefix, ISerializationInfo info, IStreamingContext context)

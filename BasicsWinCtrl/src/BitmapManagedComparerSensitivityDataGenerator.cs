@@ -60,7 +60,7 @@ namespace BasicsWinCtrl
 			// constructor, which is the generic type argument in the typed subclass.
 			ParameterType												= From.ParameterType;											
 			// The range is cloned so that the copy and the original do not share one range object.
-			ParameterUnitRange											= From.ParameterUnitRange.CloneSmart() as UnitRangeScalar;										
+			ParameterUnitRange											= From.ParameterUnitRange.CloneSmart();										
 			ParameterRefValue											= From.ParameterRefValue;	
 			ParameterSingleValue										= From.ParameterSingleValue;	
 			BitmapInterpolationMode										= From.BitmapInterpolationMode;	

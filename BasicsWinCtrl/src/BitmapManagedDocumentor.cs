@@ -954,12 +954,12 @@ namespace BasicsWinCtrl
                     // column maximum ratio.
                     if (rcImages.AspectRatio() >= 1)
                     {
-                        xImagesPerRow = DocumentImageBlockSizePreferred.Width > 0 ? DocumentImageBlockSizePreferred.Width : ((int)(Math.Sqrt(nImagesPerPage) * DocumentImagesPerRowMax / DocumentImagesPerColumnMax).ToIntMax().Max(1)).Min(nImagesPerPage);
+                        xImagesPerRow = DocumentImageBlockSizePreferred.Width > 0 ? DocumentImageBlockSizePreferred.Width : ((Math.Sqrt(nImagesPerPage) * DocumentImagesPerRowMax / DocumentImagesPerColumnMax).ToIntMax().Max(1)).Min(nImagesPerPage);
                         yImagesPerColumn = ((float)nImagesPerPage / (float)xImagesPerRow).ToIntMax();
                     }
                     else
                     {
-                        yImagesPerColumn = DocumentImageBlockSizePreferred.Height > 0 ? DocumentImageBlockSizePreferred.Height : ((int)(Math.Sqrt(nImagesPerPage) * DocumentImagesPerColumnMax / DocumentImagesPerRowMax).ToIntMax().Max(1)).Min(nImagesPerPage);
+                        yImagesPerColumn = DocumentImageBlockSizePreferred.Height > 0 ? DocumentImageBlockSizePreferred.Height : ((Math.Sqrt(nImagesPerPage) * DocumentImagesPerColumnMax / DocumentImagesPerRowMax).ToIntMax().Max(1)).Min(nImagesPerPage);
                         xImagesPerRow = ((float)nImagesPerPage / (float)yImagesPerColumn).ToIntMax();
                     }
                 }

@@ -1130,7 +1130,7 @@ namespace BasicsWinCtrl
 			IUnitCast uc                        = us[UnitId.ColorChannel].Standard;
 			if(ColorRange != null)
 			{
-				ColorRange cr                   = (ColorRange as ColorRange);
+				ColorRange cr                   = ColorRange;
 				if(!cr.RangeR.SameAs(rr))
 					Text                       += "R" + ToStringConverter_Range(cr.RangeR, uc);
 				if(!cr.RangeG.SameAs(rr))
@@ -1549,7 +1549,7 @@ namespace BasicsWinCtrl
 					this.ExceptionRequest("BitmapManagedEditorWinCtrl.ImageTool_ConfigurationHistory: Unable to find host control.");
 					return new ToolStripItem[0];
 				}
-				ToolStripMenuItem mi_Display        = ToolStripMenuItemNew(((Bitmap)Resources.Icons.PreDef.Settings2.ToBitmap(ImageSize)).Overlay(((Image)Resources.Icons.PreDef.Empty.ToBitmap(ImageSize)), 0.5f, ContentAlignment.BottomLeft), string.Empty);
+				ToolStripMenuItem mi_Display        = ToolStripMenuItemNew(Resources.Icons.PreDef.Settings2.ToBitmap(ImageSize).Overlay(((Image)Resources.Icons.PreDef.Empty.ToBitmap(ImageSize)), 0.5f, ContentAlignment.BottomLeft), string.Empty);
 				EventHandler OnUpdateImageAndToolTip= (ss, ee) =>
 				{
 					mi_Display.ToolTipText          = 
@@ -1598,7 +1598,7 @@ namespace BasicsWinCtrl
 			{ 
 			    BitmapManagedEditorWinCtrl ec       = BitmapManagedEditorWinCtrl;
 				if(ec == null)
-					return ((Bitmap)Resources.Icons.PreDef.AxisTextLeft  .ToBitmap(ImageSize)).Overlay((Image)Resources.Icons.PreDef.AxisTextBottom.ToBitmap(ImageSize));
+					return Resources.Icons.PreDef.AxisTextLeft  .ToBitmap(ImageSize).Overlay((Image)Resources.Icons.PreDef.AxisTextBottom.ToBitmap(ImageSize));
 				else
 					return ec.AxisOffsetMode.ToIcon().ToBitmap(ImageSize);
 			}
@@ -1643,7 +1643,7 @@ namespace BasicsWinCtrl
 				        ((AxisOffsetModes[]) Enum.GetValues(typeof(AxisOffsetModes)))
                                 .Convert(aomx => ToolStripMenuItemNew
  				                    (
-				                         ((Bitmap) aomx.ToIcon().ToBitmap(ToolStripBarIconSize)),
+				                         aomx.ToIcon().ToBitmap(ToolStripBarIconSize),
  				                                aomx.DislayName().CapitalizeFirst(),
  				                                new EventHandler((ss, ee) => ec.AxisOffsetMode = aomx),
  				                                ec.AxisOffsetMode == aomx,

@@ -85,12 +85,12 @@ using static ClassExtensions;
 		var ColorMatrix = ColorMatrixFromBrightnessContrast (Contrast, Brightness);
 		return new ColorRange (
 			Color64.Empty.Translate (ColorMatrix),
-			Color64.FromArgb ((int) Color64.ColorChannelMax, (int) Color64.ColorChannelMax, (int) Color64.ColorChannelMax).Translate (ColorMatrix));
+			Color64.FromArgb (Color64.ColorChannelMax, Color64.ColorChannelMax, Color64.ColorChannelMax).Translate (ColorMatrix));
 	}
 
 	static ColorRange ColorRangeFromColorMatrix (ColorMatrix ColorMatrix) => new ColorRange (
 		Color64.Empty.Translate (ColorMatrix),
-		Color64.FromArgb ((int) Color64.ColorChannelMax, (int) Color64.ColorChannelMax, (int) Color64.ColorChannelMax).Translate (ColorMatrix));
+		Color64.FromArgb (Color64.ColorChannelMax, Color64.ColorChannelMax, Color64.ColorChannelMax).Translate (ColorMatrix));
 
 	/// <summary>
 	/// Range goes from Brightness to Brightness + Contrast. Example: contrast 0.5 with brightness
