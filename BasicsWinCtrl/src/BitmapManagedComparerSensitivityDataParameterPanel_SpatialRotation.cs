@@ -302,9 +302,8 @@ namespace BasicsWinCtrl
 
     private void Parameter_SpatialRotationPolePixChanged(object sender, EventArgs e)
     {
-      BitmapManagedComparerSensitivityDataGenerator_SpatialRotation parameter = Parameter as BitmapManagedComparerSensitivityDataGenerator_SpatialRotation;
       // Only the point editor is refreshed here; the combo boxes follow through DataModified.
-      pt_SpatialRotationPolePix.Value = parameter.SpatialRotationPolePix;
+      pt_SpatialRotationPolePix.Value = Parameter.SpatialRotationPolePix;
     }
   }
   
