@@ -44,8 +44,7 @@ namespace BasicsWinCtrl
             // "a.png" becomes "a.png.bmp" rather than being replaced.
             if (Path.GetExtension(FileName).ToLower() != Ext) FileName += Ext;
 
-            BitmapManagedWin Bitmap = new BitmapManagedWin(FileName, Path.GetFileNameWithoutExtension(FileName));
-            return Bitmap;
+            return new BitmapManagedWin(FileName, Path.GetFileNameWithoutExtension(FileName));
         }
 
 

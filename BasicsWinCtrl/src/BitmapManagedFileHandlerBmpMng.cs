@@ -46,8 +46,7 @@ namespace BasicsWinCtrl
 
             // The "as" cast returns null instead of throwing when the file deserializes to some
             // other type.
-            BitmapManaged Bitmap = RecurSerializable.DeserializeFromFile(FileName) as BitmapManaged;
-            return Bitmap;
+            return RecurSerializable.DeserializeFromFile(FileName) as BitmapManaged;
         }
 
 

@@ -42,8 +42,7 @@ namespace BasicsWinCtrl
             if (Path.GetExtension(FileName).ToLower() != Ext) FileName = FileName + Ext;
             // The title is the file name without folder or extension, so "C:\img\cat.gif" gives
             // "cat".
-            var Gif = new BitmapManagedWin(FileName, Path.GetFileNameWithoutExtension(FileName));
-            return Gif;
+            return new BitmapManagedWin(FileName, Path.GetFileNameWithoutExtension(FileName));
         }
 
         /// <summary>

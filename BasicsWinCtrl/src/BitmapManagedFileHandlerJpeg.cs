@@ -41,8 +41,7 @@ namespace BasicsWinCtrl
             if (Path.GetExtension(FileName).ToLower() != Ext) FileName = FileName + Ext;
             // The title is the file name without folder or extension, so "C:\img\dog.jpg" gives
             // "dog".
-            var Jpeg = new BitmapManagedWin(FileName, Path.GetFileNameWithoutExtension(FileName));
-            return Jpeg;
+            return new BitmapManagedWin(FileName, Path.GetFileNameWithoutExtension(FileName));
         }
 
         /// <summary>
