@@ -469,9 +469,7 @@ namespace BasicsWinCtrl
                 xLeft += xColumnWidth + DocumentWriter.dX;
             }
 
-            System.Drawing.Rectangle rcFooterUsed = new System.Drawing.Rectangle(DocumentWriter.PageClientRectangle.Left, yBody, DocumentWriter.PageClientRectangle.Width, HeightUsed.ToIntMax());
-
-            return rcFooterUsed;
+            return new System.Drawing.Rectangle(DocumentWriter.PageClientRectangle.Left, yBody, DocumentWriter.PageClientRectangle.Width, HeightUsed.ToIntMax());
         }
 
         /// <summary>

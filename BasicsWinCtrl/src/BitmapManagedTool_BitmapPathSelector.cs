@@ -485,8 +485,7 @@ namespace BasicsWinCtrl
          }
          // Counts only what was actually inserted. After an exception this can be fewer than
          // three.
-         int added = tsic.Count - cnt;
-         return added;
+         return tsic.Count - cnt;
       }
       #endregion
       #region ClientControl_ContextMenuStrip_Opening

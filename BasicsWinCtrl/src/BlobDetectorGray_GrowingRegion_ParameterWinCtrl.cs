@@ -123,8 +123,7 @@ namespace BasicsWinCtrl {
       if (UpdateDataFromToParameterActive) return;
       UpdateDataFromToParameterActive = true;
       try {
-        BlobDetectorGray_GrowingRegion Parameter_ = Parameter;
-        bdg_Parameter.UpdateDataToParameter(Parameter_);
+        bdg_Parameter.UpdateDataToParameter(Parameter);
       } finally {
         UpdateDataFromToParameterActive = false;
       }
@@ -133,8 +132,7 @@ namespace BasicsWinCtrl {
     private void UpdateDataToParameter(object ss, EventArgs ee) => UpdateDataToParameter();
 
     private void UpdateReadOnly(object ss, EventArgs ee) {
-      bool LocalReadOnly = ReadOnly;
-      bdg_Parameter.ReadOnly = LocalReadOnly;
+      bdg_Parameter.ReadOnly = ReadOnly;
     }
 
     private void Parameter_DataModified(object sender, EventArgs e) {
