@@ -49,16 +49,16 @@ namespace BasicsWinCtrl
 
         public ArcF_PtsDef(PointF pt1, PointF pt2, PointF pt3)
         {
-            ArcF_PtsDef AC_P1_Defphp = new ArcF_PtsDef(new ArcF(pt1), new PointF[] { pt1 });
-            ArcF_PtsDef ABCphp = new ArcF_PtsDef(new ArcF(pt1, pt2), new PointF[] {pt1, pt2});
-            ArcF_PtsDef ACBphp = new ArcF_PtsDef(new ArcF(pt1, pt3), new PointF[] {pt1, pt3});
-            ArcF_PtsDef BCA = new ArcF_PtsDef(new ArcF(pt2, pt3), new PointF[] { pt2, pt3 });
+            ArcF_PtsDef A = new ArcF_PtsDef(new ArcF(pt1), new PointF[] { pt1 });
+            ArcF_PtsDef AB = new ArcF_PtsDef(new ArcF(pt1, pt2), new PointF[] {pt1, pt2});
+            ArcF_PtsDef AC = new ArcF_PtsDef(new ArcF(pt1, pt3), new PointF[] {pt1, pt3});
+            ArcF_PtsDef BC = new ArcF_PtsDef(new ArcF(pt2, pt3), new PointF[] { pt2, pt3 });
             ArcF_PtsDef ABC = new ArcF_PtsDef(new ArcF(pt1, pt2, pt3), new PointF[] { pt1, pt2, pt3 });
             List<ArcF_PtsDef> all = new List<ArcF_PtsDef>();
-            if (AC_P1_Defphp.ArcF.AllInnerPointsOrBorder(new PointF[]{pt2, pt3})) all.Add(AC_P1_Defphp);
-            if (ABCphp.ArcF.AllInnerPointsOrBorder(new PointF[] { pt3 })) all.Add(ABCphp);
-            if (ACBphp.ArcF.AllInnerPointsOrBorder(new PointF[] { pt2 })) all.Add(ACBphp);
-            if (BCA.ArcF.AllInnerPointsOrBorder(new PointF[] { pt1 })) all.Add(BCA);
+            if (A.ArcF.AllInnerPointsOrBorder(new PointF[]{pt2, pt3})) all.Add(A);
+            if (AB.ArcF.AllInnerPointsOrBorder(new PointF[] { pt3 })) all.Add(AB);
+            if (AC.ArcF.AllInnerPointsOrBorder(new PointF[] { pt2 })) all.Add(AC);
+            if (BC.ArcF.AllInnerPointsOrBorder(new PointF[] { pt1 })) all.Add(BC);
             all.Add(ABC);
             ArcF_PtsDef result = all.ToArray().Maximum(ax => -ax.ArcF.Radius);
             CopyFrom(result);
@@ -66,9 +66,9 @@ namespace BasicsWinCtrl
 
         public ArcF_PtsDef(PointF pt1, PointF pt2, PointF pt3, PointF pt4)
         {
-            ArcF_PtsDef AC_P1_Defphp = new ArcF_PtsDef(new ArcF(pt1), new PointF[] { pt1 });
-            ArcF_PtsDef ABCphp = new ArcF_PtsDef(new ArcF(pt1, pt2), new PointF[] { pt1, pt2 });
-            ArcF_PtsDef ACBphp = new ArcF_PtsDef(new ArcF(pt1, pt3), new PointF[] { pt1, pt3 });
+            ArcF_PtsDef A = new ArcF_PtsDef(new ArcF(pt1), new PointF[] { pt1 });
+            ArcF_PtsDef AB = new ArcF_PtsDef(new ArcF(pt1, pt2), new PointF[] { pt1, pt2 });
+            ArcF_PtsDef AC = new ArcF_PtsDef(new ArcF(pt1, pt3), new PointF[] { pt1, pt3 });
             ArcF_PtsDef pt1_4 = new ArcF_PtsDef(new ArcF(pt1, pt4), new PointF[] { pt1, pt4 });
             ArcF_PtsDef pt2_3 = new ArcF_PtsDef(new ArcF(pt2, pt3), new PointF[] { pt2, pt3 });
             ArcF_PtsDef pt2_4 = new ArcF_PtsDef(new ArcF(pt2, pt4), new PointF[] { pt2, pt4 });
@@ -79,13 +79,13 @@ namespace BasicsWinCtrl
             ArcF_PtsDef BCD = new ArcF_PtsDef(new ArcF(pt2, pt3, pt4), new PointF[] { pt2, pt3, pt4 });
 
             List<ArcF_PtsDef> all = new List<ArcF_PtsDef>();
-            if (AC_P1_Defphp.ArcF.AllInnerPointsOrBorder(new PointF[] { pt2, pt3, pt4 })) all.Add(AC_P1_Defphp);
-            if (ABCphp.ArcF.AllInnerPointsOrBorder(new PointF[] { pt3, pt4 }) && !double.IsInfinity(ABCphp.ArcF.Radius)) all.Add(ABCphp);
-            if (ACBphp.ArcF.AllInnerPointsOrBorder(new PointF[] { pt2, pt4 }) && !double.IsInfinity(ABCphp.ArcF.Radius)) all.Add(ACBphp);
-            if (pt1_4.ArcF.AllInnerPointsOrBorder(new PointF[] { pt2, pt3 }) && !double.IsInfinity(ABCphp.ArcF.Radius)) all.Add(pt1_4);
-            if (pt2_3.ArcF.AllInnerPointsOrBorder(new PointF[] { pt1, pt4 }) && !double.IsInfinity(ABCphp.ArcF.Radius)) all.Add(pt2_3);
-            if (pt2_4.ArcF.AllInnerPointsOrBorder(new PointF[] { pt1, pt3 }) && !double.IsInfinity(ABCphp.ArcF.Radius)) all.Add(pt2_4);
-            if (pt3_4.ArcF.AllInnerPointsOrBorder(new PointF[] { pt1, pt2 }) && !double.IsInfinity(ABCphp.ArcF.Radius)) all.Add(pt3_4);
+            if (A.ArcF.AllInnerPointsOrBorder(new PointF[] { pt2, pt3, pt4 })) all.Add(A);
+            if (AB.ArcF.AllInnerPointsOrBorder(new PointF[] { pt3, pt4 }) && !double.IsInfinity(AB.ArcF.Radius)) all.Add(AB);
+            if (AC.ArcF.AllInnerPointsOrBorder(new PointF[] { pt2, pt4 }) && !double.IsInfinity(AB.ArcF.Radius)) all.Add(AC);
+            if (pt1_4.ArcF.AllInnerPointsOrBorder(new PointF[] { pt2, pt3 }) && !double.IsInfinity(AB.ArcF.Radius)) all.Add(pt1_4);
+            if (pt2_3.ArcF.AllInnerPointsOrBorder(new PointF[] { pt1, pt4 }) && !double.IsInfinity(AB.ArcF.Radius)) all.Add(pt2_3);
+            if (pt2_4.ArcF.AllInnerPointsOrBorder(new PointF[] { pt1, pt3 }) && !double.IsInfinity(AB.ArcF.Radius)) all.Add(pt2_4);
+            if (pt3_4.ArcF.AllInnerPointsOrBorder(new PointF[] { pt1, pt2 }) && !double.IsInfinity(AB.ArcF.Radius)) all.Add(pt3_4);
             if (ABC.ArcF.AllInnerPointsOrBorder(new PointF[] { pt4 }) && !double.IsInfinity(ABC.ArcF.Radius)) all.Add(ABC);
             if (ABD.ArcF.AllInnerPointsOrBorder(new PointF[] { pt3 }) && !double.IsInfinity(ABD.ArcF.Radius)) all.Add(ABD);
             if (ACD.ArcF.AllInnerPointsOrBorder(new PointF[] { pt2 }) && !double.IsInfinity(ACD.ArcF.Radius)) all.Add(ACD);
