@@ -481,7 +481,7 @@ namespace BasicsWinCtrl
             double Weight = 1, TotalWeight = 0, Alpha = 0, Red = 0, Green = 0, Blue = 0;
             // A unit square centred on the origin. Moved to (x, y), it covers x-0.5..x+0.5 and
             // y-0.5..y+0.5, which is the area of pixel (x, y).
-            PolygonF m_AttePixPtFPolygonF = DrawingFormsExtensions.ToRectangle(new PointF(0, 0), new SizeF(1, 1), ContentAlignment.MiddleCenter).ToPolygon();
+            PolygonF PixelPolygon = DrawingFormsExtensions.ToRectangle(new PointF(0, 0), new SizeF(1, 1), ContentAlignment.MiddleCenter).ToPolygon();
             #endregion
 
             for (int y = InnerRec.Top; y < InnerRec.Bottom; y++)
@@ -490,7 +490,7 @@ namespace BasicsWinCtrl
                     // The weight is the overlap area between the pixel and the footprint. For
                     // example, a pixel half covered adds 0.5 to TotalWeight and half its colour to
                     // each sum.
-                    Weight = m_AttePixPtFPolygonF.MoveBy(x, y).IntersectingPolygon(PixelRegion).Area;
+                    Weight = PixelPolygon.MoveBy(x, y).IntersectingPolygon(PixelRegion).Area;
 
                     if (Weight > 0)
                     {
@@ -525,13 +525,13 @@ namespace BasicsWinCtrl
 
             #region initialization
             double Weight = 1, TotalWeight = 0, Alpha = 0, Red = 0, Green = 0, Blue = 0;
-            PolygonF m_AttePixPtFPolygonF = DrawingFormsExtensions.ToRectangle(new PointF(0, 0), new SizeF(1, 1), ContentAlignment.MiddleCenter).ToPolygon();
+            PolygonF PixelPolygon = DrawingFormsExtensions.ToRectangle(new PointF(0, 0), new SizeF(1, 1), ContentAlignment.MiddleCenter).ToPolygon();
             #endregion
 
             for (int y = InnerRec.Top; y < InnerRec.Bottom; y++)
                 for (int x = InnerRec.Left; x < InnerRec.Right; x++)
                 {
-                    Weight = m_AttePixPtFPolygonF.MoveBy(x, y).IntersectingPolygon(PixelRegion).Area;
+                    Weight = PixelPolygon.MoveBy(x, y).IntersectingPolygon(PixelRegion).Area;
 
                     if (Weight > 0)
                     {
