@@ -1016,21 +1016,21 @@ namespace BasicsWinCtrl
 
             if (((System.Collections.ArrayList)DocumentImages).Contains(BitmapManagedDocumentImages.IsoLines))
             {
-                BitmapContour2DWinCtrl shoIrso = BitmapContour2DWinCtrl;
-                shoIrso.SizeIteratedFromContentSize(szElement);
-                if (SuppressChartTitle) shoIrso.UnitNumberContour2DWinCtrl.TitleModeChart = UnitNumberContour2DWinCtrl.TitleModes.None;
-                if (SuppressChartAxisTitle) shoIrso.UnitNumberContour2DWinCtrl.TitleModeAxis = UnitNumberContour2DWinCtrl.TitleModes.None;
-                shoIrso.FlipVertically = true;
+                BitmapContour2DWinCtrl shoIsoLines = BitmapContour2DWinCtrl;
+                shoIsoLines.SizeIteratedFromContentSize(szElement);
+                if (SuppressChartTitle) shoIsoLines.UnitNumberContour2DWinCtrl.TitleModeChart = UnitNumberContour2DWinCtrl.TitleModes.None;
+                if (SuppressChartAxisTitle) shoIsoLines.UnitNumberContour2DWinCtrl.TitleModeAxis = UnitNumberContour2DWinCtrl.TitleModes.None;
+                shoIsoLines.FlipVertically = true;
 
-                shoIrso.BitmapManaged = BitmapManaged;
+                shoIsoLines.BitmapManaged = BitmapManaged;
                 for (int iCc = 0; iCc < cc.Length; iCc++)
                 {
-                    shoIrso.ColorChannel = cc[iCc];
+                    shoIsoLines.ColorChannel = cc[iCc];
 
-                    lssgImages.Add(shoIrso.GetContentBitmap());
-                    lssgImages[lssgImages.Count - 1].Tag = shoIrso.GetType();
+                    lssgImages.Add(shoIsoLines.GetContentBitmap());
+                    lssgImages[lssgImages.Count - 1].Tag = shoIsoLines.GetType();
 
-                    lssText.Add("isolines " + shoIrso.ColorChannel.DisplayName().CapitalizeFirst()[0].ToString());
+                    lssText.Add("isolines " + shoIsoLines.ColorChannel.DisplayName().CapitalizeFirst()[0].ToString());
                 }
             }
             
