@@ -26,7 +26,7 @@ namespace Numerics
 		{
 			double a, c, x, y, ap;
 			double A, B, F;
-			int appr, banana, KK, mnn;
+			int appr, sign, KK, halfTurns;
 
 			// With m = 0 the integrand is 1, so E(phi, 0) = phi.
 			if (m == 0.0) return phi;
@@ -41,9 +41,9 @@ namespace Numerics
 			{
 				A = -A;
 				// E is odd in phi, so it is evaluated for |A| and the sign is restored at the end.
-				banana = -1;
+				sign = -1;
 			}
-			else banana = 1;
+			else sign = 1;
 
 			B = 1.0 - m;
 			x = EllipticIntegral(m);
@@ -51,7 +51,7 @@ namespace Numerics
 			if (B == 0.0)
 			{
 				F = Math.Sin(A);
-				if (banana < 0) F = -F;
+				if (sign < 0) F = -F;
 				y = F + (KK * x);
 				return y;
 			}
@@ -67,7 +67,7 @@ namespace Numerics
 				{
 					ap = Math.Atan(ap);
 					F = x + m * Math.Sin(A) * Math.Sin(ap) - EllipticIntegral(ap, m);
-					if (banana < 0) F = -F;
+					if (sign < 0) F = -F;
 					y = F + (KK * x);
 					return y;
 				}
@@ -77,17 +77,17 @@ namespace Numerics
 			B = 1.0;
 			appr = 1;
 			ap = 0.0;
-			mnn = 0;
+			halfTurns = 0;
 
 			// Descending Landen / arithmetic-geometric mean iteration; it stops when c/B falls
 			// below machine epsilon, and appr doubles each step.
 			while (Math.Abs(c / B) > DoubleEps)
 			{
 				F = a / B;
-				A = A + Math.Atan(y * F) + (mnn * Math.PI);
+				A = A + Math.Atan(y * F) + (halfTurns * Math.PI);
 				// Counts the half-turns crossed so the accumulated angle stays continuous while
 				// the tangent is updated.
-				mnn = (int)((A + PI2) / Math.PI);
+				halfTurns = (int)((A + PI2) / Math.PI);
 				y = y * (1.0 + F) / (1.0 - (F * y * y));
 				c = 0.5 * (B - a);
 				F = Math.Sqrt(B * a);
@@ -100,9 +100,9 @@ namespace Numerics
 			// Dividing by K(m) rescales the limit angle; EllipticIntegralPrec takes the
 			// complementary parameter 1 - m.
 			F = x / EllipticIntegralPrec(1.0 - m);
-			F *= (Math.Atan(y) + (mnn * Math.PI)) / (appr * B);
+			F *= (Math.Atan(y) + (halfTurns * Math.PI)) / (appr * B);
 			F += ap;
-			if (banana < 0) F = -F;
+			if (sign < 0) F = -F;
 			y = F + (KK * x);
 			return y;
 		}
