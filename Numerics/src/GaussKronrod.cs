@@ -136,9 +136,9 @@ namespace Numerics
 		{
 			double x0, x1, b0, b1, hL, a1, fk;
 			double fm, fmk, fpk, tdif;
-			double bankS;
+			double sum;
 			a1 = a;
-			bankS = 0.0;
+			sum = 0.0;
 			Error_ = 0;
 			NumFctCalls = 0;
 
@@ -201,9 +201,9 @@ namespace Numerics
 				}
 				// Error adds up the estimated error of each accepted piece, weighted by its width.
 				Error_ += tdif * Math.Abs(b1);
-				bankS += fk;
+				sum += fk;
 			}
-			return bankS;
+			return sum;
 		}
 		/// <summary>
 		/// Integral without singularities in [a; b].
