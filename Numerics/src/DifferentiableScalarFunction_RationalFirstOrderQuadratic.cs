@@ -146,9 +146,8 @@ namespace Numerics
         {
           // Without test data, the sign of c picks the branch, giving C the same sign rule in
           // every case.
-          DifferentiableScalarFunction_SqrtQuadratic bs0000 = new DifferentiableScalarFunction_SqrtQuadratic()
+          return new DifferentiableScalarFunction_SqrtQuadratic()
           { A = -0.5 * b * f, B = 0.5 * f, C = Math.Sign(c) * 0.5 * f, D = 4 * e * c - 2 * b, E = b * b - 4 * a * c};
-          return bs0000;
         }
       }
     }
