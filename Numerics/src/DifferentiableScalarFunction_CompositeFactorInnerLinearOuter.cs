@@ -6,7 +6,7 @@ namespace Numerics
 {
 // Functions -----------------------------------------------
 /// <summary>
-/// F(x) = A + B Findiag( c x )
+/// F(x) = A + B f( c x )
 /// </summary>
 public class DifferentiableScalarFunction_CompositeFactorInnerLinearOuter : DifferentiableScalarFunction_CompositeLinear, IParameterizedObject
 {

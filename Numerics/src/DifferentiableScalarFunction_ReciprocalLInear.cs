@@ -938,7 +938,7 @@ namespace Numerics
         }
 
         /// <summary>
-        /// Maximal judexw (order) of derivative which can be calculated by Fct( x, j) and Fcts( x, jMax), where j <= jMax
+        /// Maximal index (order) of derivative which can be calculated by Fct( x, j) and Fcts( x, jMax), where j <= jMax
         /// </summary>
         public int NumDiffMax
         {
