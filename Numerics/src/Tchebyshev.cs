@@ -540,9 +540,9 @@ namespace Numerics
         /// <returns>Resulting Tchebyshev series representing Fct(x) for x in [Range.Min_,Range.Max_].</returns>
         public static Tchebyshev ApproximateFixRange(IRangeScalar Range,System.Func<double[],double[]> Fct,double Eps,ExceptionCollector ec)
         { RangeScalar rg = new RangeScalar(Range); Eps = Math.Max(Eps,Tchebyshev.Eps_min);
-          // This local value hides the class constant of the same name and the same value 3. It
+          // This local hides the class constant of the same name and starts at its value. It
           // then serves as the moving lower bound of the search.
-          int Coeff_Length_min = 3;
+          int Coeff_Length_min = Tchebyshev.Coeff_Length_min;
           // Read once from the static field, so changing Tchebyshev.Coeff_Length_max later does
           // not affect a search already running.
           int Coeff_Length_max = Tchebyshev.Coeff_Length_max;
@@ -698,9 +698,9 @@ namespace Numerics
           // Both error bounds are raised to at least Eps_min. Eps.Max below Eps.Min is not
           // reordered here.
           Eps = new RangeScalar(Math.Max(Eps.Min,Eps_min),Math.Max(Eps.Max,Eps_min));
-          // Coeff_Length is kept within [3, Coeff_Length_max], so Coefficients never divides by
+          // Coeff_Length is kept within [Coeff_Length_min, Coeff_Length_max], so Coefficients never divides by
           // zero.
-          Coeff_Length = Math.Max(3,Math.Min(Coeff_Length_max,Coeff_Length));
+          Coeff_Length = Math.Max(Coeff_Length_min,Math.Min(Coeff_Length_max,Coeff_Length));
           RangeScalar rng = new RangeScalar(Range);
           // An empty array signals that Fct returned NaN. Later in the loops, an empty array gives
           // an Error of NaN, which fails every <= test, so that trial counts as too inaccurate.
@@ -861,8 +861,8 @@ namespace Numerics
         { if (ec == null) ec = new ExceptionCollector(ExceptionCollector.ExceptionThrower);
           // Both error bounds are raised to at least Eps_min.
           Eps = new RangeScalar(Math.Max(Eps.Min,Eps_min),Math.Max(Eps.Max,Eps_min));
-          // Coeff_Length is kept within [3, Coeff_Length_max].
-          Coeff_Length = Math.Max(3,Math.Min(Coeff_Length_max,Coeff_Length));
+          // Coeff_Length is kept within [Coeff_Length_min, Coeff_Length_max].
+          Coeff_Length = Math.Max(Coeff_Length_min,Math.Min(Coeff_Length_max,Coeff_Length));
           RangeScalar rng = new RangeScalar(Range);
           double[] Coeff = Coefficients(rng,Coeff_Length,Fct,ec);
           if (Coeff.Length == 0) return null;
