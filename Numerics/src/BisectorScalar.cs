@@ -102,7 +102,7 @@ namespace Numerics
         {
             get { return StepNum_max_; }
             // Values below 9 are raised to 9 without any error.
-            set { StepNum_max_ = (int)Math.Max(StepNum_max_min, value); }
+            set { StepNum_max_ = Math.Max(StepNum_max_min, value); }
         }
 
         double x_;     
@@ -206,7 +206,7 @@ namespace Numerics
                 {
                     // The scan stops when the spacing h falls below the same relative bound used
                     // for convergence, so the grid never gets finer than the answer's resolution.
-                    if (h < Eps_ * (double)(Math.Abs(0.5 * (x_min + x_max)) + Eps_))
+                    if (h < Eps_ * (Math.Abs(0.5 * (x_min + x_max)) + Eps_))
                     {
                         ExceptionRequest("BisectorScalar.Solve: Unable to find subinterval with alternating sign of function F, F(" + x_min + ") = " + Fx_min + ", F(" + x_max + ") = " + Fx_max + ".");
                         return double.NaN;
