@@ -527,7 +527,7 @@ namespace Numerics
         /// Gets physical unit of the data
         /// </summary>
         IUnitId[] IParameterizedObject.DoubleUnitId
-            { get { return new IUnitId[(Int32)DoubleLength_].AssignConst(UnitId.NoneSiOnly); } }
+            { get { return new IUnitId[DoubleLength_].AssignConst(UnitId.NoneSiOnly); } }
 
         IRangeScalar[] IParameterizedObject.DoubleRange
         { get { return new IRangeScalar[] { RangeScalar.NegInf2PosInf, RangeScalar.NegInf2PosInf, RangeScalar.NegInf2PosInf } ; } }
