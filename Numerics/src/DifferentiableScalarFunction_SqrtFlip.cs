@@ -84,7 +84,7 @@ namespace Numerics
         /// <summary>
         /// One fit flag per parameter, in the order A, B, C used by DoubleData.
         /// </summary>
-        private bool[] Active_ = new bool[3];
+        private bool[] Active_ = new bool[DoubleLength_];
         private IRangeScalar Range_ = RangeScalar.NegInf2PosInf;
 
         public double Fct(double x, int j)

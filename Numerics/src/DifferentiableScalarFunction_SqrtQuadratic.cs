@@ -76,7 +76,7 @@ namespace Numerics
             Range_ = info.GetValue(prefix + 6.ToString(), typeof(IRangeScalar)) as IRangeScalar;
         }
 
-        private bool[] Active_ = new bool[5];
+        private bool[] Active_ = new bool[DoubleLength_];
         private IRangeScalar Range_ = RangeScalar.NegInf2PosInf;
 
         private double AssignLeastSquareCoeff(double[] x, double[] F)

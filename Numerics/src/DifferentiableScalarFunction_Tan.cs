@@ -109,7 +109,7 @@ namespace Numerics
             D_ = info.GetDouble(prefix + 4.ToString());
             Range_ = info.GetValue(prefix + 5.ToString(), typeof(IRangeScalar)) as IRangeScalar;
         }
-        private bool[] Active_ = new bool[4];
+        private bool[] Active_ = new bool[DoubleLength_];
         /// <summary>
         /// Unlike the other functions this range starts as null until set.
         /// </summary>
