@@ -11,7 +11,7 @@ namespace Numerics
 
 		private const double PI2 = Math.PI / 2.0;
 		private static readonly double DoubleEps = PhysicalConstants.DoubleEps;
-		private const double EulerConst = 0.5772156649015329; // Euler's constant γ.
+		private const double EulerConst = PhysicalConstants.EulerConst; // Euler's constant γ.
 
 		#endregion
 
