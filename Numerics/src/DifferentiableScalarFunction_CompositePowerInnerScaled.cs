@@ -120,7 +120,7 @@ public DifferentiableScalarFunction_CompositePowerInnerScaled(
 /// <summary>
 /// Internal values.
 /// </summary>
-bool[ ] Active_ = new bool[ 3 ].AssignConst(true);
+bool[ ] Active_ = new bool[ DoubleLength_ ].AssignConst(true);
 
 /// <summary>
 /// Documentation - write to information.
@@ -247,7 +247,7 @@ public override double[ ] DoubleData
       A = value[0];
       B = value[1];
       C = value[2];
-      (FctOuter_f as IParameterizedObject).DoubleData = value.Section(3, (FctOuter_f as IParameterizedObject).DoubleLength);
+      (FctOuter_f as IParameterizedObject).DoubleData = value.Section(DoubleLength_, (FctOuter_f as IParameterizedObject).DoubleLength);
     }
   }
 } //< abstract property>
@@ -271,8 +271,8 @@ public override bool[ ] DoubleActive
     else
     {
       // The first three flags belong to A, B and C; the rest are handed on to f.
-      Active_ = value.Section(0,3);
-      ((IParameterizedObject)FctOuter_f).DoubleActive = value.Section(3, ((IParameterizedObject)FctOuter_f).DoubleLength);
+      Active_ = value.Section(0,DoubleLength_);
+      ((IParameterizedObject)FctOuter_f).DoubleActive = value.Section(DoubleLength_, ((IParameterizedObject)FctOuter_f).DoubleLength);
     }
   }
 } //< abstract property>
@@ -308,7 +308,7 @@ public override IUnitId[] DoubleUnitId
 {
   get
   {
-    return (new  IUnitId[3].AssignConst(UnitId.NoneSiOnly)).Append(((IParameterizedObject)FctOuter_f).DoubleUnitId);
+    return (new  IUnitId[DoubleLength_].AssignConst(UnitId.NoneSiOnly)).Append(((IParameterizedObject)FctOuter_f).DoubleUnitId);
   }
 } //< property>
 
@@ -318,7 +318,7 @@ public override IUnitId[] DoubleUnitId
     /// <value>
     /// Double scalar range. C<null>O for no specified range.
     /// </value>
-IRangeScalar Range_C = new RangeScalar( 1.0/15, 15);
+IRangeScalar Range_C = new RangeScalar( 1.0/C_max, C_max);
 /// <summary>
 /// The base ranges are followed by Range_C and then f's ranges. The setter only keeps entry 2, the
 /// range for C, and accepts longer arrays.
@@ -342,7 +342,7 @@ public override IRangeScalar[] DoubleRange
     /// Doubles that define this instance. For persistence. Including dependent values and parameters.
     /// </summary>
 public override int DoubleLength
-{ get { return 3 + (FctOuter_f as IParameterizedObject).DoubleLength; } }
+{ get { return DoubleLength_ + (FctOuter_f as IParameterizedObject).DoubleLength; } }
 
 /// <summary>
 /// Default Parameter.

@@ -122,7 +122,7 @@ namespace Numerics
     /// <summary>
     /// Internal values.
     /// </summary>
-    bool[ ] Active_ = new bool[ 3 ].AssignConst(true);
+    bool[ ] Active_ = new bool[ DoubleLength_ ].AssignConst(true);
 
     /// <summary>
     /// Documentation - write to information.
@@ -255,7 +255,7 @@ namespace Numerics
                     A = value[0];
                     B = value[1];
                     C = value[2];
-                    (FctInner_f as IParameterizedObject).DoubleData = value.Section(3, (FctInner_f as IParameterizedObject).DoubleLength);
+                    (FctInner_f as IParameterizedObject).DoubleData = value.Section(DoubleLength_, (FctInner_f as IParameterizedObject).DoubleLength);
                 }
             }
         } //< abstract property>
@@ -279,8 +279,8 @@ namespace Numerics
                 else
                 {
                     // The first three flags belong to this class; the rest are passed on to f.
-                    Active_ = value.Section(0, 3);
-                    ((IParameterizedObject)FctInner_f).DoubleActive = value.Section(3, ((IParameterizedObject)FctInner_f).DoubleLength);
+                    Active_ = value.Section(0, DoubleLength_);
+                    ((IParameterizedObject)FctInner_f).DoubleActive = value.Section(DoubleLength_, ((IParameterizedObject)FctInner_f).DoubleLength);
                 }
             }
         } //< abstract property>
@@ -316,7 +316,7 @@ namespace Numerics
         {
             get
             {
-                return (new IUnitId[3].AssignConst(UnitId.NoneSiOnly)).Append(((IParameterizedObject)FctInner_f).DoubleUnitId);
+                return (new IUnitId[DoubleLength_].AssignConst(UnitId.NoneSiOnly)).Append(((IParameterizedObject)FctInner_f).DoubleUnitId);
             }
         } //< property>
 
@@ -326,12 +326,12 @@ namespace Numerics
         /// <value>
         /// Double scalar range. C<null>O for no specified range.
         /// </value>
-        IRangeScalar Range_C = new RangeScalar(1.0 / 15, 15);
+        IRangeScalar Range_C = new RangeScalar(1.0 / C_max, C_max);
         public override IRangeScalar[] DoubleRange
         { get {
                 // The ranges for A and B come from the linear wrapper, and C's range is held here.
                 var _ = FctInner_CompositeLinearInner.DoubleRange;
-                return new IRangeScalar[3] { _[0], _[1], Range_C }.Append(((IParameterizedObject)FctInner_f).DoubleRange);
+                return new IRangeScalar[DoubleLength_] { _[0], _[1], Range_C }.Append(((IParameterizedObject)FctInner_f).DoubleRange);
             }
             set
             {
@@ -352,7 +352,7 @@ namespace Numerics
         /// Number of Doubles that define this instance. For persistence. Including dependent values and parameters.
         /// </summary>
         public override int DoubleLength
-        { get { return 3 + (FctInner_f as IParameterizedObject).DoubleLength; } }
+        { get { return DoubleLength_ + (FctInner_f as IParameterizedObject).DoubleLength; } }
 
         /// <summary>
         /// Default Parameter.

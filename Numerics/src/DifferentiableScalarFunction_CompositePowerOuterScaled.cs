@@ -119,7 +119,7 @@ namespace Numerics
     /// <summary>
     /// Internal values.
     /// </summary>
-    bool[ ] Active_ = new bool[ 3 ].AssignConst(true);
+    bool[ ] Active_ = new bool[ DoubleLength_ ].AssignConst(true);
 
     /// <summary>
     /// Documentation - write to information.
@@ -226,7 +226,7 @@ namespace Numerics
                     A = value[0];
                     B = value[1];
                     C = value[2];
-                    (FctInner_f as IParameterizedObject).DoubleData = value.Section(3, (FctInner_f as IParameterizedObject).DoubleLength);
+                    (FctInner_f as IParameterizedObject).DoubleData = value.Section(DoubleLength_, (FctInner_f as IParameterizedObject).DoubleLength);
                 }
             }
         } //< abstract property>
@@ -250,8 +250,8 @@ namespace Numerics
                 else
                 {
                     // The first three flags belong to this class; the rest are passed on to f.
-                    Active_ = value.Section(0, 3);
-                    ((IParameterizedObject)FctInner_f).DoubleActive = value.Section(3, ((IParameterizedObject)FctInner_f).DoubleLength);
+                    Active_ = value.Section(0, DoubleLength_);
+                    ((IParameterizedObject)FctInner_f).DoubleActive = value.Section(DoubleLength_, ((IParameterizedObject)FctInner_f).DoubleLength);
                 }
             }
         } //< abstract property>
@@ -287,7 +287,7 @@ namespace Numerics
         {
             get
             {
-                return (new IUnitId[3].AssignConst(UnitId.NoneSiOnly)).Append(((IParameterizedObject)FctInner_f).DoubleUnitId);
+                return (new IUnitId[DoubleLength_].AssignConst(UnitId.NoneSiOnly)).Append(((IParameterizedObject)FctInner_f).DoubleUnitId);
             }
         } //< property>
 
@@ -297,7 +297,7 @@ namespace Numerics
         /// <value>
         /// Double scalar range. C<null>O for no specified range.
         /// </value>
-        IRangeScalar Range_C = new RangeScalar(1.0 / 15, 15);
+        IRangeScalar Range_C = new RangeScalar(1.0 / C_max, C_max);
         /// <summary>
         /// The base ranges are followed by C and then f. The setter keeps only entry 2.
         /// </summary>
@@ -321,7 +321,7 @@ namespace Numerics
         /// Number of Doubles that define this instance. For persistence. Including dependent values and parameters.
         /// </summary>
         public override int DoubleLength
-        { get { return 3 + (FctInner_f as IParameterizedObject).DoubleLength; } }
+        { get { return DoubleLength_ + (FctInner_f as IParameterizedObject).DoubleLength; } }
 
         /// <summary>
         /// Default Parameter.

@@ -105,7 +105,7 @@ namespace Numerics
     /// <summary>
     /// Internal values.
     /// </summary>
-    bool[ ] Active_ = new bool[3]{true , true, true};
+    bool[ ] Active_ = new bool[DoubleLength_]{true , true, true};
 
     /// <summary>
     /// Documentation - write to information.
@@ -225,7 +225,7 @@ namespace Numerics
                 {
                     // The inner function's own data from index 3 is written first, and then
                     // A, B and C are written from the first three values.
-                    ((IParameterizedObject)FctInner).DoubleData = value.Section(3, ((IParameterizedObject)FctInner).DoubleLength);
+                    ((IParameterizedObject)FctInner).DoubleData = value.Section(DoubleLength_, ((IParameterizedObject)FctInner).DoubleLength);
                     A = value[0];
                     B = value[1];
                     C = value[2];
@@ -258,8 +258,8 @@ namespace Numerics
                 else
                 {
                     // The first three flags are kept here, and the rest go to the inner function.
-                    Active_ = value.Section(0, 3);
-                    ((IParameterizedObject)FctInner).DoubleActive = value.Section(3, ((IParameterizedObject)FctInner).DoubleLength);
+                    Active_ = value.Section(0, DoubleLength_);
+                    ((IParameterizedObject)FctInner).DoubleActive = value.Section(DoubleLength_, ((IParameterizedObject)FctInner).DoubleLength);
                 }
             }
         } //< abstract property>
@@ -304,7 +304,7 @@ namespace Numerics
         {
             get
             {
-                return (new IUnitId[3].AssignConst(UnitId.NoneSiOnly)).Append(((IParameterizedObject)FctInner).DoubleUnitId);
+                return (new IUnitId[DoubleLength_].AssignConst(UnitId.NoneSiOnly)).Append(((IParameterizedObject)FctInner).DoubleUnitId);
             }
         } //< property>
 
@@ -319,7 +319,7 @@ namespace Numerics
             get
             {
                 // One range entry each for A, B and C is added before the inner function's ranges.
-                return new IRangeScalar[3]{RangeScalar.NegInf2PosInf, RangeScalar.NegInf2PosInf, RangeScalar.NegInf2PosInf}.Append(((IParameterizedObject)FctInner).DoubleRange);
+                return new IRangeScalar[DoubleLength_]{RangeScalar.NegInf2PosInf, RangeScalar.NegInf2PosInf, RangeScalar.NegInf2PosInf}.Append(((IParameterizedObject)FctInner).DoubleRange);
             }
         } //< property>
 
@@ -327,7 +327,7 @@ namespace Numerics
         /// Number of Doubles that define this instance. For persistence. Including dependent values and parameters.
         /// </summary>
         int IParameterizedObject.DoubleLength
-        { get { return 3 + ((IParameterizedObject)FctInner).DoubleLength; } }
+        { get { return DoubleLength_ + ((IParameterizedObject)FctInner).DoubleLength; } }
 
         /// <summary>
         /// Default Parameter.
