@@ -285,7 +285,7 @@ namespace Numerics
                     C = value[ 2 ];
                     if ( value.Length >= DoubleLength )
                         ( FctMiddle as IParameterizedObject ).DoubleData =
-                          value.Section( 3, ( FctMiddle as IParameterizedObject ).DoubleLength );
+                          value.Section( _DoubleLength, ( FctMiddle as IParameterizedObject ).DoubleLength );
                 }
             } // set
         } // DoubleData( )
@@ -312,7 +312,7 @@ namespace Numerics
                     // 3.
                     Active_ = value.Section( 0, _DoubleLength );
                     if ( value.Length >= DoubleLength )
-                        ( FctMiddle as IParameterizedObject ).DoubleActive = value.Section( 3, ( FctMiddle as IParameterizedObject ).DoubleLength );
+                        ( FctMiddle as IParameterizedObject ).DoubleActive = value.Section( _DoubleLength, ( FctMiddle as IParameterizedObject ).DoubleLength );
                 }
             } // set
         } // DoubleActive( )

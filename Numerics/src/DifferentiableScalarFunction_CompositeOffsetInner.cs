@@ -121,7 +121,7 @@ using Basics;
 			set {
 				// Only one entry is accepted since A is the sole parameter.
 				if (value == null) ExceptionRequest(GetType().Name + ".set_DoubleData: Value cannot be null.");
-				else if (value.Length != 1) ExceptionRequest(GetType().Name + ".set_DoubleData: Size mismatch, value.Length = " + value.Length.ToString() + ", expected Lenth = " + DoubleLength_.ToString() + ".");
+				else if (value.Length != DoubleLength_) ExceptionRequest(GetType().Name + ".set_DoubleData: Size mismatch, value.Length = " + value.Length.ToString() + ", expected Lenth = " + DoubleLength_.ToString() + ".");
 				else {
 					A = value[0];
 				}
@@ -134,7 +134,7 @@ using Basics;
 			// The array is stored by reference, so later changes by the caller affect this object.
 			set {
 				if (value == null) ExceptionRequest(GetType().Name + ".set_DoubleActive: Value cannot be null.");
-				else if (value.Length != 1) ExceptionRequest(GetType().Name + ".set_DoubleActive: Parameter array size mismatch, value.Length = " + value.Length.ToString() + ", expected length = " + DoubleLength_.ToString() + ".");
+				else if (value.Length != DoubleLength_) ExceptionRequest(GetType().Name + ".set_DoubleActive: Parameter array size mismatch, value.Length = " + value.Length.ToString() + ", expected length = " + DoubleLength_.ToString() + ".");
 				else Active_ = value;
 			}
 		}
@@ -160,7 +160,7 @@ using Basics;
 		}
 		IRangeScalar[] IParameterizedObject.DoubleRange {
 			get {
-				return new IRangeScalar[1] { RangeScalar.NegInf2PosInf };
+				return new IRangeScalar[DoubleLength_] { RangeScalar.NegInf2PosInf };
 			}
 		}
 		int IParameterizedObject.DoubleLength {

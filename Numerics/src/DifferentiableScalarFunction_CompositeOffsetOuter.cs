@@ -115,7 +115,7 @@ using Basics;
 			}
 			set {
 				if (value == null) ExceptionRequest(GetType().Name + ".set_DoubleData: Value cannot be null.");
-				else if (value.Length != 1) ExceptionRequest(GetType().Name + ".set_DoubleData: Size mismatch, value.Length = " + value.Length.ToString() + ", expected Lenth = " + DoubleLength_.ToString() + ".");
+				else if (value.Length != DoubleLength_) ExceptionRequest(GetType().Name + ".set_DoubleData: Size mismatch, value.Length = " + value.Length.ToString() + ", expected Lenth = " + DoubleLength_.ToString() + ".");
 				else {
 					A = value[0];
 				}
@@ -127,7 +127,7 @@ using Basics;
 			}
 			set {
 				if (value == null) ExceptionRequest(GetType().Name + ".set_DoubleActive: Value cannot be null.");
-				else if (value.Length != 1) ExceptionRequest(GetType().Name + ".set_DoubleActive: Parameter array size mismatch, value.Length = " + value.Length.ToString() + ", expected length = " + DoubleLength_.ToString() + ".");
+				else if (value.Length != DoubleLength_) ExceptionRequest(GetType().Name + ".set_DoubleActive: Parameter array size mismatch, value.Length = " + value.Length.ToString() + ", expected length = " + DoubleLength_.ToString() + ".");
 				else Active_ = value;
 			}
 		}
@@ -153,7 +153,7 @@ using Basics;
 		}
 		IRangeScalar[] IParameterizedObject.DoubleRange {
 			get {
-				return new IRangeScalar[1] { RangeScalar.NegInf2PosInf };
+				return new IRangeScalar[DoubleLength_] { RangeScalar.NegInf2PosInf };
 			}
 		}
 		int IParameterizedObject.DoubleLength {

@@ -221,7 +221,7 @@ namespace Numerics
       {
         return
         (
-          new IUnitId[3].AssignConst(UnitId.NoneSiOnly)
+          new IUnitId[DoubleLength_].AssignConst(UnitId.NoneSiOnly)
         )
         .Append
         (

@@ -308,7 +308,7 @@ namespace Numerics
             set{
                 if(value == null)    ExceptionRequest( GetType().Name + ".set_DoubleActive: Value cannot be null.");
                 else if(value.Length != DoubleLength)  ExceptionRequest( GetType().Name + ".set_DoubleActive: Parameter array size mismatch, value.Length = " + value.Length + ", expected length = " + DoubleLength + ".");
-                else Active_ = value.Section(0, 1);
+                else Active_ = value.Section(0, DoubleLength_);
             }
         }
 

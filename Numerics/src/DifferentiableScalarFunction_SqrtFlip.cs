@@ -178,7 +178,7 @@ namespace Numerics
                 if (value == null)
                     ExceptionRequest("DifferentiableScalarFunction_SqrtFlip.set_DoubleData: Value cannot be null.");
                 else
-                    if (value.Length != 3)
+                    if (value.Length != DoubleLength_)
                         ExceptionRequest("DifferentiableScalarFunction_SqrtFlip.set_DoubleData: Size mismatch, value.Length = "
                             + value.Length.ToString() + ", expected Lenth = " + 3.ToString() + ".");
                     else
@@ -200,7 +200,7 @@ namespace Numerics
                 if (value == null)
                     ExceptionRequest("DifferentiableScalarFunction_SqrtFlip.set_DoubleActive: Value cannot be null.");
                 else
-                    if (value.Length != 3)
+                    if (value.Length != DoubleLength_)
                         ExceptionRequest("DifferentiableScalarFunction_SqrtFlip.set_DoubleActive: Parameter array size mismatch, value.Length = "
                             + value.Length.ToString() + ", expected length = " + 3.ToString() + ".");
                     else

@@ -273,7 +273,7 @@ namespace Numerics
                 if (value == null)
                     ExceptionRequest("DifferentiableScalarFunction_SqrtQuadratic.set_DoubleData: Value cannot be null.");
                 else
-                    if (value.Length != 5)
+                    if (value.Length != DoubleLength_)
                         ExceptionRequest("DifferentiableScalarFunction_SqrtQuadratic.set_DoubleData: Size mismatch, value.Length = "
                             + value.Length.ToString() + ", expected Lenth = " + 5.ToString() + ".");
                     else
@@ -297,7 +297,7 @@ namespace Numerics
                 if (value == null)
                     ExceptionRequest("DifferentiableScalarFunction_SqrtQuadratic.set_DoubleActive: Value cannot be null.");
                 else
-                    if (value.Length != 5)
+                    if (value.Length != DoubleLength_)
                         ExceptionRequest("DifferentiableScalarFunction_SqrtQuadratic.set_DoubleActive: Parameter array size mismatch, value.Length = "
                             + value.Length.ToString() + ", expected length = " + 5.ToString() + ".");
                     else

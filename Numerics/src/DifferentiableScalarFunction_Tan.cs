@@ -263,7 +263,7 @@ namespace Numerics
         {
             get
             {
-                return new double[4]{A_, B_, C_, D_};
+                return new double[DoubleLength_]{A_, B_, C_, D_};
             }
             set
             {

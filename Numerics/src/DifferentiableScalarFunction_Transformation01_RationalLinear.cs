@@ -20,7 +20,7 @@ namespace Numerics
     /// </summary>
     const int DoubleLength_ = 1;
     private double A_ = 0;
-    bool[] Active_ = new bool[1];
+    bool[] Active_ = new bool[DoubleLength_];
     public DifferentiableScalarFunction_Transformation01_RationalLinear()
     {
       DataDefault();
@@ -156,7 +156,7 @@ namespace Numerics
                             else Active_ = value; } }
     string[] IParameterizedObject.DoubleName { get { return new string[] {"A"} ; } }
     string[] IParameterizedObject.DoubleDataDescription { get { return new string[] { "Parameter A\nF( x ) = (A + 1) x) / (A + x)" }; } }
-    IUnitId[] IParameterizedObject.DoubleUnitId { get { return new IUnitId[1].AssignConst<IUnitId>(UnitId.NoneSiOnly) ; } }
+    IUnitId[] IParameterizedObject.DoubleUnitId { get { return new IUnitId[DoubleLength_].AssignConst<IUnitId>(UnitId.NoneSiOnly) ; } }
     IRangeScalar[] IParameterizedObject.DoubleRange { get { return new IRangeScalar[] { RangeScalar.NegInf2PosInf, RangeScalar.NegInf2PosInf }; } }
     int IParameterizedObject.DoubleLength { get { return DoubleLength_; } }
     void IParameterizedObject.DataDefault()

@@ -936,7 +936,7 @@ namespace Numerics
             {
                 // The order is fixed: index 0 is A, index 1 is B. The setter and DataDefault use
                 // the same layout.
-                double[] Data = new double[2];
+                double[] Data = new double[DoubleLength_];
                 Data[0] = A_;
                 Data[1] = B_;
                 return Data;
@@ -1003,7 +1003,7 @@ namespace Numerics
         {
             get
             {
-                var unitIds = new IUnitId[2].AssignConst(UnitId.NoneSiOnly);
+                var unitIds = new IUnitId[DoubleLength_].AssignConst(UnitId.NoneSiOnly);
                 return unitIds;
             }
         }
