@@ -255,13 +255,13 @@ namespace Numerics
 		{
 			// Each call resets Error and NumFctCalls, so the first half's values are saved and
 			// added back.
-			double dummy = Integral_NegativeInfinite(0);
+			double sum = Integral_NegativeInfinite(0);
 			long n = NumFctCalls;
 			double eps = Error;
-			dummy += Integral_PositiveInfinite(0);
+			sum += Integral_PositiveInfinite(0);
 			NumFctCalls += n;
 			Error_ += eps;
-			return dummy;
+			return sum;
 		}
 		/// <summary>
 		/// Integral over left singularity in [a; b] with order of singularity (c-x)^-order.
@@ -283,8 +283,8 @@ namespace Numerics
 		{
 			// Substitutes x = a + (b-a) * t^(1/(1-order)), which removes a singularity of order
 			// below 1 at a. For example, order 0.5 gives x = a + (b-a)t^2.
-			double dummy = 1.0 / (1.0 - order), Q = Math.Pow(t, dummy - 1.0) * (b - a);
-			return Fct.Invoke(a + Q * t) * Q * dummy;
+			double exponent = 1.0 / (1.0 - order), Q = Math.Pow(t, exponent - 1.0) * (b - a);
+			return Fct.Invoke(a + Q * t) * Q * exponent;
 		}
 		/// <summary>
 		/// Integral over right singularity in [a; b] with order of singularity (x-c)^-order.
