@@ -90,11 +90,11 @@ namespace Numerics
                 }
                 // Converting to double before dividing avoids integer division; with no valid
                 // entries the rates become NaN.
-                double cNeutron = cI;
-                PassingRateMin = cD_min / cNeutron;
-                PassingRateMax = cD_max / cNeutron;
-                PassingRateCenter = cD_center / cNeutron;
-                PassingRateWidth = cD_width / cNeutron;
+                double validCount = cI;
+                PassingRateMin = cD_min / validCount;
+                PassingRateMax = cD_max / validCount;
+                PassingRateCenter = cD_center / validCount;
+                PassingRateWidth = cD_width / validCount;
                 // Length counts only valid ranges, not x.Length.
                 Length = cI;
             }
