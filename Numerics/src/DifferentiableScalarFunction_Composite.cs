@@ -564,12 +564,12 @@ namespace Numerics
         }
         #endregion
 
-        void OnDataModified( Object ss, EventArgs ee )
+        void OnDataModified( Object sender, EventArgs e )
         {
             // Copies the DataChanged state from a sender that is IChangeable. Other senders are
             // ignored.
-            if( ss is IChangeable )
-                DataChanged = ( ss as IChangeable ).DataChanged;
+            if( sender is IChangeable )
+                DataChanged = ( sender as IChangeable ).DataChanged;
         }
 
         private IDifferentiableScalarFunction FctOuter_;
