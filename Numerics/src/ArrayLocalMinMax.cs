@@ -613,8 +613,7 @@ namespace Numerics
 			{
 				MaxData.Add(new MinMaxData { x = MinMaxData.x[i], y = MinMaxData.y[i], });
 			}
-			var sort= new MinMaxDataArray { Min = MinData, Max = MaxData.ToArray(), };
-			return sort;
+			return new MinMaxDataArray { Min = MinData, Max = MaxData.ToArray(), };
 		}
 
 		#region Construction

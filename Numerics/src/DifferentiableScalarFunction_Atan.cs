@@ -298,8 +298,7 @@ namespace Numerics
                 return new double[ 0 ];
             jMax = Math.Min( jMax, NumDiffMax_ );
             // Each order is evaluated independently through Fct(x, j).
-            double[] F = new double[ jMax + 1 ].Assign( ( int ix ) => Fct( x, ix ) );
-            return F;
+            return new double[ jMax + 1 ].Assign( ( int ix ) => Fct( x, ix ) );
         }
 
         /// <summary>

@@ -236,8 +236,7 @@ namespace Numerics
             // Requests above order 5 are clipped, so the returned array may be shorter than jMax +
             // 1.
             jMax = Math.Min(jMax, NumDiffMax_);
-            var F =  new double[jMax+1].Assign((ix) => Fct(x, ix));
-            return F; 
+            return new double[jMax+1].Assign((ix) => Fct(x, ix));
         }
         public int NumDiffMax
         {   get

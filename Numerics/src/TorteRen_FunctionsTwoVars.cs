@@ -1003,8 +1003,7 @@ namespace Numerics
         {
             get
             {
-                var unitIds = new IUnitId[DoubleLength_].AssignConst(UnitId.NoneSiOnly);
-                return unitIds;
+                return new IUnitId[DoubleLength_].AssignConst(UnitId.NoneSiOnly);
             }
         }
         IRangeScalar[] IParameterizedObject.DoubleRange
@@ -1147,8 +1146,7 @@ namespace Numerics
                 return Double.NaN;
             }
 
-            double result = Double.NaN;
-            return result;
+            return Double.NaN;
         }
 
         /// <summary>
