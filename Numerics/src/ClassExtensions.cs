@@ -620,9 +620,9 @@ namespace Numerics {
 		}
 
 		/// <summary>
-		/// Despite the name, this narrows each value to float.
+		/// Narrows each value to float.
 		/// </summary>
-		public static float[] ToDouble(this double[] Vec) {
+		public static float[] ToFloat(this double[] Vec) {
 			if (Vec == null)
 				return null;
 			else {
