@@ -29,7 +29,7 @@ namespace Numerics
     }
     public DifferentiableScalarFunction_Cosh(DifferentiableScalarFunction_Cosh From) : base(From)
     {
-      Range = From.Range.CloneSmart() as IRangeScalar;
+      Range = From.Range.CloneSmart();
       A_ = From.A_;
       B_ = From.B_;
       C_ = From.C_;

@@ -63,7 +63,7 @@ namespace Numerics
         {
             // Pieces and boundaries are deep-copied so the clone shares no arrays with the source.
             this.dsf = From.dsf.CloneArray() as IDifferentiableScalarFunction[];
-            this.fct_x = From.fct_x.CloneSmart() as double[];
+            this.fct_x = From.fct_x.CloneSmart();
             this.NumDiffMax_ = From.NumDiffMax_;
             // This cast requires From.Range_ to be non-null, which a direct constructor call does
             // not guarantee.
@@ -250,8 +250,8 @@ namespace Numerics
         {
             // The inverse is deep-copied too, so the clone and the source hold separate inverse
             // objects.
-            this.fct_y = From.fct_y.CloneSmart() as double[];
-            this.Inverse_ = From.Inverse_.CloneSmart() as IDifferentiableScalarFunction;
+            this.fct_y = From.fct_y.CloneSmart();
+            this.Inverse_ = From.Inverse_.CloneSmart();
             return;
         }
 

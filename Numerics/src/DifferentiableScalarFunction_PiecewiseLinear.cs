@@ -59,10 +59,10 @@ namespace Numerics
         public DifferentiableScalarFunction_PiecewiseLinear(DifferentiableScalarFunction_PiecewiseLinear From)
             : base(From)
         {
-            this.Range_ = From.Range_.CloneSmart() as IRangeScalar;
-            this.FctX_ = From.FctX_.CloneSmart() as double[];
-            this.FctY_ = From.FctY_.CloneSmart() as double[];
-            this.FctD_ = From.FctD_.CloneSmart() as double[];
+            this.Range_ = From.Range_.CloneSmart();
+            this.FctX_ = From.FctX_.CloneSmart();
+            this.FctY_ = From.FctY_.CloneSmart();
+            this.FctD_ = From.FctD_.CloneSmart();
             return;
         }
 

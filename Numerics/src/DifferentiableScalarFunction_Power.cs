@@ -36,7 +36,7 @@ namespace Numerics
         {
             // Range is assigned before A_ and B_, so it is clipped with RangeMax built from this
             // object's A and B, not From's.
-            this.Range = From.Range.CloneSmart() as IRangeScalar;
+            this.Range = From.Range.CloneSmart();
             this.A_ = From.A_;
             this.B_ = From.B_;
             return;

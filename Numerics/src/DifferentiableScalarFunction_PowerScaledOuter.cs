@@ -97,7 +97,7 @@ namespace Numerics
             FctInner_PowerPlain = FctInner as DifferentiableScalarFunction_PowerPlain;
             FctOuter_Polynomial = FctOuter as Polynomial;
             // The range is cloned so that the copy can be restricted independently of From.
-            Range = From.Range.CloneSmart() as IRangeScalar;
+            Range = From.Range.CloneSmart();
             Active_ = (bool[])From.Active_.Clone();
         }
         

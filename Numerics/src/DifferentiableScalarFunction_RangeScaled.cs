@@ -13,7 +13,7 @@ namespace Numerics
      
         public DifferentiableScalarFunction_RangeScaled(DifferentiableScalarFunction_RangeScaled From)
         { 
-            g = From.g.CloneSmart() as IDifferentiableScalarFunction;
+            g = From.g.CloneSmart();
             RangeScaled = From.RangeScaled; 
         }
         
@@ -109,7 +109,7 @@ namespace Numerics
                 // A null or NaN range falls back to [0,1], and an equal range leaves the stored
                 // instance untouched.
                 if (value.IsNull() || value.IsNaN())
-                    value = RangeScalar.Zero2One.CloneSmart() as IRangeScalar;
+                    value = RangeScalar.Zero2One.CloneSmart();
                 if (RangeScaled.SameAs(value))
                     return;
                 RangeScaled_ = value;
@@ -123,7 +123,7 @@ namespace Numerics
         /// <summary>
         /// Scaling in the x-coordinates.
         /// </summary>
-        private IRangeScalar RangeScaled_ = (RangeScalar.Zero2One.CloneSmart() as IRangeScalar);
+        private IRangeScalar RangeScaled_ = RangeScalar.Zero2One.CloneSmart();
 
         /// <summary>
         /// Function with base domain [0,1]

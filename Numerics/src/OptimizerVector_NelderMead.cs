@@ -322,7 +322,7 @@ namespace Numerics
             alpha_default = From.alpha_default;
             Error_regularize_ = From.Error_regularize_;
             Error_ = From.Error_;
-            Active_ = From.Active_.CloneSmart() as bool[];
+            Active_ = From.Active_.CloneSmart();
             Rate_ = From.Rate_;
             Retry_NaN_Max_ = From.Retry_NaN_Max_;
             Retry_NaN_ = From.Retry_NaN_;
@@ -341,13 +341,13 @@ namespace Numerics
             F_ = From.F_;
             // This copies each point's vector. It requires From.Simplex and From.Active_ to be
             // non-null, because Convert and CloneSmart are called on them.
-            Simplex = From.Simplex.Convert(px => new Point(px.F_x, px.x.CloneSmart() as double[])) as Point[];
+            Simplex = From.Simplex.Convert(px => new Point(px.F_x, px.x.CloneSmart())) as Point[];
             CenterMode = From.CenterMode;
             w_Reflect = From.w_Reflect;
             w_Expand = From.w_Expand;
             w_Contract = From.w_Contract;
             w_Shrink = From.w_Shrink;
-            pt_Best = From.pt_Best.CloneSmart() as Point;
+            pt_Best = From.pt_Best.CloneSmart();
         }
 
         public virtual object Clone()
