@@ -16,7 +16,7 @@ namespace Numerics
         IDifferentiableScalarFunctionLeastSquare, IDifferentiableScalarFunctionLeastSquareWeight,
         IDifferentiableScalarFunctionLeastSquareWeightedArray
     {
-        #region CorrelationAttention
+        #region CorrelationData
 
         /// <summary>
         /// Weighted moment sums for the closed-form fit, normalised by the total weight. sum_p_q is
