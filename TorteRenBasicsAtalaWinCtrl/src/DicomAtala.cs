@@ -149,8 +149,8 @@ namespace BasicsWinCtrl
                 #region Resolution
                 // The reciprocal of the pixel spacing gives pixels per mm; a spacing of 0.5 mm
                 // gives 2 px/mm, stored in SI as 2000 px/m.
-                double pixelWidthMm = 1 / dicomHeaderParser.GetDouble(TagDef_PixelSpacing.GroupId, TagOrder, TagDef_PixelSpacing.ElementId, 0);
-                double ResolutionDpm = Unit.Resolution["dpmm"].ToSI(pixelWidthMm);
+                double pixelsPerMm = 1 / dicomHeaderParser.GetDouble(TagDef_PixelSpacing.GroupId, TagOrder, TagDef_PixelSpacing.ElementId, 0);
+                double ResolutionDpm = Unit.Resolution["dpmm"].ToSI(pixelsPerMm);
                 #endregion
 
                 #region Bitmaps
