@@ -159,8 +159,8 @@ namespace BasicsWinCtrl
                 IUnitId DoseUnitId = UnitId.Reduced;
                 IRangeScalar DoseUnitRange = RangeScalar.Zero2One;
 
-                string DoseUnitNameSuffix = "Relative dose map ";
-                string DoseUnitNamePrefix = string.Empty;
+                string DoseUnitNamePrefix = "Relative dose map ";
+                string DoseUnitNameSuffix = string.Empty;
 
                 // The dose unit comparison ignores letter case, so "Gy" and "GY" both mark
                 // absolute dose.
@@ -170,7 +170,7 @@ namespace BasicsWinCtrl
                     double DoseGridScaling = dicomHeaderParser.GetDouble(TagDef_DoseScaling.GroupId, TagOrder, TagDef_DoseScaling.ElementId, 0);
 
                     DoseUnitId = UnitId.RadiationAbsorbedDose;
-                    DoseUnitNameSuffix = "Dose map ";
+                    DoseUnitNamePrefix = "Dose map ";
                     // The absolute range runs from 0 to the grid scaling times the value read from
                     // the pixel data tag; a scaling of 0.0001 and a value of 50000 give 0 to 5 Gy.
                     DoseUnitRange = new RangeScalar((double)0, DoseGridScaling * DataValue);
@@ -186,7 +186,7 @@ namespace BasicsWinCtrl
                     BitmapManagedAtala atalabitmap = new BitmapManagedAtala(imagecollection[iIndex]);
 
                     ColorChannel[] ColorChannelArray = atalabitmap.ImageContext.ImageInfo.Name.ToIndexArray();
-                    atalabitmap.ImageContext.ImageInfo.Name = new ArrayOfAnyType<ColorChannel, string>(ColorChannelArray, ColorChannelArray.Convert<ColorChannel, string>((ccx) => DoseUnitNameSuffix + ccx.DisplayName() + DoseUnitNamePrefix));
+                    atalabitmap.ImageContext.ImageInfo.Name = new ArrayOfAnyType<ColorChannel, string>(ColorChannelArray, ColorChannelArray.Convert<ColorChannel, string>((ccx) => DoseUnitNamePrefix + ccx.DisplayName() + DoseUnitNameSuffix));
                     // Each channel gets its own clone of the range, so editing one channel's range
                     // leaves the others unchanged.
                     atalabitmap.ImageContext.ImageInfo.Range = new ArrayOfAnyType<ColorChannel, IRangeScalar>(ColorChannelArray, ColorChannelArray.Convert<ColorChannel, IRangeScalar>((ccx) => DoseUnitRange.CloneSmart()));
