@@ -120,7 +120,7 @@ namespace BasicsWinCtrl
 
                 for (int iIndexGroup = 0; iIndexGroup < uiGroupIds.Length; iIndexGroup++)
                 {
-                    uint[] uiTagIds = dicomHeaderParser.GetTags(uiGroupIds[iIndexGroup], 0);
+                    uint[] uiTagIds = dicomHeaderParser.GetTags(uiGroupIds[iIndexGroup], TagOrder);
 
                     for (int iIndexTag = 0; iIndexTag < uiTagIds.Length; iIndexTag++)
                     {                        
