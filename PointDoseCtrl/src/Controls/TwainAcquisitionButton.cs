@@ -208,7 +208,7 @@ namespace PointDoseCtrl.Controls
             if (IsAcquisitionActive)
                 return false;
 
-            if ((ITwain) null == Twain)
+            if (null == Twain)
                 return false;
 
             if (null == AcquisitionStarting)
@@ -329,7 +329,7 @@ namespace PointDoseCtrl.Controls
 
         public bool StopAcquisition (bool invokeEventHandler = true)
         {
-            if ((ITwain) null == Twain)
+            if (null == Twain)
                 return false;
             // Clearing the active flag before UpdateButton makes the idle image and start text
             // come back.
