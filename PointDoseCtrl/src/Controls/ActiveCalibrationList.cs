@@ -92,8 +92,7 @@ namespace PointDoseCtrl.Controls
           group name by name
           into g select g.Key)
         {
-          var nameForLoop = name;
-          var group = lot.Calibrations.Where(calibration => nameForLoop == calibration.Name).ToList();
+          var group = lot.Calibrations.Where(calibration => name == calibration.Name).ToList();
           var maxSequence = group.Max(calibration => calibration.Sequence);
           // Only the newest sequence of each name is kept. With sequences 1, 2 and 3, only the
           // records with 3 remain.
