@@ -96,16 +96,16 @@ namespace PointDoseCtrl.Controls
           var maxSequence = group.Max(calibration => calibration.Sequence);
           // Only the newest sequence of each name is kept. With sequences 1, 2 and 3, only the
           // records with 3 remain.
-          var args = group.Where(calibration => calibration.Sequence == maxSequence).ToArray();
+          var latestCalibrations = group.Where(calibration => calibration.Sequence == maxSequence).ToArray();
           // These counts become NumberOfCalibrations, one per dose range.
-          var hasLowDoseCalibrations = args.Count(calibration => !calibration.HighDose);
-          var hasHighDoseCalibrations = args.Count(calibration => calibration.HighDose);
-          var created = args.First().Created;
+          var hasLowDoseCalibrations = latestCalibrations.Count(calibration => !calibration.HighDose);
+          var hasHighDoseCalibrations = latestCalibrations.Count(calibration => calibration.HighDose);
+          var created = latestCalibrations.First().Created;
           // A range's Active flag is read from its first record. The handler for value changes
           // sets every record of the range together.
-          var show_low = (hasLowDoseCalibrations != 0) && args.First(calibration => !calibration.HighDose).Active;
+          var show_low = (hasLowDoseCalibrations != 0) && latestCalibrations.First(calibration => !calibration.HighDose).Active;
           var show_high = (hasHighDoseCalibrations != 0) &&
-                          args.First(calibration => calibration.HighDose).Active;
+                          latestCalibrations.First(calibration => calibration.HighDose).Active;
 
           // With activeOnly false, both rows are added even when a range has no records, giving a
           // count of 0 and Active false.
