@@ -98,13 +98,13 @@ namespace PointDoseCtrl.Controls
           // records with 3 remain.
           var latestCalibrations = group.Where(calibration => calibration.Sequence == maxSequence).ToArray();
           // These counts become NumberOfCalibrations, one per dose range.
-          var hasLowDoseCalibrations = latestCalibrations.Count(calibration => !calibration.HighDose);
-          var hasHighDoseCalibrations = latestCalibrations.Count(calibration => calibration.HighDose);
+          var lowDoseCalibrationCount = latestCalibrations.Count(calibration => !calibration.HighDose);
+          var highDoseCalibrationCount = latestCalibrations.Count(calibration => calibration.HighDose);
           var created = latestCalibrations.First().Created;
           // A range's Active flag is read from its first record. The handler for value changes
           // sets every record of the range together.
-          var show_low = (hasLowDoseCalibrations != 0) && latestCalibrations.First(calibration => !calibration.HighDose).Active;
-          var show_high = (hasHighDoseCalibrations != 0) &&
+          var show_low = (lowDoseCalibrationCount != 0) && latestCalibrations.First(calibration => !calibration.HighDose).Active;
+          var show_high = (highDoseCalibrationCount != 0) &&
                           latestCalibrations.First(calibration => calibration.HighDose).Active;
 
           // With activeOnly false, both rows are added even when a range has no records, giving a
@@ -119,7 +119,7 @@ namespace PointDoseCtrl.Controls
               Expires = expiration.ToShortDateString(),
               Lot = String.Format("{0:00000000}", lot.Id),
               Name = name,
-              NumberOfCalibrations = hasLowDoseCalibrations,
+              NumberOfCalibrations = lowDoseCalibrationCount,
               LotId = lot.Id,
               HighDose = false,
               Sequence = maxSequence
@@ -136,7 +136,7 @@ namespace PointDoseCtrl.Controls
               Expires = expiration.ToShortDateString(),
               Lot = String.Format("{0:00000000}", lot.Id),
               Name = name,
-              NumberOfCalibrations = hasHighDoseCalibrations,
+              NumberOfCalibrations = highDoseCalibrationCount,
               LotId = lot.Id,
               HighDose = true,
               Sequence = maxSequence
