@@ -235,8 +235,8 @@ namespace PointDoseCtrl.Workflow
 			filmCalibrationWorkflow.SelectedIndex = 1;
 			exposureTimePicker.Value = DateTime.Now;
 			ScanInfo.Preview = e.BitmapManaged;
-			var multipleErrors = false;
-			var multipleWarnings = false;
+			var hasErrors = false;
+			var hasWarnings = false;
 			var errorList = string.Empty;
 			var warningList = string.Empty;
 			foreach (var (location, x, y) in ScannedChip.JigGeometry)
@@ -246,23 +246,23 @@ namespace PointDoseCtrl.Workflow
 				AddChip(_qrCodesBitmap, location, x, y, out var error, out var warning);
 				if (0 < warning.Length)
 				{
-					multipleWarnings = true;
+					hasWarnings = true;
 					warningList += warning + "\n";
 				}
 				
 				if (0 < error.Length)
 				{
-					multipleErrors = true;
+					hasErrors = true;
 					errorList += error + "\n";
 				}
 			}
 			scanImage.Image = ScanInfo.Preview;
-			if (multipleWarnings)
+			if (hasWarnings)
 			{
 				MessageBox.Show(warningList, "Device Warning Found", MessageBoxButtons.OK,
 					MessageBoxIcon.Warning);
 			}
-			if (multipleErrors)
+			if (hasErrors)
 			{
 				MessageBox.Show(errorList, "Device Error Found", MessageBoxButtons.OK,
 					MessageBoxIcon.Error);
