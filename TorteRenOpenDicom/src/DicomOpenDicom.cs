@@ -179,7 +179,7 @@ namespace BasicsWinCtrl
                 var PixelSpacing = ParseTags(Stream, DicomTags.Tag("Pixel Spacing")).GetSafe(0);
                 var Image_Dose_Unit = ParseTags(Stream, DicomTags.Tag("Dose Units")).GetSafe(0);
                 var Image_Dose_GridScaling = ParseTags(Stream, DicomTags.Tag("Dose Grid Scaling")).GetSafe(0);
-                var Image_Dose_GridScaling_Method = 1.0f;
+                var Image_Dose_GridScaling_Factor = 1.0f;
                 var ColorChannelUnitId = Basics.UnitId.ColorChannel;
                 string txt_ColorChannelPrefix = string.Empty;
                 if (Image_Dose_Unit != null && Image_Dose_GridScaling != null && !Image_Dose_GridScaling.strData.IsNullOrTrimmedEmpty())
@@ -188,14 +188,14 @@ namespace BasicsWinCtrl
                     // text parses the same on any system locale. If parsing fails, the factor
                     // stays 1 and the image keeps the plain color-channel unit with no "Dose "
                     // prefix.
-                    if (float.TryParse(Image_Dose_GridScaling.strData, NumberStyles.Float, CultureInfo.InvariantCulture, out Image_Dose_GridScaling_Method))
+                    if (float.TryParse(Image_Dose_GridScaling.strData, NumberStyles.Float, CultureInfo.InvariantCulture, out Image_Dose_GridScaling_Factor))
                     {
                         // A cGy unit divides the factor by 100 so the range is stored in Gy. For
                         // example, a grid scaling of 0.001 in cGy gives 0.00001 per raw unit, so a
                         // raw maximum of 50000 becomes 0.5. The factor only scales the recorded
                         // range; the pixels themselves stay normalized to 0..1.
                         if (Image_Dose_Unit.strData.ToUpper() == "CGY")
-                            Image_Dose_GridScaling_Method /= 100;
+                            Image_Dose_GridScaling_Factor /= 100;
                         ColorChannelUnitId = Basics.UnitId.RadiationAbsorbedDose;
                         txt_ColorChannelPrefix = "Dose ";
                     }
@@ -293,7 +293,7 @@ namespace BasicsWinCtrl
                                     OutBitmap1[i, j] = (OutBitmap1[i, j] - ValueMin1) / ValueDelta1;
 
                             var ImageInfo = new ImageInfo(OutBitmap1.Size, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
-                            ImageInfo.RangeSetRGB(ValueMin1 * Image_Dose_GridScaling_Method, ValueMax1 * Image_Dose_GridScaling_Method);
+                            ImageInfo.RangeSetRGB(ValueMin1 * Image_Dose_GridScaling_Factor, ValueMax1 * Image_Dose_GridScaling_Factor);
                             ImageInfo.UnitIdSetRGB(ColorChannelUnitId);
                             ImageInfo.Resolution = Resolution_dpi;
                             // Every RGB channel gets the same name pattern, prefixed with "Dose "
@@ -338,7 +338,7 @@ namespace BasicsWinCtrl
                                     OutBitmap2[i, j] = (OutBitmap2[i, j] - ValueMin2) / ValueDelta2;
 
                             var ImageInfo = new ImageInfo(OutBitmap2.Size, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
-                            ImageInfo.RangeSetRGB(ValueMin2 * Image_Dose_GridScaling_Method, ValueMax2 * Image_Dose_GridScaling_Method);
+                            ImageInfo.RangeSetRGB(ValueMin2 * Image_Dose_GridScaling_Factor, ValueMax2 * Image_Dose_GridScaling_Factor);
                             ImageInfo.UnitIdSetRGB(ColorChannelUnitId);
                             ImageInfo.Resolution = Resolution_dpi;
                             ColorsRGB.All.ToColorChannels().Iterate(ccx => ImageInfo.Name[ccx] = txt_ColorChannelPrefix + ccx.DisplayName().CapitalizeFirst());
@@ -381,7 +381,7 @@ namespace BasicsWinCtrl
                                     OutBitmap4[i, j] = (OutBitmap4[i, j] - ValueMin4) / ValueDelta4;
 
                             var ImageInfo = new ImageInfo(OutBitmap4.Size, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
-                            ImageInfo.RangeSetRGB(ValueMin4 * Image_Dose_GridScaling_Method, ValueMax4 * Image_Dose_GridScaling_Method);
+                            ImageInfo.RangeSetRGB(ValueMin4 * Image_Dose_GridScaling_Factor, ValueMax4 * Image_Dose_GridScaling_Factor);
                             ImageInfo.UnitIdSetRGB(ColorChannelUnitId);
                             ImageInfo.Resolution = Resolution_dpi;
                             ColorsRGB.All.ToColorChannels().Iterate(ccx => ImageInfo.Name[ccx] = txt_ColorChannelPrefix + ccx.DisplayName().CapitalizeFirst());
@@ -417,15 +417,15 @@ namespace BasicsWinCtrl
                 var PixelSpacing = ParseTags(Stream, DicomTags.Tag("Pixel Spacing")).GetSafe(0);
                 var Image_Dose_Unit = ParseTags(Stream, DicomTags.Tag("Dose Units")).GetSafe(0);
                 var Image_Dose_GridScaling = ParseTags(Stream, DicomTags.Tag("Dose Grid Scaling")).GetSafe(0);
-                var Image_Dose_GridScaling_Method = 1.0f;
+                var Image_Dose_GridScaling_Factor = 1.0f;
                 var ColorChannelUnitId = Basics.UnitId.ColorChannel;
                 string txt_ColorChannelPrefix = string.Empty;
                 if (Image_Dose_Unit != null && Image_Dose_GridScaling != null && !Image_Dose_GridScaling.strData.IsNullOrTrimmedEmpty())
                 {
-                    if (float.TryParse(Image_Dose_GridScaling.strData, NumberStyles.Float, CultureInfo.InvariantCulture, out Image_Dose_GridScaling_Method))
+                    if (float.TryParse(Image_Dose_GridScaling.strData, NumberStyles.Float, CultureInfo.InvariantCulture, out Image_Dose_GridScaling_Factor))
                     {
                         if (Image_Dose_Unit.strData.ToUpper() == "CGY")
-                            Image_Dose_GridScaling_Method /= 100;
+                            Image_Dose_GridScaling_Factor /= 100;
                         ColorChannelUnitId = Basics.UnitId.RadiationAbsorbedDose;
                         txt_ColorChannelPrefix = "Dose ";
                     }
@@ -529,7 +529,7 @@ namespace BasicsWinCtrl
                                 break;
                             CurrentBitmap.BitmapF = new BitmapFloatARGB(OutBitmap1);
                             var ImageInfo = CurrentBitmap.ImageContext.ImageInfo;
-                            ImageInfo.RangeSetRGB(ValueMin1 * Image_Dose_GridScaling_Method, ValueMax1 * Image_Dose_GridScaling_Method);
+                            ImageInfo.RangeSetRGB(ValueMin1 * Image_Dose_GridScaling_Factor, ValueMax1 * Image_Dose_GridScaling_Factor);
                             ImageInfo.UnitIdSetRGB(ColorChannelUnitId);
                             ColorsRGB.All.ToColorChannels().Iterate(ccx => ImageInfo.Name[ccx] = txt_ColorChannelPrefix + ccx.DisplayName().CapitalizeFirst());
                             BitmapsList.Add(CurrentBitmap);
@@ -575,7 +575,7 @@ namespace BasicsWinCtrl
                                 break;
                             CurrentBitmap.BitmapF = new BitmapFloatARGB(OutBitmap2);
                             var ImageInfo = CurrentBitmap.ImageContext.ImageInfo;
-                            ImageInfo.RangeSetRGB(ValueMin2 * Image_Dose_GridScaling_Method, ValueMax2 * Image_Dose_GridScaling_Method);
+                            ImageInfo.RangeSetRGB(ValueMin2 * Image_Dose_GridScaling_Factor, ValueMax2 * Image_Dose_GridScaling_Factor);
                             ImageInfo.UnitIdSetRGB(ColorChannelUnitId);
                             ColorsRGB.All.ToColorChannels().Iterate(ccx => ImageInfo.Name[ccx] = txt_ColorChannelPrefix + ccx.DisplayName().CapitalizeFirst());
                             BitmapsList.Add(CurrentBitmap);
@@ -621,7 +621,7 @@ namespace BasicsWinCtrl
                                 break;
                             CurrentBitmap.BitmapF = new BitmapFloatARGB(OutBitmap4);
                             var ImageInfo = CurrentBitmap.ImageContext.ImageInfo;
-                            ImageInfo.RangeSetRGB(ValueMin4 * Image_Dose_GridScaling_Method, ValueMax4 * Image_Dose_GridScaling_Method);
+                            ImageInfo.RangeSetRGB(ValueMin4 * Image_Dose_GridScaling_Factor, ValueMax4 * Image_Dose_GridScaling_Factor);
                             ImageInfo.UnitIdSetRGB(ColorChannelUnitId);
                             ColorsRGB.All.ToColorChannels().Iterate(ccx => ImageInfo.Name[ccx] = txt_ColorChannelPrefix + ccx.DisplayName().CapitalizeFirst());
                             BitmapsList.Add(CurrentBitmap);
