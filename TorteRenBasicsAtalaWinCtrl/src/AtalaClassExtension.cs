@@ -34,15 +34,15 @@ namespace BasicsWinCtrl
             ImageInfo.Resolution = TwainImageInfo.Resolution;
             // Resolution is turned into dots per metre so it can be multiplied with the frame in
             // metres; the product is a pixel count.
-            PointF R = ImageInfo.Resolution.FromSI(Basics.Unit.Resolution["dpm"]);
+            PointF ResolutionDpm = ImageInfo.Resolution.FromSI(Basics.Unit.Resolution["dpm"]);
             // The device frame is in the device's own length unit; converting to SI metres lets it
             // meet the dpm resolution. An unhandled unit throws here.
-            RectangleF U = Device.Frame.ToSI(Device.Units.ToUnitCast());
+            RectangleF FrameMetres = Device.Frame.ToSI(Device.Units.ToUnitCast());
             // Example: a frame 0.1 m wide at 11811 dpm (about 300 dpi) gives about 1181 pixels.
             // Each edge is rounded on its own, so position and size may be off by one pixel.
             ImageInfo.Frame = new Rectangle(
-                new Point((U.X * R.X).ToInt(), (U.Y * R.Y).ToInt()),
-                new Size((U.Width * R.X).ToInt(), (U.Height * R.Y).ToInt()));
+                new Point((FrameMetres.X * ResolutionDpm.X).ToInt(), (FrameMetres.Y * ResolutionDpm.Y).ToInt()),
+                new Size((FrameMetres.Width * ResolutionDpm.X).ToInt(), (FrameMetres.Height * ResolutionDpm.Y).ToInt()));
             ImageInfo.FrameInaccuracy = PointF.Empty;
 			ImageInfo.LightPathMode = AtalaClassExtension.ToLightPathMode(Device.LightPath);
 			return ImageInfo;
