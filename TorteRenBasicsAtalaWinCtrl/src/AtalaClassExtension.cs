@@ -16,15 +16,15 @@ namespace BasicsWinCtrl
 	{
 		public static string[] DeviceEventFlagNames(this DeviceEventFlags def)
 		{
-			ArrayList Temp = new ArrayList();
+			ArrayList Names = new ArrayList();
 			// Each defined flag is tested on its own, so a combined value yields every member it
 			// contains. A member whose value is zero always passes this test and is listed.
 			foreach (DeviceEventFlags Item in Enum.GetValues(typeof(DeviceEventFlags)) as DeviceEventFlags[]) {
 				if ((def & Item) == Item) {
-					Temp.Add(Enum.GetName(typeof(DeviceEventFlags), Item));
+					Names.Add(Enum.GetName(typeof(DeviceEventFlags), Item));
 				}
 			}
-			return Temp.ToArray(typeof(string)) as string[];
+			return Names.ToArray(typeof(string)) as string[];
 		}
 
 		public static ImageInfo ToImageInfo(this TwainImageInfo TwainImageInfo, Device Device)
