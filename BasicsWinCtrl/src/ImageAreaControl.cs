@@ -807,7 +807,7 @@ namespace BasicsWinCtrl
 			PointF DestinationShouldBeAtSourceLocation = ImageOverlayPoint.Multiply(StretchFactorOverlay);
 			// Works on a clone and assigns it back so the setter's tolerance check, handler move
 			// and change events all run.
-			CoordinateSystemF CSysI = CoordinateSystemImage.CloneSmart() as CoordinateSystemF;
+			CoordinateSystemF CSysI = CoordinateSystemImage.CloneSmart();
 			CSysI.ShiftOrg(DestinationShouldBeAtSourceLocation.Subtract(org));
 			CoordinateSystemImage = CSysI;
 		}
@@ -902,7 +902,7 @@ namespace BasicsWinCtrl
 			if (!CoordinateSystemChangeable) return;
 			// Rotation is applied about the fixed point first and the shift afterwards; reversing
 			// the order would rotate the shift vector as well.
-			CoordinateSystemF CSysI = CoordinateSystemImage.CloneSmart() as CoordinateSystemF;
+			CoordinateSystemF CSysI = CoordinateSystemImage.CloneSmart();
 			CSysI.RotateSystemAt(AngleDeg, TranslationPoint);
 			CSysI.ShiftOrg(Shift);
 			CoordinateSystemImage = CSysI;
@@ -1008,7 +1008,7 @@ namespace BasicsWinCtrl
 		public void AbsoluteTranslation(float AngleDeg, PointF Shift, PointF TranslationPoint)
 		{
 			if (!CoordinateSystemChangeable) return;
-			CoordinateSystemF CSysI = CoordinateSystemImage.CloneSmart() as CoordinateSystemF;
+			CoordinateSystemF CSysI = CoordinateSystemImage.CloneSmart();
 			// The rotation is by the difference from the current x axis angle, which makes
 			// AngleDeg the resulting absolute angle rather than an increment.
 			CSysI.RotateSystem(AngleDeg - CSysI.AngleDegX);
