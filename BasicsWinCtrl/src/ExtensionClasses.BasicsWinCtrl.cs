@@ -281,19 +281,19 @@ namespace BasicsWinCtrl
                     return Resources.Icons.PreDef.RangeAbsoluteMm.ToBitmap(Size);
 
                 case BitmapManagedComparerPassingRateVsParameterWinCtrl.ParameterTypes.ReferenceMappingRangeAbsoluteMin:
-                    return (Resources.Icons.PreDef.Threshold.ToBitmapOverlay(Size, 0.7f, ContentAlignment.TopRight).Overlay(Resources.Icons.PreDef.AbsoluteBlue.ToBitmap(Size), 0.5f, ContentAlignment.BottomLeft) as Bitmap);
+                    return Resources.Icons.PreDef.Threshold.ToBitmapOverlay(Size, 0.7f, ContentAlignment.TopRight).Overlay(Resources.Icons.PreDef.AbsoluteBlue.ToBitmap(Size), 0.5f, ContentAlignment.BottomLeft);
 
                 case BitmapManagedComparerPassingRateVsParameterWinCtrl.ParameterTypes.ReferenceMappingRangeRelativeMin:
-                    return (Resources.Icons.PreDef.Threshold.ToBitmapOverlay(Size, 0.7f, ContentAlignment.TopRight).Overlay(Resources.Icons.PreDef.Percent.ToBitmap(Size), 0.5f, ContentAlignment.BottomLeft) as Bitmap);
+                    return Resources.Icons.PreDef.Threshold.ToBitmapOverlay(Size, 0.7f, ContentAlignment.TopRight).Overlay(Resources.Icons.PreDef.Percent.ToBitmap(Size), 0.5f, ContentAlignment.BottomLeft);
 
                 case BitmapManagedComparerPassingRateVsParameterWinCtrl.ParameterTypes.ReferenceResolution:
                     return Resources.Icons.PreDef.ResolutionDpi.ToBitmap(Size);
 
                 case BitmapManagedComparerPassingRateVsParameterWinCtrl.ParameterTypes.ClientResolution:
-                    return (Resources.Icons.PreDef.ResolutionDpi.ToBitmap(Size).Overlay(Resources.Icons.PreDef.Radiation.ToBitmap(Size), 0.5f, ContentAlignment.BottomCenter) as Bitmap);
+                    return Resources.Icons.PreDef.ResolutionDpi.ToBitmap(Size).Overlay(Resources.Icons.PreDef.Radiation.ToBitmap(Size), 0.5f, ContentAlignment.BottomCenter);
 
                 case BitmapManagedComparerPassingRateVsParameterWinCtrl.ParameterTypes.ClientNoiseAbsolute:
-                    return (Resources.Icons.PreDef.Noise2.ToBitmapOverlay(Size, 0.85f, ContentAlignment.TopCenter).Overlay(Resources.Icons.PreDef.Max.ToBitmap(Size), 0.65f, ContentAlignment.BottomCenter) as Bitmap);
+                    return Resources.Icons.PreDef.Noise2.ToBitmapOverlay(Size, 0.85f, ContentAlignment.TopCenter).Overlay(Resources.Icons.PreDef.Max.ToBitmap(Size), 0.65f, ContentAlignment.BottomCenter);
 
                 case BitmapManagedComparerPassingRateVsParameterWinCtrl.ParameterTypes.ClientNoiseRelative:
                     return Resources.Icons.PreDef.Noise3.ToBitmapOverlay(Size, 0.85f, ContentAlignment.TopCenter);
@@ -304,12 +304,12 @@ namespace BasicsWinCtrl
                 case BitmapManagedComparerPassingRateVsParameterWinCtrl.ParameterTypes.ReferenceMappedValueAbsolute:
                     // Without a map-value unit, the ColorChannel icon serves as the base, which
                     // matches the fallback used for the labels.
-                    return (UnitIdMapValue != null ? UnitIdMapValue : UnitId.ColorChannel).DisplayIcon().ToBitmap(Size).Overlay(Resources.Icons.PreDef.ReferenceBlue.ToBitmap(Size), 0.5f, ContentAlignment.TopRight) as Bitmap;
+                    return (UnitIdMapValue != null ? UnitIdMapValue : UnitId.ColorChannel).DisplayIcon().ToBitmap(Size).Overlay(Resources.Icons.PreDef.ReferenceBlue.ToBitmap(Size), 0.5f, ContentAlignment.TopRight);
 
                 case BitmapManagedComparerPassingRateVsParameterWinCtrl.ParameterTypes.ReferenceMappedValueRelative:
                     // The relative variant stacks a percent badge on top of the absolute
                     // mapped-value icon.
-                    return (((UnitIdMapValue != null ? UnitIdMapValue : UnitId.ColorChannel).DisplayIcon().ToBitmap(Size).Overlay(Resources.Icons.PreDef.ReferenceBlue.ToBitmap(Size), 0.5f, ContentAlignment.TopRight)) as Bitmap).Overlay(Resources.Icons.PreDef.Percent.ToBitmap(Size), 0.5f, ContentAlignment.BottomLeft) as Bitmap;
+                    return ((UnitIdMapValue != null ? UnitIdMapValue : UnitId.ColorChannel).DisplayIcon().ToBitmap(Size).Overlay(Resources.Icons.PreDef.ReferenceBlue.ToBitmap(Size), 0.5f, ContentAlignment.TopRight)).Overlay(Resources.Icons.PreDef.Percent.ToBitmap(Size), 0.5f, ContentAlignment.BottomLeft);
 
                 default:
                     return Resources.Icons.PreDef.Empty.ToBitmap(Size);
@@ -659,20 +659,20 @@ namespace BasicsWinCtrl
                     return Resources.Icons.PreDef.PassingRates.ToBitmap(Size, RotateFlipType.Rotate180FlipX);
 
                 case BitmapManagedComparerPassingRateVsParameterWinCtrl.FunctionTypes.FailingRatePos:
-                    return (Resources.Icons.PreDef.PassingRates.ToBitmap(Size, RotateFlipType.Rotate180FlipX)
-                                .Overlay(Resources.Icons.PreDef.Plus.ToBitmap(Size), 0.5f, ContentAlignment.TopRight) as Bitmap);
+                    return Resources.Icons.PreDef.PassingRates.ToBitmap(Size, RotateFlipType.Rotate180FlipX)
+                                .Overlay(Resources.Icons.PreDef.Plus.ToBitmap(Size), 0.5f, ContentAlignment.TopRight);
 
                 case BitmapManagedComparerPassingRateVsParameterWinCtrl.FunctionTypes.FailingRateNeg:
-                    return (Resources.Icons.PreDef.PassingRates.ToBitmap(Size, RotateFlipType.Rotate180FlipX)
-                                .Overlay(Resources.Icons.PreDef.Minus.ToBitmap(Size), 0.5f, ContentAlignment.TopRight) as Bitmap);
+                    return Resources.Icons.PreDef.PassingRates.ToBitmap(Size, RotateFlipType.Rotate180FlipX)
+                                .Overlay(Resources.Icons.PreDef.Minus.ToBitmap(Size), 0.5f, ContentAlignment.TopRight);
 
                 case BitmapManagedComparerPassingRateVsParameterWinCtrl.FunctionTypes.PassedPixels:
-                    return (Resources.Icons.PreDef.PassingRates.ToBitmap(Size)
-                                .Overlay(Resources.Icons.PreDef.ColorBlocksRGBYW.ToBitmap(Size), 0.5f, ContentAlignment.BottomRight) as Bitmap);
+                    return Resources.Icons.PreDef.PassingRates.ToBitmap(Size)
+                                .Overlay(Resources.Icons.PreDef.ColorBlocksRGBYW.ToBitmap(Size), 0.5f, ContentAlignment.BottomRight);
 
                 case BitmapManagedComparerPassingRateVsParameterWinCtrl.FunctionTypes.FailedPixels:
-                    return (Resources.Icons.PreDef.PassingRates.ToBitmap(Size, RotateFlipType.Rotate180FlipX)
-                                .Overlay(Resources.Icons.PreDef.ColorBlocksRGBYW.ToBitmap(Size), 0.5f, ContentAlignment.TopRight) as Bitmap);
+                    return Resources.Icons.PreDef.PassingRates.ToBitmap(Size, RotateFlipType.Rotate180FlipX)
+                                .Overlay(Resources.Icons.PreDef.ColorBlocksRGBYW.ToBitmap(Size), 0.5f, ContentAlignment.TopRight);
 
                 default:
                     return Resources.Icons.PreDef.Empty.ToBitmap(Size);
