@@ -144,14 +144,14 @@ namespace BasicsWinCtrl
             IRangeScalar[] Range = { RangeThetaDeg.CloneSmart(), RangeRadiusRelPix.Scale(Math.Sqrt(BitmapFGray.Size.Area())) };
             UserInterfaceItem<IUnitId>[] HoughTableUiix = HoughTableIndex;
             HoughTable HoughTable = new HoughTable(this, Length) { SourceSize = BitmapFGray.Size, SourceResolution = BitmapFGray.Resolution, Range = (ArrayReadOnlyScalar<IRangeScalar>)Range, UnitId = (ArrayReadOnlyScalar<IUnitId>)HoughTableUiix.Convert(uiix => uiix.Data), Name = (ArrayReadOnlyScalar<string>)HoughTableUiix.Convert(uiix => uiix.Name), ThresholdPoints = points };
-            IRangeScalar RangeThetaRad = Range[0].Multiply(DegToRadFactor);
+            IRangeScalar RangeThetaRad = Range[IndexThetaDeg].Multiply(DegToRadFactor);
             // Maps theta in degrees to a table cell as offset + theta * scale. With the default
             // -15..345 range and 90 cells, offset = 15*90/360 = 3.75 and scale = 0.25 cells per
             // degree, so theta 90° lands near cell 26.25 before ToInt.
-            float AFactorOffset = ((-Range[0].Min) * LengthTheta / Range[0].Width).ToFloat();
-            float AFactorScale = (+LengthTheta / Range[0].Width).ToFloat();
-            float BFactorOffset = ((-Range[1].Min) * LengthRadius / Range[1].Width).ToFloat();
-            float BFactorScale = (+LengthRadius / Range[1].Width).ToFloat();
+            float AFactorOffset = ((-Range[IndexThetaDeg].Min) * LengthTheta / Range[IndexThetaDeg].Width).ToFloat();
+            float AFactorScale = (+LengthTheta / Range[IndexThetaDeg].Width).ToFloat();
+            float BFactorOffset = ((-Range[IndexRadiusPix].Min) * LengthRadius / Range[IndexRadiusPix].Width).ToFloat();
+            float BFactorScale = (+LengthRadius / Range[IndexRadiusPix].Width).ToFloat();
             // RangePointDistancePix is never null here: the constructor assigns null through the
             // setter, which substitutes 3..800.
             double AxMin = RangePointDistancePix.Min;
@@ -207,10 +207,10 @@ namespace BasicsWinCtrl
         /// <param name="HoughTable">Hough table for reference.</param>
         /// <returns>Returns a point in the Hough plane.</returns>
         public override float[] HoughTableLocationToHoughPoint(float[] HoughLocation, HoughTable HoughTable)
-            {   int ALength = HoughTable.Length[0];             // The length of A in the Hough table
-                int BLength = HoughTable.Length[1];             // The length of B in the Hough table
-                IRangeScalar RangeTheta = HoughTable.Range[0];  // The range of A used
-                IRangeScalar RangeRadius = HoughTable.Range[1];  // The range of B used
+            {   int ALength = HoughTable.Length[IndexThetaDeg];             // The length of A in the Hough table
+                int BLength = HoughTable.Length[IndexRadiusPix];             // The length of B in the Hough table
+                IRangeScalar RangeTheta = HoughTable.Range[IndexThetaDeg];  // The range of A used
+                IRangeScalar RangeRadius = HoughTable.Range[IndexRadiusPix];  // The range of B used
                 float AFactorOffset = ((-RangeTheta.Min) * ALength / RangeTheta.Width).ToFloat();
                 float AFactorScale = (+ALength / RangeTheta.Width).ToFloat();
                 float BFactorOffset = ((-RangeRadius.Min) * BLength / RangeRadius.Width).ToFloat();
@@ -219,7 +219,7 @@ namespace BasicsWinCtrl
                 // from the table itself, not from this object's current settings. For example,
                 // with offset 3.75 and scale 0.25, cell 26.25 maps back to (26.25-3.75)/0.25 =
                 // 90°.
-                return new float[] { (HoughLocation[0] - AFactorOffset) / AFactorScale, (HoughLocation[1] - BFactorOffset) / BFactorScale };
+                return new float[] { (HoughLocation[IndexThetaDeg] - AFactorOffset) / AFactorScale, (HoughLocation[IndexRadiusPix] - BFactorOffset) / BFactorScale };
             }
 
 
@@ -228,17 +228,17 @@ namespace BasicsWinCtrl
         /// <param name="HoughTable">Hough table for reference.</param>
         /// <returns>Returns a float array representing a location in the Hough table.</returns>
         public override float[] HoughTableLocationFromHoughPoint(float[] HoughPoint, HoughTable HoughTable)
-            {   int ALength = HoughTable.Length[0];             // The length of A in the Hough table
-                int BLength = HoughTable.Length[1];             // The length of B in the Hough table
-                IRangeScalar RangeTheta = HoughTable.Range[0];  // The range of A used
-                IRangeScalar RangeRadius = HoughTable.Range[1];  // The range of B used
+            {   int ALength = HoughTable.Length[IndexThetaDeg];             // The length of A in the Hough table
+                int BLength = HoughTable.Length[IndexRadiusPix];             // The length of B in the Hough table
+                IRangeScalar RangeTheta = HoughTable.Range[IndexThetaDeg];  // The range of A used
+                IRangeScalar RangeRadius = HoughTable.Range[IndexRadiusPix];  // The range of B used
                 float AFactorOffset = ((-RangeTheta.Min) * ALength / RangeTheta.Width).ToFloat();
                 float AFactorScale = (+ALength / RangeTheta.Width).ToFloat();
                 float BFactorOffset = ((-RangeRadius.Min) * BLength / RangeRadius.Width).ToFloat();
                 float BFactorScale = (+BLength / RangeRadius.Width).ToFloat();
                 // This is the same forward mapping as the voting loop, but it is not rounded, so
                 // it can return fractional cells or cells outside the table.
-                return new float[] { AFactorOffset + HoughPoint[0] * AFactorScale, BFactorOffset + HoughPoint[1] * BFactorScale };
+                return new float[] { AFactorOffset + HoughPoint[IndexThetaDeg] * AFactorScale, BFactorOffset + HoughPoint[IndexRadiusPix] * BFactorScale };
             }
 
 
@@ -281,7 +281,7 @@ namespace BasicsWinCtrl
                 // This uses the same sqrt(width*height) scale that turns the relative radius range
                 // into pixels.
                 float r = Math.Sqrt(HoughTable.SourceSize.Width * HoughTable.SourceSize.Height).ToFloat();
-                LineF Line = new LineF(new PointPolarF(HoughPoint[0], HoughPoint[1]), r);
+                LineF Line = new LineF(new PointPolarF(HoughPoint[IndexThetaDeg], HoughPoint[IndexRadiusPix]), r);
                 Line = Line.ProjectToRectangle(HoughTable.SourceSize.ToRectangle());   // x * r * Cos[t] + y * r * Sin[t] == r
                 return LineF.LineNormalized(Line);
             }
