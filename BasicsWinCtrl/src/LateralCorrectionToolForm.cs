@@ -145,9 +145,9 @@ namespace BasicsWinCtrl
 					ImageInfo imageInfo = null;
 					ArrayOfAnyType<ColorChannel, IRangeScalar> imageRange = null;
 					float min = float.MaxValue, max = float.MinValue;
-					for (int curverti = 0; curverti < levels.Length; curverti++) {
-						min = Math.Min(min, levels[curverti].Min());
-						max = Math.Max(max, levels[curverti].Max());
+					for (int row = 0; row < levels.Length; row++) {
+						min = Math.Min(min, levels[row].Min());
+						max = Math.Max(max, levels[row].Max());
 					}
 					IRangeScalar rangeM = new RangeScalar(min, max);
 					if (imageInfo == null) {
