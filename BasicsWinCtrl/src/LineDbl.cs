@@ -370,7 +370,7 @@ namespace BasicsWinCtrl {
             w2+=PhysicalConstants.DoubleEps*100;
             while (w1<=w2) {
                RESULT.Add(PixelCopy1.Combine(PixelCopy2,w1));
-               w1+=(double)step;
+               w1+=step;
             }
             if (IsInverted) {
                PointDbl[] rr=RESULT.ToArray();
@@ -406,7 +406,7 @@ namespace BasicsWinCtrl {
          while (w1<w2) {
             PointDbl Temp=PixelCopy2.Combine(PixelCopy1,w1);
             RESULT.Add(new LineDbl(Temp,Temp+Normal));
-            w1+=(double)step;
+            w1+=step;
          }
          if (isInverted) {
             LineDbl[] rr=RESULT.ToArray();
@@ -478,13 +478,13 @@ namespace BasicsWinCtrl {
          double step=1.0/Math.Max(Math.Abs(dif_X),Math.Abs(dif_Y));
          // Right
          for (int j=1;j<(PixelsRight+1);j++) {
-            w2+=(double)step;
+            w2+=step;
             RESULT[Start+j]=p1.Combine(p2,w2);
          }
          // Left
          w2=OriginPos;
          for (int j=1;j<(PixelsLeft+1);j++) {
-            w2-=(double)step;
+            w2-=step;
             RESULT[Start-j]=p1.Combine(p2,w2);
          }
          RESULT[Start]=p1.Combine(p2,OriginPos);
