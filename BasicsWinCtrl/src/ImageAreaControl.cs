@@ -1226,7 +1226,7 @@ namespace BasicsWinCtrl
 			pos = Math.Max(0, Math.Min(n, pos));
 			// The current factor is taken as a single float from the factor point's NormSqr, and a
 			// menu entry is checked only when it equals that value exactly.
-			float StretchFactorCurrent = (float)StretchFactorOverlay.NormSqr();
+			float StretchFactorCurrent = StretchFactorOverlay.NormSqr();
 			Func<float, Image> StretchFactorToBitmap = sfx =>
 			{
 				if (sfx == 1)
