@@ -84,8 +84,7 @@ namespace BasicsWinCtrl {
       /// <summary>Convert Angle(deg) to Bx.
       /// </summary>
       public static double AngleDegToBx(double AlphaDeg) {
-         double RESULT=AngleRadToBx(AngleDegToRad(AlphaDeg));
-         return RESULT;
+         return AngleRadToBx(AngleDegToRad(AlphaDeg));
       }
       /// <summary>Convert Angle(rad) to Bx.
       /// </summary>
@@ -148,27 +147,23 @@ namespace BasicsWinCtrl {
       /// <summary>Get the Line from the equation X=(Ax+Bx*x1).
       /// </summary>
       public static LineDbl LineDblromEquX(double Ax,double Bx,double x1,double x2) {
-         LineDbl RESULT=new LineDbl(x1,Ax+Bx*x1,x2,Ax+Bx*x2);
-         return RESULT;
+         return new LineDbl(x1,Ax+Bx*x1,x2,Ax+Bx*x2);
       }
       /// <summary>Get the Line from the equation Y=(Ay+By*y1).
       /// </summary>
       public static LineDbl LineDblromEquY(double Ay,double By,double y1,double y2) {
-         LineDbl RESULT=new LineDbl(Ay+By*y1,y1,Ay+By*y2,y2);
-         return RESULT;
+         return new LineDbl(Ay+By*y1,y1,Ay+By*y2,y2);
       }
       /// <summary>Get the Line from the equation X=(Ax+Bx*x1).
       /// </summary>
       public static LineDbl LineDblromEquX(double Bx,PointDbl pt1,double x2) {
          // Derives the intercept so that the line passes through pt1 with slope Bx.
-         LineDbl RESULT=LineDblromEquX(pt1.Y-Bx*pt1.X,Bx,pt1.X,x2);
-         return RESULT;
+         return LineDblromEquX(pt1.Y-Bx*pt1.X,Bx,pt1.X,x2);
       }
       /// <summary>Get the Line from the equation Y=(Ay+By*y1).
       /// </summary>
       public static LineDbl LineDblromEquY(double By,PointDbl pt1,double y2) {
-         LineDbl RESULT=LineDblromEquY(pt1.X-By*pt1.Y,By,pt1.Y,y2);
-         return RESULT;
+         return LineDblromEquY(pt1.X-By*pt1.Y,By,pt1.Y,y2);
       }
 
       //================================================================================
@@ -446,16 +441,14 @@ namespace BasicsWinCtrl {
       /// <remarks>Required when implementing ICloneable.</remarks>
       public object Clone() {
          // The copy constructor resets Tag to null, so a clone never carries Tag.
-         LineDbl RESULT=new LineDbl(this);
-         return RESULT;
+         return new LineDbl(this);
       }
 
       /// <summary>Converts this instance to a human-readable String.
       /// </summary>
       public override string ToString() {
-         string RESULT=p1.ToString()+"->"+p2.ToString()+".{y="+Ax+"+"+Bx+"*x}.{x="+Ay+"+"+By+"*y}"+
+         return p1.ToString()+"->"+p2.ToString()+".{y="+Ax+"+"+Bx+"*x}.{x="+Ay+"+"+By+"*y}"+
              ".AngleDeg="+AngleDeg+".||.||="+Norm;
-         return RESULT;
       }
 
 
@@ -495,9 +488,7 @@ namespace BasicsWinCtrl {
       /// If you want to multiply by a vector, please convert it to PointRealD.
       /// </summary>
       public LineDbl Multiply(PointDbl StretchFactor) {
-         LineDbl RESULT;
-         RESULT=new LineDbl(p1.Multiply(StretchFactor),p2.Multiply(StretchFactor));
-         return RESULT;
+         return new LineDbl(p1.Multiply(StretchFactor),p2.Multiply(StretchFactor));
       }
       /// <summary>Get a LineDbl contained in the rectangle.
       /// </summary>
@@ -736,8 +727,7 @@ namespace BasicsWinCtrl {
          get {
             // The angle of p2-p1 comes from the polar form, so it covers all directions, unlike
             // Atan(Bx).
-            double RESULT=(p2-p1).PointPolarDbl.AlphaDeg;
-            return RESULT;
+            return (p2-p1).PointPolarDbl.AlphaDeg;
          }
       }
 
@@ -842,16 +832,14 @@ namespace BasicsWinCtrl {
          double TAx=this.Ax;
          double TBx=this.Bx;
          // Solves TAx+TBx*x=Ax+Bx*x. Example: y=1+2x and y=4-x give x=1, y=3.
-         PointDbl RESULT=new PointDbl((TAx-Ax)/(Bx-TBx),(TBx*Ax-TAx*Bx)/(TBx-Bx));
-         return RESULT;
+         return new PointDbl((TAx-Ax)/(Bx-TBx),(TBx*Ax-TAx*Bx)/(TBx-Bx));
       }
       /// <summary>Get the intersection point between this and another line.
       /// </summary>
       public PointDbl IntersectionWithLineY(double Ay,double By) {
          double TAy=this.Ay;
          double TBy=this.By;
-         PointDbl RESULT=new PointDbl((TBy*Ay-TAy*By)/(TBy-By),(Ay-TAy)/(TBy-By));
-         return RESULT;
+         return new PointDbl((TBy*Ay-TAy*By)/(TBy-By),(Ay-TAy)/(TBy-By));
       }
 
       /// <summary>Check if the value x lays in the line.
@@ -899,16 +887,14 @@ namespace BasicsWinCtrl {
          get {
             double dx2=(p1.X-p2.X)*(p1.X-p2.X);
             double dy2=(p1.Y-p2.Y)*(p1.Y-p2.Y);
-            double RESULT=Math.Sqrt(dx2+dy2);
-            return RESULT;
+            return Math.Sqrt(dx2+dy2);
          }
       }
 
       /// <summary>Get the norm distance of the Point to this Line.
       /// </summary>
       public double NormDistanceToPoint(PointDbl pt) {
-         double RESULT=NormalLineToPoint(pt).Norm;
-         return RESULT;
+         return NormalLineToPoint(pt).Norm;
       }
 
       /// <summary>Get the distance of the Point to this Line.
@@ -1138,8 +1124,7 @@ namespace BasicsWinCtrl {
          // Null falls back to tab; the same separator goes between the coordinates and between the
          // two points.
          if (hyphen==null) { hyphen="\t"; }
-         string w=p1.ToCSV(uc,hyphen)+hyphen+p2.ToCSV(uc,hyphen);
-         return w;
+         return p1.ToCSV(uc,hyphen)+hyphen+p2.ToCSV(uc,hyphen);
       }
 
    }
