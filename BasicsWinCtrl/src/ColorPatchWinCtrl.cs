@@ -127,8 +127,7 @@ public class ColorPatchWinCtrl : BaseControl
 
     public Color64 ColorAtPosition(Point ScreenPosition)
     {
-  Color64 c64 = (Color64)BaseControl.ScreenColor(ScreenPosition);
-      return c64;
+      return (Color64)BaseControl.ScreenColor(ScreenPosition);
     }
 
     public bool PreFilterMessage(ref Message m)

@@ -229,8 +229,7 @@ namespace BasicsWinCtrl
 		/// </summary>
 		public virtual ToolStripItem[] ToolStripBarItems(IconSize ImageSize)
 		{
-      ToolStripSelectorItem[] Items = new ToolStripSelectorItem[0];
-			return Items;
+			return new ToolStripSelectorItem[0];
 		}
 		public virtual event EventHandler ToolStripBarItemsOpening;
 

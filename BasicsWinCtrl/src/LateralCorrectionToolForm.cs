@@ -367,8 +367,7 @@ namespace BasicsWinCtrl
 			coefficientData.widthOfImageTobeCorrected= image.Width;
 				coefficientData.imageDPI = image.Resolution.X.ToInt();
 			CorrectionCoefficients[,] correctionCoefficients = calculateCorrectionCoefficientsForEntireImage(coefficientData);
-			BitmapManaged correctedBitmapManaged = applyCorrectionMatrixToImage(image, correctionCoefficients);
-				return correctedBitmapManaged;
+				return applyCorrectionMatrixToImage(image, correctionCoefficients);
 			}catch {
 				return image;
 			}
