@@ -139,8 +139,7 @@ namespace BasicsWinCtrl {
          Length=(i1-IndexStart).Max(0);
          var RESULT=new PointDbl[Length];
          for (int i=0;i<Length;i++) {
-            var v=new PointDbl(x[IndexStart+i],y[IndexStart+i]);
-            RESULT[i]=v;
+            RESULT[i]=new PointDbl(x[IndexStart+i],y[IndexStart+i]);
          }
          return RESULT;
       }

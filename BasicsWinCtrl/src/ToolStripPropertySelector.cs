@@ -372,8 +372,7 @@ namespace BasicsWinCtrl
 			base.OnPaint(e);
 			if (Checked && Enabled)
 			{
-				var C = BackColor.Lighten(32);
-				CheckedFramePen2.Color = C;
+				CheckedFramePen2.Color = BackColor.Lighten(32);
 				Rectangle R1;
 				if (Parent.Orientation == Orientation.Horizontal) R1 = this.Size.Deflate(1, 1).ToRectangle();
 				else R1 = this.Size.Deflate(1).ToRectangle();
