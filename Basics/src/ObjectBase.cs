@@ -205,7 +205,7 @@ namespace Basics
             Origin_ = Origin_Default;
             // The id takes the counter value before the increment. The counter is not locked, so
             // instances created at the same time on several threads may share an id.
-            ulong InstanceCounter_Backup = InstanceCounter++; InstanceId = InstanceCounter_Backup; if (InstanceCounter > UInt64.MaxValue - 5) InstanceCounter = 0;
+            InstanceId = InstanceCounter++; if (InstanceCounter > UInt64.MaxValue - 5) InstanceCounter = 0;
         }
         /// <summary>
         /// Creator.
