@@ -1276,8 +1276,8 @@ namespace Basics
       {
          ArrayList al_Unit = new ArrayList();
 
-         IUnitCast[] ppu = Unit1.Casts;
-         IUnitCast[] iu = Unit2.Casts;
+         IUnitCast[] iu1 = Unit1.Casts;
+         IUnitCast[] iu2 = Unit2.Casts;
 
          IUnitCast uc;
          if (OnlyStandardRelatedUnits)
@@ -1295,13 +1295,13 @@ namespace Basics
             if (std1 != null)
             {
                // First pass: the standard of Unit1 times every linear cast of Unit2.
-               for (int idx = 0; idx < iu.Length; idx++)
+               for (int idx = 0; idx < iu2.Length; idx++)
                {
-                  if ((iu[idx] is IUnitLinearCast))
+                  if ((iu2[idx] is IUnitLinearCast))
                   {
                      uc = UnitLinearCast.Product(Id,
                                                        (std1),
-                                                       iu[idx] as IUnitLinearCast,
+                                                       iu2[idx] as IUnitLinearCast,
                                                        IgnoreSetoff);
                      // Product may return null; such a pair is dropped.
                      if (uc != null)
@@ -1314,14 +1314,14 @@ namespace Basics
             }
             if (std2 != null)
             {
-               for (int idx = 0; idx < ppu.Length; idx++)
+               for (int idx = 0; idx < iu1.Length; idx++)
                {
                   // Second pass: every linear cast of Unit1 times the standard of Unit2. std1 is
                   // skipped by reference because std1 × std2 was already built in the first pass.
-                  if (std1 != ppu[idx] && ppu[idx] is IUnitLinearCast)
+                  if (std1 != iu1[idx] && iu1[idx] is IUnitLinearCast)
                   {
                      uc = UnitLinearCast.Product(Id,
-                                                       ppu[idx] as IUnitLinearCast,
+                                                       iu1[idx] as IUnitLinearCast,
                                                        std2,
                                                        IgnoreSetoff);
                      if (uc != null)
@@ -1338,17 +1338,17 @@ namespace Basics
          {
             // Every linear cast of Unit1 times every linear cast of Unit2, n × m products.
             // Non-linear casts on either side are skipped.
-            for (int idx1 = 0; idx1 < ppu.Length; idx1++)
+            for (int idx1 = 0; idx1 < iu1.Length; idx1++)
             {
-               if (ppu[idx1] is IUnitLinearCast)
+               if (iu1[idx1] is IUnitLinearCast)
                {
-                  for (int idx2 = 0; idx2 < iu.Length; idx2++)
+                  for (int idx2 = 0; idx2 < iu2.Length; idx2++)
                   {
-                     if ((iu[idx2] is IUnitLinearCast))
+                     if ((iu2[idx2] is IUnitLinearCast))
                      {
                         uc = UnitLinearCast.Product(Id,
-                                                          ppu[idx1] as IUnitLinearCast,
-                                                          iu[idx2] as IUnitLinearCast,
+                                                          iu1[idx1] as IUnitLinearCast,
+                                                          iu2[idx2] as IUnitLinearCast,
                                                           IgnoreSetoff);
                         if (uc != null)
                            if (SuppressSimilarUnits)
