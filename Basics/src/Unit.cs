@@ -1364,9 +1364,7 @@ namespace Basics
 
          // Cast 0 becomes the standard through the constructor. With no usable product, the unit
          // holds only the SI cast of Id.
-         Unit pdu = new Unit(Id, al_Unit.ToArray(typeof(IUnitCast)) as IUnitCast[]);
-
-         return pdu;
+         return new Unit(Id, al_Unit.ToArray(typeof(IUnitCast)) as IUnitCast[]);
       }
 
       /// <summary>
