@@ -1085,10 +1085,9 @@ namespace Basics
       /// <returns>SI value as string in unit base.</returns>
       static public string UnitStringFromSI(double SI, IUnitCast uc)
       {
-         double ufsi = uc.FromSI(SI);
          // The result is value, a space and the short name. SI 0.5 with NoneFraction's "%" cast
          // (×100, format "0.##") gives "50 %".
-         return ufsi.ToString(uc != null ? uc.Format : "") + (uc != null ? " " + uc.ShortName : "");
+         return uc.FromSI(SI).ToString(uc != null ? uc.Format : "") + (uc != null ? " " + uc.ShortName : "");
       }
 
       /// <summary>
@@ -1105,13 +1104,11 @@ namespace Basics
          // A non-blank Format overrides the cast's format; otherwise the cast's format is used.
          if (!Format.IsNullOrTrimmedEmpty())
          {
-            double ufsi = uc.FromSI(SI);
-            return ufsi.ToString(Format) + su;
+            return uc.FromSI(SI).ToString(Format) + su;
          }
          else
          {
-            double ufsi = uc.FromSI(SI);
-            return ufsi.ToString(uc != null ? uc.Format : Format) + su;
+            return uc.FromSI(SI).ToString(uc != null ? uc.Format : Format) + su;
          }
       }
 
