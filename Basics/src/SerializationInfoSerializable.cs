@@ -312,7 +312,7 @@ namespace Basics {
       public void AddValue(string name, Type[] val) {
         this.BinWriter.Write(name);
         this.BinWriter.Write(val.Length);
-        for (int i=0; i<val.Length; i++) {if (val[i] == null) this.BinWriter.Write("NN"); else this.BinWriter.Write(val[i].FullName + "," + val[i].Assembly.GetName().Name);}
+        for (int i=0; i<val.Length; i++) {if (val[i] == null) this.BinWriter.Write(RecurSerializable_BinaryFormatter.s_Null); else this.BinWriter.Write(val[i].FullName + "," + val[i].Assembly.GetName().Name);}
       }
       //---------------------------------------------------------------
       //---------------------------- Singles --------------------------
