@@ -32,14 +32,14 @@ namespace Basics {
     }
     // CopyFrom
     public void DWordsCopyFrom(UInt16[] DWordsFrom, int StartIndexFrom, int StartIndexTo, int Length) {
-      UInt16 pom;
+      UInt16 DWord;
       int ix = StartIndexTo + StartIndexTo;
       for(int i = 0; i < Length; i++) {
-        pom = DWordsFrom[StartIndexFrom + i];
+        DWord = DWordsFrom[StartIndexFrom + i];
         // Stores low byte first, matching BitConverter on little-endian machines; on a big-endian
         // host reads and writes would disagree.
-        _Bytes[ix++] = (byte)(pom & 0xFF);
-        _Bytes[ix++] = (byte)((pom >> 8) & 0xFF); } }
+        _Bytes[ix++] = (byte)(DWord & 0xFF);
+        _Bytes[ix++] = (byte)((DWord >> 8) & 0xFF); } }
     public void DWordsCopyFrom(UInt16[] DWordsFrom) {
       // Copies only as many words as both sides hold, so a longer source is cut off at Length.
       DWordsCopyFrom(DWordsFrom, 0, 0, Math.Min(DWordsFrom.Length,Length)); }
