@@ -115,10 +115,10 @@ namespace Basics
             // another instance of that class replaces the earlier one.
             String ObjType = typeof(T).FullName;
             if (FileHandlerList[ObjType] == null) FileHandlerList[ObjType] = new ArrayList();
-            Type FileHanlerType = FileHandler.GetType();
+            Type FileHandlerType = FileHandler.GetType();
             // The result is checked against null afterwards, so First here is expected to yield
             // null when nothing matches.
-            IFileHandler<T> fh = GetKnown<T>().First(fhx => FileHanlerType == fhx.GetType());
+            IFileHandler<T> fh = GetKnown<T>().First(fhx => FileHandlerType == fhx.GetType());
             if (fh != null) FileHandlerList[ObjType].Remove(fh);
             // A replacement handler goes to the end of the list, so it loses its earlier position.
             FileHandlerList[ObjType].Add(FileHandler);
