@@ -69,13 +69,13 @@ namespace Basics
         /// <summary>
         /// List of exceptions.
         /// </summary>
-        public Exception[] Exceptions { get { return al_Exceptions.ToArray() as Exception[]; } }
+        public Exception[] Exceptions { get { return al_Exceptions.ToArray(); } }
         /// <summary>
         /// An exception of the list of exceptions to a specific (readonly) index.
         /// </summary>
         /// <param name="index">The index to access the exception.</param>
         /// <returns>The exception.</returns>
-        public Exception this[int index] { get { return al_Exceptions[index] as Exception; } }
+        public Exception this[int index] { get { return al_Exceptions[index]; } }
         /// <summary>
         /// Number of exceptions currently stored.
         /// </summary>
