@@ -178,8 +178,7 @@ namespace Basics
         /// <returns>The unit id retreived from the serialization collection.</returns>
         public static IUnitId GetUnitId(this ISerializationInfo info, string prefix)
 		{
-            IUnitId RefExDefOut = GetValue<IUnitId>(info, prefix);
-		    return RefExDefOut.ToPreDef(false);
+		    return GetValue<IUnitId>(info, prefix).ToPreDef(false);
 		}
     }
 }
