@@ -1535,14 +1535,13 @@ namespace Basics
       /// <returns>Unit squared.</returns>
       static public IUnit UnitSquare(IUnitId Id, IUnit Unit, bool IgnoreSetoff)
       {
-         IUnitId newId = Id;
          // Each cast is multiplied only by itself, so m and cm give m² and cm² but no m·cm. Cast 0
          // becomes the standard.
          IUnitCast[] newCasts = Unit.Casts.Convert(ucx => UnitLinearCast.Product(Id,
                                                             ucx as IUnitLinearCast,
                                                             ucx as IUnitLinearCast,
                                                             IgnoreSetoff));
-         return new Unit(newId, newCasts);
+         return new Unit(Id, newCasts);
       }
 
       /// <summary>
@@ -1563,7 +1562,6 @@ namespace Basics
       /// <returns>Unit cubed.</returns>
       static public IUnit UnitCubic(IUnitId Id, IUnit Unit, bool IgnoreSetoff)
       {
-         IUnitId newId = Id;
          // The cube is built as (c × c) × c, with the same Id for the inner product.
          IUnitCast[] newCasts = Unit.Casts.Convert(ucx => UnitLinearCast.Product(Id,
                                                             UnitLinearCast.Product(Id,
@@ -1573,7 +1571,7 @@ namespace Basics
                                                             ucx as IUnitLinearCast,
                                                             IgnoreSetoff));
 
-         return new Unit(newId, newCasts);
+         return new Unit(Id, newCasts);
       }
 
       #endregion
