@@ -268,7 +268,7 @@ namespace Basics {
 				if (oldUnitsUsed != null) {
 					for (int k = 0; k < loadedUnits.Length; k++) {
 						Id = loadedUnits[k].Id;
-						newUnit = oldUnitsUsed.First<IUnit>(uux => uux.Id.CompareTo(Id) == 0);
+						newUnit = oldUnitsUsed.First<IUnit>(ux => ux.Id.CompareTo(Id) == 0);
 						if (newUnit != null)
 							RecurSerializable.Copy(newUnit, loadedUnits[k]);
 					}// for casts
@@ -277,11 +277,11 @@ namespace Basics {
 				// Accumulating system mode:
 				ArrayList newUnit_list = new ArrayList();
 				if (Units_ != null) newUnit_list.AddRange(Units_);
-				for (int luk = 0; luk < loadedUnits.Length; luk++) {
-					Id = loadedUnits[luk].Id;
+				for (int k = 0; k < loadedUnits.Length; k++) {
+					Id = loadedUnits[k].Id;
 					newUnit = Units_.First<IUnit>(ux => ux.Id.CompareTo(Id) == 0);
-					if (newUnit != null) RecurSerializable.Copy(newUnit, loadedUnits[luk]);
-					else newUnit_list.Add(loadedUnits[luk]);
+					if (newUnit != null) RecurSerializable.Copy(newUnit, loadedUnits[k]);
+					else newUnit_list.Add(loadedUnits[k]);
 				}
 				Units_ = newUnit_list.ToArray(typeof(IUnit)) as IUnit[];
 			}
