@@ -57,11 +57,11 @@ namespace Resources
         // "Resources.Icons.ArrowUp.ico". If no such resource exists, GetManifestResourceStream
         // returns null, the Icon constructor then throws, and the catch below reports the failure
         // with the requested name.
-        using(Stream strem = ResourceAssembly.GetManifestResourceStream("Resources.Icons." + Name + suffix))
+        using(Stream stream = ResourceAssembly.GetManifestResourceStream("Resources.Icons." + Name + suffix))
         {
           // Every call builds a new Icon from the stream. Nothing is cached, so two calls for the
           // same name return two separate objects.
-          Icon result = new Icon(strem);
+          Icon result = new Icon(stream);
           // The counter goes up only after the Icon was built. A failed lookup throws before this
           // line and is never counted.
           IconsRequested_++;
