@@ -42,7 +42,7 @@ namespace BasicsWinCtrl
         /// </summary>
         public static ulong ToUInt64(this byte[] Bytes, int Index)
         {
-            return BitConverter.IsLittleEndian ? BitConverter.ToUInt64(Bytes, Index) : (ulong)Bytes.ToUInt48(Index) | ((ulong)Bytes[Index + 6] << 48) | ((ulong)Bytes[Index + 7] << 56);
+            return BitConverter.IsLittleEndian ? BitConverter.ToUInt64(Bytes, Index) : Bytes.ToUInt48(Index) | ((ulong)Bytes[Index + 6] << 48) | ((ulong)Bytes[Index + 7] << 56);
         }
 
         /// <summary>

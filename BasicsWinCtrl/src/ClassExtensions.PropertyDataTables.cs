@@ -903,7 +903,7 @@ namespace BasicsWinCtrl
             // such properties before any numeric branch is tried. Nullable value types such as
             // int? are assignable from their underlying type and are parsed like it.
             if (PropertyType.IsAssignableFrom(typeof(string)))
-                return (ValueFrom as String);
+                return ValueFrom;
             else if (PropertyType.IsAssignableFrom(typeof(double)))
             {
                 double Result = double.NaN;
