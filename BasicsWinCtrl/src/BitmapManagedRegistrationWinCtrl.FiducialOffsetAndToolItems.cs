@@ -447,7 +447,7 @@ namespace BasicsWinCtrl
         private Bitmap xxx_FiducialFit_Image(IconSize IconSize)
         {
             return BitmapPointSelector.PointTypes.FiducialGeneral.ToPointerStyle().ToIcon().ToBitmap(IconSize)
-                   .Overlay((FiducialFitMode == FiducialFitModes.None ? Empty : OverlayNew1).ToBitmap(IconSize).TransformHue(Color.Yellow, Color.Red).MakeTransparent(0.5f)) as Bitmap;
+                   .Overlay((FiducialFitMode == FiducialFitModes.None ? Empty : OverlayNew1).ToBitmap(IconSize).TransformHue(Color.Yellow, Color.Red).MakeTransparent(0.5f));
         }
 
         private void xxx_FiducialFit_Update()
@@ -534,7 +534,7 @@ namespace BasicsWinCtrl
         private void xxx_BitmapPathSelector_Update()
         {
             // The cast to a nullable type lets a missing selector fall back to the PanCenter icon.
-            Image Image = ((BitmapPathSelector.Shapes?)BitmapPathSelector?.Shape ?? BitmapPathSelector.Shapes.PanCenter).ToIcon().ToBitmap(ComboBoxItemIconSize);
+            Image Image = (BitmapPathSelector?.Shape ?? BitmapPathSelector.Shapes.PanCenter).ToIcon().ToBitmap(ComboBoxItemIconSize);
             const string ToolTipTextStem = "Path selector\nAssign image path.\nClick to enable path editing.\n\n";
             string ToolTipText = ToolTipTextStem;
             if (tssi_BitmapPathSelector != null)
