@@ -100,19 +100,19 @@ namespace BasicsWinCtrl {
       case BitmapManagedComparerSensitivityBatchModes.BitmapComparerMappingType:
         return (Resources.Icons.PreDef.DeltaBlue.ToBitmap(Size).TransformHue(Color.Blue, Color.Red));
       case BitmapManagedComparerSensitivityBatchModes.BitmapComparerMappingParameter:
-        return (Resources.Icons.PreDef.DeltaBlue.ToBitmapOverlay(Size, 0.8f, ContentAlignment.TopRight).TransformHue(Color.Blue, Color.Red).Overlay(Resources.Icons.PreDef.Settings2.ToBitmap(Size), 0.5f, ContentAlignment.BottomLeft) as Bitmap);
+        return (Resources.Icons.PreDef.DeltaBlue.ToBitmapOverlay(Size, 0.8f, ContentAlignment.TopRight).TransformHue(Color.Blue, Color.Red).Overlay(Resources.Icons.PreDef.Settings2.ToBitmap(Size), 0.5f, ContentAlignment.BottomLeft));
       case BitmapManagedComparerSensitivityBatchModes.BitmapConvolutionFilterType:
         return (Resources.Icons.PreDef.ConvolutionFilter.ToBitmap(Size));
       case BitmapManagedComparerSensitivityBatchModes.BitmapConvolutionFilterParameter:
-        return (Resources.Icons.PreDef.ConvolutionFilter.ToBitmap(Size).Overlay(Resources.Icons.PreDef.Settings2.ToBitmap(Size), 0.5f, ContentAlignment.BottomLeft) as Bitmap);
+        return (Resources.Icons.PreDef.ConvolutionFilter.ToBitmap(Size).Overlay(Resources.Icons.PreDef.Settings2.ToBitmap(Size), 0.5f, ContentAlignment.BottomLeft));
       case BitmapManagedComparerSensitivityBatchModes.DataGeneratorType:
         return (Resources.Icons.PreDef.Sensitivity.ToBitmap(Size).TransformHue(Color.Red, Color.Blue));
       case BitmapManagedComparerSensitivityBatchModes.DataGeneratorParameter:
-        return (Resources.Icons.PreDef.Sensitivity.ToBitmapOverlay(Size, 0.8f, ContentAlignment.TopRight).TransformHue(Color.Red, Color.Blue).Overlay(Resources.Icons.PreDef.Settings2.ToBitmap(Size), 0.5f, ContentAlignment.BottomLeft) as Bitmap);
+        return (Resources.Icons.PreDef.Sensitivity.ToBitmapOverlay(Size, 0.8f, ContentAlignment.TopRight).TransformHue(Color.Red, Color.Blue).Overlay(Resources.Icons.PreDef.Settings2.ToBitmap(Size), 0.5f, ContentAlignment.BottomLeft));
       case BitmapManagedComparerSensitivityBatchModes.BitmapInterpolationMode:
         return (Resources.Icons.PreDef.PixelInterpolationAverage.ToBitmap(Size));
       case BitmapManagedComparerSensitivityBatchModes.SensitivitySamplesPerParameter:
-        return (Resources.Icons.PreDef.Sensitivity.ToBitmapOverlay(Size, 0.8f, ContentAlignment.TopRight).TransformHue(Color.Red, Color.Blue).Overlay(Resources.Icons.PreDef.Numbers123.ToBitmap(Size), 0.5f, ContentAlignment.BottomLeft) as Bitmap);
+        return (Resources.Icons.PreDef.Sensitivity.ToBitmapOverlay(Size, 0.8f, ContentAlignment.TopRight).TransformHue(Color.Red, Color.Blue).Overlay(Resources.Icons.PreDef.Numbers123.ToBitmap(Size), 0.5f, ContentAlignment.BottomLeft));
       }
 
       // Modes without their own icon get the empty icon, so the result is never left unset.
