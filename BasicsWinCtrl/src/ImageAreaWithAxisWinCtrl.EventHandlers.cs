@@ -452,13 +452,13 @@ namespace BasicsWinCtrl {
     private void ButtonUndo_Click(object ss,EventArgs ee) {
       // Shift jumps 10 steps, capped at the available history. With 3 undo entries, Shift+click
       // undoes 3.
-      var n=(int)(ModifierKeys == Keys.Shift ? 10 : 1).Min (CoordinateSystemUndoRedo.Length_Undo);
+      var n=(ModifierKeys == Keys.Shift ? 10 : 1).Min (CoordinateSystemUndoRedo.Length_Undo);
       Undo (n);
     }
 
     private void ButtonRedo_Click(object ss,EventArgs ee) {
       // Same rule as undo, capped by the number of redo entries.
-      var n=(int)(ModifierKeys == Keys.Shift ? 10 : 1).Min (CoordinateSystemUndoRedo.Length_Redo);
+      var n=(ModifierKeys == Keys.Shift ? 10 : 1).Min (CoordinateSystemUndoRedo.Length_Redo);
       Redo (n);
     }
 
