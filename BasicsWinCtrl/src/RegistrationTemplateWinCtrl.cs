@@ -84,7 +84,7 @@ namespace BasicsWinCtrl
                 // The ~ operator on ArrayReadOnlyScalar yields the underlying array that is
                 // stored. The change event fires only after the new array is in place, so handlers
                 // read the new items.
-                RotateFlipItems_ = (UserInterfaceItem<RotateFlipType[]>[])~value;
+                RotateFlipItems_ = ~value;
                 // The sender is the class type, not an instance, because the list is shared by
                 // every editor.
                 RotateFlipItemsChanged?.Invoke(typeof(RegistrationTemplateWinCtrl), EventArgs.Empty);
@@ -106,7 +106,7 @@ namespace BasicsWinCtrl
             {
                 // This setter has no null fallback, so assigning null stores whatever ~null
                 // yields, and handlers are still notified.
-                ContentAlignmentItems_ = (UserInterfaceItem<ContentAlignment[]>[])~value;
+                ContentAlignmentItems_ = ~value;
                 ContentAlignmentItemsChanged?.Invoke(typeof(RegistrationTemplateWinCtrl), EventArgs.Empty);
             }
         }
@@ -166,7 +166,7 @@ namespace BasicsWinCtrl
             RT.PatternAssignmentMode = RegistrationTemplate.PatternAssignmentModes.Pattern;
             // RT.BlobDetector is replaced by the default for the reference's bitmap type, so the
             // BDC composite built above never reaches the returned template.
-            RT.BlobDetector = BasicsWinCtrl.BitmapManagedTool_Registration.BlobDetectorCompositeDefault((BitmapTypes?)Reference?.BitmapType ?? default(BitmapTypes));
+            RT.BlobDetector = BasicsWinCtrl.BitmapManagedTool_Registration.BlobDetectorCompositeDefault(Reference?.BitmapType ?? default(BitmapTypes));
             return RT;
         }
         /// <summary>
