@@ -229,8 +229,8 @@ namespace BasicsWinCtrl
 				un_StatIterations.Location = ppLocationOutside;
 			}
 			// The parameter panel is shown only if requested and there is data to show.
-			var oppFalse = ShowOptimizerParmeters && pog_ParameterPanel.Data != null;
-			if (oppFalse)
+			var showParameterPanel = ShowOptimizerParmeters && pog_ParameterPanel.Data != null;
+			if (showParameterPanel)
 			{
 				if (ShowAutoSearchMax)
 				{
