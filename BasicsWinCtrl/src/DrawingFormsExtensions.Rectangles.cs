@@ -416,17 +416,17 @@ namespace BasicsWinCtrl
 		static public Rectangle ToEnvelope(this Rectangle rec1, params Rectangle[] rec2)
 		{
 			// With an empty params array the result is the normalized rec1.
-			var anfg=rec1.Normalize();
+			var envelope=rec1.Normalize();
 			for (int i = 0; i < rec2.Length; i++)
 			{
 				var rec=(rec2[i]).Normalize();
-				anfg= 
-					new Point(Math.Min(anfg.Left,rec.Left),Math.Min(anfg.Top,rec.Top)).
+				envelope= 
+					new Point(Math.Min(envelope.Left,rec.Left),Math.Min(envelope.Top,rec.Top)).
 					ToRectangle(
-						new Point(Math.Max(anfg.Right,rec.Right),Math.Max(anfg.Bottom,rec.Bottom))
+						new Point(Math.Max(envelope.Right,rec.Right),Math.Max(envelope.Bottom,rec.Bottom))
 						);
 			}
-			return anfg;
+			return envelope;
 		}
 		
 
