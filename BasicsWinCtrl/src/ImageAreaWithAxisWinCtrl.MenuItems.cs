@@ -127,8 +127,8 @@ namespace BasicsWinCtrl
             var vis = AxisVisible;
             var tsmi = ToolStripMenuItemNew (vis.ToImage (ToolStripMenuItemIconSize), "Visible axes");
             var tsic2 = tsmi.DropDownItems;
-            var mize = (AlignmentDirection[])Enum.GetValues (typeof (AlignmentDirection));
-            tsic2.AddRange (mize.Convert (adx =>
+            var directions = (AlignmentDirection[])Enum.GetValues (typeof (AlignmentDirection));
+            tsic2.AddRange (directions.Convert (adx =>
                 ToolStripMenuItemNew (
                     adx.ToIconAxis ().ToBitmap (ToolStripMenuItemIconSize),
                     adx.DisplayName (), (ss, ee) =>
