@@ -202,8 +202,7 @@ namespace BasicsWinCtrl
 			var wh = (w - dx) / 2;
 			asm_AutoSearchMax.UnitNumberWinCtrlWidth = w;
 			int yBottom = db.Bottom, xLeft = db.Left;
-			var sa = ShowAutoSearchStatistics;
-			if (sa)
+			if (ShowAutoSearchStatistics)
 			{
 				un_StatError.Width = w;
 				un_StatSpatialSensitivity.Width = w;

@@ -68,8 +68,7 @@ namespace BasicsWinCtrl
           // array is first created.
           OptimizersAvailableDefault_.Iterate(x => x.DefaultPropertiesReinstantiate());
         }
-        var OA = OptimizersAvailableDefault_;
-        return OA;
+        return OptimizersAvailableDefault_;
       }
     }
     /// <summary>Default available optimizers in all UN-CTRL classes.</summary>
