@@ -1106,8 +1106,7 @@ namespace BasicsWinCtrl
 		{
 			// Integer corners go through ICoordinateTransition and produce a float rectangle in
 			// image coordinates.
-			RectangleF recFimage = trans.ImagePointFrom(rec.TopLeft()).ToRectangle(trans.ImagePointFrom(rec.BottomRight()));
-			return recFimage;
+			return trans.ImagePointFrom(rec.TopLeft()).ToRectangle(trans.ImagePointFrom(rec.BottomRight()));
 		}
 		#endregion // COMPATIBILITY
 		#endregion // RectangleF
