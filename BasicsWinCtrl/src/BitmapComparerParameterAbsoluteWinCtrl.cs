@@ -33,6 +33,7 @@ namespace BasicsWinCtrl
         public BitmapComparerParameterAbsoluteWinCtrl(BitmapComparerParameterAbsolute Parameter)
         {
             Parameter_ = Parameter;
+            Parameter_.DataModified += Parameter_DataModified;
 
             // Buttons
             bt_ToleranceMode = new ButtonWinCtrl();

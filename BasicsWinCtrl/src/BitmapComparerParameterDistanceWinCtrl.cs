@@ -11,6 +11,7 @@ namespace BasicsWinCtrl
         public BitmapComparerParameterDistanceWinCtrl(BitmapComparerParameterDistance Parameter)
         {
             Parameter_ = Parameter;
+            Parameter_.DataModified += Parameter_DataModified;
 
             bt_ToleranceMode = new ButtonWinCtrl();
             bt_ToleranceMode.ImagePadding = ButtonImagePadding;

@@ -53,6 +53,7 @@ namespace BasicsWinCtrl
         public BitmapComparerParameterGammaWinCtrl(BitmapComparerParameterGamma Parameter)
         {
             Parameter_ = Parameter;
+            Parameter_.DataModified += Parameter_DataModified;
 
             bt_ToleranceMode = new ButtonWinCtrl();
             bt_ToleranceMode.ImagePadding = ButtonImagePadding;
