@@ -42,9 +42,9 @@ namespace BasicsWinCtrl
 						Action<BitmapRegionSelector> ir_Registrator_Frame_Assign = new Action<BitmapRegionSelector>((brsx) =>
 						{
 							ir_Registrator.Frame = brsx;
-							// When the reference already has frames they are all replaced by this
-							// single one; only the other branch keeps the rest of the array.
-							if (BitmapManagedReference.Frames.Length > 0)
+							// A reference without frames gets this single one; otherwise it
+							// replaces the first frame and the rest of the array is kept.
+							if (BitmapManagedReference.Frames.Length == 0)
 								BitmapManagedReference.Frames = new[] { ir_Registrator.Frame };
 							else
 							{
@@ -227,7 +227,7 @@ namespace BasicsWinCtrl
 										ir_Registrator.Frame = brs;
 										// Same frame-array update as the assign action above,
 										// repeated here for the pasted selector.
-										if (BitmapManagedReference.Frames.Length > 0)
+										if (BitmapManagedReference.Frames.Length == 0)
 											BitmapManagedReference.Frames = new[] { ir_Registrator.Frame };
 										else
 										{
