@@ -75,7 +75,7 @@ namespace BasicsWinCtrl
 
           // Scroll compensation only matters when the parent can scroll or the image outgrows it;
           // with neither, the view stays where it is.
-          if ((ClientParentControl != null && ClientParentControl.AutoScroll) || ClientControl.Size.Exceeds(ClientParentControl.ClientSize))
+          if (ClientParentControl != null && (ClientParentControl.AutoScroll || ClientControl.Size.Exceeds(ClientParentControl.ClientSize)))
           {
             // Keeps the image point under the focus at the same screen position: its client offset
             // scales by the new/old factor ratio, e.g. offset 100 at 1.0 going to 2.0 becomes 200,
@@ -135,8 +135,8 @@ namespace BasicsWinCtrl
       private void UpdateAutoFitImage(BitmapManagedTool_AutoFitModes AutoFitMode)
       {
         // Reentry guard: the fit changes the factor and AutoScroll, which can fire size events
-        // that call back here.
-        if (UpdateAutoFitImageActive)
+        // that call back here. Without a parent UserControl there is nothing to fit to.
+        if (UpdateAutoFitImageActive || ClientParentControl == null)
           return;
         UpdateAutoFitImageActive = true;
         bool ClientParentControl_AutoScroll = ClientParentControl.AutoScroll;
