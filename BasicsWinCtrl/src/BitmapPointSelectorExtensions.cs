@@ -264,15 +264,14 @@ namespace BasicsWinCtrl
                     return PointTypes.FiducialVertical;
                 case PointTypes.FiducialVertical:
                     return PointTypes.FiducialHorizontal;
-                // Unlike the fiducial pair, the IsoCross types rotate through a three-step cycle,
-                // X to Y to Z and back to X. Two size-flipping transforms do not restore the
-                // original type; it takes three to return to the start.
+                // Likewise the in-plane IsoCross directions X (horizontal) and Y (vertical) trade
+                // roles, while Z, normal to the image plane, stays.
                 case PointTypes.IsoCrossX:
                     return PointTypes.IsoCrossY;
                 case PointTypes.IsoCrossY:
-                    return PointTypes.IsoCrossZ;
-                case PointTypes.IsoCrossZ:
                     return PointTypes.IsoCrossX;
+                case PointTypes.IsoCrossZ:
+                    return PointTypes.IsoCrossZ;
                 default: return Type;
             }
         }
