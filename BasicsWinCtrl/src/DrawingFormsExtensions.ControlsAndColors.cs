@@ -678,13 +678,13 @@ namespace BasicsWinCtrl {
         /// <summary>
         /// Filter a collection
         /// </summary>
-        public static DataRowCollection[] Filter(this DataRowCollection Objects, Func<DataRow, bool> Query) {
+        public static DataRow[] Filter(this DataRowCollection Objects, Func<DataRow, bool> Query) {
             ArrayList ObjectsFiltered = new ArrayList();
             for (int i = 0; i < Objects.Count; i++) {
                 // Query is called once per row, in collection order.
                 if (Query(Objects[i])) ObjectsFiltered.Add(Objects[i]);
             }
-            return ObjectsFiltered.ToArray(typeof(DataRowCollection)) as DataRowCollection[];
+            return ObjectsFiltered.ToArray(typeof(DataRow)) as DataRow[];
         }
 
         /// <summary>
