@@ -588,11 +588,11 @@ namespace BasicsWinCtrl {
             // new bitmap
             Bitmap Bitmap = new Bitmap(RectangleBitmapSize.Width, RectangleBitmapSize.Height);
             Graphics g = Graphics.FromImage(Bitmap);
-            // The foreground is drawn first and the background over it, so where they overlap the
-            // background cursor covers the foreground.
-            CursorForeground.Draw(g, ToRectangle(Point(RectangleBitmapSize, Align), CursorForeground.Size, Align));
-            // Both cursors are centred on the same point of the canvas.
+            // The background is drawn first and the foreground over it, so where they overlap the
+            // foreground cursor covers the background.
             CursorBackGround.Draw(g, ToRectangle(Point(RectangleBitmapSize, Align), CursorBackGround.Size, Align));
+            // Both cursors are centred on the same point of the canvas.
+            CursorForeground.Draw(g, ToRectangle(Point(RectangleBitmapSize, Align), CursorForeground.Size, Align));
 
             // return cursor
             return new Cursor(Bitmap.GetHicon());
