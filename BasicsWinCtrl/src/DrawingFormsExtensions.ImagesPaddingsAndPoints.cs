@@ -294,23 +294,24 @@ namespace BasicsWinCtrl {
       }
 
       /// <summary>
-      /// Shift moves the content box while keeping its total padding. Horizontal moves it right by
-      /// taking from Left and adding to Right. A positive Vertical adds to Top and takes from
-      /// Bottom, which moves the content down.
+      /// Shift moves the content box while keeping its total padding. A positive Horizontal adds to
+      /// Left and takes from Right, which moves the content right. A positive Vertical adds to Top
+      /// and takes from Bottom, which moves the content down.
       /// </summary>
       public static Padding Shift(this Padding pd, int Horizontal, int Vertical) {
-        return new Padding(pd.Left-Horizontal, pd.Top + Vertical, pd.Right + Horizontal, pd.Bottom - Vertical);
+        return new Padding(pd.Left + Horizontal, pd.Top + Vertical, pd.Right - Horizontal, pd.Bottom - Vertical);
       }
 
       /// <summary>
-      /// Any direction other than the four named ones returns pd unchanged.
+      /// Moves the content by Amount towards Direction. Any direction other than the four named
+      /// ones returns pd unchanged.
       /// </summary>
       public static Padding Shift(this Padding pd, int Amount, AlignmentDirection Direction) {
         switch (Direction) {
           case AlignmentDirection.Right: return pd.Shift(  Amount, 0);
           case AlignmentDirection.Left:  return pd.Shift(- Amount, 0);
-          case AlignmentDirection.Top:   return pd.Shift(0,   Amount);
-          case AlignmentDirection.Bottom:return pd.Shift(0, - Amount);
+          case AlignmentDirection.Top:   return pd.Shift(0, - Amount);
+          case AlignmentDirection.Bottom:return pd.Shift(0,   Amount);
           default: return pd;
         }
       }
