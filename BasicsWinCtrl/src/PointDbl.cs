@@ -82,9 +82,7 @@ namespace BasicsWinCtrl
         /// <returns></returns>
         public static implicit operator PointDbl(System.Drawing.Point pt)
         {
-            // Unlike the Point constructor below, this implicit conversion divides each coordinate
-            // by 255.0, so (510, 255) becomes (2, 1).
-            return new PointDbl(pt.X / 255.0, pt.Y / 255.0);
+            return new PointDbl(pt.X, pt.Y);
         }
 
         /// <summary>
@@ -290,8 +288,7 @@ namespace BasicsWinCtrl
             if (obj is System.Drawing.Point)
             {
                 System.Drawing.Point pt2 = (System.Drawing.Point)obj;
-                // Point coordinates are compared as stored, without the division by 255.0 that the
-                // implicit conversion applies.
+                // Point coordinates are compared as stored, as the implicit conversion keeps them.
                 int result = X.CompareTo((double)pt2.X);
                 if (result != 0) return result;
                 return Y.CompareTo((double)pt2.Y);
