@@ -71,13 +71,14 @@ namespace BasicsWinCtrl
         static public Pen GetPen(this ISerializationInfo info, string prefix)
         {
             prefix += "_";
-            // Reading restores the colour first, then DashStyle before DashPattern. Keep this
-            // order, since assigning a pattern after the style leaves the custom pattern in
-            // effect.
+            // Values are read in the order they were written, but the style is assigned after the
+            // pattern: assigning a pattern sets the style to Custom, and the stored style then
+            // keeps the pattern only when it is Custom itself.
             Pen pen = new Pen(GetColor(info, prefix + 1.ToString()));
-            pen.DashStyle = (System.Drawing.Drawing2D.DashStyle)(info.GetInt32(prefix + 2.ToString()));
+            System.Drawing.Drawing2D.DashStyle DashStyle = (System.Drawing.Drawing2D.DashStyle)(info.GetInt32(prefix + 2.ToString()));
             pen.Width = info.GetSingle(prefix + 3.ToString());
             pen.DashPattern = info.GetValue(prefix + 4.ToString(), typeof(float[])) as float[];
+            pen.DashStyle = DashStyle;
             pen.DashOffset = info.GetSingle(prefix + 5.ToString());
             return pen;
         }
