@@ -104,9 +104,9 @@ namespace Numerics
             // The order is capped so that at most one coefficient is fitted per sample point.
             order = Math.Min(order, x.Length - 1);
 
-            // The normal equations need power sums up to x^(2 order - 1); for order 2 that gives M
-            // = 4 sums.
-            int M = 2 * order;                       // quadratische Residuen erfordern doppelten Polynomondrade
+            // The normal equations need power sums up to x^(2 order - 2) for the polynomial and up
+            // to x^4 for the denominator terms (q[4]), so at least M = 5 sums.
+            int M = Math.Max(2 * order, 5);                      // quadratische Residuen erfordern doppelten Polynomondrade
 
             var g = new double[M];
             var h = new double[M];
@@ -149,8 +149,6 @@ namespace Numerics
                 A[order, j] = h[j + 1];
                 A[order + 1, j] = h[j + 2];
             }
-            // q[4] needs M >= 5, which means order >= 3; for order 2 this index is past the end of
-            // q.
             A[order, order] = -q[2];
             A[order, order + 1] = -q[3];
             A[order + 1, order] = -q[3];
