@@ -10,9 +10,9 @@ namespace BasicsWinCtrl
             DicomTagDefinition DicomTagDefinition = null;
             uint uiGroup = 0;
             uint uiElement = 0;
-            // Both group and element must parse as decimal uint; if either fails, the method
-            // returns null without consulting any catalogue.
-            if (uint.TryParse(Tag.Group, out uiGroup) && uint.TryParse(Tag.Element, out uiElement))
+            // Both group and element must parse as hexadecimal uint, as the tag writes them; if
+            // either fails, the method returns null without consulting any catalogue.
+            if (uint.TryParse(Tag.Group, System.Globalization.NumberStyles.HexNumber, null, out uiGroup) && uint.TryParse(Tag.Element, System.Globalization.NumberStyles.HexNumber, null, out uiElement))
             {
                 // The application's own catalogue takes precedence; the parser dictionary is only
                 // a fallback for tags it does not define.
