@@ -165,6 +165,17 @@ namespace Basics
         {
             UnitSystem = Basics.UnitSystem.Default; 
         }
+        /// <summary>
+        /// Leaves the static <see cref="Basics.UnitSystem.DefaultChange"/> event and the watched
+        /// units, which would otherwise keep this watcher alive and running.
+        /// </summary>
+        public override void Dispose()
+        {
+            Basics.UnitSystem.DefaultChange -= new EventHandler(UnitSystem_DefaultChange);
+            lock (UnitLock)
+                eh_UnitsWatched_StandardChange_Remove();
+            base.Dispose();
+        }
         private void UnitsWatched_StandardChange(object sender, EventArgs e)
         {
             try

@@ -253,6 +253,7 @@ namespace BasicsWinCtrl
         {
             FontLabelDefaultChanged -= BaseControl_FontLabelDefaultChanged;
             FontHeaderDefaultChanged -= BaseControl_FontHeaderDefaultChanged;
+            UnitWatcher_?.Dispose();
             if (disposing && ToolTip_ != null) ToolTip_.Dispose();
             base.Dispose(disposing);
         }

@@ -432,6 +432,7 @@ using static ClassExtensions;
 		if (disposed) return;
 		disposed = true;
 		Frames_Disconnect ();
+		UnitWatch?.Dispose ();
 		if (es_AssignColorRangeSelectedFrame != null) {
 			es_AssignColorRangeSelectedFrame.Enabled = false;
 			es_AssignColorRangeSelectedFrame.Dispose ();
