@@ -28,7 +28,7 @@ namespace BasicsWinCtrl
         /// Passed as the tag order argument to every header lookup, so only order 0 is ever read.
         /// </summary>
         private const uint TagOrder = 0;
-        private static DicomTagDefinition TagDef_PixelSpacing, TagDef_DoseUnits, TagDef_DoseScaling, TagDef_PixelData;
+        private static DicomTagDefinition TagDef_PixelSpacing, TagDef_DoseUnits, TagDef_DoseScaling, TagDef_BitsAllocated;
         private static string DoseUnit_GY;
         /// <summary>
         /// Tag definitions are resolved by name once, and registering the DICOM decoder lets
@@ -39,7 +39,7 @@ namespace BasicsWinCtrl
             TagDef_PixelSpacing = DicomTags.Tag("Pixel Spacing");
             TagDef_DoseUnits = DicomTags.Tag("Dose Units");
             TagDef_DoseScaling = DicomTags.Tag("Dose Grid Scaling");
-            TagDef_PixelData = DicomTags.Tag("Pixel Data");
+            TagDef_BitsAllocated = DicomTags.Tag("Bits Allocated");
             DoseUnit_GY = "GY";
 
             RegisteredDecoders.Decoders.Add(new DicomDecoder());
@@ -166,13 +166,14 @@ namespace BasicsWinCtrl
                 // absolute dose.
                 if (dicomHeaderParser.GetUnicodeString(TagDef_DoseUnits.GroupId, TagOrder, TagDef_DoseUnits.ElementId, 0).ToUpper() == DoseUnit_GY)
                 {
-                    double DataValue = dicomHeaderParser.GetDouble(TagDef_PixelData.GroupId, TagOrder, TagDef_PixelData.ElementId, 0);
+                    double DataValue = Math.Pow(2, dicomHeaderParser.GetDouble(TagDef_BitsAllocated.GroupId, TagOrder, TagDef_BitsAllocated.ElementId, 0)) - 1;
                     double DoseGridScaling = dicomHeaderParser.GetDouble(TagDef_DoseScaling.GroupId, TagOrder, TagDef_DoseScaling.ElementId, 0);
 
                     DoseUnitId = UnitId.RadiationAbsorbedDose;
                     DoseUnitNamePrefix = "Dose map ";
-                    // The absolute range runs from 0 to the grid scaling times the value read from
-                    // the pixel data tag; a scaling of 0.0001 and a value of 50000 give 0 to 5 Gy.
+                    // The absolute range runs from 0 to the grid scaling times the largest pixel
+                    // value the allocated bits hold, which the bitmap's full channel range stands
+                    // for; a scaling of 0.0001 and 16 bits give 0 to 6.5535 Gy.
                     DoseUnitRange = new RangeScalar((double)0, DoseGridScaling * DataValue);
                 }
 
