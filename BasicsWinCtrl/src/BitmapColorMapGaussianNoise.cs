@@ -88,11 +88,13 @@ namespace BasicsWinCtrl
 
     public override void GetObjectData(string prefix, ISerializationInfo info, IStreamingContext context)
     {
-      // Keys are prefix_1 for the deviation and prefix_2 for the mean, and the base class nests
-      // under prefix_0. SetObjectData must read the same keys.
+      // Keys are prefix_1 for the deviation, prefix_2 for the mean and prefix_3 for the channel
+      // synchronization, and the base class nests under prefix_0. SetObjectData must read the
+      // same keys.
       prefix += "_";
       info.AddValue(prefix + 1.ToString(), StandardDeviation_);
       info.AddValue(prefix + 2.ToString(), Mean_);
+      info.AddValue(prefix + 3.ToString(), SynchronizeChannels_);
       base.GetObjectData(prefix + 0.ToString(), info, context);
     }
 
@@ -101,6 +103,7 @@ namespace BasicsWinCtrl
       prefix += "_";
       StandardDeviation = info.GetSingle(prefix + 1.ToString());
       Mean = info.GetSingle(prefix + 2.ToString());
+      SynchronizeChannels = info.GetBoolean(prefix + 3.ToString());
       base.SetObjectData(prefix + 0.ToString(), info, context);
     }
 
