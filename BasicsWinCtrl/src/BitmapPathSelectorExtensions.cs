@@ -84,9 +84,6 @@ namespace BasicsWinCtrl
             switch ( Shape )
             {
                 case BitmapPathSelector.Shapes.MultiLine:
-                // Ellipses count as a sequence of lines here, so callers that branch on
-                // IsMultiLine handle them like MultiLine.
-                case BitmapPathSelector.Shapes.Elliptical:
                     return true;
             }
             return false;
