@@ -134,9 +134,10 @@ namespace Numerics
     /// </summary>
     public virtual IDifferentiableScalarFunction Inverse
     { get {
-            // Built only from f's inverse and 1 / A, so with A = 0 the factor becomes infinite.
-            return new DifferentiableScalarFunction_CompositeFactorOuter(
-                (FctOuter as IInvertibleScalarFunction).Inverse as IInvertibleScalarFunction, 1 / A )
+            // Solving F = f(A + B / (x - C)) for x gives x = C + B / (f^-1(F) - A), the
+            // reciprocal-linear function with A and C swapped applied outside f's inverse.
+            return new DifferentiableScalarFunction_CompositeReciprocalLinearOuter(
+                (FctOuter as IInvertibleScalarFunction).Inverse as IInvertibleScalarFunction, C, B, A )
             {
                 Range = Range.Map(Fct)
             };
