@@ -58,11 +58,12 @@ namespace Numerics
     {
       get
       {
-        //for IDifferentiableScalarFunction DifferentiableScalarFunction_ReciprocalLinear
-        return new DifferentiableScalarFunction_CompositeFactorInner
+        // Solving F = A + B / (f(x) - C) for x gives x = f^-1(C + B / (F - A)), the
+        // reciprocal-linear function with A and C swapped applied inside f's inverse.
+        return new DifferentiableScalarFunction_CompositeReciprocalLinearInner
         (
           (this.FctInner as IInvertibleScalarFunction).Inverse as IInvertibleScalarFunction,
-          1 / this.A
+          this.C, this.B, this.A
         )
         {
           Range = Range.Map(Fct)
