@@ -179,5 +179,38 @@ namespace FilmQaPro.Tests
             ColorF back = bm.BitmapF[1, 0];
             Assert.Equal(0.25f, back.B, 4);
         }
+
+        [Fact]
+        public void RotateFlip_ByAQuarterTurn_SwapsTheIsoCrossXAndYDirections_AndKeepsZ()
+        {
+            Assert.Equal(BitmapPointSelector.PointTypes.IsoCrossX, BitmapPointSelector.PointTypes.IsoCrossY.RotateFlip(RotateFlipType.Rotate90FlipNone));
+            Assert.Equal(BitmapPointSelector.PointTypes.IsoCrossY, BitmapPointSelector.PointTypes.IsoCrossX.RotateFlip(RotateFlipType.Rotate90FlipNone));
+            Assert.Equal(BitmapPointSelector.PointTypes.IsoCrossZ, BitmapPointSelector.PointTypes.IsoCrossZ.RotateFlip(RotateFlipType.Rotate270FlipNone));
+        }
+
+        [Fact]
+        public void IsMultiLine_HoldsForTheMultiLine_NotForTheEllipse()
+        {
+            Assert.True(BitmapPathSelector.Shapes.MultiLine.IsMultiLine());
+            Assert.False(BitmapPathSelector.Shapes.Elliptical.IsMultiLine());
+        }
+
+        [Fact]
+        public void GaussianNoise_SerializedAndRead_KeepsTheChannelSynchronization()
+        {
+            var map = new BitmapColorMapGaussianNoise(0f, 0.02f, true);
+            var back = (BitmapColorMapGaussianNoise)RecurSerializable.DeserializeFromMem(RecurSerializable.SerializeToMem(map));
+            Assert.True(back.SynchronizeChannels);
+            Assert.Equal(0.02f, back.StandardDeviation);
+        }
+
+        [Fact]
+        public void AutoFitMode_OfAClientWithoutParentUserControl_IsSet_WithoutFitting()
+        {
+            var tool = new BitmapManagedTool_StretchFactor();
+            tool.ClientControl = new System.Windows.Forms.Control();
+            tool.AutoFitMode = BitmapManagedTool_AutoFitModes.Width;
+            Assert.Equal(BitmapManagedTool_AutoFitModes.Width, tool.AutoFitMode);
+        }
     }
 }

@@ -95,5 +95,13 @@ namespace FilmQaPro.Tests
             p = BitmapPathProfileWinCtrl.Profile(Ramp().Bitmap64, s, new BitmapColorTranslationFromColorChannel(ColorChannel.R));
             Assert.Equal(new double[] { 1500, 2500, 3500 }, p);
         }
+
+        [Fact]
+        public void ValueRepresentation_OfPixelData_HasANameAndADescription()
+        {
+            string vr = DicomTags.Tag("Pixel Data").VR;
+            Assert.False(string.IsNullOrEmpty(DicomTags.ValueRepresentationName(vr)));
+            Assert.False(string.IsNullOrEmpty(DicomTags.ValueRepresentationDescription(vr)));
+        }
     }
 }

@@ -144,5 +144,46 @@ namespace FilmQaPro.Tests
             c.Coordinates[0] = 9;
             Assert.Equal(1, p.Coordinates[0]);
         }
+
+        [Fact]
+        public void PaddingShift_MovesTheContentTheWayItNames_KeepingTheTotal()
+        {
+            var pd = new System.Windows.Forms.Padding(5);
+            Assert.Equal(new System.Windows.Forms.Padding(7, 5, 3, 5), pd.Shift(2, 0));
+            Assert.Equal(new System.Windows.Forms.Padding(7, 5, 3, 5), pd.Shift(2, AlignmentDirection.Right));
+            Assert.Equal(new System.Windows.Forms.Padding(5, 3, 5, 7), pd.Shift(2, AlignmentDirection.Top));
+        }
+
+        [Fact]
+        public void DataRowsFilter_ReturnsTheRowsThatMatch()
+        {
+            var table = new System.Data.DataTable();
+            table.Columns.Add("v", typeof(int));
+            for (int i = 0; i < 4; i++) table.Rows.Add(i);
+            System.Data.DataRow[] odd = table.Rows.Filter(r => (int)r["v"] % 2 == 1);
+            Assert.Equal(new[] { 1, 3 }, new[] { (int)odd[0]["v"], (int)odd[1]["v"] });
+            Assert.Equal(2, odd.Length);
+        }
+
+        [Fact]
+        public void PointDbl_FromAPoint_KeepsTheCoordinates()
+        {
+            PointDbl p = new Point(510, 255);
+            Assert.Equal(510, p.X);
+            Assert.Equal(255, p.Y);
+        }
+
+        [Fact]
+        public void Pen_SavedAndRead_KeepsItsDashStyle()
+        {
+            using (var pen = new Pen(Color.Red, 2f) { DashStyle = System.Drawing.Drawing2D.DashStyle.Dash })
+            {
+                byte[] mem = Basics.RecurSerializable.SerializeFlatToMem((p, info, c) => info.AddPen(p + "pen", pen));
+                Pen back = null;
+                Basics.RecurSerializable.DeserializeFlatFromMem(mem, (p, info, c) => back = info.GetPen(p + "pen"));
+                Assert.Equal(System.Drawing.Drawing2D.DashStyle.Dash, back.DashStyle);
+                Assert.Equal(2f, back.Width);
+            }
+        }
     }
 }

@@ -176,5 +176,27 @@ namespace FilmQaPro.Tests
             Assert.Equal(r.Fct(0.3), ((IDifferentiableScalarFunction)r.Clone()).Fct(0.3), 12);
             Assert.Equal(q.Fct(0.3), ((IDifferentiableScalarFunction)q.Clone()).Fct(0.3), 12);
         }
+
+        [Fact]
+        public void Rational2ndOrderFitOfOrderTwoFindsTheDenominator()
+        {
+            // F(x) = (1 + 2 x) / (1 + 0.5 x + 0.1 x^2): a numerator with two coefficients.
+            double[] x = { 0, 0.5, 1, 1.5, 2, 3, 4 };
+            double[] F = Array.ConvertAll(x, v => (1 + 2 * v) / (1 + 0.5 * v + 0.1 * v * v));
+            var f = new DifferentiableScalarFunction_Rational2ndOrder(x, F, 2);
+            Assert.Equal(0.5, f.C1, 9);
+            Assert.Equal(0.1, f.C2, 9);
+        }
+
+        [Fact]
+        public void CompositeReciprocalLinearInversesReturnTheArgument()
+        {
+            // f(u) = 1 + 2 u, with the reciprocal-linear part A = 1, B = 2, C = -3 inside and outside.
+            var f = new DifferentiableScalarFunction_Linear { A = 1, B = 2 };
+            var inner = new DifferentiableScalarFunction_CompositeReciprocalLinearInner(f, 1, 2, -3);
+            var outer = new DifferentiableScalarFunction_CompositeReciprocalLinearOuter(f, 1, 2, -3);
+            Assert.Equal(0.5, inner.Inverse.Fct(inner.Fct(0.5)), 9);
+            Assert.Equal(0.5, outer.Inverse.Fct(outer.Fct(0.5)), 9);
+        }
     }
 }
