@@ -82,7 +82,7 @@ namespace BasicsWinCtrl
         /// <returns></returns>
         public static implicit operator PointDbl(System.Drawing.Point pt)
         {
-            return new PointDbl(pt.X, pt.Y);
+            return new PointDbl(pt);
         }
 
         /// <summary>
