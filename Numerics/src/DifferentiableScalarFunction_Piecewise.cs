@@ -65,9 +65,8 @@ namespace Numerics
             this.dsf = From.dsf.CloneArray() as IDifferentiableScalarFunction[];
             this.fct_x = From.fct_x.CloneSmart();
             this.NumDiffMax_ = From.NumDiffMax_;
-            // This cast requires From.Range_ to be non-null, which a direct constructor call does
-            // not guarantee.
-            this.Range_ = ((ICloneable)From.Range_).Clone() as IRangeScalar;
+            // Range_ is null until the Range setter is called, and then stays null in the clone.
+            this.Range_ = From.Range_.CloneSmart();
             return;
         }
 
