@@ -29,10 +29,9 @@ namespace Numerics
         public DifferentiableScalarFunction_Rational2ndOrder() : base() { }
 
         /// <summary>
-        /// The polynomial instance is shared with the source rather than copied, so editing the
-        /// coefficients of a clone also changes the original.
+        /// copy ctor: the polynomial is cloned, so editing the coefficients of a clone leaves the original.
         /// </summary>
-        public DifferentiableScalarFunction_Rational2ndOrder(DifferentiableScalarFunction_Rational2ndOrder From) : base(From) { P_ = From.P_;  C1_ = From.C1_; C2_ = From.C2_; }
+        public DifferentiableScalarFunction_Rational2ndOrder(DifferentiableScalarFunction_Rational2ndOrder From) : base(From) { P_ = From.P_.Clone() as Polynomial;  C1_ = From.C1_; C2_ = From.C2_; Active_C1 = From.Active_C1; Active_C2 = From.Active_C2; }
 
         /// <summary>
         /// stellt eine Funktion exakt dar
