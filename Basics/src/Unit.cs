@@ -1760,8 +1760,8 @@ namespace Basics
       /// <summary>
       /// Constructor a unit.
       /// </summary>
-      /// <param name="Unit">Unit to be cloned.</param>
-      public Unit(IUnit Unit) : this(Unit.Id, Unit.Format, Unit.Casts)
+      /// <param name="Unit">Unit to be cloned; its casts are cloned too.</param>
+      public Unit(IUnit Unit) : this(Unit.Id, Unit.Format, Unit.Casts.CloneSmart())
       {
          // The standard is matched by short name, so the copy selects its own cast carrying the
          // source standard's short name.
