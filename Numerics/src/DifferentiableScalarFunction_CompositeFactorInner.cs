@@ -13,8 +13,8 @@ namespace Numerics
 public class DifferentiableScalarFunction_CompositeFactorInner : DifferentiableScalarFunction_Composite, IParameterizedObject, IInvertibleScalarFunction
 {
 	/// <summary>
-	/// Number of parameters this class owns itself, not counting those of the wrapped inner
-	/// function, which are appended after it.
+	/// Number of parameters this class owns itself, not counting those of the wrapped function
+	/// f, which are appended after it.
 	/// </summary>
 	const int DoubleLength_ = Symbol.One;			//!< This constant specifies the parameter length of this class without the numerator and denominator.
 	DifferentiableScalarFunction_Factor FctInner_Factor;	//!< This instance contains the factor applied to the argument
@@ -143,22 +143,22 @@ set
 	{
 		get
 		{
-			// Parameter layout: A comes first, followed by all parameters of the inner function in
-			// that function's own order.
-			return new double[] { A }.Append( ( FctInner as IParameterizedObject ).DoubleData );
+			// Parameter layout: A comes first, followed by all parameters of the wrapped function f
+			// in that function's own order.
+			return new double[] { A }.Append( ( FctOuter as IParameterizedObject ).DoubleData );
 		}
 		set	
 		{
 			if( value == null )
 				ExceptionRequest( GetType().Name + ".set_DoubleData: Value cannot be null." );
-			else if( value.Length != DoubleLength )
-				ExceptionRequest( GetType().Name + ".set_DoubleData: Size mismatch, value.Length = " + value.Length + ", expected Lenth = " + DoubleLength + "." );
+			else if( value.Length != ( this as IParameterizedObject ).DoubleLength )
+				ExceptionRequest( GetType().Name + ".set_DoubleData: Size mismatch, value.Length = " + value.Length + ", expected Lenth = " + ( this as IParameterizedObject ).DoubleLength + "." );
 			else
 			{
 				// A is written through the property, so it goes into the factor object. The
-				// remaining parameters are passed on to the inner function.
+				// remaining parameters are passed on to the wrapped function f.
 				A = value[ 0 ];	
-				( FctInner as IParameterizedObject ).DoubleData = value.Section( Symbol.One, ( FctInner as IParameterizedObject ).DoubleLength );
+				( FctOuter as IParameterizedObject ).DoubleData = value.Section( Symbol.One, ( FctOuter as IParameterizedObject ).DoubleLength );
 			}
 		}
 	}
@@ -167,20 +167,20 @@ set
 	{
 		get
 		{
-			return Active_.Append( ( FctInner as IParameterizedObject ).DoubleActive );
+			return Active_.Append( ( FctOuter as IParameterizedObject ).DoubleActive );
 		}
 		set
 		{
 			if( value == null )
 				ExceptionRequest( GetType().Name + ".set_DoubleActive: Value cannot be null." );
-			else if( value.Length != DoubleLength )
-				ExceptionRequest( GetType().Name + ".set_DoubleActive: Parameter array size mismatch, value.Length = " + value.Length + ", expected length = " + DoubleLength + "." );
+			else if( value.Length != ( this as IParameterizedObject ).DoubleLength )
+				ExceptionRequest( GetType().Name + ".set_DoubleActive: Parameter array size mismatch, value.Length = " + value.Length + ", expected length = " + ( this as IParameterizedObject ).DoubleLength + "." );
 			else
 			{
-				// Only the first flag is kept as this class's own. The rest belong to the inner
-				// function.
+				// Only the first flag is kept as this class's own. The rest belong to the wrapped
+				// function f.
 				Active_ = value.Section( Symbol.Zero, Symbol.One );
-				( FctInner as IParameterizedObject ).DoubleActive = value.Section( Symbol.One, ( FctInner as IParameterizedObject ).DoubleLength );
+				( FctOuter as IParameterizedObject ).DoubleActive = value.Section( Symbol.One, ( FctOuter as IParameterizedObject ).DoubleLength );
 			}
 		}
 	}
@@ -189,7 +189,7 @@ set
 	{
 		get
 		{
-			return new string[] { "A" }.Append( (FctInner as IParameterizedObject ).DoubleName );
+			return new string[] { "A" }.Append( (FctOuter as IParameterizedObject ).DoubleName );
 		}
 	}
 
@@ -197,7 +197,7 @@ set
 	{
 		get
 		{
-			return new string[] { "Factor A\nF( x ) = f( A x )" }.Append( (FctInner as IParameterizedObject ).DoubleDataDescription );
+			return new string[] { "Factor A\nF( x ) = f( A x )" }.Append( (FctOuter as IParameterizedObject ).DoubleDataDescription );
 		}
 	}
 
@@ -205,7 +205,7 @@ set
 	{
 		get
 		{
-			return new IUnitId[ Symbol.One ].AssignConst( UnitId.NoneSiOnly ).Append( (FctInner as IParameterizedObject ).DoubleUnitId );
+			return new IUnitId[ Symbol.One ].AssignConst( UnitId.NoneSiOnly ).Append( (FctOuter as IParameterizedObject ).DoubleUnitId );
 		}
 	}
 
@@ -213,7 +213,7 @@ set
 	{
 		get
 		{
-			return new IRangeScalar[] { RangeScalar.NegInf2PosInf }.Append( (FctInner as IParameterizedObject ).DoubleRange );
+			return new IRangeScalar[] { RangeScalar.NegInf2PosInf }.Append( (FctOuter as IParameterizedObject ).DoubleRange );
 		}
 	}
 
@@ -221,7 +221,7 @@ set
 	{
 		get
 		{
-			return Symbol.One + ( FctInner as IParameterizedObject ).DoubleLength;
+			return Symbol.One + ( FctOuter as IParameterizedObject ).DoubleLength;
 		}
 	}
 
@@ -232,7 +232,7 @@ set
 	{
 		// The default factor is one, which makes F(x) equal to f(x).
 		A = Symbol.One;
-		(FctInner as IParameterizedObject).DataDefault();
+		(FctOuter as IParameterizedObject).DataDefault();
 	}
 	#endregion
 
