@@ -205,7 +205,7 @@ namespace Numerics
 			#endregion
 		}
 
-		private const int ClassVersion = 1;
+		private const int ClassVersion = 2;
 		private const int PolynomialOrder = 2;
 		/// <summary>
 		/// A value of -1 is not a defined mode, so the first assignment in the constructor always
@@ -827,13 +827,14 @@ namespace Numerics
 			info.AddValue(prefix + "20", PixelDataMax.Convert(mmpdx => (int)mmpdx.LengthSafe()));
 			info.AddValue(prefix + "21", PixelDataMax.Merge());
 			info.AddValue(prefix + "22", (int)ConsolidationMode);
+			info.AddValue(prefix + "23", Period);
 		}
 
 		public virtual void SetObjectData(string prefix, ISerializationInfo info, IStreamingContext context)
 		{
 			prefix += "_";
-			// The first stored value is the class version written by GetObjectData and is read
-			// here but not otherwise used.
+			// The first stored value is the class version written by GetObjectData; the period
+			// is stored from version 2 on.
 			var rnDataLength = info.GetInt32(prefix + "10");
 			RegressionPointsRight = info.GetInt32(prefix + "11");
 			RegressionPointsLeft = info.GetInt32(prefix + "12");
@@ -859,6 +860,8 @@ namespace Numerics
 			PixelDataMax = mmpda.Split(ia); // Must be set before ConsolidationMode.
 
 			ConsolidationMode_ = (ConsolidationModes)info.GetInt32(prefix + "22");
+			if(rnDataLength >= 2)
+				Period = info.GetValue(prefix + "23", typeof(IRangeScalar)) as IRangeScalar;
 			//We MUST NOT set ConsolidationMode=consolidationMode here because it would trigger UpdateMinMaxData()!
 		}
 
