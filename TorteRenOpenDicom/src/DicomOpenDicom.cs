@@ -284,10 +284,10 @@ namespace BasicsWinCtrl
                                     ValueMin1 = Math.Min(ValueFloat1, ValueMin1);
                                     ValueMax1 = Math.Max(ValueFloat1, ValueMax1);
                                 }
-                            ValueDelta1 = ValueMax1 - ValueMin1;
+                            ValueDelta1 = ValueMax1 > ValueMin1 ? ValueMax1 - ValueMin1 : 1;
                             // This maps the slice to 0..1. For example, with min 100 and max 300,
-                            // a raw 200 becomes 0.5. If every sample is equal, the delta is 0 and
-                            // float division yields NaN for every pixel.
+                            // a raw 200 becomes 0.5. If every sample is equal, the delta is taken
+                            // as 1, so every pixel becomes 0.
                             for (int i = 0, j = 0; j < sz_Img.Height; j++)
                                 for (i = 0; i < sz_Img.Width; i++)
                                     OutBitmap1[i, j] = (OutBitmap1[i, j] - ValueMin1) / ValueDelta1;
@@ -332,7 +332,7 @@ namespace BasicsWinCtrl
                                     ValueMin2 = Math.Min(ValueFloat2, ValueMin2);
                                     ValueMax2 = Math.Max(ValueFloat2, ValueMax2);
                                 }
-                            ValueDelta2 = ValueMax2 - ValueMin2;
+                            ValueDelta2 = ValueMax2 > ValueMin2 ? ValueMax2 - ValueMin2 : 1;
                             for (int i = 0, j = 0; j < sz_Img.Height; j++)
                                 for (i = 0; i < sz_Img.Width; i++)
                                     OutBitmap2[i, j] = (OutBitmap2[i, j] - ValueMin2) / ValueDelta2;
@@ -375,7 +375,7 @@ namespace BasicsWinCtrl
                                     ValueMin4 = Math.Min(ValueFloat4, ValueMin4);
                                     ValueMax4 = Math.Max(ValueFloat4, ValueMax4);
                                 }
-                            ValueDelta4 = ValueMax4 - ValueMin4;
+                            ValueDelta4 = ValueMax4 > ValueMin4 ? ValueMax4 - ValueMin4 : 1;
                             for (int i = 0, j = 0; j < sz_Img.Height; j++)
                                 for (i = 0; i < sz_Img.Width; i++)
                                     OutBitmap4[i, j] = (OutBitmap4[i, j] - ValueMin4) / ValueDelta4;
@@ -513,10 +513,10 @@ namespace BasicsWinCtrl
                                     ValueMin1 = Math.Min(ValueFloat1, ValueMin1);
                                     ValueMax1 = Math.Max(ValueFloat1, ValueMax1);
                                 }
-                            ValueDelta1 = ValueMax1 - ValueMin1;
+                            ValueDelta1 = ValueMax1 > ValueMin1 ? ValueMax1 - ValueMin1 : 1;
                             // This maps the slice to 0..1. For example, with min 100 and max 300,
-                            // a raw 200 becomes 0.5. If every sample is equal, the delta is 0 and
-                            // float division yields NaN for every pixel.
+                            // a raw 200 becomes 0.5. If every sample is equal, the delta is taken
+                            // as 1, so every pixel becomes 0.
                             for (int i = 0, j = 0; j < sz_Img.Height; j++)
                                 for (i = 0; i < sz_Img.Width; i++)
                                     OutBitmap1[i, j] = (OutBitmap1[i, j] - ValueMin1) / ValueDelta1;
@@ -565,7 +565,7 @@ namespace BasicsWinCtrl
                                     ValueMin2 = Math.Min(ValueFloat2, ValueMin2);
                                     ValueMax2 = Math.Max(ValueFloat2, ValueMax2);
                                 }
-                            ValueDelta2 = ValueMax2 - ValueMin2;
+                            ValueDelta2 = ValueMax2 > ValueMin2 ? ValueMax2 - ValueMin2 : 1;
                             for (int i = 0, j = 0; j < sz_Img.Height; j++)
                                 for (i = 0; i < sz_Img.Width; i++)
                                     OutBitmap2[i, j] = (OutBitmap2[i, j] - ValueMin2) / ValueDelta2;
@@ -611,7 +611,7 @@ namespace BasicsWinCtrl
                                     ValueMin4 = Math.Min(ValueFloat4, ValueMin4);
                                     ValueMax4 = Math.Max(ValueFloat4, ValueMax4);
                                 }
-                            ValueDelta4 = ValueMax4 - ValueMin4;
+                            ValueDelta4 = ValueMax4 > ValueMin4 ? ValueMax4 - ValueMin4 : 1;
                             for (int i = 0, j = 0; j < sz_Img.Height; j++)
                                 for (i = 0; i < sz_Img.Width; i++)
                                     OutBitmap4[i, j] = (OutBitmap4[i, j] - ValueMin4) / ValueDelta4;
