@@ -120,7 +120,7 @@ namespace BasicsWinCtrl
 		/// <param name="pt">Location in pixel size unit.</param>
 		public PointF ImagePointFrom(PointF pt)
 		{
-			return CoordinateSystemImageStretched.ToOrg(pt);
+			return CoordinateSystemImageStretched.FromOrg(pt);
 		}
 
 		/// <summary>
@@ -129,7 +129,7 @@ namespace BasicsWinCtrl
 		/// <param name="pt">Location in unit corresponding to image.</param>
 		public PointF ImagePointTo(PointF pt)
 		{
-			return CoordinateSystemImageStretched.FromOrg(pt);
+			return CoordinateSystemImageStretched.ToOrg(pt);
 		}
 
 		/// <summary>
