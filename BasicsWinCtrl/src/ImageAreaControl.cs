@@ -566,6 +566,7 @@ namespace BasicsWinCtrl
 			set
 			{
 				Image_ = value;
+				UpdateCoordinateSystemImageStretched();
 				Invalidate();
 				if (ImageChanged != null)
 					ImageChanged(this, EventArgs.Empty);
@@ -694,6 +695,7 @@ namespace BasicsWinCtrl
 			set
 			{
 				ImageOverlay_ = value;
+				UpdateCoordinateSystemImageStretched();
 				Invalidate();
 				if (ImageOverlayChanged != null)
 					ImageOverlayChanged(this, EventArgs.Empty);
