@@ -1302,8 +1302,9 @@ namespace BasicsWinCtrl
 			{
 				// Without the image coordinate system, the pointer is converted by the overlay
 				// stretch and the resolution ratio. When either image is missing that ratio is (0,
-				// 0), and the division yields infinities.
+				// 0), so the pointer is converted by the stretched system the image is drawn with.
 				Point PointInImage = (UseCoordinateSystemImage ? CoordinateSystemImage.FromOrg(e.Location) :
+					Image_ == null || ImageOverlay_ == null ? CoordinateSystemImageStretched.FromOrg(e.Location) :
 					e.Location.ToPointF().Divide(StretchFactorOverlay.Multiply(StretchFactorResolutionImageVsImageOverlay))).ToPoint();
 				// Text is rebuilt only when the pointer moves to another whole pixel, so sub-pixel
 				// motion does not rebuild the tool tip.
