@@ -198,5 +198,30 @@ namespace FilmQaPro.Tests
             Assert.Equal(0.5, inner.Inverse.Fct(inner.Fct(0.5)), 9);
             Assert.Equal(0.5, outer.Inverse.Fct(outer.Fct(0.5)), 9);
         }
+
+        [Fact]
+        public void ClonesOfPiecewiseAndRational2ndOrderStandApartFromTheOriginal()
+        {
+            // A piecewise function whose Range was never set clones too.
+            var pieces = new IDifferentiableScalarFunction[] { new DifferentiableScalarFunction_Linear { A = 0, B = 1 }, new DifferentiableScalarFunction_Linear { A = 1, B = 0 } };
+            var p = new DifferentiableScalarFunction_Piecewise(pieces, new double[] { 0, 1, 2 });
+            Assert.Equal(p.Fct(1.5), ((IDifferentiableScalarFunction)p.Clone()).Fct(1.5), 12);
+
+            // Changing the clone's numerator leaves the original.
+            var r = new DifferentiableScalarFunction_Rational2ndOrder(new double[] { 0, 1, 2, 3, 4 }, new double[] { 1, 2, 3, 4, 5 }, 2);
+            double r2 = r.Fct(2);
+            ((DifferentiableScalarFunction_Rational2ndOrder)r.Clone()).P_Coeff = new double[] { 7, 7 };
+            Assert.Equal(r2, r.Fct(2), 12);
+        }
+
+        [Fact]
+        public void CompositeFactorInnerParametersAreTheFactorThenTheWrappedFunctions()
+        {
+            // F(x) = f(A x) with f(u) = 1 + 3 u and A = 2.
+            var F = (IParameterizedObject)new DifferentiableScalarFunction_CompositeFactorInner(new DifferentiableScalarFunction_Linear { A = 1, B = 3 }, 2);
+            Assert.Equal(new double[] { 2, 1, 3 }, F.DoubleData);
+            F.DoubleData = new double[] { 4, 1, 5 };
+            Assert.Equal(21, ((IDifferentiableScalarFunction)F).Fct(1), 12);
+        }
     }
 }

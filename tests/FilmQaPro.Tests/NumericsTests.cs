@@ -166,6 +166,20 @@ namespace FilmQaPro.Tests
         }
 
         [Fact]
+        public void LocalMinMaxOfPeriodicData_SerializedAndRead_KeepsItsPeriod()
+        {
+            double[] x = new double[36], y = new double[36];
+            for (int i = 0; i < 36; i++) { x[i] = 10 * i; y[i] = Math.Cos(x[i] * Math.PI / 90); }
+            var m = new ArrayLocalMinMax(x, y, 3, 3, ArrayLocalMinMax.ConsolidationModes.AverageAll, new Basics.RangeScalar(0, 360));
+
+            var back = (ArrayLocalMinMax)Basics.RecurSerializable.DeserializeFromMem(Basics.RecurSerializable.SerializeToMem(m));
+
+            Assert.Equal(360, back.Period.Max);
+            back.ConsolidationMode = ArrayLocalMinMax.ConsolidationModes.Extremum;
+            Assert.Equal(m.MinData.Length, back.MinData.Length);
+        }
+
+        [Fact]
         public void NelderMeadFindsMinimum()
         {
             var opt = new OptimizerVector_NelderMead(v => (v[0] - 1) * (v[0] - 1) + 2 * (v[1] + 0.5) * (v[1] + 0.5), 1e-10);
