@@ -65,7 +65,7 @@ namespace Numerics
             this.dsf = From.dsf.CloneArray() as IDifferentiableScalarFunction[];
             this.fct_x = From.fct_x.CloneSmart();
             this.NumDiffMax_ = From.NumDiffMax_;
-            // Range_ is null until the Range setter is called, and then stays null in the clone.
+            // A Range_ that was never set is null and stays null in the clone.
             this.Range_ = From.Range_.CloneSmart();
             return;
         }
